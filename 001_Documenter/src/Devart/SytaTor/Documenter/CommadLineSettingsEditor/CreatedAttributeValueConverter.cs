@@ -1,0 +1,25 @@
+using Devart.SytaTor.Documenter.ConsoleMode;
+using Devart.SytaTor.UI.CommadLineSettingsEditor;
+using Devart.SytaTor.UI.CommadLineSettingsEditor.Interfaces;
+
+namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
+{
+  /// <summary>
+  /// Moves the creation date, kept as text, between the editor and the parameters.
+  /// </summary>
+  public class CreatedAttributeValueConverter : IAttributeValueConverter
+  {
+    public object GetValueFromModel(CmdEditorBuilderModel model)
+    {
+      return (object) ((DocumenterCommandLineParameters) model.Parameters).Created;
+    }
+
+    /// <summary>
+    /// A direct cast, so a value that is not a string throws an exception instead of becoming null.
+    /// </summary>
+    public void SetValueToModel(CmdEditorBuilderModel model, object value)
+    {
+      ((DocumenterCommandLineParameters) model.Parameters).Created = (string) value;
+    }
+  }
+}

@@ -1,0 +1,69 @@
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.MySql;
+using Devart.SytaTor.MySql;
+using Devart.Shell;
+using System;
+using System.Data;
+using System.Runtime.CompilerServices;
+using Metadata.CollectionReaders;
+
+namespace Metadata.Indexes
+{
+  /// <summary>
+  /// Reads index rows from information_schema.statistics, one model per index, and links each to
+  /// its owning table by name.
+  /// </summary>
+  internal class IndexReader : SingleCollectionReader
+  {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IndexReader()
+      : base(DbObjectType.Table, "Table Indexes")
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override string GetQuery(string namespaceName)
+    {
+      // The visibility column is selected only when the server reports support for invisible
+      // indexes; Read checks the same property, so both branches must stay in step.
+      if (((IPropertyProvider) IMmYZgvJL()).IsPropertySupported("SupportsIndexInVisible"))
+        return string.Format("SELECT s.table_name\r\n  , s.index_name\r\n  , s.non_unique\r\n  , s.index_type\r\n  , t.constraint_type\r\n  , s.is_visible\r\nFROM information_schema.statistics s LEFT JOIN information_schema.table_constraints t ON s.index_name = t.constraint_name \r\n  AND s.table_schema = t.table_schema \r\n  AND s.table_name = t.table_name\r\nWHERE LOWER(s.table_schema) = LOWER('{0}')\r\nGROUP BY index_name, table_name, s.non_unique, s.index_type, t.constraint_type\r\nORDER BY table_name, index_name;", (object) QuoteSchemaName(namespaceName));
+      else
+        return string.Format("SELECT s.table_name\r\n  , s.index_name\r\n  , s.non_unique\r\n  , s.index_type\r\n  , t.constraint_type\r\nFROM information_schema.statistics s LEFT JOIN information_schema.table_constraints t ON s.index_name = t.constraint_name \r\n  AND s.table_schema = t.table_schema \r\n  AND s.table_name = t.table_name\r\nWHERE LOWER(s.table_schema) = LOWER('{0}')\r\nGROUP BY index_name, table_name, s.non_unique, s.index_type, t.constraint_type\r\nORDER BY table_name, index_name;", (object) QuoteSchemaName(namespaceName));
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void Read(IDataReader reader)
+    {
+      MySqlIndexModel indexModel = new MySqlIndexModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+      string str = reader.GetString(reader.GetOrdinal("table_name"));
+      ((DbObjectModel) indexModel).Name = reader.GetString(reader.GetOrdinal("index_name"));
+      indexModel.IndexType = reader.GetString(reader.GetOrdinal("index_type"));
+      ((IndexModel) indexModel).IsUnique = reader.GetString(reader.GetOrdinal("non_unique")) == "0";
+      if (((IPropertyProvider) IMmYZgvJL()).IsPropertySupported("SupportsIndexInVisible"))
+        indexModel.IsVisible = reader.GetBoolean(reader.GetOrdinal("is_visible"));
+      // A primary key is emitted only for a unique index whose joined constraint is PRIMARY KEY; a
+      // missing constraint row yields null and fails the comparison.
+      if (((IndexModel) indexModel).IsUnique && string.Equals(reader.GetValue(reader.GetOrdinal("constraint_type")) as string, "PRIMARY KEY", StringComparison.OrdinalIgnoreCase))
+        LinkToParent(CreatePrimaryKey(indexModel), str);
+      // The index itself is always linked, whether or not a primary key was created for it.
+      LinkToParent(indexModel, str);
+    }
+
+    /// <summary>
+    /// Builds a primary key model named after the index and records a relation in each direction
+    /// between the key and the index.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private MySqlUniqueKeyModel CreatePrimaryKey(IIndexModel indexModel)
+    {
+      MySqlUniqueKeyModel uniqueKeyModel = new MySqlUniqueKeyModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+      ((UniqueKeyModel) uniqueKeyModel).IsPrimary = true;
+      ((DbObjectModel) uniqueKeyModel).Name = ((IDbObjectModel) indexModel).Name;
+      whqxD1oy3(indexModel, ((DbObjectModel) uniqueKeyModel).Name, ((DbObjectModel) uniqueKeyModel).Type, "Index_RelatedKey");
+      whqxD1oy3((IDbObjectModel) uniqueKeyModel, ((IDbObjectModel) indexModel).Name, ((IDbObjectModel) indexModel).Type, "Key_RelatedIndex");
+      return uniqueKeyModel;
+    }
+  }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.MySql;
+using Devart.SytaTor.Documenter;
+using Devart.SytaTor.Documenter.MySql.ModelBuilder;
+using Devart.SytaTor.MySql;
+
+namespace ProcedureDocumenter
+{
+	/// <summary>
+	/// Builds the documentation entry for a MySQL stored procedure: settings, dates, description,
+	/// parameters, permissions and SQL script.
+	/// </summary>
+	internal class ProcedureModelBuilder : IModelBuilder, IEmptyModelBuilder
+	{
+		private ITextCache textCache;
+		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public ProcedureModelBuilder(ITextCache textCache)
+		{
+			this.textCache = textCache;
+		}
+
+		/// <summary>
+		/// Empty template with the same keys as the filled build, all values null, so the output
+		/// layout is known before any procedure is read.
+		/// </summary>
+		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public IDocModel Build(IDocModel owner)
+		{
+			DocModel docModel = new DocModel("Procedure");
+			docModel.Owner = owner;
+			DocModel docModel2 = docModel;
+			docModel2.AddProperty(new IncludableProperty("SqlAccess", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlAccess));
+			docModel2.AddProperty(new IncludableProperty("Deterministic", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameDeterministic));
+			docModel2.AddProperty(new IncludableProperty("Security", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSecurity));
+			docModel2.AddProperty(new IncludableProperty("Definer", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameDefiner));
+			docModel2.AddProperty(new IncludableProperty("SqlMode", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlMode));
+			docModel2.AddProperty(new IncludableProperty("Language", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
+			docModel2.AddProperty(new IncludableProperty("Created", null, PresentationType.Description, DocumenterSR.PropertyNameCreated));
+			docModel2.AddProperty(new IncludableProperty("LastModified", null, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
+			docModel2.AddMember(new IncludableProperty("Description", null, PresentationType.Details, DocumenterSR.PropertyNameDescription));
+			docModel2.AddMember(new IncludableProperty("Parameters", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			docModel2.AddMember(new IncludableProperty("Permissions", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNamePermissions));
+			docModel2.AddMember(new IncludableProperty("SqlScript", null, PresentationType.Script, true, DocumenterSR.PropertyNameSqlScript));
+			// DependsOn and UsedBy exist only in the template; the filled build never adds them.
+			docModel2.AddMember(new IncludableProperty("DependsOn", null, PresentationType.List, true, DocumenterSR.PropertyNameDependsOn));
+			docModel2.AddMember(new IncludableProperty("UsedBy", null, PresentationType.List, true, DocumenterSR.PropertyNameUsedBy));
+			return docModel2;
+		}
+
+		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public IDocModel Build(IDbObjectModel dbObject, IDocModel owner, BuilderContext context)
+		{
+			// Throws InvalidCastException unless the object is a MySqlProcedureModel.
+			MySqlProcedureModel mySqlProcedureModel = (MySqlProcedureModel)dbObject;
+			DocModel docModel = new DocModel("Procedure");
+			docModel.Id = mySqlProcedureModel.UID;
+			docModel.ImageId = 1024;
+			// Uses the bare name from ModelName, without any schema prefix.
+			docModel.Name = mySqlProcedureModel.ModelName.Name;
+			docModel.Owner = owner;
+			DocModel docModel2 = docModel;
+			// Description is added as a member, unlike the settings below, which are properties.
+			docModel2.AddMember(new IncludableProperty("Description", mySqlProcedureModel.Description, PresentationType.Details, DocumenterSR.PropertyNameDescription));
+			docModel2.AddProperty(new IncludableProperty("SqlAccess", mySqlProcedureModel.SqlAccess, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlAccess));
+			docModel2.AddProperty(new IncludableProperty("Deterministic", mySqlProcedureModel.IsDeterministic, PresentationType.Description, MySqlDocumenterSR.PropertyNameDeterministic));
+			docModel2.AddProperty(new IncludableProperty("Security", mySqlProcedureModel.Security, PresentationType.Description, MySqlDocumenterSR.PropertyNameSecurity));
+			docModel2.AddProperty(new IncludableProperty("Definer", mySqlProcedureModel.Definer, PresentationType.Description, MySqlDocumenterSR.PropertyNameDefiner));
+			docModel2.AddProperty(new IncludableProperty("SqlMode", mySqlProcedureModel.SqlMode, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlMode));
+			docModel2.AddProperty(new IncludableProperty("Language", mySqlProcedureModel.Language, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
+			docModel2.AddProperty(new IncludableProperty("Created", mySqlProcedureModel.CreateDate, PresentationType.Description, DocumenterSR.PropertyNameCreated));
+			docModel2.AddProperty(new IncludableProperty("LastModified", mySqlProcedureModel.ModifyDate, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
+			WP3wPnUijGBZs132ShY.ParameterDocBuilder parameterDocBuilder = new WP3wPnUijGBZs132ShY.ParameterDocBuilder();
+			// Only members of type Parameter are passed on; the new entry is given as owner of the
+			// parameter entries.
+			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.DvtU7037mL(((DbObjectModel)mySqlProcedureModel).Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			// Permissions are resolved against the grandparent of the procedure, two Parent steps
+			// up; this throws if either parent is missing.
+			MySqlModelBuilderUtils.AddPermissionProperties(mySqlProcedureModel, ((DbObjectModel)mySqlProcedureModel).Parent.Object.Parent.Object, docModel2);
+			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlProcedureModel, docModel2);
+			return docModel2;
+		}
+
+		/// <summary>
+		/// Only permission dependencies are built; the dependencies dictionary is not used.
+		/// </summary>
+		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void BuildDependencies(IDocModel docModel, IDictionary<DbObjectType, IEnumerable<IDocModel>> dependencies)
+		{
+			MySqlModelBuilderUtils.BuildPermissionDependencies(docModel);
+		}
+	}
+}
