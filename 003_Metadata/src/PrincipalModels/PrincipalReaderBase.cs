@@ -1,6 +1,7 @@
 using System.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels.MySql;
+using LathtFianCmbOlkQn2;
 using Metadata.CollectionReaders;
 
 namespace PrincipalModels
@@ -30,10 +31,10 @@ namespace PrincipalModels
 				if (SupportsRolesForServerTypeZero())
 				{
 					string host = reader.GetString(reader.GetOrdinal("host"));
-					return (MySqlPrincipalModel)ObjectFinder.FindModel(collectionCursor.Models, ref count, p => ((MySqlPrincipalModel) p).Name == objectName && ((MySqlPrincipalModel)p).Host == host);
+					return (MySqlPrincipalModel)ObjectFinder.FindModel(collectionCursor.Collection, ref count, p => ((MySqlPrincipalModel) p).Name == objectName && ((MySqlPrincipalModel)p).Host == host);
 				}
 				else
-					return (MySqlPrincipalModel)ObjectFinder.FindModel(collectionCursor.Models, ref count, p => ((MySqlPrincipalModel)p).Name == objectName);  
+					return (MySqlPrincipalModel)ObjectFinder.FindModel(collectionCursor.Collection, ref count, p => ((MySqlPrincipalModel)p).Name == objectName);  
 		}
 	}
 }

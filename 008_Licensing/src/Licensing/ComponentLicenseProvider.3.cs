@@ -157,7 +157,7 @@ namespace Licensing
 		{
 			// The cache check and the composition run under the shared lock, so concurrent callers
 			// see the cached field and build keys one at a time.
-			lock (ComponentLicenseProvider.InitLock())
+			lock (ComponentLicenseProvider.InitLock)
 			{
 				// A cached code is used only if it is long enough for SliceCode. A shorter or null
 				// value falls through, and the whole key is recomputed from hardware.
@@ -276,7 +276,7 @@ namespace Licensing
 		
 		internal static string ComposeKeyB(bool useSecond, bool useThird, bool useFourth, bool useFifth, bool useFirst, bool useSixth, bool useCached)
 		{
-			lock (ComponentLicenseProvider.InitLock())
+			lock (ComponentLicenseProvider.InitLock)
 			{
 				// Same scheme as ComposeKeyA, but the cache comes from clientName and the fifth
 				// group comes from GetMacAddress.
@@ -436,7 +436,7 @@ namespace Licensing
 		
 		internal static string ComposeKeyC(bool useSecond, bool useThird, bool useFourth, bool useFifth, bool useFirst, bool useSixth, bool useCached)
 		{
-			lock (ComponentLicenseProvider.InitLock())
+			lock (ComponentLicenseProvider.InitLock)
 			{
 				// Same scheme again, with the cache taken from organization. The third group comes
 				// from ReadMacAddress and the fifth from GetDiskSerial.

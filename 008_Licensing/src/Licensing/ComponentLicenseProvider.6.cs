@@ -371,7 +371,7 @@ namespace Licensing
         /// <summary>
         /// Owns the timer that ends the process after a delay once a notice has been shown.
         /// </summary>
-        private class MessageTimerHost
+        private partial class MessageTimerHost
         {
             internal static Timer ExitTimer;
             internal void OnRestartTick(object state)

@@ -58,7 +58,7 @@ namespace Documenter.Html
 
         public Devart.SytaTor.Documenter.Model.GenerationOptions GetGenerationOptions()
         {
-            return documentOptions.GeI();
+            return documentOptions.GenerationOptions;
         }
 
         public GenerationModel GetCoverPageModel()
@@ -168,7 +168,7 @@ namespace Documenter.Html
         public void GenerateDocumentation()
         {
             DocumentExporter exporter = new DocumentExporter(container);
-            TaskExtensions.WaitForTask(exporter.GenerateDocumentAsync(model, documentOptions.GeI(), commandLineProvider.CreateProgress(ProgressKind.Generate, null)));
+            TaskExtensions.WaitForTask(exporter.GenerateDocumentAsync(model, documentOptions.GenerationOptions, commandLineProvider.CreateProgress(ProgressKind.Generate, null)));
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Documenter.Html
 				// The timestamp goes between the name and the extension, so "out\doc.pdf" becomes
 				// "out\doc" + "_yyyy-MM-dd_HH-mm-ss" + ".pdf". The invariant culture keeps the
 				// digits and separators the same on every locale.
-				this.fileName = string.Format(@"{0}\{1}{2}{3}", Path.GetDirectoryName(options.FileName), Path.GetFileNameWithoutExtension(options.FileName), DateTime.Now.ToString("_yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture), Path.GetExtension(options.FileName));
+				this.fileName = Path.Combine(Path.GetDirectoryName(options.FileName), string.Format("{0}{1}{2}", Path.GetFileNameWithoutExtension(options.FileName), DateTime.Now.ToString("_yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture), Path.GetExtension(options.FileName)));
 			}
 		}
 		
@@ -99,16 +99,16 @@ namespace Documenter.Html
 					// copied into Images.
 					if (coverPage.TitleImage != GenerationModel.ProjectLogoDefault && File.Exists(coverPage.TitleImage))
 					{
-						File.Copy(coverPage.TitleImage, Path.Combine(this.tempDirectory, "Images", Path.GetFileName(coverPage.TitleImage)), true);
+						File.Copy(coverPage.TitleImage, Path.Combine(this.tempDirectory, "images", Path.GetFileName(coverPage.TitleImage)), true);
 					}
 					
-					// The trial watermark image is written to Images/Trial.png, where the page
+					// The trial watermark image is written to images/Trial.png, where the page
 					// templates can pick it up.
 					if (Devart.Shell.ProductInfoExtensions.IsTrial(ServiceManager.Shell.ProductInfo))
 					{
 						using (Bitmap watermark = WatermarkImageGenerator.Generate(Color.Gray))
 						{
-							watermark.Save(Path.Combine(this.tempDirectory, "Images", "Trial.png"));
+							watermark.Save(Path.Combine(this.tempDirectory, "images", "Trial.png"));
 						}
 					}
 				}
@@ -288,7 +288,7 @@ namespace Documenter.Html
 			
 			try
 			{
-				using (StreamWriter writer = File.CreateText(Path.Combine(target, "Styles", "scale.css")))
+				using (StreamWriter writer = File.CreateText(Path.Combine(target, "styles", "scale.css")))
 				{
 					// The base font of 14px is scaled. For example, 150% gives 14 * 150 / 100 =
 					// 21px. The invariant culture makes a fractional size such as 10.5 keep a dot,
@@ -559,7 +559,7 @@ namespace Documenter.Html
 					DocumentUtils2.CopyDirectory(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Html"), this.outputPath, true);
 					if (coverPage.TitleImage != GenerationModel.ProjectLogoDefault && File.Exists(coverPage.TitleImage))
 					{
-						File.Copy(coverPage.TitleImage, Path.Combine(this.outputPath, "Images", Path.GetFileName(coverPage.TitleImage)), true);
+						File.Copy(coverPage.TitleImage, Path.Combine(this.outputPath, "images", Path.GetFileName(coverPage.TitleImage)), true);
 					}
 				}
 				catch (IOException innerEx)
@@ -571,7 +571,7 @@ namespace Documenter.Html
 				{
 					using (Bitmap watermark = WatermarkImageGenerator.Generate(Color.LightGray))
 					{
-						watermark.Save(Path.Combine(this.outputPath, "Images", "Trial.png"));
+						watermark.Save(Path.Combine(this.outputPath, "images", "Trial.png"));
 					}
 				}
 				

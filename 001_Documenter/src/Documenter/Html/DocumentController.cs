@@ -191,9 +191,9 @@ namespace Documenter.Html
 
 		public string[] GetStyleFiles()
 		{
-			// Returns every file in the Html/Styles/Bootstrap folder next to the executing
+			// Returns every file in the Html/styles/bootstrap folder next to the executing
 			// assembly; throws if that folder is absent.
-			return Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Html//Styles//Bootstrap"));
+			return Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Html", "styles", "bootstrap"));
 		}
 
 		public async Task LoadDocumentAsync(DocModel model)
@@ -318,7 +318,7 @@ namespace Documenter.Html
 				}
 				else
 				{
-					SetConnections(connectionList.GetIncludedConnections(), currentDocument.Properties.GeI());
+					SetConnections(connectionList.GetIncludedConnections(), currentDocument.Properties.GenerationOptions);
 				}
 			}
 			// The state follows the final connection list, also when the dialog was cancelled.
@@ -652,7 +652,7 @@ namespace Documenter.Html
 
 		private void SetConnections(IEnumerable<IDataConnection> connections, GenerationOptions options = null)
 		{
-			currentDocument.Properties = new DocumentProperties(connections, options);
+			currentDocument.Properties = new DocumentOptions(connections, options);
 			ReloadAsync();
 		}
 
@@ -736,7 +736,7 @@ namespace Documenter.Html
 			}
 			else
 			{
-				SetConnections(connections, currentDocument.Properties.GeI());
+				SetConnections(connections, currentDocument.Properties.GenerationOptions);
 				if (currentDocument.Properties == null || currentDocument.Properties.Connections.Length == 0)
 				{
 					UpdateUiState(StartupState.NoConnections);

@@ -62,7 +62,7 @@ namespace Documenter.Html
 				await describer.DescribeAsync(databases.ToArray(), document.GetIncludeSelection(), progress);
 				progress.CancellationToken.ThrowIfCancellationRequested();
 
-				await GenerateDocumentAsync(document.Model, document.Properties.GeI(), progress);
+				await GenerateDocumentAsync(document.Model, document.Properties.GenerationOptions, progress);
 			}
 			catch (OperationCanceledException error)
 			{

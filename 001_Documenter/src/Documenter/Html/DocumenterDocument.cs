@@ -126,7 +126,7 @@ namespace Documenter.Html
 
                 // Every stored server must belong to the provider of this container. A project
                 // saved by another product is rejected before any connection lookup.
-                if (model.Settings.Servers.Any(s => s.Provider != c))
+                if (model.Settings.Servers != null && model.Settings.Servers.Any(s => s.Provider != c))
                 {
                     IProductInfo productInfo = ServiceManager.GetContainer(c).Resolve<IProductInfo>();
                     throw new MessageException(string.Format(CultureInfo.CurrentCulture, DbErrorsRes.DocumentUnknownProvider, productInfo.GetString(ProductInfoString.Title)));
@@ -138,7 +138,7 @@ namespace Documenter.Html
 
                 var connections = new List<ConnectionEntry>();
 
-                foreach (ConnectionSerializationModel connectionModel in model.Settings.Servers)
+                foreach (ConnectionSerializationModel connectionModel in model.Settings.Servers ?? Enumerable.Empty<ConnectionSerializationModel>())
                 {
                     IDataConnection connection = ServiceManager.GetService<IDataConnectionService>().FindConnection(c, connectionModel.ConnectionString, connectionModel.ConnectionName, connectionModel.CategoryId);
                     connections.Add(new ConnectionEntry(connectionModel, connection));
@@ -215,16 +215,16 @@ namespace Documenter.Html
                     m.Add(utils.ValidateUidForDocModlel(included.Uid), included.Included);
                 }
 
-                n.GetOutputSettings().FileName = model.Settings.FileName;
-                n.GetOutputSettings().FileFormat = model.Settings.FileFormat;
-                n.GetOutputSettings().OpenAfterGeneration = model.Settings.OpenAfterGeneration;
-                n.GetOutputSettings().AppendTimestamp = model.Settings.AppendTimestamp;
+                n.GenerationOptions.FileName = model.Settings.FileName;
+                n.GenerationOptions.FileFormat = model.Settings.FileFormat;
+                n.GenerationOptions.OpenAfterGeneration = model.Settings.OpenAfterGeneration;
+                n.GenerationOptions.AppendTimestamp = model.Settings.AppendTimestamp;
 
                 // Format options may be absent in the file; in that case the defaults from the new
                 // options object stay.
                 if (model.Settings.FormatOptions != null)
                 {
-                    n.GetOutputSettings().FormatOptions.LoadFrom(model.Settings.FormatOptions);
+                    n.GenerationOptions.FormatOptions.LoadFrom(model.Settings.FormatOptions);
                 }
 
                 // Cover-page settings are kept in a separate model until a document model exists.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Devart.SytaTor;
 using Devart.SytaTor.Documenter;
 using Devart.SytaTor.Documenter.CommadLineSettingsEditor;
@@ -36,7 +37,7 @@ namespace Documenter.Html
 			document = project;
 			// The sub-models and the command-line command below all receive this same instance, so
 			// they see one another's edits.
-			_options = new GenerationOptions(project.Properties.GetController());
+			_options = new GenerationOptions(project.Properties.GenerationOptions);
 			optionHtml = new DirectoryOptionsViewModel(project, _options);
 			optionPdf = new PdfOptionsViewModel(project, _options);
 			optionMarkDown = new MarkdownOptionsViewModel(project, _options);
@@ -153,7 +154,7 @@ namespace Documenter.Html
 			else if (SelectedFormat == FileFormat.Pdf)
 				GetPdfOptions().ApplyPdfOptions();
 
-			GenerationOptions newOptions = document.Properties.GetController();
+			GenerationOptions newOptions = document.Properties.GenerationOptions;
 			optionsChanged = !_options.Equals(newOptions);
 			_options.CopyFrom(newOptions);
 		}

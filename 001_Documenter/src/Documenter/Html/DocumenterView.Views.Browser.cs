@@ -140,18 +140,18 @@ namespace Documenter.Html
 			View.Browser.LoadString(string.Empty, "about:blank");
 		}
 
-		public bool IsSuspended()
+		public bool AllDocumentationIsAdded()
 		{
 			return suspended;
 		}
 
-		public void BeginSuspend(Control parent)
+		public void ShowBrowser(Control parent)
 		{
 			suspended = true;
 			View.Show(parent);
 		}
 
-		public void EndSuspend()
+		public void RefreshBrowser()
 		{
 			suspended = false;
 			View.Hide();

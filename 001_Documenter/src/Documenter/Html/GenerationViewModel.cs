@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Devart.SytaTor.Documenter;
 using Devart.Shell;
 using Devart.Shell.Common;

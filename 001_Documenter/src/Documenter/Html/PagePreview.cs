@@ -157,7 +157,7 @@ namespace Documenter.Html
 
       if (loadLongTimeOperationList != null)
       {
-        foreach (IProgress progress in loadLongTimeOperationList)
+        foreach (SingleDocumentProgress progress in loadLongTimeOperationList)
         {
           progress.Cancel();
         }
@@ -194,7 +194,7 @@ namespace Documenter.Html
 
         if (loadLongTimeOperationList != null)
         {
-          foreach (IProgress progress in loadLongTimeOperationList)
+          foreach (SingleDocumentProgress progress in loadLongTimeOperationList)
           {
             progress.Cancel();
           }

@@ -72,6 +72,10 @@ namespace Documenter.Html
         /// <summary>
         /// Dictionary.Add throws if the same model is registered twice.
         /// </summary>
+        string ILinkResolver.GetResourcePath(ResourceType type, string name) => BuildPath(type, name);
+
+        string ILinkResolver.GetModelPath(IDocModel model) => GetReference(model);
+
         public void RegisterReference(IDocModel model, string reference)
         {
             references.Add(model, reference);

@@ -76,6 +76,7 @@ namespace App.Studio
 			container.AddFeature ("Notification");
 			container.AddFeature ("SqlDocumentsOptions");
 			container.AddFeature ("StartPage");
+			StudioIntegration.FeatureRegistry.Instance.glfOysYWHZ (container);
 		}
 
 		protected override void OnFirstIdle ()

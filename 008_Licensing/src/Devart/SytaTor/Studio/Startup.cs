@@ -21,17 +21,17 @@ namespace Devart.SytaTor.Studio
 
 			try
 			{
-				StudioInitParameters parameters = new StudioInitParameters (new global::ProductInfo.ProductInfoProvider ());
+				StudioInitParameters parameters = new StudioInitParameters (new global::ProductInfoCore.ProductInfoProvider ());
 				parameters.MainFormCaption = parameters.ApplicationName;
 
-				parameters.SplashSettings.SplashLogo = global::au.ProductResources.SplashLogo;
+				parameters.SplashSettings.SplashLogo = global::Resource.About;
 
 				parameters.DefaultLayoutResourceAssembly = typeof (Startup).Assembly;
 				parameters.DefaultLayoutResourceName = "DefaultLayout.xml";
 
 				parameters.UI.MenuFileNew = false;
 
-				using (global::OracleStudio.OracleStudioModule shell = new global::OracleStudio.OracleStudioModule (parameters))
+				using (global::App.Studio.MainShell shell = new global::App.Studio.MainShell (parameters))
 				{
 					shell.Start ();
 				}

@@ -277,7 +277,7 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 			}
 			else
 			{
-				string[] databases = databaseNames.Split(new char[]{ ',' });
+				string[] databases = Array.ConvertAll(databaseNames.Split(new char[]{ ',' }), d => d.Trim());
 				// The exact, case-sensitive word ALLDATABASES selects every database. Anything
 				// else is a comma-separated list of names.
 				if (string.Equals(databaseNames, "ALLDATABASES", StringComparison.Ordinal))

@@ -77,7 +77,7 @@ namespace Devart.SytaTor.Documenter.Html {
 			writer.WriteAttribute("marginheight", margin.ToString());
 			writer.WriteAttribute("frameborder", "0");
 			writer.WriteAttribute("name", name);
-			// Writes "</frame>" directly after the open tag, whose ">" is never closed.
+			writer.Write(HtmlTextWriter.TagRightChar);
 			writer.WriteEndTag("frame");
 			writer.WriteLine();
 		}

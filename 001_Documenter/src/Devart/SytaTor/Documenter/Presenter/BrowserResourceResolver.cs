@@ -49,7 +49,7 @@ namespace Devart.SytaTor.Documenter.Presenter
         private byte[] LoadFileResource(string bareUrl)
         {
             var currentAssemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            var localPath = Path.Combine(currentAssemblyFolder, "html", bareUrl);
+            var localPath = Path.Combine(currentAssemblyFolder, "Html", bareUrl);
             if (File.Exists(localPath))
                 return File.ReadAllBytes(localPath);
             var fileName = bareUrl.Split('/').Last();

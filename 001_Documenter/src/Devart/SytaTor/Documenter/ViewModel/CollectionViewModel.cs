@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Devart.SytaTor.Documenter.BindingFabric.Helpers;
 using Devart.SytaTor.Documenter.SectionToInclude;
 using Devart.Shell;
@@ -42,6 +43,10 @@ namespace Devart.SytaTor.Documenter.ViewModel
 				return (IEnumerable<IDocModel>)objectsMember.Value;
 			}
 		}
+
+		public IEnumerator<IDocModel> GetEnumerator() => Objects.GetEnumerator();
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
 		/// <summary>
 		/// Recursive. Nested section lists get a toggle only when the list itself is includable,

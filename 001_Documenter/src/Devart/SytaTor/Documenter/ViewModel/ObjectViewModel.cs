@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Devart.SytaTor.Documenter.Properties;
 using Devart.SytaTor.Documenter.Resources;
 using Devart.SytaTor.Documenter.SectionToInclude;

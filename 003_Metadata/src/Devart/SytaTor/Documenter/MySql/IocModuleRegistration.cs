@@ -19,7 +19,7 @@ namespace Devart.SytaTor.Documenter.MySql
     /// with RegisterSingletone share one instance.
     /// </summary>
     [IocRegistration]
-    public class IocModuleRegistration : Shell.IIocModuleRegistration
+    public class IocModuleRegistration : Devart.Shell.IIocModuleRegistration
     {
         // Methods
         public void Register(IIocContainerBuilder builder)
@@ -29,7 +29,7 @@ namespace Devart.SytaTor.Documenter.MySql
             // that same key.
             builder.Register<ServerReaderProvider, IServerReaderProvider>("DocumenterReaderProvider");
             builder.Register<ViewModelFactory, IViewModelFactory>();
-            builder.RegisterSingletone<MySqlDependenciesBuilder, DependeciesBuilder>();
+            builder.RegisterSingletone<MySqlDependenciesBuilder, IDependenciesBuilder>();
             builder.RegisterSingletone<MySqlDescriptionSaver, IDescriptionSaveController>();
             builder.RegisterSingletone<MySqlConnectionController, IConnectionController>();
             builder.RegisterSingletone<HtmlImageProvider, IHtmlImageProvider>();

@@ -1,0 +1,262 @@
+using System;
+using System.Data;
+using System.Reflection;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.Common.MySql;
+using Devart.SytaTor.DbObjectModels.MySql;
+using Devart.SytaTor.Repository;
+
+namespace LathtFianCmbOlkQn2
+{
+	/// <summary>
+	/// The reader base the MySQL readers derive from. Its work is done by 004's ServerReaderBase;
+	/// this class gives that work the short and alternative names the 003 readers call.
+	/// </summary>
+	internal abstract class ObjectFinder : ServerReaders.ServerReaderBase
+	{
+		private MethodInfo readSystemPrivileges;
+
+		protected ObjectFinder(string name)
+			: base(name)
+		{
+		}
+
+		/// <summary>
+		/// Names the reader this one depends on (its rows are read after that reader's).
+		/// </summary>
+		public void SetStringParameter(string readerName)
+		{
+			AddDependency(readerName);
+		}
+
+		#region Location of the models (the server the repository reads)
+
+		protected IServerLocation fx3KwFG8H()
+		{
+			return (IServerLocation)GetLocation();
+		}
+
+		protected IServerLocation GetServer()
+		{
+			return fx3KwFG8H();
+		}
+
+		protected IServerLocation GetServerLocation()
+		{
+			return fx3KwFG8H();
+		}
+
+		protected IServerLocation CreateDocType()
+		{
+			return fx3KwFG8H();
+		}
+
+		protected IServerLocation GetDatabaseSchemaModelClass()
+		{
+			return fx3KwFG8H();
+		}
+
+		#endregion
+
+		#region References
+
+		/// <summary>
+		/// A reference to an object of the server; objects that live in a database get the database
+		/// being read as parent. The first argument, when a string, is the description.
+		/// </summary>
+		protected IDbObjectReference NjU3mHaNS(string name, DbObjectType type, params object[] args)
+		{
+			string description = args != null && args.Length > 0 ? args[0] as string : null;
+			return CreateLocalReference(name, type, description);
+		}
+
+		protected IDbObjectReference CreateReference(string name, DbObjectType type, string description = null)
+		{
+			return CreateLocalReference(name, type, description);
+		}
+
+		protected IDbObjectReference GetReference(string name, DbObjectType type, string description = null)
+		{
+			return CreateLocalReference(name, type, description);
+		}
+
+		protected IDbObjectReference CreateObjectReference(string name, DbObjectType type, string description)
+		{
+			return CreateLocalReference(name, type, description);
+		}
+
+		/// <summary>
+		/// Records a reference from source to another object (source must not be null).
+		/// </summary>
+		protected IDbObjectReference whqxD1oy3(IDbObjectModel source, string name, DbObjectType type, string description)
+		{
+			return AddReference(source, name, type, description);
+		}
+
+		protected IDbObjectReference ReadPrincipalsRef(IDbObjectModel source, string name, DbObjectType type, string description)
+		{
+			return AddReference(source, name, type, description);
+		}
+
+		#endregion
+
+		#region Handing models to the repository
+
+		/// <summary>
+		/// Adds the model to the repository and to this reader's collection keyed by its type,
+		/// joined with extraType when given (Column|Table).
+		/// </summary>
+		protected void dKRUp9HZ0(IDbObjectModel model, DbObjectType extraType)
+		{
+			AddModel(model, extraType);
+		}
+
+		protected void EmitRootModel(IDbObjectModel model)
+		{
+			AddModel(model);
+		}
+
+		protected void OnObjectRead(IDbObjectModel model, DbObjectType extraType)
+		{
+			AddModel(model, extraType);
+		}
+
+		protected void IntegrateModel(IDbObjectModel model, DbObjectType extraType = null)
+		{
+			AddModel(model, extraType);
+		}
+
+		protected void PassResultToHandler(IDbObjectModel model, DbObjectType extraType)
+		{
+			AddModel(model, extraType);
+		}
+
+		#endregion
+
+		#region Server information
+
+		protected IServerInformation IMmYZgvJL()
+		{
+			return GetServerInfo();
+		}
+
+		protected IServerInformation GetDbProviderInfo()
+		{
+			return GetServerInfo();
+		}
+
+		/// <summary>
+		/// MariaDB roles (mysql.user.is_role, mysql.roles_mapping): the five names the readers use
+		/// for it all mean the same as ReaderBase.SupportsRolesForServerTypeOne.
+		/// </summary>
+		private bool SupportsMariaRoles()
+		{
+			MySqlServerInformation info = GetServerInfo() as MySqlServerInformation;
+			return info != null && info.ServerType == MySqlServerType.Maria && info.IsPropertySupported("DatabaseRole");
+		}
+
+		protected bool Mm1AQLndea()
+		{
+			return SupportsMariaRoles();
+		}
+
+		protected bool SupportsRoles()
+		{
+			return SupportsMariaRoles();
+		}
+
+		protected bool ServerSupportsRoles()
+		{
+			return SupportsMariaRoles();
+		}
+
+		protected bool IsUseRoleGraphml()
+		{
+			return SupportsMariaRoles();
+		}
+
+		/// <summary>
+		/// information_schema.PARAMETERS has DATETIME_PRECISION.
+		/// </summary>
+		protected bool IsUseParametersTable()
+		{
+			IServerInformation info = GetServerInfo();
+			return info != null && info.IsPropertySupported("SupportsInformationSchema") && info.IsPropertySupported("SupportsDateTimePrecision");
+		}
+
+		#endregion
+
+		/// <summary>
+		/// The pool long texts (sources, definitions) are kept in.
+		/// </summary>
+		protected IPropertiesCache GetScriptBuilder()
+		{
+			return Cache;
+		}
+
+		protected IPropertiesCache GetCacheOptions()
+		{
+			return Cache;
+		}
+
+		/// <summary>
+		/// Copies the global privilege columns of the row onto the account (users and roles): the
+		/// privilege readers' ReadSystemPrivileges.
+		/// </summary>
+		protected void FetchGrantedPermission(IDataReader reader, MySqlPrincipalModel principal)
+		{
+			ReadSystemPrivileges(reader, principal);
+		}
+
+		protected void ObtainGraphMlPermission(IDataReader reader, MySqlPrincipalModel principal)
+		{
+			ReadSystemPrivileges(reader, principal);
+		}
+
+		private void ReadSystemPrivileges(IDataReader reader, MySqlPrincipalModel principal)
+		{
+			if (readSystemPrivileges == null)
+			{
+				readSystemPrivileges = GetType().GetMethod("ReadSystemPrivileges", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IDataReader), typeof(MySqlPrincipalModel) }, null);
+				if (readSystemPrivileges == null)
+				{
+					throw new InvalidOperationException("The reader " + Name + " reads no global privileges.");
+				}
+			}
+			try
+			{
+				readSystemPrivileges.Invoke(this, new object[] { reader, principal });
+			}
+			catch (TargetInvocationException e)
+			{
+				throw e.InnerException;
+			}
+		}
+
+		#region Finding models read by earlier readers
+
+		public static T wSMy6EimG<T>(IDataReader reader, string column, T defaultValue)
+		{
+			return ReadValue(reader, column, defaultValue);
+		}
+
+		/// <summary>
+		/// The first model named name at or after position (which is moved to it).
+		/// </summary>
+		protected static IDbObjectModel PFarnCmbO(IDescribeModelCollection models, string name, ref int position)
+		{
+			return FindModelByName(models, name, ref position);
+		}
+
+		/// <summary>
+		/// The first model named name whose parent is named parentName, at or after position.
+		/// </summary>
+		protected static IDbObjectModel EkQpn21rF(IDescribeModelCollection models, string parentName, string name, ref int position)
+		{
+			return FindModelByParent(models, parentName, name, ref position);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,49 @@
+using System.IO;
+using System.Linq;
+using Documenter.Tests.Support;
+using Xunit;
+
+namespace Documenter.Tests
+{
+	[Collection("Shell")]
+	public class CommandLineHtmlTests
+	{
+		[Fact]
+		public void DocumentCommandWritesHtmlOfTheDatabase()
+		{
+			using (var shop = new ShopDatabase())
+			{
+				string output = TestShell.NewFolder();
+				var error = new StringWriter();
+				int code = TestShell.Start().RunCommandLine(new[]
+				{
+					"/document", "/connection:" + ShopDatabase.Server, "/database:" + shop.Name, "/outputfile:" + output, "/doctitle:Shop Reference",
+				}, TextWriter.Null, error);
+
+				Assert.True(code == 0, error.ToString());
+				string[] pages = Directory.GetFiles(output, "*.html", SearchOption.AllDirectories);
+				string orders = File.ReadAllText(pages.Single(p => Path.GetFileName(p) == "orders.html"));
+				Assert.Contains("customer_id", orders);
+				Assert.Contains("Who placed the order", orders);
+				Assert.Contains("Orders placed by customers", orders);
+				Assert.Contains("fk_orders_customer", orders);
+				string view = File.ReadAllText(pages.Single(p => Path.GetFileName(p) == "big_orders.html"));
+				Assert.Contains("total", view);
+				Assert.Contains("100", view);
+				Assert.Contains("Shop Reference", File.ReadAllText(Path.Combine(output, "startpage.html")));
+			}
+		}
+
+		[Theory]
+		[InlineData("/documentformat:word", 15)]
+		[InlineData("/database:nosuchdatabase", 108)]
+		public void DocumentCommandOptionErrorsGiveTheirCodes(string option, int expected)
+		{
+			int code = TestShell.Start().RunCommandLine(new[]
+			{
+				"/document", "/connection:" + ShopDatabase.Server, option, "/outputfile:" + TestShell.NewFolder(),
+			}, TextWriter.Null, TextWriter.Null);
+			Assert.Equal(expected, code);
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using Devart.Shell;
+using Devart.Shell.Studio;
+using Xunit;
+
+namespace Documenter.Tests.Support
+{
+	/// <summary>
+	/// Creates the Studio shell as Startup does once the licence check has passed, without a window,
+	/// with its settings in a temporary folder. The shell is process-wide, so the tests that use it
+	/// run one at a time.
+	/// </summary>
+	public static class TestShell
+	{
+		private static ShellBase shell;
+
+		public static string UserDirectory { get; private set; }
+
+		public static ShellBase Start()
+		{
+			if (shell == null)
+			{
+				UserDirectory = Path.Combine(Path.GetTempPath(), "documenter-tests-" + Guid.NewGuid().ToString("N"));
+				var parameters = new StudioInitParameters(new ProductInfoCore.ProductInfoProvider());
+				parameters.MainFormCaption = parameters.ApplicationName;
+				parameters.UserDirectory = UserDirectory;
+				shell = new App.Studio.MainShell(parameters);
+				shell.Initialize();
+			}
+			return shell;
+		}
+
+		public static string NewFolder()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "documenter-out-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(path);
+			return path;
+		}
+	}
+
+	[CollectionDefinition("Shell", DisableParallelization = true)]
+	public class ShellCollection
+	{
+	}
+}
