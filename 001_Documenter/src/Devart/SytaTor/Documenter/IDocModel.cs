@@ -117,7 +117,7 @@ namespace Devart.SytaTor.Documenter
 		BreadCrumbs = Table,
 		NameOnly = List,
 		Reference = Property,
-		Object = Property,
+		Object = TableNameDescription,
 	}
 
 	/// <summary>
