@@ -6,7 +6,9 @@ using Devart.SytaTor.SchemaTools;
 using Devart.SytaTor.Wizards;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
+#if ORACLE_SCHEMA_TOOLS // the schema export/import and execute-script tools stay out (README)
 using Devart.SytaTor.SchemaTools.Oracle;
+#endif
 using Devart.SytaTor.Oracle;
 
 
@@ -23,8 +25,11 @@ namespace Devart.SytaTor.Oracle
         /// </summary>
         public void Register(IIocContainerBuilder builder)
         {
+#if ORACLE_SCHEMA_TOOLS
             builder.Register<OracleSchemaExport, SchemaExport>();
+#endif
             builder.Register<OracleRestore, Restore>();
+#if ORACLE_SCHEMA_TOOLS
             builder.Register<OracleExecuteScriptWizard, ExecuteScriptWizard>();
             builder.Register<ExecuteCommandLineGenerator, BaseCommandLineGenerator>("ExecuteCommandLineGenerator");
             // This registers against ExecuteCommandLineGenerator, which was itself just bound to
@@ -37,6 +42,7 @@ namespace Devart.SytaTor.Oracle
             builder.Register<OracleSchemaImportCmdEditorModel, SchemaImportCmdEditorModel>();
             builder.Register<OracleSchemaExportCmdEditorBuilder, SchemaExportCmdEditorBuilder>();
             builder.Register<OracleSchemaExportCommandLineGenerator, SchemaExportCommandLineGenerator>();
+#endif
         }
     }
     #endregion

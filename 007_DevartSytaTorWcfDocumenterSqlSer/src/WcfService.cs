@@ -14,6 +14,8 @@ namespace Devart.SytaTor.Wcf.Documenter.SqlServer
 
 		protected override Guid EditorFactoryId => DocumentFactories.SqlServerCommonDocumentIdGuid;
 
+		public void GenerateDocumentation(string connectionString, string database) => DocumentationRequest.Open(ProviderId, connectionString, database);
+
 		protected override IDataParameter CreateCommandParameter(string name, int type, ParameterDirection dir, object val)
 		{
 			// The int type is cast straight to SqlType, so it must hold a SqlType value, as

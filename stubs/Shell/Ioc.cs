@@ -158,7 +158,8 @@ namespace Devart.Shell
 
 		/// <summary>
 		/// A leading string argument that names a registration selects it; the other arguments go
-		/// to the constructor, and parameters they don't fill are resolved from the container.
+		/// to the constructor in order, and parameters they don't fit (such as a leading
+		/// IIocContainer) are resolved from the container.
 		/// </summary>
 		public object Resolve(Type type, params object[] args)
 		{
@@ -216,13 +217,18 @@ namespace Devart.Shell
 				}
 				var values = new object[parameters.Length];
 				bool fits = true;
+				int next = 0;
 				for (int i = 0; i < parameters.Length && fits; i++)
 				{
 					Type parameterType = parameters[i].ParameterType;
-					if (i < args.Length)
+					if (next < args.Length && (args[next] == null ? !parameterType.IsValueType : parameterType.IsInstanceOfType(args[next])))
 					{
-						fits = args[i] == null ? !parameterType.IsValueType : parameterType.IsInstanceOfType(args[i]);
-						values[i] = args[i];
+						values[i] = args[next++];
+					}
+					else if (next < args.Length)
+					{
+						fits = Find(parameterType, null) != null;
+						values[i] = fits ? Resolve(parameterType) : null;
 					}
 					else if (parameters[i].HasDefaultValue)
 					{
@@ -237,7 +243,7 @@ namespace Devart.Shell
 						fits = false;
 					}
 				}
-				if (fits)
+				if (fits && next == args.Length)
 				{
 					return constructor.Invoke(values);
 				}

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.Shell.UI
 {
@@ -345,14 +346,16 @@ namespace Devart.Shell.UI
 	}
 
 	/// <summary>
-	/// Tools / Options: the option groups on the left, their options (name and value) on the
-	/// right; a group's controller decides what shows, is enabled and how a value is set.
+	/// Tools / Options: the option groups and the option pages on the left, a group's options (name
+	/// and value) or the page on the right; a group's controller decides what shows, is enabled and
+	/// how a value is set.
 	/// </summary>
 	public class OptionsForm : Form
 	{
 		private readonly ListBox groups;
 		private readonly DataGridView grid;
 		private readonly List<string> refresh = new List<string>();
+		private readonly Dictionary<OptionPageInfo, Control> pages = new Dictionary<OptionPageInfo, Control>();
 
 		public OptionsForm()
 		{
@@ -383,6 +386,10 @@ namespace Devart.Shell.UI
 			{
 				groups.Items.Add(group);
 			}
+			foreach (OptionPageInfo page in (ServiceManager.Options as OptionService)?.Pages ?? new List<OptionPageInfo>())
+			{
+				groups.Items.Add(page);
+			}
 			groups.SelectedIndexChanged += (s, e) => Fill();
 			grid.CellEndEdit += Grid_CellEndEdit;
 			if (groups.Items.Count > 0)
@@ -396,9 +403,44 @@ namespace Devart.Shell.UI
 			get { return groups.SelectedItem as IOptionGroup; }
 		}
 
+		/// <summary>
+		/// Shows the selected page's control (made once) in place of the grid, or the grid.
+		/// </summary>
+		private void ShowPage(OptionPageInfo info)
+		{
+			foreach (Control control in pages.Values)
+			{
+				control.Visible = false;
+			}
+			grid.Visible = info == null;
+			if (info == null)
+			{
+				return;
+			}
+			Control page;
+			if (!pages.TryGetValue(info, out page))
+			{
+				try
+				{
+					page = info.CreatePage();
+				}
+				catch (Exception ex)
+				{
+					ServiceManager.Messages.ShowError(this, ex);
+					page = new Label { Text = info.Name };
+				}
+				page.Dock = DockStyle.Fill;
+				pages[info] = page;
+				Controls.Add(page);
+				page.BringToFront();
+			}
+			page.Visible = true;
+		}
+
 		private void Fill()
 		{
 			grid.Rows.Clear();
+			ShowPage(groups.SelectedItem as OptionPageInfo);
 			IOptionGroup group = Group;
 			if (group == null)
 			{

@@ -1,6 +1,7 @@
 // Stand-in for the maker's Studio shell options (Devart.Shell): option groups found by their
 // [OptionGroup] attribute, their options (added by name or marked [Persistent]), defaults, the
-// attributes that describe them, and the option service that keeps the values in a file.
+// attributes that describe them (and the categories they are shown under), the option service that
+// keeps the values in a file, and the pages of the options dialog found by their [OptionPage] attribute.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -168,6 +169,37 @@ namespace Devart.Shell
 		public string Caption
 		{
 			get { return Resources.ResourceStrings.GetString(Resource, CaptionKey) ?? Name; }
+		}
+
+		public string Description
+		{
+			get { return Resources.ResourceStrings.GetString(Resource, DescriptionKey); }
+		}
+
+		/// <summary>
+		/// The categories of an option group class, base classes first: a class's definition of a
+		/// name a base class defines replaces it only when OverrideBaseDefinition is set. Ordered by
+		/// Order.
+		/// </summary>
+		public static IList<CategoryInfoAttribute> GetCategories(Type groupType)
+		{
+			var types = new List<Type>();
+			for (Type type = groupType; type != null; type = type.BaseType)
+			{
+				types.Insert(0, type);
+			}
+			var categories = new Dictionary<string, CategoryInfoAttribute>(StringComparer.Ordinal);
+			foreach (Type type in types)
+			{
+				foreach (CategoryInfoAttribute category in type.GetCustomAttributes(typeof(CategoryInfoAttribute), false))
+				{
+					if (!categories.ContainsKey(category.Name) || category.OverrideBaseDefinition)
+					{
+						categories[category.Name] = category;
+					}
+				}
+			}
+			return categories.Values.OrderBy(c => c.Order).ToList();
 		}
 	}
 
@@ -593,6 +625,29 @@ namespace Devart.Shell
 			}
 		}
 
+		private readonly List<Common.OptionGroup.OptionPageInfo> pages = new List<Common.OptionGroup.OptionPageInfo>();
+
+		/// <summary>
+		/// The pages of the options dialog, by category order and then as registered.
+		/// </summary>
+		public IList<Common.OptionGroup.OptionPageInfo> Pages
+		{
+			get { return pages.OrderBy(p => p.CategoryOrder).ToList(); }
+		}
+
+		/// <summary>
+		/// Adds a page class marked [OptionPage] (a control with a constructor without arguments);
+		/// a page id given twice keeps the first.
+		/// </summary>
+		public void RegisterPage(Type pageType)
+		{
+			var page = new Common.OptionGroup.OptionPageInfo(pageType);
+			if (!pages.Any(p => string.Equals(p.Id, page.Id, StringComparison.OrdinalIgnoreCase)))
+			{
+				pages.Add(page);
+			}
+		}
+
 		/// <summary>
 		/// The controller an option group names with [OptionGroupController], or null.
 		/// </summary>
@@ -607,6 +662,7 @@ namespace Devart.Shell
 namespace Devart.Shell.Common.OptionGroup
 {
 	using System;
+	using System.Linq;
 
 	/// <summary>
 	/// A category of the options dialog that pages name.
@@ -646,5 +702,57 @@ namespace Devart.Shell.Common.OptionGroup
 		public string Category { get; set; }
 
 		public string Feature { get; set; }
+	}
+
+	/// <summary>
+	/// A page of the options dialog as the shell found it: its [OptionPage] attribute and the
+	/// [OptionPageCategory] attribute of the same category on the page class.
+	/// </summary>
+	public sealed class OptionPageInfo
+	{
+		public OptionPageInfo(Type pageType)
+		{
+			PageType = pageType;
+			var page = (OptionPageAttribute)Attribute.GetCustomAttribute(pageType, typeof(OptionPageAttribute), false);
+			if (page == null)
+			{
+				throw new ArgumentException("The class " + pageType.FullName + " has no [OptionPage] attribute.", "pageType");
+			}
+			Id = page.Id ?? pageType.Name;
+			Caption = Devart.Shell.Resources.ResourceStrings.GetString(page.Resource, page.Name) ?? page.Name ?? Id;
+			Category = page.Category;
+			var category = ((OptionPageCategoryAttribute[])Attribute.GetCustomAttributes(pageType, typeof(OptionPageCategoryAttribute), true))
+				.FirstOrDefault(c => string.Equals(c.Category, page.Category, StringComparison.Ordinal));
+			CategoryCaption = category == null ? Category : Devart.Shell.Resources.ResourceStrings.GetString(category.Resource, category.Name) ?? category.Name ?? Category;
+			CategoryOrder = category == null ? int.MaxValue : category.Order;
+		}
+
+		public Type PageType { get; }
+
+		public string Id { get; }
+
+		public string Caption { get; }
+
+		public string Category { get; }
+
+		public string CategoryCaption { get; }
+
+		public int CategoryOrder { get; }
+
+		/// <summary>
+		/// How the options dialog lists the page: its category and caption.
+		/// </summary>
+		public string Name
+		{
+			get { return string.IsNullOrEmpty(CategoryCaption) ? Caption : CategoryCaption + " / " + Caption; }
+		}
+
+		/// <summary>
+		/// Makes the page's control.
+		/// </summary>
+		public System.Windows.Forms.Control CreatePage()
+		{
+			return (System.Windows.Forms.Control)Activator.CreateInstance(PageType, true);
+		}
 	}
 }

@@ -614,11 +614,20 @@ namespace Devart.Shell
 			{
 				ServiceManager.Options.RegisterOptionGroup(new RestoreDocumentsOptionGroup { Name = "RestoreDocuments" });
 			}
+			foreach (Type type in types.Where(t => t.IsDefined(typeof(Common.OptionGroup.OptionPageAttribute), false) && typeof(Control).IsAssignableFrom(t) && !t.IsAbstract))
+			{
+				if (features.IsAvailable(type.GetCustomAttribute<Common.OptionGroup.OptionPageAttribute>(false).Feature))
+				{
+					((OptionService)ServiceManager.Options).RegisterPage(type);
+				}
+			}
 
 			var moduleNamespaces = new Dictionary<string, Guid>();
 			var skippedNamespaces = new HashSet<string>();
 			var moduleTypes = new List<Type>();
-			foreach (Type type in types.Where(t => t.IsDefined(typeof(ModuleAttribute), false)))
+			// A shell class's [Module] (an add-in's shell, 002 DocumenterShell) names the shell to its
+			// own host program: it is no module of this program and its id is not registered.
+			foreach (Type type in types.Where(t => t.IsDefined(typeof(ModuleAttribute), false) && !typeof(ShellBase).IsAssignableFrom(t)))
 			{
 				ModuleAttribute attribute = type.GetCustomAttribute<ModuleAttribute>(false);
 				if (!features.IsAvailable(attribute.Feature))

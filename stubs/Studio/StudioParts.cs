@@ -82,7 +82,7 @@ namespace Devart.SytaTor
 	/// <summary>
 	/// The data layer's resource strings.
 	/// </summary>
-	public static class SR
+	public static partial class SR
 	{
 		public static string NewObjectNewCmdText
 		{

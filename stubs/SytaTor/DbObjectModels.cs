@@ -103,6 +103,19 @@ namespace Devart.SytaTor.DbObjectModels
 		}
 
 		/// <summary>
+		/// The name with its schema ("dbo.Orders") when the model has a "Schema" part (SQL Server);
+		/// the name alone otherwise.
+		/// </summary>
+		public string FullName
+		{
+			get
+			{
+				string schema;
+				return Parts.TryGetValue("Schema", out schema) && !string.IsNullOrEmpty(schema) ? schema + "." + Name : Name;
+			}
+		}
+
+		/// <summary>
 		/// The name as the server stores it (unquoted), for matching names typed by the user.
 		/// </summary>
 		public string ValidName

@@ -25,7 +25,7 @@ namespace Devart.SytaTor
 	/// <summary>
 	/// Texts about connections and database objects.
 	/// </summary>
-	public static class DbStringsRes
+	public static partial class DbStringsRes
 	{
 		public static string ChooseExistingConnectionButton
 		{

@@ -12,9 +12,9 @@ namespace Documenter.Tests.Support
 	{
 		public const string Server = "Server=localhost;Port=3306;User Id=documenter;Password=documenter";
 
-		public ShopDatabase()
+		public ShopDatabase(string name = "doctest_shop")
 		{
-			Name = "doctest_shop";
+			Name = name;
 			Execute("DROP DATABASE IF EXISTS " + Name);
 			Execute("CREATE DATABASE " + Name);
 			Execute(@"CREATE TABLE customers (id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,

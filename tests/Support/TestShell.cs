@@ -21,13 +21,32 @@ namespace Documenter.Tests.Support
 		{
 			if (shell == null)
 			{
-				UserDirectory = Path.Combine(Path.GetTempPath(), "documenter-tests-" + Guid.NewGuid().ToString("N"));
-				var parameters = new StudioInitParameters(new ProductInfoCore.ProductInfoProvider());
-				parameters.MainFormCaption = parameters.ApplicationName;
-				parameters.UserDirectory = UserDirectory;
-				shell = new App.Studio.MainShell(parameters);
-				shell.Initialize();
+				StartNew(null);
 			}
+			return shell;
+		}
+
+		/// <summary>
+		/// Starts a new shell whose settings hold the given Shell options (name, value pairs).
+		/// </summary>
+		public static ShellBase StartNew(params string[] shellOptions)
+		{
+			UserDirectory = Path.Combine(Path.GetTempPath(), "documenter-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(UserDirectory);
+			if (shellOptions != null)
+			{
+				var options = new System.Text.StringBuilder("<options><group name=\"Shell\">");
+				for (int i = 0; i < shellOptions.Length; i += 2)
+				{
+					options.AppendFormat("<option name=\"{0}\">{1}</option>", shellOptions[i], shellOptions[i + 1]);
+				}
+				File.WriteAllText(Path.Combine(UserDirectory, "options.xml"), options.Append("</group></options>").ToString());
+			}
+			var parameters = new StudioInitParameters(new ProductInfoCore.ProductInfoProvider());
+			parameters.MainFormCaption = parameters.ApplicationName;
+			parameters.UserDirectory = UserDirectory;
+			shell = new App.Studio.MainShell(parameters);
+			shell.Initialize();
 			return shell;
 		}
 

@@ -71,13 +71,13 @@ namespace ServerDocumentation
 			// Accounts come before roles: a role page lists its member accounts from the server's
 			// Users list.
 			DocModelCollection users = CreateCollection(model, "Users", MySqlDocumenterSR.MemberNameUsers);
-			AddCollection(model, users, BuildAll(server.Users.OfType<MySqlUserModel>().OrderBy(u => u.Name).ThenBy(u => u.Host).Cast<IDbObjectModel>(), users, builderContext));
+			AddCollection(model, users, MarkDescribed(BuildAll(server.Users.OfType<MySqlUserModel>().OrderBy(u => u.Name).ThenBy(u => u.Host).Cast<IDbObjectModel>(), users, builderContext)));
 
 			IList<IDbObjectModel> roles = server.Roles;
 			if (roles.Count > 0)
 			{
 				DocModelCollection rolesCollection = CreateCollection(model, "Roles", MySqlDocumenterSR.MemberNameRoles);
-				AddCollection(model, rolesCollection, BuildAll(roles.OrderBy(r => r.Name), rolesCollection, builderContext));
+				AddCollection(model, rolesCollection, MarkDescribed(BuildAll(roles.OrderBy(r => r.Name), rolesCollection, builderContext)));
 			}
 			return model;
 		}
@@ -137,6 +137,19 @@ namespace ServerDocumentation
 		{
 			collection.AddObjects(items, collection.DisplayName, PresentationType.ListOfIncluded, false);
 			server.AddMember(new IncludableProperty(collection.Name, collection, PresentationType.ListOfIncluded, true, collection.DisplayName));
+		}
+
+		/// <summary>
+		/// Accounts and roles are built whole with the server, so they carry the describer's
+		/// "Described" mark: documenting them does not ask the repository to describe them again.
+		/// </summary>
+		private static List<IDocModel> MarkDescribed(List<IDocModel> models)
+		{
+			foreach (IDocModel item in models)
+			{
+				item.AddProperty(new Property("Described", true, false));
+			}
+			return models;
 		}
 
 		private List<IDocModel> BuildAll(IEnumerable<IDbObjectModel> objects, DocModelCollection owner, BuilderContext builderContext)

@@ -125,7 +125,7 @@ namespace SqlViewDocumenterModels
       model.AddMember(new IncludableProperty("SpatialIndexes", builderIndexes.BuildSpatialIndexesModel(view.Members.GetMembersOfType(DbObjectType.Index), model), PresentationType.Grid, true, SqlDocumenterSR.PropertyNameSpatialIndexes));
 
       // DmlTriggers
-      var builderTriggers = new TriggerDocumenter();
+      var builderTriggers = new Devart.SytaTor.Documenter.ModelBuilder.TriggerDocumenter();
       model.AddMember(new IncludableProperty("DmlTriggers", builderTriggers.BuildModel(view.Triggers, model), PresentationType.Grid, true, SqlDocumenterSR.PropertyNameTriggers));
 
       // Permissions

@@ -5,7 +5,9 @@
 // program's own parts name in plain text and cannot work without:
 //  - "Provider": the MySQL provider module (Devart.SytaTor.MySql.Studio.MySqlDocumenterProviderModule);
 //  - "Documenter": the documenter modules and document factories of MySQL (003) and Oracle (004);
-//  - "DocumenterCmd": the documenter's command-line provider (/document, 003).
+//  - "DocumenterCmd": the documenter's command-line provider (/document, 003);
+//  - "GenerateDDL", "GenerateScriptAs", "SchemaTools": the options of Oracle scripts (006): the options
+//    page "PageDdlOptions" and the generate-script-as, project and schema-export option groups.
 // MainShell.InitializeFeatures calls it after the Studio's own features.
 using Devart.Shell;
 
@@ -25,6 +27,9 @@ namespace StudioIntegration
 			container.AddFeature("Provider");
 			container.AddFeature("Documenter");
 			container.AddFeature("DocumenterCmd");
+			container.AddFeature("GenerateDDL");
+			container.AddFeature("GenerateScriptAs");
+			container.AddFeature("SchemaTools");
 		}
 	}
 }

@@ -3,7 +3,8 @@
 // an editor for its value (text, a list, or text with a "..." dialog button), and shows the command
 // text built from them as they change. It can copy the text or save it as a batch file.
 // Controls are named so that a test can drive the form without showing it: "check_<key>",
-// "value_<key>", "browse_<key>", "commandText".
+// "value_<key>", "browse_<key>", "commandText". Without an interactive shell ShowDialog writes the
+// command text to the message output instead of showing the dialog.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -129,6 +130,21 @@ namespace Devart.SytaTor.Wizards
 			}
 			commandLabel.Text = "Command line (arguments of " + GetProgramFileName() + "):";
 			RefreshAll(null);
+		}
+
+		/// <summary>
+		/// Shows the dialog. Without an interactive shell (no main window: tests and tries) it is
+		/// not shown: the command text goes to the message output, as the shell's messages do.
+		/// </summary>
+		public new DialogResult ShowDialog()
+		{
+			var messages = ServiceManager.Messages as MessageService;
+			if (messages != null && !messages.Interactive)
+			{
+				messages.Output.WriteLine(commandText.Text);
+				return DialogResult.Cancel;
+			}
+			return base.ShowDialog();
 		}
 
 		/// <summary>

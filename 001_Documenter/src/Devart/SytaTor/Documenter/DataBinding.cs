@@ -94,8 +94,14 @@ namespace Devart.SytaTor.Documenter
 			try
 			{
 				PropertyInfo property = entry.Model.GetType().GetProperty(entry.PropertyName);
-				object value = Convert.ChangeType(e.Parameters[1], property.PropertyType, CultureInfo.InvariantCulture);
-				property.SetValue(entry.Model, value);
+				if (property != null)
+				{
+					property.SetValue(entry.Model, Convert.ChangeType(e.Parameters[1], property.PropertyType, CultureInfo.InvariantCulture));
+				}
+				else
+				{
+					GetModelProperty(entry).Value = e.Parameters[1];
+				}
 			}
 			finally
 			{
@@ -110,9 +116,20 @@ namespace Devart.SytaTor.Documenter
 			{
 				return;
 			}
-			object value = entry.Model.GetType().GetProperty(entry.PropertyName).GetValue(entry.Model);
+			PropertyInfo property = entry.Model.GetType().GetProperty(entry.PropertyName);
+			object value = property != null ? property.GetValue(entry.Model) : GetModelProperty(entry).Value;
 			string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
 			_browser.ExecuteJavaScript(string.Format("{0}('{1}', '{2}');", entry.UpdateFn, Escape(entry.DataSource), Escape(text)));
+		}
+
+		/// <summary>
+		/// A name that is no property of the model's class names a member (or property) of the
+		/// documented object, such as the Description of a table.
+		/// </summary>
+		private static IProperty GetModelProperty(Entry entry)
+		{
+			var model = (IDocModel)entry.Model;
+			return model.GetMember(entry.PropertyName) ?? model.GetProperty(entry.PropertyName);
 		}
 
 		private static string Escape(string value)

@@ -1,0 +1,86 @@
+using System.Linq;
+using Devart.Shell;
+using Devart.SytaTor.Documenter.CommadLineSettingsEditor;
+using Devart.SytaTor.Documenter.ConsoleMode;
+using Devart.SytaTor.Documenter.ViewModel;
+
+namespace Devart.SytaTor.Documenter.Oracle
+{
+	/// <summary>
+	/// The Oracle documenter's view-model factory: the factory written out as the global
+	/// ViewModelFactory (004_App/src/ViewModelFactory.cs), under the name the registration uses.
+	/// </summary>
+	internal class OracleViewModelFactory : ViewModelFactory
+	{
+	}
+
+	/// <summary>
+	/// Tells whether the documenter can document the server of an Oracle connection: the
+	/// dictionary queries are written for Oracle 9i Release 2 (9.2.0.6) and later.
+	/// </summary>
+	internal class OracleConnectionController : IConnectionController
+	{
+		public const int MinimalServerVersion = 92060;
+
+		/// <summary>
+		/// An open connection is judged by the version its server reports; a connection not open
+		/// yet cannot be judged and counts as supported.
+		/// </summary>
+		public bool IsSupported(IDataConnection connection)
+		{
+			IDataConnectionSupport support = connection == null ? null : connection.ConnectionSupport;
+			return IsSupportedServer(support == null ? null : support.ServerInformation);
+		}
+
+		public static bool IsSupportedServer(IServerInformation serverInformation)
+		{
+			return serverInformation == null || serverInformation.ServerVersionNumber >= MinimalServerVersion;
+		}
+	}
+
+	/// <summary>
+	/// Fills the selection-tree node of a described schema: one folder per object group (Tables,
+	/// Views, Packages, Sequences ...) with a node per object.
+	/// </summary>
+	internal class OracleDatabaseTreeBuilder : IDatabaseTreeBuilder
+	{
+		public void Build(TreeNodeViewModel node, IDocModel database)
+		{
+			if (node.Nodes == null)
+			{
+				return;
+			}
+			node.Nodes.Clear();
+			foreach (DocModelCollection group in database.Members.Select(m => m.Value).OfType<DocModelCollection>())
+			{
+				if (group.ObjectsCount == 0)
+				{
+					continue;
+				}
+				TreeNodeViewModel groupNode = new TreeNodeViewModel(group.DisplayName ?? group.Name, true);
+				groupNode.DocModel = group;
+				groupNode.ImageIndex = ServiceManager.Images.GetImageIndex(group.ImageId);
+				foreach (DocModel item in group.Objects.OfType<DocModel>())
+				{
+					TreeNodeViewModel itemNode = new TreeNodeViewModel(item.Name, false);
+					itemNode.DocModel = item;
+					itemNode.ImageIndex = ServiceManager.Images.GetImageIndex(item.ImageId);
+					groupNode.Nodes.Add(itemNode);
+				}
+				node.Nodes.Add(groupNode);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The editor of the documenter's command line for Oracle projects: the documenter's own
+	/// ("document" with its attributes).
+	/// </summary>
+	internal class OracleDocumenterCmdEditorBuilder : DocumenterCmdEditorBuilder
+	{
+		public OracleDocumenterCmdEditorBuilder(IIocContainer container, DocumenterCommandLineParameters parameters)
+			: base(container, parameters)
+		{
+		}
+	}
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Documenter.Tests.Support
+{
+	/// <summary>
+	/// Drives Windows Forms code on the test thread: the thread gets the Windows Forms
+	/// synchronization context, so awaited work comes back to it, and Pump runs its messages until
+	/// a condition holds.
+	/// </summary>
+	public static class WindowDriver
+	{
+		public static void UseUiThread()
+		{
+			if (!(SynchronizationContext.Current is WindowsFormsSynchronizationContext))
+			{
+				SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+			}
+		}
+
+		/// <summary>
+		/// Runs the thread's messages until the condition holds; fails after the timeout.
+		/// </summary>
+		public static void Pump(Func<bool> condition, string what, int timeoutSeconds = 60)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (watch.Elapsed.TotalSeconds > timeoutSeconds)
+				{
+					throw new TimeoutException("Timed out waiting for " + what + ".");
+				}
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+
+		/// <summary>
+		/// Shows the control in a window of its own, as the main window shows a document.
+		/// </summary>
+		public static Form Show(Control control)
+		{
+			var form = new Form { Width = 1000, Height = 700 };
+			control.Dock = DockStyle.Fill;
+			form.Controls.Add(control);
+			form.Show();
+			return form;
+		}
+
+		/// <summary>
+		/// The control and all controls inside it.
+		/// </summary>
+		public static IEnumerable<Control> Descendants(Control control)
+		{
+			foreach (Control child in control.Controls)
+			{
+				yield return child;
+				foreach (Control inner in Descendants(child))
+				{
+					yield return inner;
+				}
+			}
+		}
+
+		public static T Find<T>(Control control) where T : Control
+		{
+			return Descendants(control).OfType<T>().First();
+		}
+	}
+}
