@@ -1,63 +1,100 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Devart.Shell;
 using Devart.Shell.Actions;
 using Devart.SytaTor;
 using Documenter.Html;
 using Documenter.Tests.Support;
+using DocumenterFactoryRegistration;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Documenter.Tests
 {
 	[Collection("Shell")]
 	public class ProjectFileTests
 	{
-		private readonly ITestOutputHelper log;
-
-		public ProjectFileTests(ITestOutputHelper log)
-		{
-			this.log = log;
-		}
-
 		[Fact]
-		public void Explore()
+		public void ProjectSavedFromTheWindowDocumentsItsDatabasesFromTheCommandLine()
 		{
 			using (var first = new SmallDatabase("doctest_proj_a"))
 			using (var second = new SmallDatabase("doctest_proj_b"))
 			using (var other = new SmallDatabase("doctest_proj_c"))
 			{
 				TestShell.Start();
+				var store = (DataConnectionService)ServiceManager.GetService<IDataConnectionService>();
 				IDataConnection connection = SytaTorUtils.CreateConnection(Constants.MySqlProviderId, string.Empty, ShopDatabase.Server, "doctest-mariadb", ConnectionCreationOptions.Default);
-				ServiceManager.GetService<IDataConnectionService>().Add(connection);
-				var documents = (DocumentService)ServiceManager.Documents;
-				IDocumentFactory factory = documents.GetFactories("ddoc").OfType<DocumenterFactoryRegistration.MySqlDocumentFactory>().Single();
-				log.WriteLine("factory " + factory.GetType().FullName + " sc=" + (System.Threading.SynchronizationContext.Current?.GetType().Name ?? "null"));
-				var document = (DocumenterDocument)DocumentActions.New(factory, "ddoc");
-				log.WriteLine("sc after=" + (System.Threading.SynchronizationContext.Current?.GetType().Name ?? "null") + " file=" + document.FileName);
-				document.Properties = new DocumentOptions(new[] { connection }, null);
-				document.GetController().InitializeAsync(new[] { first.Name, second.Name });
-				DateTime end = DateTime.Now.AddSeconds(60);
-				while (DateTime.Now < end && (document.Model == null || document.GetController().IsProgressActive()))
+				store.Add(connection);
+				try
 				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(50);
+					// As the window does: a new project, its connection chosen, two databases checked, saved.
+					var documents = (DocumentService)ServiceManager.Documents;
+					var document = (DocumenterDocument)DocumentActions.New(documents.GetFactories("ddoc").OfType<MySqlDocumentFactory>().Single(), "ddoc");
+					document.Properties = new DocumentOptions(new[] { connection }, null);
+					document.GetController().InitializeAsync(new[] { first.Name, second.Name });
+					DateTime end = DateTime.Now.AddSeconds(60);
+					while (document.Model == null && DateTime.Now < end)
+					{
+						Application.DoEvents();
+						Thread.Sleep(20);
+					}
+					string project = Path.Combine(TestShell.NewFolder(), "shop.ddoc");
+					document.Save(project, 0, false);
+					ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
+					connection.Close();
+
+					string output = TestShell.NewFolder();
+					var error = new StringWriter();
+					int code = TestShell.Start().RunCommandLine(new[] { "/document", "/projfile:" + project, "/outputfile:" + output }, TextWriter.Null, error);
+
+					Assert.True(code == 0, error.ToString());
+					string databases = Path.Combine(output, "Servers", "doctest-mariadb", "Databases");
+					Assert.Equal(new[] { first.Name, second.Name }, Directory.GetDirectories(databases).Select(Path.GetFileName).OrderBy(n => n));
+					Assert.Contains("What the item is called", File.ReadAllText(Path.Combine(databases, first.Name, "Tables", "items.html")));
 				}
-				for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-				log.WriteLine("model=" + (document.Model != null) + " file=" + document.FileName);
-				foreach (var kv in document.GetIncludeSelection()) log.WriteLine(kv.Key + "=" + kv.Value);
-				string project = Path.Combine(TestShell.NewFolder(), "shop.ddoc");
-				document.Save(project, 0, false);
-				log.WriteLine(File.ReadAllText(project));
-				string output = TestShell.NewFolder();
-				var error = new StringWriter();
-				var outw = new StringWriter();
-				int code = TestShell.Start().RunCommandLine(new[] { "/document", "/projfile:" + project, "/outputfile:" + output }, outw, error);
-				log.WriteLine("code " + code + "\n" + outw + "\n" + error);
-				foreach (string f in Directory.GetFiles(output, "*", SearchOption.AllDirectories).Where(f => !f.Contains("/scripts/") && !f.Contains("/styles/"))) log.WriteLine(f);
-				ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
+				finally
+				{
+					store.Remove(connection);
+				}
+			}
+		}
+
+		[Fact]
+		public void ProjectFileThatDoesNotExistGivesCode105()
+		{
+			int code = TestShell.Start().RunCommandLine(new[] { "/document", "/projfile:" + Path.Combine(TestShell.NewFolder(), "none.ddoc") }, TextWriter.Null, TextWriter.Null);
+			Assert.Equal(105, code);
+		}
+
+		/// <summary>
+		/// A saved connection that is not in the store is skipped on the console, leaving none; one
+		/// that is there but cannot be opened stops the run. Both end with code 40.
+		/// </summary>
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ProjectWhoseConnectionIsMissingOrUnreachableGivesCode40(bool saved)
+		{
+			TestShell.Start();
+			var store = (DataConnectionService)ServiceManager.GetService<IDataConnectionService>();
+			IDataConnection connection = SytaTorUtils.CreateConnection(Constants.MySqlProviderId, string.Empty, "Server=127.0.0.1;Port=1;User Id=nobody", "doctest-unreachable", ConnectionCreationOptions.Default);
+			if (saved)
+			{
+				store.Add(connection);
+			}
+			string project = Path.Combine(TestShell.NewFolder(), "far.ddoc");
+			File.WriteAllText(project, "<SerializationModel><Settings><Servers><Server><Provider>" + Constants.MySqlProviderId + "</Provider><ConnectionString>"
+				+ connection.DisplayConnectionString + "</ConnectionString><ConnectionName>doctest-unreachable</ConnectionName><CategoryId>"
+				+ Guid.Empty + "</CategoryId></Server></Servers></Settings><IncludedSection /></SerializationModel>");
+			try
+			{
+				Assert.Equal(40, TestShell.Start().RunCommandLine(new[] { "/document", "/projfile:" + project }, TextWriter.Null, TextWriter.Null));
+			}
+			finally
+			{
+				store.Remove(connection);
 			}
 		}
 	}

@@ -15,7 +15,7 @@ namespace Documenter.Tests
 		public void StartedShellHoldsBothDocumenterModules()
 		{
 			TestShell.Start();
-			foreach (System.Guid provider in new[] { Constants.MySqlProviderId })
+			foreach (System.Guid provider in new[] { Constants.MySqlProviderId, Constants.OracleProviderId })
 			{
 				IIocContainer container = ServiceManager.GetContainer(provider);
 				Assert.NotNull(container.Resolve<DocModelDirector>(new TextCache(null)));

@@ -5,8 +5,17 @@ using Xunit;
 namespace Documenter.Tests
 {
 	[Collection("Shell")]
-	public class StudioShellTests
+	public class StudioShellTests : System.IDisposable
 	{
+		/// <summary>
+		/// The other tests get a shell as the program has it after its check, not the started,
+		/// unlicensed one these tests leave.
+		/// </summary>
+		public void Dispose()
+		{
+			TestShell.StartNew(null);
+		}
+
 		[Theory]
 		[InlineData("StartPage", true)]
 		[InlineData("None", false)]

@@ -35,10 +35,6 @@ namespace Devart.SytaTor.Integration.Interfaces
 	{
 		Server,
 		Database,
-		Table,
-		View,
-		StoredProcedure,
-		Function,
 	}
 
 	/// <summary>

@@ -206,7 +206,7 @@ namespace Devart.SytaTor.IPC
 		/// </summary>
 		private Type FindContract()
 		{
-			Type contract = GetType().Assembly.GetTypes()
+			Type contract = GetTypes(GetType().Assembly)
 				.Where(t => t.Namespace == GetType().Namespace && typeof(SytaTorWcfService).IsAssignableFrom(t))
 				.SelectMany(t => t.GetInterfaces())
 				.FirstOrDefault(i => i.GetCustomAttributes(false).Any(a => a.GetType().FullName == "System.ServiceModel.ServiceContractAttribute"));
@@ -215,6 +215,19 @@ namespace Devart.SytaTor.IPC
 				throw new SytaTorServiceNotFound(string.Format("{0} has no WCF service contract beside it.", GetType().FullName));
 			}
 			return contract;
+		}
+
+		private static Type[] GetTypes(Assembly assembly)
+		{
+			try
+			{
+				return assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				// Types whose base cannot load (WPF under Mono) are left out.
+				return e.Types.Where(t => t != null).ToArray();
+			}
 		}
 	}
 

@@ -464,7 +464,8 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 			}
 			if (IsString || Sized.Contains(name))
 			{
-				if (!Length.HasValue)
+				// Arguments of routines have no length (the dictionary gives 0).
+				if (!Length.HasValue || Length.Value <= 0)
 				{
 					return name;
 				}

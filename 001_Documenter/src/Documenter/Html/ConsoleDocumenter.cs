@@ -132,11 +132,11 @@ namespace Documenter.Html
                 if (!dataConnection.IsOpen)
                 {
                     // Connections are opened one at a time; each wait blocks until
-                    // OnConnectionOpened signals. Reset comes after OpenAsync, so the handle is
-                    // cleared before each wait.
+                    // OnConnectionOpened signals. Reset comes before OpenAsync, so a quick signal
+                    // is not cleared.
                     dataConnection.ConnectionSupport.OpenAsyncCompleted += OnConnectionOpened;
-                    dataConnection.ConnectionSupport.OpenAsync();
                     openWaitHandle.Reset();
+                    dataConnection.ConnectionSupport.OpenAsync();
                     openWaitHandle.WaitOne();
                 }
             }
@@ -309,16 +309,15 @@ namespace Documenter.Html
         }
 
         /// <summary>
-        /// The error is stored after Set, so LoadProject may already have resumed by the time it is
-        /// written.
+        /// The error is stored before Set, so LoadProject sees it when it resumes.
         /// </summary>
         private void OnConnectionOpened(object sender, AsyncCompletedEventArgs e)
         {
-            openWaitHandle.Set();
             if (e.Error != null)
             {
                 openError = new CommandLineException(40, e.Error.Message);
             }
+            openWaitHandle.Set();
         }
     }
 }

@@ -7,12 +7,13 @@ namespace Devart.SytaTor.Documenter
 	/// <summary>
 	/// The base of a provider's documenter module. The shell fills the provider's container from the
 	/// module's registrations; the module adds the "Documenter" command, which starts a new
-	/// documentation project for the current connection's provider, or for the first documenter
-	/// module when no connection is current.
+	/// documentation project for the current connection's provider, or for MySQL (else the first
+	/// documenter module of the shell) when no connection is current.
 	/// </summary>
 	public abstract class DocumenterModule : ModuleBase, ICommandTarget
 	{
 		private static DocumenterModule first;
+		private static ICommandService firstCommands;
 		private readonly CommandTargetHelper commandTargetHelper = new CommandTargetHelper();
 
 		protected DocumenterModule(Guid providerId)
@@ -27,7 +28,11 @@ namespace Devart.SytaTor.Documenter
 			{
 				ServiceManager.Commands.AddCommand("Documenter", "Documenter", "Tools", DocumenterSR.DocumenterCommandText, DocumenterSR.DocumenterCommandToolTipText, -1);
 			}
-			first = first ?? this;
+			if (first == null || firstCommands != ServiceManager.Commands || ProviderId == Constants.MySqlProviderId)
+			{
+				first = this;
+				firstCommands = ServiceManager.Commands;
+			}
 			commandTargetHelper.RegisterCommandHandlers("Documenter", "Documenter", NewDocumentation_Exec, NewDocumentation_Update);
 			ServiceManager.Commands.AddCommandTarget(this);
 		}

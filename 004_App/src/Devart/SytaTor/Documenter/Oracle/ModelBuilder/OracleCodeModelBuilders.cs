@@ -359,7 +359,7 @@ namespace Devart.SytaTor.Documenter.Oracle
 			DocModel model = OracleDocBuilder.CreateModel("XmlSchema", schema, ownerModel, OracleDocBuilder.ImageXmlSchema);
 			OracleDocBuilder.AddOptionalProperty(model, "SchemaUrl", schema.SchemaUrl, OracleDocumenterSR.PropertyNameSchemaUrl);
 			OracleDocBuilder.AddProperty(model, "Local", schema.IsLocal, OracleDocumenterSR.PropertyNameLocal);
-			model.AddMember(new IncludableProperty("XmlSchemaText", schema.SchemaText ?? string.Empty, PresentationType.Code, true, OracleDocumenterSR.MemberNameXmlSchema));
+			model.AddMember(new IncludableProperty("XmlSchemaText", schema.SchemaText ?? string.Empty, PresentationType.Script, true, OracleDocumenterSR.MemberNameXmlSchema));
 			OracleDocBuilder.AddSqlScript(builderContext, textCache, schema, model);
 			return model;
 		}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Devart.Cef;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.Documenter.ViewModel;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
+using Documenter.Html;
+using Documenter.Tests.Support;
+using Xunit;
+
+namespace Documenter.Tests
+{
+	[Collection("Shell")]
+	public class OracleTests
+	{
+		[Fact]
+		public void OracleProjectShowsTheTablePageWithItsDependencies()
+		{
+			TestShell.Start();
+			WindowDriver.UseUiThread();
+			string catalog = Path.Combine(TestShell.NewFolder(), "catalog.json");
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "oracle-hr-catalog.json"), catalog);
+			IDataConnection connection = SytaTorUtils.CreateConnection(Constants.OracleProviderId, "doc", "Data Source=" + catalog + ";User Id=HR;Password=x", "HR", ConnectionCreationOptions.Default);
+			connection.Open();
+			SytaTorUtils.CurrentConnection = connection;
+			try
+			{
+				ServiceManager.Commands.InvokeCommand(ServiceManager.Commands.FindCommand("Documenter", "Documenter"), null);
+				var document = (DocumenterDocument)ServiceManager.Documents.ActiveDocument;
+				document.Properties = new DocumentOptions(new[] { connection }, null);
+				using (WindowDriver.Show(document.GetView()))
+				{
+					document.GetController().ReloadAsync();
+					var tree = WindowDriver.Find<TreeList>(document.GetView());
+					TreeListNode schema = null, table = null;
+					WindowDriver.Pump(() => (schema = tree.FindNode(n => ((TreeNodeViewModel)n.Tag).Name == "HR" && ((TreeNodeViewModel)n.Tag).DocModel.ObjectType == "Database")) != null && tree.Enabled, "the schema");
+					schema.Expanded = true;
+					WindowDriver.Pump(() => (table = tree.FindNode(n => ((TreeNodeViewModel)n.Tag).Name == "EMP")) != null, "the tables");
+					tree.FocusedNode = table;
+					var browser = WindowDriver.Find<WebBrowser>(document.GetView());
+					WindowDriver.Pump(() => browser.Html.Contains("DEPTNO"), "the table page");
+
+					Assert.Contains("EMP_DEPT_FK", browser.Html);
+					string dependsOn = browser.Html.Substring(browser.Html.IndexOf("id=\"DependsOn\"", StringComparison.Ordinal));
+					Assert.Contains("DEPT", dependsOn);
+					Assert.Contains("EMP_SEQ", dependsOn);
+				}
+				ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
+			}
+			finally
+			{
+				SytaTorUtils.CurrentConnection = null;
+			}
+		}
+	}
+}
