@@ -32,10 +32,13 @@ namespace Documenter.Html
 				SelectionMode = DataGridViewSelectionMode.FullRowSelect,
 				AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
 			};
-			grid.Columns.Add(new DataGridViewCheckBoxColumn { DataPropertyName = "Included", HeaderText = string.Empty, FillWeight = 10 });
+			// The check box shows Included and a click toggles it in the model: the grid does not
+			// edit the cell itself (Mono's grid does not commit a check box cell to its row).
+			grid.Columns.Add(new DataGridViewCheckBoxColumn { DataPropertyName = "Included", HeaderText = string.Empty, FillWeight = 10, ReadOnly = true });
 			grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "Name", HeaderText = "Connection", ReadOnly = true, FillWeight = 50 });
 			grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "Status", HeaderText = "Status", ReadOnly = true, FillWeight = 40 });
-			grid.CurrentCellDirtyStateChanged += (s, e) => grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+			grid.CellContentClick += (s, e) => ToggleIncluded(e.ColumnIndex, e.RowIndex);
+			grid.KeyDown += (s, e) => ToggleIncluded(e.KeyCode == Keys.Space && grid.CurrentCell != null ? 0 : -1, grid.CurrentCell?.RowIndex ?? -1);
 			grid.DataSource = viewModel.Connections;
 
 			selectButton = new Button { Text = "Select", DialogResult = DialogResult.OK, Enabled = viewModel.SelectButtonEnabled };
@@ -58,6 +61,14 @@ namespace Documenter.Html
 		{
 			await Task.Yield();
 			selectButton.Enabled = viewModel.SelectButtonEnabled;
+		}
+
+		private void ToggleIncluded(int column, int row)
+		{
+			if (column == 0 && row >= 0 && row < viewModel.Connections.Count)
+			{
+				viewModel.Connections[row].Included = !viewModel.Connections[row].Included;
+			}
 		}
 
 		protected override void Dispose(bool disposing)

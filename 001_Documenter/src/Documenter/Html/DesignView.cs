@@ -23,7 +23,9 @@ namespace Documenter.Html
 		public DesignView(DocumentController controller)
 		{
 			this.controller = controller;
-			split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 280 };
+			// Sized before the distance is set (a new split is too narrow to take it); the tree keeps
+			// its width when the view is resized.
+			split = new SplitContainer { Width = 1000, SplitterDistance = 280, FixedPanel = FixedPanel.Panel1, Dock = DockStyle.Fill };
 			var bar = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
 			generateButton = new ToolStripButton(DocumenterSR.GenerateDocumetation, null, (s, e) => controller.ShowDocumentationWizard()) { Enabled = false };
 			refreshButton = new ToolStripButton("Refresh", null, (s, e) => controller.ReloadAsync()) { Enabled = false };
