@@ -51,9 +51,13 @@ namespace Documenter.Html
 
 		public void SetPageSettings(PageSettings settings)
 		{
-			PaperKind kind = settings.PaperSize.Kind;
+			SetPaper(settings.PaperSize.Kind, settings.Landscape);
+		}
+
+		public void SetPaper(PaperKind kind, bool landscape)
+		{
 			paperBox.SelectedItem = paperBox.Items.Cast<PaperKind>().Contains(kind) ? kind : PaperKind.A4;
-			landscapeBox.Checked = settings.Landscape;
+			landscapeBox.Checked = landscape;
 		}
 
 		public PaperKind GetPaperKind()

@@ -114,15 +114,20 @@ namespace Documenter.Html
 				// The default page settings are cloned, so setting paper and orientation here
 				// leaves the shared default unchanged.
 				PageSettings settings = (PageSettings)PageSettingsHelper.DefaultPageSettings.Clone();
-				var paperSize = settings.PrinterSettings.PaperSizes.Cast<PaperSize>()
+				var paperSize = !settings.PrinterSettings.IsValid ? null : settings.PrinterSettings.PaperSizes.Cast<PaperSize>()
 															 .FirstOrDefault(p => p.Kind == formatOptions.GetPaperKind());
-				// If the installed printer has no paper of the stored kind, its default paper size
-				// is kept.
+				// Without a printer, or if the installed printer has no paper of the stored kind, its
+				// default paper size is kept.
 				if (paperSize != null)
 					settings.PaperSize = paperSize;
 
 				settings.Landscape = formatOptions.GetLandscape();
-				form.SetPageSettings(settings);
+				// Without a printer (Mono) page settings cannot be read back: the form shows the
+				// stored paper and orientation.
+				if (settings.PrinterSettings.IsValid)
+					form.SetPageSettings(settings);
+				else
+					form.SetPaper(formatOptions.GetPaperKind(), formatOptions.GetLandscape());
 				// Margins and page size are written back only when the dialog is confirmed.
 				if (form.ShowDialog(ServiceManager.Windows.DialogOwner) == DialogResult.OK)
 				{
