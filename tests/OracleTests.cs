@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Devart.Cef;
 using Devart.Shell;
 using Devart.SytaTor;
@@ -16,7 +17,7 @@ namespace Documenter.Tests
 	public class OracleTests
 	{
 		[Fact]
-		public void OracleProjectShowsTheTablePageWithItsDependencies()
+		public void OracleProjectShowsTheTablePageWithItsDependenciesAndTheScriptFollowsTheOptions()
 		{
 			TestShell.Start();
 			WindowDriver.UseUiThread();
@@ -25,6 +26,9 @@ namespace Documenter.Tests
 			IDataConnection connection = SytaTorUtils.CreateConnection(Constants.OracleProviderId, "doc", "Data Source=" + catalog + ";User Id=HR;Password=x", "HR", ConnectionCreationOptions.Default);
 			connection.Open();
 			SytaTorUtils.CurrentConnection = connection;
+			IOptionGroup scriptOptions = ServiceManager.Options.GetOptionGroup("OracleGenerateScriptAs");
+			scriptOptions.SetValue("IncludeConstraints", false);
+			scriptOptions.SetValue("UseSchemaNamePrefix", false);
 			try
 			{
 				ServiceManager.Commands.InvokeCommand(ServiceManager.Commands.FindCommand("Documenter", "Documenter"), null);
@@ -46,11 +50,18 @@ namespace Documenter.Tests
 					string dependsOn = browser.Html.Substring(browser.Html.IndexOf("id=\"DependsOn\"", StringComparison.Ordinal));
 					Assert.Contains("DEPT", dependsOn);
 					Assert.Contains("EMP_SEQ", dependsOn);
+					// The script follows the shell's Oracle options; the documenter always prefixes the schema.
+					string text = Regex.Replace(browser.Html, "<[^>]+>", string.Empty).Replace("&nbsp;", " ");
+					string script = text.Substring(text.IndexOf("CREATE TABLE", StringComparison.Ordinal));
+					Assert.StartsWith("CREATE TABLE HR.EMP", script);
+					Assert.DoesNotContain("FOREIGN KEY", script);
+					Assert.DoesNotContain("PRIMARY KEY", script);
 				}
 				ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
 			}
 			finally
 			{
+				scriptOptions.SetDefaults();
 				SytaTorUtils.CurrentConnection = null;
 			}
 		}

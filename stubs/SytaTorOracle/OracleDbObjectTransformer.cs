@@ -36,7 +36,7 @@ namespace Devart.SytaTor.DbObjects.Oracle
 		internal Func<IOptionGroup, string> DdlFactory { get; set; }
 
 		/// <summary>
-		/// The CREATE statement(s). options may hold "UseSchemaNamePrefix" (default true).
+		/// The CREATE statement(s), following the script options by name (see OracleDdlWriter).
 		/// </summary>
 		public string GetDdlText(IOptionGroup options)
 		{
@@ -61,18 +61,8 @@ namespace Devart.SytaTor.DbObjects.Oracle
 			OracleScriptObject result = new OracleScriptObject(model, model.Type);
 			result.Name = model.Name;
 			result.Schema = schema == null ? null : schema.Name;
-			result.DdlFactory = options => new OracleDdlWriter(converter, result.Schema, UsePrefix(options)).Write(model);
+			result.DdlFactory = options => new OracleDdlWriter(converter, result.Schema, options).Write(model);
 			return result;
-		}
-
-		private static bool UsePrefix(IOptionGroup options)
-		{
-			if (options == null || !options.IsOptionSupported("UseSchemaNamePrefix"))
-			{
-				return true;
-			}
-			object value = options.GetValue("UseSchemaNamePrefix");
-			return !(value is bool) || (bool)value;
 		}
 
 		/// <summary>
@@ -92,20 +82,37 @@ namespace Devart.SytaTor.DbObjects.Oracle
 	}
 
 	/// <summary>
-	/// Writes Oracle DDL from object models.
+	/// Writes Oracle DDL from object models. The script options it follows (by name; a missing
+	/// option keeps the clause): UseSchemaNamePrefix, ExcludeComments, IncludeIndexes,
+	/// IncludePhysicalAttributesClause, IncludeTablespaces, IgnoreColumnDefaultValues,
+	/// IgnoreNotNullConstraints, IgnorePrimaryKeys, IgnoreUniqueConstraints,
+	/// IgnoreCheckConstraints and IgnoreForeignKeys.
 	/// </summary>
 	internal sealed class OracleDdlWriter
 	{
 		private const string NewLine = "\r\n";
 		private readonly ISchemaObjectNameConverter converter;
 		private readonly string schema;
+		private readonly IOptionGroup options;
 		private readonly bool prefix;
 
-		public OracleDdlWriter(ISchemaObjectNameConverter converter, string schema, bool prefix)
+		public OracleDdlWriter(ISchemaObjectNameConverter converter, string schema, IOptionGroup options)
 		{
 			this.converter = converter;
 			this.schema = schema;
-			this.prefix = prefix;
+			this.options = options;
+			prefix = Option("UseSchemaNamePrefix", true);
+		}
+
+		private bool Option(string name, bool byDefault)
+		{
+			object value = options != null && options.IsOptionSupported(name) ? options.GetValue(name) : null;
+			return value is bool ? (bool)value : byDefault;
+		}
+
+		private bool Tablespaces
+		{
+			get { return Option("IncludePhysicalAttributesClause", true) && Option("IncludeTablespaces", true); }
 		}
 
 		public string Write(IDbObjectModel model)
@@ -287,11 +294,11 @@ namespace Devart.SytaTor.DbObjects.Oracle
 					create.Append(" (").Append(string.Join(", ", table.ClusteredColumnsOfTable.Select(Name))).Append(')');
 				}
 			}
-			else if (!table.IsTemporary && !string.IsNullOrEmpty(table.TablespaceName))
+			else if (!table.IsTemporary && Tablespaces && !string.IsNullOrEmpty(table.TablespaceName))
 			{
 				create.Append(NewLine).Append("TABLESPACE ").Append(Name(table.TablespaceName));
 			}
-			if (table.PhysicalOptions != null && table.PhysicalOptions.HasValues && (table.Cluster == null || string.IsNullOrEmpty(table.Cluster.Name)))
+			if (Option("IncludePhysicalAttributesClause", true) && table.PhysicalOptions != null && table.PhysicalOptions.HasValues && (table.Cluster == null || string.IsNullOrEmpty(table.Cluster.Name)))
 			{
 				create.Append(NewLine).Append(table.PhysicalOptions);
 			}
@@ -310,7 +317,7 @@ namespace Devart.SytaTor.DbObjects.Oracle
 			Statement(text, create.ToString());
 			foreach (OracleIndexModel index in table.Indexes.OfType<OracleIndexModel>())
 			{
-				if (!IsKeyIndex(index, table))
+				if (Option("IncludeIndexes", true) && !IsKeyIndex(index, table))
 				{
 					text.Append(NewLine);
 					WriteIndex(text, index, table.Name);
@@ -341,7 +348,7 @@ namespace Devart.SytaTor.DbObjects.Oracle
 			{
 				definition.Append(' ').Append(column.IdentityOptions);
 			}
-			else if (!string.IsNullOrEmpty(column.DefaultValue))
+			else if (!Option("IgnoreColumnDefaultValues", false) && !string.IsNullOrEmpty(column.DefaultValue))
 			{
 				definition.Append(" DEFAULT ");
 				if (column.IsDefaultOnNulls == true)
@@ -350,7 +357,7 @@ namespace Devart.SytaTor.DbObjects.Oracle
 				}
 				definition.Append(column.DefaultValue.Trim());
 			}
-			if (!column.Nullable)
+			if (!column.Nullable && !Option("IgnoreNotNullConstraints", false))
 			{
 				definition.Append(" NOT NULL");
 			}
@@ -396,19 +403,23 @@ namespace Devart.SytaTor.DbObjects.Oracle
 			OracleUniqueKeyModel key = constraint as OracleUniqueKeyModel;
 			if (key != null)
 			{
+				if (Option(key.IsPrimary ? "IgnorePrimaryKeys" : "IgnoreUniqueConstraints", false))
+				{
+					return null;
+				}
 				return ConstraintName(key, key.Generated) + (key.IsPrimary ? "PRIMARY KEY" : "UNIQUE") + " (" + string.Join(", ", key.ColumnNames.Select(Name)) + ")" + State(key.IsEnabled, key.IsValidate, key.Deferrable, key.Deferred);
 			}
 			OracleCheckConstraintModel check = constraint as OracleCheckConstraintModel;
 			if (check != null)
 			{
-				if (IsNotNullCheck(check))
+				if (IsNotNullCheck(check) || Option("IgnoreCheckConstraints", false))
 				{
 					return null;
 				}
 				return ConstraintName(check, check.Generated) + "CHECK (" + (check.LogicalExpression ?? string.Empty).Trim() + ")" + State(check.IsEnabled, check.IsValidate, check.Deferrable, check.Deferred);
 			}
 			OracleForeignKeyModel foreignKey = constraint as OracleForeignKeyModel;
-			if (foreignKey != null)
+			if (foreignKey != null && !Option("IgnoreForeignKeys", false))
 			{
 				StringBuilder definition = new StringBuilder(ConstraintName(foreignKey, foreignKey.Generated));
 				definition.Append("FOREIGN KEY (").Append(string.Join(", ", foreignKey.ColumnNames.Select(Name))).Append(") REFERENCES ").Append(Qualified(foreignKey.TargetTable));
@@ -468,11 +479,11 @@ namespace Devart.SytaTor.DbObjects.Oracle
 			{
 				create.Append(NewLine).Append("REVERSE");
 			}
-			if (!string.IsNullOrEmpty(index.TablespaceName))
+			if (Tablespaces && !string.IsNullOrEmpty(index.TablespaceName))
 			{
 				create.Append(NewLine).Append("TABLESPACE ").Append(Name(index.TablespaceName));
 			}
-			if (index.PhysicalOptions != null && index.PhysicalOptions.HasValues)
+			if (Option("IncludePhysicalAttributesClause", true) && index.PhysicalOptions != null && index.PhysicalOptions.HasValues)
 			{
 				create.Append(NewLine).Append(index.PhysicalOptions);
 			}
@@ -490,6 +501,10 @@ namespace Devart.SytaTor.DbObjects.Oracle
 		private void WriteComments(StringBuilder text, string kind, string name, string description, IEnumerable<IDbObjectModel> columns)
 		{
 			bool first = true;
+			if (Option("ExcludeComments", false))
+			{
+				return;
+			}
 			if (!string.IsNullOrEmpty(description))
 			{
 				text.Append(NewLine);

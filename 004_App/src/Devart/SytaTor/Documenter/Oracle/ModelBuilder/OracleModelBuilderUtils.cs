@@ -44,8 +44,11 @@ namespace Devart.SytaTor.Documenter.Oracle.ModelBuilder
             // The location must be an IServerLocation, or the cast throws; its server information
             // drives the conversion.
             var dbObject = container.Resolve<IDbObjectTransformer>().ToDbObjectFromModel(container, dbObjectModel, ((IServerLocation)dbObjectModel.Location).Connection.ServerInformation);
-            // The DDL text is built with no option group, then passed through the code formatter.
-            return container.Resolve<ICodeFormatter>().FormatText(dbObject.GetDdlText((IOptionGroup)null));
+            // The DDL text follows the shell's Oracle script options as the documenter tunes them,
+            // then passes through the code formatter.
+            var options = (ServiceManager.Options.GetOptionGroup("OracleGenerateScriptAs") as SchemaExportOptionGroup)?.CreateComparisonOptions();
+            if (options != null) container.Resolve<DocModelUtils>().TuneDocModelSqlScriptOption(options);
+            return container.Resolve<ICodeFormatter>().FormatText(dbObject.GetDdlText(options as IOptionGroup));
         }
     }
 }
