@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using Devart.SytaTor.Documenter;
 using Devart.Shell;
 using Devart.SytaTor;
@@ -37,6 +38,9 @@ namespace Documenter.Tests
 					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
 					Assert.Contains("customer_id", browser.Html);
 					Assert.Contains("Who placed the order", browser.Html);
+					// The page above the servers has no server to take its script colours from.
+					tree.FocusedNode = tree.FindNode(n => Model(n).Name == "Servers");
+					Assert.Contains("MariaDB", browser.Html);
 				}
 				finally
 				{
@@ -117,6 +121,117 @@ namespace Documenter.Tests
 				finally
 				{
 					messages.Output = null;
+					ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
+				}
+			}
+		}
+
+		[Fact]
+		public void ExcludedTableAndSectionStayOutOfTheSavedProject()
+		{
+			TestShell.Start();
+			WindowDriver.UseUiThread();
+			using (var shop = new ShopDatabase())
+			{
+				DocumenterDocument document = NewProject(shop.ConnectionString);
+				IDataConnection connection = document.Properties.Connections[0];
+				string project = Path.Combine(TestShell.NewFolder(), "shop.ddoc");
+				try
+				{
+					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
+					TreeListNode database = null, tables = null, orders = null;
+					WindowDriver.Pump(() => (database = tree.FindNode(n => Model(n).Name == shop.Name)) != null && tree.Enabled, "the databases");
+					database.Checked = true;
+					tree.FocusedNode = database;
+					database.Expanded = true;
+					WindowDriver.Pump(() => (orders = tree.FindNode(n => Model(n).Name == "orders")) != null, "the tables");
+					tree.FocusedNode = orders;
+					orders.Checked = false;
+					WindowDriver.Pump(() => document.GetIncludeSelection().Any(p => !p.Value && p.Key.EndsWith(".Table[orders]")), "the check box of orders");
+
+					tables = tree.FindNode(n => Model(n).Name == "Tables");
+					tree.FocusedNode = tables;
+					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
+					browser.CompleteLoad();
+					string indexes = Regex.Match(browser.Html, "id=\"(Property_Indexes[0-9-]+)\"").Groups[1].Value;
+					Assert.Contains("updateToggle('" + indexes + "', 'True');", browser.ExecutedScripts);
+					Assert.True(browser.RaiseEvent("toggleChanged", indexes, "false"));
+					document.Save(project, 0, false);
+				}
+				finally
+				{
+					ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
+				}
+
+				string output = TestShell.NewFolder();
+				var error = new StringWriter();
+				var store = (DataConnectionService)ServiceManager.GetService<IDataConnectionService>();
+				store.Add(connection);
+				try
+				{
+					Assert.True(TestShell.Start().RunCommandLine(new[] { "/document", "/projfile:" + project, "/outputfile:" + output }, TextWriter.Null, error) == 0, error.ToString());
+				}
+				finally
+				{
+					store.Remove(connection);
+				}
+				Assert.Empty(Directory.GetFiles(output, "orders.html", SearchOption.AllDirectories));
+				string customers = File.ReadAllText(Directory.GetFiles(output, "customers.html", SearchOption.AllDirectories).Single());
+				Assert.Contains("Columns", customers);
+				Assert.DoesNotContain("id=\"Indexes\"", customers);
+			}
+		}
+
+		[Fact]
+		public void CoverPageAndStyleEditedInTheWindowOutliveARefreshAndAreGeneratedFromTheDialog()
+		{
+			TestShell.Start();
+			WindowDriver.UseUiThread();
+			using (var shop = new ShopDatabase())
+			{
+				DocumenterDocument document = NewProject(shop.ConnectionString);
+				string output = TestShell.NewFolder();
+				EventHandler answer = null;
+				try
+				{
+					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
+					TreeListNode database = null;
+					WindowDriver.Pump(() => (database = tree.FindNode(n => Model(n).Name == shop.Name)) != null && tree.Enabled, "the databases");
+					tree.FocusedNode = database;
+					database.Checked = true;
+					tree.FocusedNode = tree.FindNode(n => Model(n).DocModel.ObjectType == "CoverPage");
+					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
+					browser.CompleteLoad();
+					Assert.True(browser.RaiseEvent("textChanged", "Title", "Shop handbook"));
+					Assert.True(browser.RaiseEvent("textChanged", "Autor", "Back end"));
+					ToolStrip bar = WindowDriver.Find<ToolStrip>(document.GetView());
+					bar.Items.OfType<ToolStripComboBox>().Single().SelectedItem = "flatly";
+					// A refresh reloads the model and keeps the edited cover page.
+					bar.Items.OfType<ToolStripButton>().Single(b => b.Text == "Refresh").PerformClick();
+					WindowDriver.Pump(() => tree.Enabled, "the reloaded tree");
+
+					// The dialog gets the output folder and its Generate button is pressed.
+					answer = (s, e) =>
+					{
+						Form dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.GetType().Name == "hp");
+						if (dialog != null)
+						{
+							Application.Idle -= answer;
+							WindowDriver.Find<TextBox>(dialog).Text = output;
+							WindowDriver.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Generate").PerformClick();
+						}
+					};
+					Application.Idle += answer;
+					bar.Items.OfType<ToolStripButton>().Single(b => b.Text == "Generate Documentation").PerformClick();
+					WindowDriver.Pump(() => Directory.GetFiles(output, "orders.html", SearchOption.AllDirectories).Length > 0, "the documentation");
+					string start = File.ReadAllText(Path.Combine(output, "startpage.html"));
+					Assert.Contains("Shop handbook", start);
+					Assert.Contains("Back end", start);
+					Assert.Contains("styles/bootstrap/flatly.css", start);
+				}
+				finally
+				{
+					Application.Idle -= answer;
 					ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
 				}
 			}

@@ -362,8 +362,9 @@ namespace Documenter.Html
             get { return this._model; }
             // Setting a model moves any pending cover-page settings from the loaded file into the
             // model's CoverPage property, then drops the pending copy. Later reads then go through
-            // the model.
-            internal set { this._model = value;
+            // the model. A reloaded model keeps the cover page of the model it replaces.
+            internal set { this._generationModel = this._generationModel ?? this._model?.GetPropertyValue<GenerationModel>("CoverPage");
+                this._model = value;
 
                 if (this._generationModel != null)
                 {

@@ -21,7 +21,8 @@ namespace Devart.SytaTor.Documenter
 	/// <summary>
 	/// Two-way binding between model properties and elements of the preview page: a page event
 	/// (changeEvent, with the element id and the new value) sets the property, and a property change
-	/// calls the page function (updateFn) with the element id and the value.
+	/// calls the page function (updateFn) with the element id and the value. Once a page has loaded,
+	/// it gets the current value of every binding (a section toggle is written without its state).
 	/// </summary>
 	public class DataBinding : IDisposable
 	{
@@ -33,6 +34,7 @@ namespace Devart.SytaTor.Documenter
 		public DataBinding(WebBrowser browser)
 		{
 			_browser = browser;
+			_browser.LoadEnd += OnBrowserLoadEnd;
 		}
 
 		public event EventHandler Started;
@@ -75,7 +77,16 @@ namespace Devart.SytaTor.Documenter
 
 		public void Dispose()
 		{
+			_browser.LoadEnd -= OnBrowserLoadEnd;
 			Clear();
+		}
+
+		private void OnBrowserLoadEnd(object sender, LoadEndEventArgs e)
+		{
+			foreach (Entry entry in _entries.ToList())
+			{
+				Update(entry);
+			}
 		}
 
 		private void OnBrowserEvent(object sender, HandlerEventArgs e)
@@ -112,12 +123,16 @@ namespace Devart.SytaTor.Documenter
 
 		private void OnModelChanged(Entry entry, string propertyName)
 		{
-			if (_updating || propertyName != entry.PropertyName)
+			if (!_updating && propertyName == entry.PropertyName)
 			{
-				return;
+				Update(entry);
 			}
+		}
+
+		private void Update(Entry entry)
+		{
 			PropertyInfo property = entry.Model.GetType().GetProperty(entry.PropertyName);
-			object value = property != null ? property.GetValue(entry.Model) : GetModelProperty(entry).Value;
+			object value = property != null ? property.GetValue(entry.Model) : GetModelProperty(entry)?.Value;
 			string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
 			_browser.ExecuteJavaScript(string.Format("{0}('{1}', '{2}');", entry.UpdateFn, Escape(entry.DataSource), Escape(text)));
 		}

@@ -18,9 +18,13 @@ namespace Devart.SytaTor.Documenter
 	/// </summary>
 	public static class DocModelExtensions
 	{
+		/// <summary>
+		/// The value of a property; the default when the property is absent or there is no model
+		/// (the server of the page above the servers).
+		/// </summary>
 		public static T GetPropertyValue<T>(this IDocModel model, string name)
 		{
-			IProperty property = model.GetProperty(name);
+			IProperty property = model?.GetProperty(name);
 			return property != null && property.Value is T ? (T)property.Value : default(T);
 		}
 
