@@ -2,12 +2,7 @@
 // Devart.Data.MySql.MySqlConnectionStringBuilder), handed on to MySqlConnector (NuGet, MIT).
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
 using System.Data.Common;
-using System.Drawing;
-using System.Threading;
-using System.Threading.Tasks;
 using Devart.SytaTor;
 using Devart.SytaTor.Common.MySql;
 using Devart.SytaTor.Utils;
@@ -123,38 +118,28 @@ namespace Devart.SytaTor.MySql
 	using Devart.Data.MySql;
 
 	/// <summary>
-	/// The provider side of a MySQL/MariaDB connection: one MySqlConnector connection, used by one
-	/// caller at a time (LockIDbConnection), and the server information read from it.
+	/// The provider side of a MySQL/MariaDB connection over one MySqlConnector connection; the
+	/// server information is read on every open.
 	/// </summary>
-	public class MySqlConnectionSupport : IDataConnectionSupport, IDisposable
+	public class MySqlConnectionSupport : DataConnectionSupportBase<MySqlConnector.MySqlConnection>
 	{
-		private readonly SemaphoreSlim gate = new SemaphoreSlim(1, 1);
-		private MySqlConnector.MySqlConnection connection;
 		private MySqlServerInformation serverInformation;
 
-		public MySqlConnectionSupport(IDataConnection dataConnection)
+		public MySqlConnectionSupport(IDataConnection dataConnection) : base(dataConnection)
 		{
-			DataConnection = dataConnection;
 		}
 
-		public IDataConnection DataConnection { get; private set; }
-
-		public Guid Provider
+		public override Guid Provider
 		{
 			get { return Constants.MySqlProviderId; }
 		}
 
-		public string ConnectionString
-		{
-			get { return DataConnection.ConnectionString; }
-		}
-
-		public string Database
+		public override string Database
 		{
 			get
 			{
-				var current = connection;
-				if (current != null && current.State == ConnectionState.Open && !string.IsNullOrEmpty(current.Database))
+				var current = Connection;
+				if (IsOpenConnection(current) && !string.IsNullOrEmpty(current.Database))
 				{
 					return current.Database;
 				}
@@ -162,116 +147,39 @@ namespace Devart.SytaTor.MySql
 			}
 		}
 
-		public string ServerVersion
+		public override string ServerVersion
 		{
 			get { return serverInformation == null ? null : serverInformation.VersionText; }
 		}
 
-		public SchemaType SchemaType
-		{
-			get { return SchemaType.None; }
-		}
-
-		public bool IsOpen
-		{
-			get { return connection != null && connection.State == ConnectionState.Open; }
-		}
-
-		/// <summary>
-		/// Read from the server when the connection opens (null before).
-		/// </summary>
-		public IServerInformation ServerInformation
+		public override IServerInformation ServerInformation
 		{
 			get { return serverInformation; }
 		}
 
-		public event AsyncCompletedEventHandler OpenAsyncCompleted;
-
-		public void Open()
+		protected override MySqlConnector.MySqlConnection CreateConnection()
 		{
-			gate.Wait();
-			try
-			{
-				OpenCore();
-			}
-			finally
-			{
-				gate.Release();
-			}
+			return new MySqlConnector.MySqlConnection(new MySqlConnectionStringBuilder(ConnectionString).ToDriverConnectionString());
 		}
 
-		private void OpenCore()
+		protected override void OnOpened(MySqlConnector.MySqlConnection opened)
 		{
-			if (IsOpen)
-			{
-				return;
-			}
-			if (connection != null)
-			{
-				connection.Dispose();
-			}
-			var builder = new MySqlConnectionStringBuilder(ConnectionString);
-			connection = new MySqlConnector.MySqlConnection(builder.ToDriverConnectionString());
-			connection.Open();
-			using (var command = connection.CreateCommand())
+			using (var command = opened.CreateCommand())
 			{
 				command.CommandText = "SELECT VERSION(), CURRENT_USER()";
 				using (var reader = command.ExecuteReader())
 				{
 					reader.Read();
 					serverInformation = new MySqlServerInformation(reader.GetString(0));
-					serverInformation.CurrentUser = reader.IsDBNull(1) ? builder.UserId : reader.GetString(1);
+					serverInformation.CurrentUser = reader.IsDBNull(1) ? new MySqlConnectionStringBuilder(ConnectionString).UserId : reader.GetString(1);
 				}
 			}
-		}
-
-		public void OpenAsync()
-		{
-			Task.Factory.StartNew(() =>
-			{
-				Exception error = null;
-				try
-				{
-					Open();
-				}
-				catch (Exception e)
-				{
-					error = e;
-				}
-				AsyncCompletedEventHandler handler = OpenAsyncCompleted;
-				if (handler != null)
-				{
-					handler(this, new AsyncCompletedEventArgs(error, false, null));
-				}
-			});
-		}
-
-		public void Close()
-		{
-			gate.Wait();
-			try
-			{
-				if (connection != null)
-				{
-					connection.Dispose();
-					connection = null;
-				}
-			}
-			finally
-			{
-				gate.Release();
-			}
-		}
-
-		public void Dispose()
-		{
-			Close();
 		}
 
 		/// <summary>
 		/// Errors after which the connection cannot be used: a broken or closed connection.
 		/// </summary>
-		public bool IsFatalError(Exception exception)
+		public override bool IsFatalError(Exception exception)
 		{
 			if (exception == null)
 			{
@@ -284,158 +192,43 @@ namespace Devart.SytaTor.MySql
 			}
 			return exception is System.IO.IOException || exception is ObjectDisposedException;
 		}
-
-		public Devart.SytaTor.Data.IDbConnectionExtension LockIDbConnection()
-		{
-			gate.Wait();
-			try
-			{
-				OpenCore();
-			}
-			catch
-			{
-				gate.Release();
-				throw;
-			}
-			return new Devart.SytaTor.Data.DbConnectionExtension(connection);
-		}
-
-		public void UnlockIDbConnection(IDbConnection lockedConnection, bool closeReader, bool keepOpen)
-		{
-			try
-			{
-				if (!keepOpen && connection != null)
-				{
-					connection.Dispose();
-					connection = null;
-				}
-			}
-			finally
-			{
-				gate.Release();
-			}
-		}
-
-		/// <summary>
-		/// A command on the connection; the caller runs it while holding LockIDbConnection.
-		/// </summary>
-		public Devart.SytaTor.Data.IDbCommandExtension CreateCommand()
-		{
-			if (connection == null)
-			{
-				Open();
-			}
-			return new Devart.SytaTor.Data.DbCommandExtension(connection.CreateCommand());
-		}
-
-		public void ChangeDatabase(IDbConnection dbConnection, string database)
-		{
-			if (!string.IsNullOrEmpty(database))
-			{
-				dbConnection.ChangeDatabase(database);
-			}
-		}
-
-		public void CreateDatabaseObject()
-		{
-			throw new NotSupportedException("Creating database objects is not part of the documenter.");
-		}
 	}
 
 	/// <summary>
 	/// A MySQL/MariaDB connection as the user sees it.
 	/// </summary>
-	public class MySqlDataConnection : IDataConnection
+	public class MySqlDataConnection : DataConnectionBase
 	{
-		private string connectionString;
-
-		public MySqlDataConnection(string connectionString, string name, Guid categoryId)
+		public MySqlDataConnection(string connectionString, string name, Guid categoryId) : base(connectionString, name, categoryId)
 		{
-			Id = Guid.NewGuid();
-			this.connectionString = connectionString ?? string.Empty;
-			CategoryId = categoryId;
-			Name = string.IsNullOrEmpty(name) ? DefaultName(this.connectionString) : name;
 			ConnectionSupport = new MySqlConnectionSupport(this);
 		}
 
-		private static string DefaultName(string connectionString)
+		protected override string DefaultName(string connectionString)
 		{
 			var builder = new MySqlConnectionStringBuilder(connectionString);
 			return builder.Host + (builder.Port != 3306 ? "," + builder.Port : string.Empty);
 		}
 
-		public Guid Id { get; private set; }
-
-		public string Name { get; set; }
-
-		public Guid Provider
-		{
-			get { return Constants.MySqlProviderId; }
-		}
-
-		public Guid CategoryId { get; set; }
-
-		public string ConnectionString
-		{
-			get { return connectionString; }
-			set
-			{
-				connectionString = value ?? string.Empty;
-				ConnectionSupport.Close();
-			}
-		}
-
-		/// <summary>
-		/// The connection string without the password.
-		/// </summary>
-		public string DisplayConnectionString
-		{
-			get
-			{
-				var builder = new MySqlConnectionStringBuilder(connectionString);
-				builder.Remove("Password");
-				builder.Remove("Pwd");
-				return builder.ConnectionString;
-			}
-		}
-
-		public bool IsOpen
-		{
-			get { return ConnectionSupport.IsOpen; }
-		}
-
-		public bool SuppressConnectForm { get; set; }
-
-		public Image Image
-		{
-			get { return null; }
-		}
-
-		public int IconIndex
-		{
-			get { return 0; }
-		}
-
-		public IDataConnectionSupport ConnectionSupport { get; private set; }
-
-		public void Open()
-		{
-			ConnectionSupport.Open();
-		}
-
-		public void Close()
+		protected override void OnConnectionStringChanged()
 		{
 			ConnectionSupport.Close();
 		}
 
-		public void Dispose()
+		public override Guid Provider
 		{
-			Close();
+			get { return Constants.MySqlProviderId; }
 		}
 
-		public override string ToString()
+		public override string DisplayConnectionString
 		{
-			return Name;
+			get
+			{
+				var builder = new MySqlConnectionStringBuilder(ConnectionString);
+				builder.Remove("Password");
+				builder.Remove("Pwd");
+				return builder.ConnectionString;
+			}
 		}
 	}
 }

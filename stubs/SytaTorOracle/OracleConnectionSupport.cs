@@ -4,13 +4,8 @@
 // On open it reads the server version, the session's user, whether the session has the DBA role
 // (SELECT ROLE FROM SESSION_ROLES WHERE ROLE = :role, role = DBA) and the container id.
 using System;
-using System.ComponentModel;
-using System.Data;
 using System.Data.Common;
-using System.Drawing;
 using System.IO;
-using System.Threading;
-using System.Threading.Tasks;
 using Devart.Data.Oracle;
 using Devart.SytaTor.Common.Oracle;
 
@@ -74,41 +69,31 @@ namespace Devart.SytaTor.Oracle
 	}
 
 	/// <summary>
-	/// The provider side of an Oracle connection: one Devart.Data.Oracle connection used by one
-	/// caller at a time (LockIDbConnection), and the server information read from it.
+	/// The provider side of an Oracle connection over one Devart.Data.Oracle connection; the server
+	/// information is read on the first open.
 	/// </summary>
-	public class OracleConnectionSupport : IDataConnectionSupport, IDisposable
+	public class OracleConnectionSupport : DataConnectionSupportBase<OracleConnection>
 	{
-		private readonly SemaphoreSlim gate = new SemaphoreSlim(1, 1);
-		private OracleConnection connection;
 		private OracleServerInformation serverInformation;
 
-		public OracleConnectionSupport(IDataConnection dataConnection)
+		public OracleConnectionSupport(IDataConnection dataConnection) : base(dataConnection)
 		{
-			DataConnection = dataConnection;
 		}
 
-		public IDataConnection DataConnection { get; private set; }
-
-		public Guid Provider
+		public override Guid Provider
 		{
 			get { return Constants.OracleProviderId; }
-		}
-
-		public string ConnectionString
-		{
-			get { return DataConnection.ConnectionString; }
 		}
 
 		/// <summary>
 		/// The current schema (the user's schema until changed).
 		/// </summary>
-		public string Database
+		public override string Database
 		{
 			get
 			{
-				OracleConnection current = connection;
-				if (current != null && current.State == ConnectionState.Open)
+				OracleConnection current = Connection;
+				if (IsOpenConnection(current))
 				{
 					return current.Database;
 				}
@@ -117,62 +102,29 @@ namespace Devart.SytaTor.Oracle
 			}
 		}
 
-		public string ServerVersion
+		public override string ServerVersion
 		{
 			get { return serverInformation == null ? null : serverInformation.ServerVersion; }
 		}
 
 		/// <summary>
-		/// Every schema the session can see is read (the all_* views, or dba_* with the DBA role).
-		/// </summary>
-		public SchemaType SchemaType
-		{
-			get { return SchemaType.None; }
-		}
-
-		public bool IsOpen
-		{
-			get { return connection != null && connection.State == ConnectionState.Open; }
-		}
-
-		/// <summary>
 		/// Read when the connection opens (null before).
 		/// </summary>
-		public IServerInformation ServerInformation
+		public override IServerInformation ServerInformation
 		{
 			get { return serverInformation; }
 		}
 
-		public event AsyncCompletedEventHandler OpenAsyncCompleted;
-
-		public void Open()
+		protected override OracleConnection CreateConnection()
 		{
-			gate.Wait();
-			try
-			{
-				OpenCore();
-			}
-			finally
-			{
-				gate.Release();
-			}
+			return new OracleConnection(ConnectionString);
 		}
 
-		private void OpenCore()
+		protected override void OnOpened(OracleConnection opened)
 		{
-			if (IsOpen)
-			{
-				return;
-			}
-			if (connection != null)
-			{
-				connection.Dispose();
-			}
-			connection = new OracleConnection(ConnectionString);
-			connection.Open();
 			if (serverInformation == null)
 			{
-				serverInformation = ReadServerInformation(connection);
+				serverInformation = ReadServerInformation(opened);
 				serverInformation.Name = DataConnection == null ? null : DataConnection.Name;
 			}
 		}
@@ -216,44 +168,6 @@ namespace Devart.SytaTor.Oracle
 			return information;
 		}
 
-		public void OpenAsync()
-		{
-			Task.Factory.StartNew(() =>
-			{
-				Exception error = null;
-				try
-				{
-					Open();
-				}
-				catch (Exception e)
-				{
-					error = e;
-				}
-				AsyncCompletedEventHandler handler = OpenAsyncCompleted;
-				if (handler != null)
-				{
-					handler(this, new AsyncCompletedEventArgs(error, false, null));
-				}
-			});
-		}
-
-		public void Close()
-		{
-			gate.Wait();
-			try
-			{
-				if (connection != null)
-				{
-					connection.Dispose();
-					connection = null;
-				}
-			}
-			finally
-			{
-				gate.Release();
-			}
-		}
-
 		/// <summary>
 		/// Forgets the server information, so the next open reads it again (the connection string
 		/// changed).
@@ -264,16 +178,11 @@ namespace Devart.SytaTor.Oracle
 			serverInformation = null;
 		}
 
-		public void Dispose()
-		{
-			Close();
-		}
-
 		/// <summary>
 		/// Errors after which the connection cannot be used: a missing catalog (ORA-12154) or a
 		/// closed connection.
 		/// </summary>
-		public bool IsFatalError(Exception exception)
+		public override bool IsFatalError(Exception exception)
 		{
 			if (exception == null)
 			{
@@ -286,90 +195,23 @@ namespace Devart.SytaTor.Oracle
 			}
 			return exception is IOException || exception is ObjectDisposedException;
 		}
-
-		public Devart.SytaTor.Data.IDbConnectionExtension LockIDbConnection()
-		{
-			gate.Wait();
-			try
-			{
-				OpenCore();
-			}
-			catch
-			{
-				gate.Release();
-				throw;
-			}
-			return new Devart.SytaTor.Data.DbConnectionExtension(connection);
-		}
-
-		public void UnlockIDbConnection(IDbConnection lockedConnection, bool closeReader, bool keepOpen)
-		{
-			try
-			{
-				if (!keepOpen && connection != null)
-				{
-					connection.Dispose();
-					connection = null;
-				}
-			}
-			finally
-			{
-				gate.Release();
-			}
-		}
-
-		/// <summary>
-		/// A command on the connection; the caller runs it while holding LockIDbConnection.
-		/// </summary>
-		public Devart.SytaTor.Data.IDbCommandExtension CreateCommand()
-		{
-			OracleConnection current = connection;
-			if (current == null)
-			{
-				Open();
-				current = connection;
-			}
-			return new Devart.SytaTor.Data.DbCommandExtension(current.CreateCommand());
-		}
-
-		/// <summary>
-		/// Makes database (an Oracle schema) the session's current schema.
-		/// </summary>
-		public void ChangeDatabase(IDbConnection dbConnection, string database)
-		{
-			if (!string.IsNullOrEmpty(database))
-			{
-				dbConnection.ChangeDatabase(database);
-			}
-		}
-
-		public void CreateDatabaseObject()
-		{
-			throw new NotSupportedException("Creating database objects is not part of the documenter.");
-		}
 	}
 
 	/// <summary>
 	/// An Oracle connection as the user sees it. Over the stand-in the connection string names the
 	/// catalog file: "Data Source=/path/catalog.json;User Id=SCOTT;Password=x".
 	/// </summary>
-	public class OracleDataConnection : IDataConnection
+	public class OracleDataConnection : DataConnectionBase
 	{
-		private string connectionString;
-
-		public OracleDataConnection(string connectionString, string name, Guid categoryId)
+		public OracleDataConnection(string connectionString, string name, Guid categoryId) : base(connectionString, name, categoryId)
 		{
-			Id = Guid.NewGuid();
-			this.connectionString = connectionString ?? string.Empty;
-			CategoryId = categoryId;
-			Name = string.IsNullOrEmpty(name) ? DefaultName(this.connectionString) : name;
 			ConnectionSupport = new OracleConnectionSupport(this);
 		}
 
 		/// <summary>
 		/// USER@server, the server being the data source (for the stand-in, the catalog file's name).
 		/// </summary>
-		private static string DefaultName(string connectionString)
+		protected override string DefaultName(string connectionString)
 		{
 			string source = OracleConnectionStrings.DataSource(connectionString);
 			string server = source;
@@ -381,69 +223,19 @@ namespace Devart.SytaTor.Oracle
 			return user.Length > 0 ? user + "@" + server : server;
 		}
 
-		public Guid Id { get; private set; }
+		protected override void OnConnectionStringChanged()
+		{
+			((OracleConnectionSupport)ConnectionSupport).Reset();
+		}
 
-		public string Name { get; set; }
-
-		public Guid Provider
+		public override Guid Provider
 		{
 			get { return Constants.OracleProviderId; }
 		}
 
-		public Guid CategoryId { get; set; }
-
-		public string ConnectionString
+		public override string DisplayConnectionString
 		{
-			get { return connectionString; }
-			set
-			{
-				connectionString = value ?? string.Empty;
-				((OracleConnectionSupport)ConnectionSupport).Reset();
-			}
-		}
-
-		public string DisplayConnectionString
-		{
-			get { return OracleConnectionStrings.WithoutPassword(connectionString); }
-		}
-
-		public bool IsOpen
-		{
-			get { return ConnectionSupport.IsOpen; }
-		}
-
-		public bool SuppressConnectForm { get; set; }
-
-		public Image Image
-		{
-			get { return null; }
-		}
-
-		public int IconIndex
-		{
-			get { return 0; }
-		}
-
-		public IDataConnectionSupport ConnectionSupport { get; private set; }
-
-		public void Open()
-		{
-			ConnectionSupport.Open();
-		}
-
-		public void Close()
-		{
-			ConnectionSupport.Close();
-		}
-
-		public void Dispose()
-		{
-			Close();
-		}
-
-		public override string ToString()
-		{
-			return Name;
+			get { return OracleConnectionStrings.WithoutPassword(ConnectionString); }
 		}
 	}
 }
