@@ -1,8 +1,6 @@
-using System.Linq;
 using Devart.Shell;
 using Devart.SytaTor.Documenter.CommadLineSettingsEditor;
 using Devart.SytaTor.Documenter.ConsoleMode;
-using Devart.SytaTor.Documenter.ViewModel;
 
 namespace Devart.SytaTor.Documenter.Oracle
 {
@@ -39,37 +37,11 @@ namespace Devart.SytaTor.Documenter.Oracle
 	}
 
 	/// <summary>
-	/// Fills the selection-tree node of a described schema: one folder per object group (Tables,
-	/// Views, Packages, Sequences ...) with a node per object.
+	/// Fills the selection-tree node of a described schema as for any database: one folder per
+	/// object group (Tables, Views, Packages, Sequences ...) with a node per object.
 	/// </summary>
-	internal class OracleDatabaseTreeBuilder : IDatabaseTreeBuilder
+	internal class OracleDatabaseTreeBuilder : DatabaseTreeBuilding.DatabaseTreeBuilder
 	{
-		public void Build(TreeNodeViewModel node, IDocModel database)
-		{
-			if (node.Nodes == null)
-			{
-				return;
-			}
-			node.Nodes.Clear();
-			foreach (DocModelCollection group in database.Members.Select(m => m.Value).OfType<DocModelCollection>())
-			{
-				if (group.ObjectsCount == 0)
-				{
-					continue;
-				}
-				TreeNodeViewModel groupNode = new TreeNodeViewModel(group.DisplayName ?? group.Name, true);
-				groupNode.DocModel = group;
-				groupNode.ImageIndex = ServiceManager.Images.GetImageIndex(group.ImageId);
-				foreach (DocModel item in group.Objects.OfType<DocModel>())
-				{
-					TreeNodeViewModel itemNode = new TreeNodeViewModel(item.Name, false);
-					itemNode.DocModel = item;
-					itemNode.ImageIndex = ServiceManager.Images.GetImageIndex(item.ImageId);
-					groupNode.Nodes.Add(itemNode);
-				}
-				node.Nodes.Add(groupNode);
-			}
-		}
 	}
 
 	/// <summary>
