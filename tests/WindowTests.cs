@@ -29,11 +29,9 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = null;
-					WindowDriver.Pump(() => (database = tree.FindNode(n => Model(n).Name == shop.Name)) != null && tree.Enabled, "the databases");
+					TreeListNode database = WaitForNode(tree, shop.Name);
 					database.Expanded = true;
-					TreeListNode orders = null;
-					WindowDriver.Pump(() => (orders = tree.FindNode(n => Model(n).Name == "orders")) != null, "the tables");
+					TreeListNode orders = WaitForNode(tree, "orders");
 					tree.FocusedNode = orders;
 					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
 					Assert.Contains("customer_id", browser.Html);
@@ -60,11 +58,9 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = null;
-					WindowDriver.Pump(() => (database = tree.FindNode(n => Model(n).Name == shop.Name)) != null && tree.Enabled, "the databases");
+					TreeListNode database = WaitForNode(tree, shop.Name);
 					database.Expanded = true;
-					TreeListNode orders = null;
-					WindowDriver.Pump(() => (orders = tree.FindNode(n => Model(n).Name == "orders")) != null, "the tables");
+					TreeListNode orders = WaitForNode(tree, "orders");
 					tree.FocusedNode = orders;
 					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
 					browser.CompleteLoad();
@@ -97,7 +93,7 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					WindowDriver.Pump(() => tree.Enabled && tree.FindNode(n => Model(n).Name == other.Name) != null, "the databases");
+					WaitForNode(tree, other.Name);
 					foreach (string name in new[] { shop.Name, other.Name })
 					{
 						TreeListNode node = tree.FindNode(n => Model(n).Name == name);
@@ -139,18 +135,16 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = null, tables = null, orders = null;
-					WindowDriver.Pump(() => (database = tree.FindNode(n => Model(n).Name == shop.Name)) != null && tree.Enabled, "the databases");
+					TreeListNode database = WaitForNode(tree, shop.Name);
 					database.Checked = true;
 					tree.FocusedNode = database;
 					database.Expanded = true;
-					WindowDriver.Pump(() => (orders = tree.FindNode(n => Model(n).Name == "orders")) != null, "the tables");
+					TreeListNode orders = WaitForNode(tree, "orders");
 					tree.FocusedNode = orders;
 					orders.Checked = false;
 					WindowDriver.Pump(() => document.GetIncludeSelection().Any(p => !p.Value && p.Key.EndsWith(".Table[orders]")), "the check box of orders");
 
-					tables = tree.FindNode(n => Model(n).Name == "Tables");
-					tree.FocusedNode = tables;
+					tree.FocusedNode = tree.FindNode(n => Model(n).Name == "Tables");
 					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
 					browser.CompleteLoad();
 					string indexes = Regex.Match(browser.Html, "id=\"(Property_Indexes[0-9-]+)\"").Groups[1].Value;
@@ -195,8 +189,7 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = null;
-					WindowDriver.Pump(() => (database = tree.FindNode(n => Model(n).Name == shop.Name)) != null && tree.Enabled, "the databases");
+					TreeListNode database = WaitForNode(tree, shop.Name);
 					tree.FocusedNode = database;
 					database.Checked = true;
 					tree.FocusedNode = tree.FindNode(n => Model(n).DocModel.ObjectType == "CoverPage");
@@ -257,6 +250,16 @@ namespace Documenter.Tests
 			WindowDriver.Show(document.GetView());
 			document.GetController().ReloadAsync();
 			return document;
+		}
+
+		/// <summary>
+		/// The node of the named object, once the tree shows it and takes input.
+		/// </summary>
+		private static TreeListNode WaitForNode(TreeList tree, string name)
+		{
+			TreeListNode node = null;
+			WindowDriver.Pump(() => tree.Enabled && (node = tree.FindNode(n => Model(n).Name == name)) != null, "the node " + name);
+			return node;
 		}
 
 		private static TreeNodeViewModel Model(TreeListNode node)
