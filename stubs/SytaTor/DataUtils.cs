@@ -24,9 +24,10 @@ namespace Devart.SytaTor.Utils
 		}
 
 		/// <summary>
-		/// Runs a query and returns its rows, fetched, in a NULL- and type-tolerant reader.
+		/// Runs a query and returns its rows, fetched, in a NULL- and type-tolerant reader; the query
+		/// gets the given parameters (name with its marker, such as "@schema").
 		/// </summary>
-		public static IDataReader ExecuteBufferedReader(IDataConnectionSupport connectionSupport, string sql)
+		public static IDataReader ExecuteBufferedReader(IDataConnectionSupport connectionSupport, string sql, IDictionary<string, object> parameters = null)
 		{
 			if (connectionSupport == null)
 			{
@@ -38,6 +39,13 @@ namespace Devart.SytaTor.Utils
 				using (IDbCommand command = connection.CreateCommand())
 				{
 					command.CommandText = sql;
+					foreach (KeyValuePair<string, object> value in parameters ?? new Dictionary<string, object>())
+					{
+						IDbDataParameter parameter = command.CreateParameter();
+						parameter.ParameterName = value.Key;
+						parameter.Value = value.Value;
+						command.Parameters.Add(parameter);
+					}
 					using (IDataReader reader = command.ExecuteReader())
 					{
 						return TolerantDataReader.Load(reader, NullStringFor(connectionSupport));

@@ -60,7 +60,8 @@ namespace Devart.SytaTor.Repository
 
 		/// <summary>
 		/// Lets the provider choose the readers for context.Parent, then runs them in dependency
-		/// order: BeforeFetch, GetQuery (an empty query is skipped), Read per row, AfterFetch.
+		/// order: BeforeFetch, GetQuery (an empty query is skipped; a query that names @schema gets
+		/// the database name as that parameter), Read per row, AfterFetch.
 		/// </summary>
 		public void Run(ServerReaderContext context, IErrorHandler errorHandler, IProgress progress, CancellationToken cancellation)
 		{
@@ -87,7 +88,8 @@ namespace Devart.SytaTor.Repository
 					string query = reader.GetQuery(database);
 					if (!string.IsNullOrEmpty(query))
 					{
-						using (IDataReader rows = QueryHelper.ExecuteBufferedReader(connection, query))
+						var parameters = query.Contains("@schema") ? new Dictionary<string, object> { { "@schema", database } } : null;
+						using (IDataReader rows = QueryHelper.ExecuteBufferedReader(connection, query, parameters))
 						{
 							while (rows.Read())
 							{

@@ -27,7 +27,7 @@ namespace MySqlRepositoryReaders
 
 		public override string GetQuery(string schemaName)
 		{
-			return string.Format(@"SELECT e.event_name
+			return @"SELECT e.event_name
 , e.definer
 , e.time_zone
 , e.event_definition
@@ -45,8 +45,8 @@ namespace MySqlRepositoryReaders
 , e.last_executed
 , e.event_comment
   FROM information_schema.EVENTS e
-  WHERE LOWER(e.event_schema) = LOWER('{0}')
-  ORDER BY e.event_name;", QuoteSchemaName(schemaName));
+  WHERE LOWER(e.event_schema) = LOWER(@schema)
+  ORDER BY e.event_name;";
 		}
 
 		public override void Read(IDataReader reader)

@@ -43,11 +43,11 @@ namespace MySqlRepositoryReaders
 , p.data_type
 , p.character_maximum_length
 , p.numeric_precision
-, p.numeric_scale{1}
+, p.numeric_scale{0}
 , p.dtd_identifier
   FROM information_schema.routines AS p
-  WHERE LOWER(p.routine_schema) = LOWER('{0}') AND routine_type = 'FUNCTION'
-  ORDER BY routine_name;", QuoteSchemaName(schemaName), SupportsDateTimePrecision() ? Environment.NewLine + ", p.datetime_precision" : string.Empty);
+  WHERE LOWER(p.routine_schema) = LOWER(@schema) AND routine_type = 'FUNCTION'
+  ORDER BY routine_name;", SupportsDateTimePrecision() ? Environment.NewLine + ", p.datetime_precision" : string.Empty);
 		}
 
 		public override void Read(IDataReader reader)
@@ -90,11 +90,11 @@ namespace MySqlRepositoryReaders
 , p.parameter_mode
 , p.character_maximum_length
 , p.numeric_scale
-, p.numeric_precision{1}
+, p.numeric_precision{0}
 , p.dtd_identifier
   FROM information_schema.PARAMETERS p
-  WHERE LOWER(p.SPECIFIC_SCHEMA) = LOWER('{0}') AND p.routine_type = 'FUNCTION'
-  ORDER BY p.specific_name, p.ordinal_position;", QuoteSchemaName(schemaName), SupportsDateTimePrecision() ? Environment.NewLine + ", p.datetime_precision" : string.Empty);
+  WHERE LOWER(p.SPECIFIC_SCHEMA) = LOWER(@schema) AND p.routine_type = 'FUNCTION'
+  ORDER BY p.specific_name, p.ordinal_position;", SupportsDateTimePrecision() ? Environment.NewLine + ", p.datetime_precision" : string.Empty);
 		}
 
 		public override void Read(IDataReader reader)

@@ -59,13 +59,13 @@ namespace MySqlRepositoryReaders
 
 		public override string GetQuery(string schemaName)
 		{
-			return string.Format(@"SELECT s.table_name
+			return @"SELECT s.table_name
 , s.index_name
 , s.column_name
 , s.sub_part
 FROM information_schema.statistics s
-WHERE s.table_schema = '{0}'
-ORDER BY s.table_name, s.index_name, s.seq_in_index;", QuoteSchemaName(schemaName));
+WHERE s.table_schema = @schema
+ORDER BY s.table_name, s.index_name, s.seq_in_index;";
 		}
 
 		public override void Read(IDataReader reader)
@@ -116,10 +116,9 @@ ORDER BY s.table_name, s.index_name, s.seq_in_index;", QuoteSchemaName(schemaNam
 
 		public override string GetQuery(string schemaName)
 		{
-			string schema = QuoteSchemaName(schemaName);
 			if (!Context.ServerInfo.IsPropertySupported("SupportsCheckConstraints"))
 			{
-				return string.Format(@"SELECT tc.table_name
+				return @"SELECT tc.table_name
 , tc.constraint_name
 , tc.constraint_type
 , rc.unique_constraint_schema AS referenced_schema
@@ -130,8 +129,8 @@ ORDER BY s.table_name, s.index_name, s.seq_in_index;", QuoteSchemaName(schemaNam
 FROM information_schema.table_constraints tc
 LEFT JOIN information_schema.referential_constraints rc ON rc.constraint_schema = tc.constraint_schema
   AND rc.table_name = tc.table_name AND rc.constraint_name = tc.constraint_name
-WHERE tc.table_schema = '{0}' AND tc.constraint_type IN ('UNIQUE', 'FOREIGN KEY')
-ORDER BY tc.table_name, tc.constraint_name;", schema);
+WHERE tc.table_schema = @schema AND tc.constraint_type IN ('UNIQUE', 'FOREIGN KEY')
+ORDER BY tc.table_name, tc.constraint_name;";
 			}
 			// MariaDB names a check constraint per table; MySQL per schema (its CHECK_CONSTRAINTS has
 			// no TABLE_NAME).
@@ -148,9 +147,9 @@ FROM information_schema.table_constraints tc
 LEFT JOIN information_schema.referential_constraints rc ON rc.constraint_schema = tc.constraint_schema
   AND rc.table_name = tc.table_name AND rc.constraint_name = tc.constraint_name
 LEFT JOIN information_schema.check_constraints cc ON cc.constraint_schema = tc.constraint_schema
-  AND cc.constraint_name = tc.constraint_name{1}
-WHERE tc.table_schema = '{0}' AND tc.constraint_type IN ('UNIQUE', 'FOREIGN KEY', 'CHECK')
-ORDER BY tc.table_name, tc.constraint_name;", schema, checkJoin);
+  AND cc.constraint_name = tc.constraint_name{0}
+WHERE tc.table_schema = @schema AND tc.constraint_type IN ('UNIQUE', 'FOREIGN KEY', 'CHECK')
+ORDER BY tc.table_name, tc.constraint_name;", checkJoin);
 		}
 
 		public override void Read(IDataReader reader)
@@ -206,13 +205,13 @@ ORDER BY tc.table_name, tc.constraint_name;", schema, checkJoin);
 
 		public override string GetQuery(string schemaName)
 		{
-			return string.Format(@"SELECT k.table_name
+			return @"SELECT k.table_name
 , k.constraint_name
 , k.column_name
 , k.referenced_column_name
 FROM information_schema.key_column_usage k
-WHERE k.table_schema = '{0}'
-ORDER BY k.table_name, k.constraint_name, k.ordinal_position;", QuoteSchemaName(schemaName));
+WHERE k.table_schema = @schema
+ORDER BY k.table_name, k.constraint_name, k.ordinal_position;";
 		}
 
 		public override void Read(IDataReader reader)
