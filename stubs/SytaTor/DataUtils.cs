@@ -33,6 +33,25 @@ namespace Devart.SytaTor.Utils
 			{
 				throw new ArgumentNullException("connectionSupport");
 			}
+			return Execute(connectionSupport, sql, parameters, command =>
+			{
+				using (IDataReader reader = command.ExecuteReader())
+				{
+					return TolerantDataReader.Load(reader, NullStringFor(connectionSupport));
+				}
+			});
+		}
+
+		public static int ExecuteNonQuery(IDataConnectionSupport connectionSupport, string sql)
+		{
+			return Execute(connectionSupport, sql, null, command => command.ExecuteNonQuery());
+		}
+
+		/// <summary>
+		/// Runs a command with the SQL and its parameters while holding the connection.
+		/// </summary>
+		private static T Execute<T>(IDataConnectionSupport connectionSupport, string sql, IDictionary<string, object> parameters, Func<IDbCommand, T> run)
+		{
 			IDbConnection connection = connectionSupport.LockIDbConnection();
 			try
 			{
@@ -46,44 +65,7 @@ namespace Devart.SytaTor.Utils
 						parameter.Value = value.Value;
 						command.Parameters.Add(parameter);
 					}
-					using (IDataReader reader = command.ExecuteReader())
-					{
-						return TolerantDataReader.Load(reader, NullStringFor(connectionSupport));
-					}
-				}
-			}
-			finally
-			{
-				connectionSupport.UnlockIDbConnection(connection, true, true);
-			}
-		}
-
-		public static int ExecuteNonQuery(IDataConnectionSupport connectionSupport, string sql)
-		{
-			IDbConnection connection = connectionSupport.LockIDbConnection();
-			try
-			{
-				using (IDbCommand command = connection.CreateCommand())
-				{
-					command.CommandText = sql;
-					return command.ExecuteNonQuery();
-				}
-			}
-			finally
-			{
-				connectionSupport.UnlockIDbConnection(connection, true, true);
-			}
-		}
-
-		public static object ExecuteScalar(IDataConnectionSupport connectionSupport, string sql)
-		{
-			IDbConnection connection = connectionSupport.LockIDbConnection();
-			try
-			{
-				using (IDbCommand command = connection.CreateCommand())
-				{
-					command.CommandText = sql;
-					return command.ExecuteScalar();
+					return run(command);
 				}
 			}
 			finally
