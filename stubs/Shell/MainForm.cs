@@ -231,6 +231,21 @@ namespace Devart.Shell.UI
 			return tabs.TabPages.Cast<TabPage>().FirstOrDefault(p => p.Tag == window);
 		}
 
+		/// <summary>
+		/// A new page of the window (its Tag) that shows the window's content.
+		/// </summary>
+		private static TabPage AddPage(TabControl tabs, object window, string caption, Control content)
+		{
+			var page = new TabPage(caption) { Tag = window };
+			if (content != null)
+			{
+				content.Dock = DockStyle.Fill;
+				page.Controls.Add(content);
+			}
+			tabs.TabPages.Add(page);
+			return page;
+		}
+
 		private void Select(TabControl tabs, TabPage page)
 		{
 			syncingTabs = true;
@@ -253,18 +268,7 @@ namespace Devart.Shell.UI
 			{
 				other.TabPages.Remove(stale);
 			}
-			TabPage page = FindPage(tabs, window);
-			if (page == null)
-			{
-				page = new TabPage(window.Caption) { Tag = window };
-				Control content = window.Content;
-				if (content != null)
-				{
-					content.Dock = DockStyle.Fill;
-					page.Controls.Add(content);
-				}
-				tabs.TabPages.Add(page);
-			}
+			TabPage page = FindPage(tabs, window) ?? AddPage(tabs, window, window.Caption, window.Content);
 			if (tabs == toolTabs && split.Panel2Collapsed)
 			{
 				split.Panel2Collapsed = false;
@@ -292,18 +296,7 @@ namespace Devart.Shell.UI
 
 		public void ShowDocumentWindow(DocumentWindow window, bool activate)
 		{
-			TabPage page = FindPage(documentTabs, window);
-			if (page == null)
-			{
-				page = new TabPage(window.Caption) { Tag = window };
-				Control content = window.Content;
-				if (content != null)
-				{
-					content.Dock = DockStyle.Fill;
-					page.Controls.Add(content);
-				}
-				documentTabs.TabPages.Add(page);
-			}
+			TabPage page = FindPage(documentTabs, window) ?? AddPage(documentTabs, window, window.Caption, window.Content);
 			if (activate)
 			{
 				Select(documentTabs, page);
