@@ -1,4 +1,8 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
 using Devart.Shell;
+using Documenter.Html;
 using Documenter.Tests.Support;
 using Xunit;
 
@@ -38,6 +42,58 @@ namespace Documenter.Tests
 			ServiceManager.Events.GetEvent<LicenseInfoEvent>().Publish(new LicenseInfoEventArgs(shell.ProductInfo, true));
 			ServiceManager.Commands.UpdateCommand(command, null);
 			Assert.True(command.Enabled);
+		}
+
+		[Fact]
+		public void ConnectionAskedForAtStartIsOfferedToMySqlProjectsOnly()
+		{
+			ShellBase shell = TestShell.StartNew(null);
+			WindowDriver.UseUiThread();
+			shell.CreateMainWindow().Show();
+			IDisposable answer = WindowDriver.AnswerDialog("ConnectionDialog", dialog =>
+			{
+				TextBox[] boxes = WindowDriver.Descendants(dialog).OfType<TextBox>().ToArray();
+				boxes[0].Text = "Shop server";
+				boxes[1].Text = ShopDatabase.Server;
+				WindowDriver.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+			});
+			try
+			{
+				// The connection store of a new user is empty, so the start asks for a connection.
+				shell.StartWithoutWindow();
+				ServiceManager.Events.GetEvent<LicenseInfoEvent>().Publish(new LicenseInfoEventArgs(shell.ProductInfo, true));
+				Assert.Equal(new[] { "Shop server" }, PickerRows("Documenter", "Documenter"));
+				Assert.Empty(PickerRows("NewOracleDocumentFactory", "Standard"));
+			}
+			finally
+			{
+				answer.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// The connections the picker of a new project, made by the command, offers.
+		/// </summary>
+		private static string[] PickerRows(string commandName, string commandGroup)
+		{
+			string[] rows = null;
+			IDisposable answer = WindowDriver.AnswerDialog("ConnectionPickerForm", picker =>
+			{
+				rows = WindowDriver.Find<DataGridView>(picker).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value).ToArray();
+				picker.DialogResult = DialogResult.Cancel;
+			});
+			try
+			{
+				ServiceManager.Commands.InvokeCommand(ServiceManager.Commands.FindCommand(commandName, commandGroup), null);
+				var document = (DocumenterDocument)ServiceManager.Documents.ActiveDocument;
+				WindowDriver.Pump(() => rows != null, "the connection picker");
+				ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
+				return rows;
+			}
+			finally
+			{
+				answer.Dispose();
+			}
 		}
 	}
 }

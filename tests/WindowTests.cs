@@ -185,7 +185,7 @@ namespace Documenter.Tests
 			{
 				DocumenterDocument document = NewProject(shop.ConnectionString);
 				string output = TestShell.NewFolder();
-				EventHandler answer = null;
+				IDisposable answer = null;
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
@@ -204,17 +204,11 @@ namespace Documenter.Tests
 					WindowDriver.Pump(() => tree.Enabled, "the reloaded tree");
 
 					// The dialog gets the output folder and its Generate button is pressed.
-					answer = (s, e) =>
+					answer = WindowDriver.AnswerDialog("hp", dialog =>
 					{
-						Form dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.GetType().Name == "hp");
-						if (dialog != null)
-						{
-							Application.Idle -= answer;
-							WindowDriver.Find<TextBox>(dialog).Text = output;
-							WindowDriver.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Generate").PerformClick();
-						}
-					};
-					Application.Idle += answer;
+						WindowDriver.Find<TextBox>(dialog).Text = output;
+						WindowDriver.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Generate").PerformClick();
+					});
 					bar.Items.OfType<ToolStripButton>().Single(b => b.Text == "Generate Documentation").PerformClick();
 					WindowDriver.Pump(() => Directory.GetFiles(output, "orders.html", SearchOption.AllDirectories).Length > 0, "the documentation");
 					string start = File.ReadAllText(Path.Combine(output, "startpage.html"));
@@ -224,7 +218,7 @@ namespace Documenter.Tests
 				}
 				finally
 				{
-					Application.Idle -= answer;
+					answer?.Dispose();
 					ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
 				}
 			}

@@ -1,5 +1,6 @@
 // Stand-in for the maker's data-layer helpers (Devart.SytaTor): project file errors, document
-// monikers, source decryption, connection categories and the shell's store of saved connections.
+// monikers, source decryption, connection categories and the shell's store of saved connections,
+// which asks for a new one in the connection dialog (ConnectionDialog.cs).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -207,11 +208,25 @@ namespace Devart.SytaTor
 		}
 
 		/// <summary>
-		/// Without a window to ask in, no connection is added.
+		/// Asks in the main window for a connection of the provider (any loaded provider for
+		/// Guid.Empty), opens it when asked to and adds it; null when cancelled or without a window
+		/// to ask in.
 		/// </summary>
 		public IDataConnection PromptAndAddConnection(Guid provider, bool open)
 		{
-			return null;
+			if (ServiceManager.MainWindow == null)
+			{
+				return null;
+			}
+			using (var dialog = new ConnectionDialog(provider, open))
+			{
+				if (dialog.ShowDialog(ServiceManager.MainWindow) != DialogResult.OK || dialog.Connection == null)
+				{
+					return null;
+				}
+				Add(dialog.Connection);
+				return dialog.Connection;
+			}
 		}
 
 		public void Add(IDataConnection connection)

@@ -490,7 +490,8 @@ namespace Devart.Shell
 			{
 				string filter = entry.Filters.First(x => x.Usage == FilterUsages.New).GetFilter();
 				string text = filter.Split('|')[0];
-				commands.AddCommand("New" + entry.Factory.GetType().Name, "Standard", "File", "New " + text, "Create a new " + text, 11);
+				// The Start Page lists the New commands; the File menu only when the Studio's UI offers it.
+				commands.AddCommand("New" + entry.Factory.GetType().Name, "Standard", (InitParameters as Studio.StudioInitParameters)?.UI.MenuFileNew == false ? null : "File", "New " + text, "Create a new " + text, 11);
 			}
 		}
 

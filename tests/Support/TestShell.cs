@@ -42,8 +42,9 @@ namespace Documenter.Tests.Support
 				}
 				File.WriteAllText(Path.Combine(UserDirectory, "options.xml"), options.Append("</group></options>").ToString());
 			}
-			var parameters = new StudioInitParameters(new ProductInfoCore.ProductInfoProvider());
+			var parameters = new StudioInitParameters(new global::Documenter.DocumenterProductInfo());
 			parameters.MainFormCaption = parameters.ApplicationName;
+			parameters.UI.MenuFileNew = false;
 			parameters.UserDirectory = UserDirectory;
 			shell = new App.Studio.MainShell(parameters);
 			shell.Initialize();

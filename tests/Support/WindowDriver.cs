@@ -52,6 +52,26 @@ namespace Documenter.Tests.Support
 		}
 
 		/// <summary>
+		/// Answers the dialog of the named form type once it is open (from the message loop that
+		/// shows it); the timer returned is to be disposed of when the test ends.
+		/// </summary>
+		public static IDisposable AnswerDialog(string formTypeName, Action<Form> answer)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				Form dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.GetType().Name == formTypeName && f.Visible);
+				if (dialog != null)
+				{
+					timer.Stop();
+					answer(dialog);
+				}
+			};
+			timer.Start();
+			return timer;
+		}
+
+		/// <summary>
 		/// The control and all controls inside it.
 		/// </summary>
 		public static IEnumerable<Control> Descendants(Control control)

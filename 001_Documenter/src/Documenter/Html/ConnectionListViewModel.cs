@@ -110,8 +110,8 @@ namespace Documenter.Html
 		}
 
 		/// <summary>
-		/// Always builds one row per connection in the service; a null array leaves every row's
-		/// Included at its default.
+		/// Builds one row per connection in the service of the container's provider; a null array
+		/// leaves every row's Included at its default.
 		/// </summary>
 		private void AddConnectionsToConnectionViewModel(IDataConnection[] connections)
 		{
@@ -119,6 +119,8 @@ namespace Documenter.Html
 
 			for (int i = 0; i < service.Count; i++)
 			{
+				if (service[i].Provider != _container.Id)
+					continue;
 				var model = DataConnectionViewModel.FromDataConnection(service[i]);
 				if(connections != null)
 					model.Included = connections.Contains(service[i]);

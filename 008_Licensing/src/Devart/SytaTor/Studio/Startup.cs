@@ -21,7 +21,7 @@ namespace Devart.SytaTor.Studio
 
 			try
 			{
-				StudioInitParameters parameters = new StudioInitParameters (new global::ProductInfoCore.ProductInfoProvider ());
+				StudioInitParameters parameters = new StudioInitParameters (new global::Documenter.DocumenterProductInfo ());
 				parameters.MainFormCaption = parameters.ApplicationName;
 
 				parameters.SplashSettings.SplashLogo = global::Resource.About;
