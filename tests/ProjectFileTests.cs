@@ -1,11 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Windows.Forms;
 using Devart.Shell;
 using Devart.Shell.Actions;
 using Devart.SytaTor;
+using Devart.SytaTor.Documenter.ViewModel;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
 using Documenter.Html;
 using Documenter.Tests.Support;
 using DocumenterFactoryRegistration;
@@ -29,17 +30,20 @@ namespace Documenter.Tests
 				store.Add(connection);
 				try
 				{
-					// As the window does: a new project, its connection chosen, two databases checked, saved.
+					// As the window does: a new project, its connection chosen, one database checked, a
+					// second one only expanded (which ticks it), saved.
 					var documents = (DocumentService)ServiceManager.Documents;
 					var document = (DocumenterDocument)DocumentActions.New(documents.GetFactories("ddoc").OfType<MySqlDocumentFactory>().Single(), "ddoc");
 					document.Properties = new DocumentOptions(new[] { connection }, null);
-					document.GetController().InitializeAsync(new[] { first.Name, second.Name });
-					DateTime end = DateTime.Now.AddSeconds(60);
-					while (document.Model == null && DateTime.Now < end)
-					{
-						Application.DoEvents();
-						Thread.Sleep(20);
-					}
+					WindowDriver.UseUiThread();
+					WindowDriver.Show(document.GetView());
+					document.GetController().InitializeAsync(new[] { first.Name });
+					var tree = WindowDriver.Find<TreeList>(document.GetView());
+					TreeListNode database = null;
+					WindowDriver.Pump(() => tree.Enabled && (database = tree.FindNode(n => ((TreeNodeViewModel)n.Tag).Name == second.Name)) != null, "the tree");
+					database.Expanded = true;
+					WindowDriver.Pump(() => database.Nodes.Count > 0 && tree.Enabled, "the described database");
+					Assert.True(database.Checked);
 					string project = Path.Combine(TestShell.NewFolder(), "shop.ddoc");
 					document.Save(project, 0, false);
 					ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);

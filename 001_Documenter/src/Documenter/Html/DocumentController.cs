@@ -218,6 +218,9 @@ namespace Documenter.Html
 				// A describe that ends after cancellation still surfaces as
 				// OperationCanceledException to the caller.
 				progress.CancellationToken.ThrowIfCancellationRequested();
+				// Describing ticks a database the selection does not name; that tick is written
+				// into the include selection, as for preselected databases, so it persists.
+				currentDocument.GetIncludeSelection().Add(UidHelper.CreateUid(model), model.Included);
 			}
 			catch (Exception)
 			{
