@@ -17,7 +17,7 @@ namespace Documenter.Tests
 	public class OracleTests
 	{
 		[Fact]
-		public void OracleProjectShowsTheTablePageWithItsDependenciesAndTheScriptFollowsTheOptions()
+		public void OracleProjectShowsTheTablePageWithItsDependenciesTheScriptFollowsTheOptionsAndAColumnCommentIsSaved()
 		{
 			TestShell.Start();
 			WindowDriver.UseUiThread();
@@ -56,6 +56,13 @@ namespace Documenter.Tests
 					Assert.StartsWith("CREATE TABLE HR.EMP", script);
 					Assert.DoesNotContain("FOREIGN KEY", script);
 					Assert.DoesNotContain("PRIMARY KEY", script);
+					// A column's description saved in the preview is written to that column.
+					browser.CompleteLoad();
+					string key = Regex.Match(browser.Html, "<td>ENAME</td>.*?id=\"(Model_-?[0-9]+)\"", RegexOptions.Singleline).Groups[1].Value;
+					Assert.True(browser.RaiseEvent("textChanged", key, "Employee name"));
+					Assert.True(browser.RaiseEvent("onClick", "btnSave_" + key));
+					WindowDriver.Pump(() => File.ReadAllText(catalog).Contains("COMMENT ON"), "the saved comment");
+					Assert.Contains("COMMENT ON COLUMN HR.EMP.ENAME IS 'Employee name'", File.ReadAllText(catalog));
 				}
 				ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
 			}

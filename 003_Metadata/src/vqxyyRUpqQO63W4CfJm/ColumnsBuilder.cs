@@ -19,17 +19,18 @@ namespace vqxyyRUpqQO63W4CfJm
 		/// <summary>
 		/// The rows of a view's columns (no key column).
 		/// </summary>
-		public IncludableList<DocModel> BuildByObjectCollection(IList<IDbObjectModel> columns, DocModel owner)
+		public IncludableList<IDocModel> BuildByObjectCollection(IList<IDbObjectModel> columns, DocModel owner)
 		{
 			return BuildByObjectCollection(columns, owner, null);
 		}
 
 		/// <summary>
-		/// The rows of the columns; with a table, each row starts with the column's keys.
+		/// The rows of the columns; with a table, each row starts with the column's keys. Rows are
+		/// IDocModels, so the preview wraps each and saves its description on its own.
 		/// </summary>
-		public IncludableList<DocModel> BuildByObjectCollection(IList<IDbObjectModel> columns, DocModel owner, IDbObjectModel table)
+		public IncludableList<IDocModel> BuildByObjectCollection(IList<IDbObjectModel> columns, DocModel owner, IDbObjectModel table)
 		{
-			IncludableList<DocModel> rows = new IncludableList<DocModel>(columns == null ? 0 : columns.Count);
+			IncludableList<IDocModel> rows = new IncludableList<IDocModel>(columns == null ? 0 : columns.Count);
 			if (columns == null)
 			{
 				return rows;

@@ -189,11 +189,12 @@ namespace Devart.SytaTor.Documenter.Oracle
 
 		/// <summary>
 		/// The rows of a Columns grid; with a table, each row starts with the keys the column is in.
+		/// Rows are IDocModels, so the preview wraps each and saves its description on its own.
 		/// </summary>
-		public static IncludableList<DocModel> BuildColumns(IEnumerable<IDbObjectModel> columns, DocModel owner, IDbObjectModel table)
+		public static IncludableList<IDocModel> BuildColumns(IEnumerable<IDbObjectModel> columns, DocModel owner, IDbObjectModel table)
 		{
 			List<IDbObjectModel> list = columns.ToList();
-			IncludableList<DocModel> rows = new IncludableList<DocModel>(list.Count);
+			IncludableList<IDocModel> rows = new IncludableList<IDocModel>(list.Count);
 			foreach (ColumnModel column in list.OfType<ColumnModel>())
 			{
 				OracleColumnModel oracleColumn = column as OracleColumnModel;
