@@ -37,7 +37,8 @@ namespace Documenter.Tests
 		[Theory]
 		[InlineData("/documentformat:word", 15)]
 		[InlineData("/database:nosuchdatabase", 108)]
-		public void DocumentCommandOptionErrorsGiveTheirCodes(string option, int expected)
+		[InlineData("/database:ALLDATABASES", 0)]
+		public void DocumentCommandOptionsGiveTheirCodes(string option, int expected)
 		{
 			int code = TestShell.Start().RunCommandLine(new[]
 			{

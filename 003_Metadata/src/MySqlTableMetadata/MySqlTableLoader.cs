@@ -123,11 +123,11 @@ ORDER BY t.TABLE_NAME;", QuoteSchemaName(schemaName));
                         break;
                     case (int)SqlTokenType.MinRows:
                         if (NextTokenValue(ss, out token))
-                            table.MinRows = Convert.ToUInt32(token.Text, System.Globalization.CultureInfo.InvariantCulture);
+                            table.MinRows = Convert.ToUInt64(token.Text, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case (int)SqlTokenType.MaxRows:
                         if (NextTokenValue(ss, out token))
-                            table.MaxRows = Convert.ToUInt32(token.Text, System.Globalization.CultureInfo.InvariantCulture);
+                            table.MaxRows = Convert.ToUInt64(token.Text, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case (int)SqlTokenType.AvgRowLength:
                         if (NextTokenValue(ss, out token))
