@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Documenter.Tests.Support;
 using Xunit;
 
@@ -31,6 +32,14 @@ namespace Documenter.Tests
 				Assert.Contains("total", view);
 				Assert.Contains("100", view);
 				Assert.Contains("Shop Reference", File.ReadAllText(Path.Combine(output, "startpage.html")));
+				// Every script and style a page links is in the output.
+				foreach (string page in pages)
+				{
+					foreach (Match link in Regex.Matches(File.ReadAllText(page), "<(?:script|link) [^>]*(?:src|href)=\"([^\":#]+)\""))
+					{
+						Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(page), link.Groups[1].Value)), page + " links " + link.Groups[1].Value);
+					}
+				}
 			}
 		}
 

@@ -5,11 +5,40 @@
  *   $(document).ready(function () { var data = [...]; $('#tree').treeview({...}); });
  * so the tree is drawn by the time this runs (ready callbacks run in order).
  * treeview.html gives: input#input-search, a#btn-expand-nodes, a#btn-collapse-nodes, div#tree.
+ * bootstrap-treeview draws a node's icon (and the expand and collapse icons) as class names of a
+ * span.icon, and its href as a plain link; the program's nodes give image paths
+ * ("images/table.svg") and the frame to open the page in (target). So each drawn icon shows its
+ * image, and a clicked link opens in its node's frame (the node found with getNode).
  */
 $(function () {
 	'use strict';
 
 	var tree = $('#tree');
+	var element = tree.get(0);
+
+	function showIcons() {
+		$(element).find('span.icon').each(function () {
+			var image = this.className.split(' ').filter(function (name) {
+				return name.indexOf('/') >= 0;
+			})[0];
+			if (image) {
+				this.style.backgroundImage = 'url("' + image + '")';
+			}
+		});
+	}
+
+	if (element) {
+		showIcons();
+		new MutationObserver(showIcons).observe(element, { childList: true, subtree: true });
+		element.addEventListener('click', function (e) {
+			var link = e.target.closest ? e.target.closest('a') : null;
+			var item = link && link.closest('li[data-nodeid]');
+			var node = item && tree.treeview('getNode', Number(item.getAttribute('data-nodeid')));
+			if (node && node.target) {
+				link.target = node.target;
+			}
+		}, true);
+	}
 
 	function onClick(id, action) {
 		var link = document.getElementById(id);
@@ -40,7 +69,8 @@ $(function () {
 		var pattern = input.value.replace(/^\s+|\s+$/g, '');
 		tree.treeview('clearSearch');
 		if (pattern) {
-			tree.treeview('search', [pattern, { ignoreCase: true, exactMatch: false, revealResults: true, filter: true }]);
+			// The plugin takes the pattern as a regular expression; the text typed is searched as it is.
+			tree.treeview('search', [pattern.replace(/[.*+?^${}()|[\]\\]/g, '\\$&'), { ignoreCase: true, exactMatch: false, revealResults: true }]);
 		}
 	}
 

@@ -13,11 +13,15 @@
  *   updateText(id, text), updateToggle(id, checked), updateImage(id, url)  set a value without
  *   raising an event; saveState() sends every field that changed since (inline editors excepted:
  *   they send on their Save button).
+ * Changes are heard through jQuery, as bootstrap-toggle reports a switch's change with jQuery's
+ * change() (no DOM event). updateToggle sets a switch with bootstrapToggle('on' | 'off'), which
+ * reports a change as well: Binding.isUpdating() is true meanwhile, and such a change is not sent.
  */
 (function (window, document) {
 	'use strict';
 
 	var known = {};
+	var updating = false;
 
 	function raise(name, parameters) {
 		var host = window.sytatorHost;
@@ -77,7 +81,17 @@
 		if (!element) {
 			return;
 		}
-		element.checked = checked === true || String(checked).toLowerCase() === 'true';
+		checked = checked === true || String(checked).toLowerCase() === 'true';
+		updating = true;
+		try {
+			if (window.jQuery.fn.bootstrapToggle && element.getAttribute('data-toggle') === 'toggle') {
+				window.jQuery(element).bootstrapToggle(checked ? 'on' : 'off');
+			} else {
+				element.checked = checked;
+			}
+		} finally {
+			updating = false;
+		}
 		notify(element);
 	};
 
@@ -98,8 +112,11 @@
 		}
 	};
 
-	document.addEventListener('change', function (e) {
+	window.jQuery(document).on('change', function (e) {
 		var element = e.target;
+		if (updating) {
+			return;
+		}
 		if (element.tagName === 'INPUT' && element.type === 'checkbox' && element.id) {
 			raise('toggleChanged', [element.id, element.checked ? 'true' : 'false']);
 		} else if (isField(element) && !isInlineEditor(element)) {
@@ -117,6 +134,9 @@
 	window.Binding = {
 		raise: raise,
 		sendText: sendText,
+		isUpdating: function () {
+			return updating;
+		},
 		knownText: function (id) {
 			var element = document.getElementById(id);
 			return element ? lastText(element) : '';

@@ -3,7 +3,9 @@
  *  - a panel heading that carries the expand/collapse icons (span.expanded / span.collapsed)
  *    opens and closes its .panel-collapse ("collapse in" = open) when clicked;
  *  - the actions menu items #ExpandAll and #CollapseAll open or close every panel;
- *  - copy buttons (.btn-clipboard, scripts/clipboard.min.js when the page loads it);
+ *  - copy buttons (.btn-clipboard, clipboard.js when the page loads it): a button copies the element
+ *    its data-clipboard-target names in its own panel (clipboard.js's target option), as a page
+ *    can hold several elements of that class;
  *  - a key link (a.anchor-link, href="#<member>") opens the panel it points to;
  *  - an image that fails to load is replaced by images/blank.svg.
  * DocumenterPage.setExpanded(panel, bool) and DocumenterPage.isExpanded(panel) are used by
@@ -118,8 +120,15 @@
 			}
 		}
 		if (window.Clipboard) {
-			new window.Clipboard('.btn-clipboard').on('success', function (event) {
+			new window.Clipboard('.btn-clipboard', {
+				target: function (trigger) {
+					var selector = trigger.getAttribute('data-clipboard-target');
+					var panel = trigger.closest('.panel-body');
+					return (panel && panel.querySelector(selector)) || document.querySelector(selector);
+				}
+			}).on('success', function (event) {
 				var button = event.trigger;
+				event.clearSelection();
 				button.classList.add('copied');
 				setTimeout(function () {
 					button.classList.remove('copied');

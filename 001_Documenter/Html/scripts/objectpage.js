@@ -86,9 +86,10 @@ $(function () {
 		}
 	}
 
-	document.addEventListener('change', function (e) {
+	// bootstrap-toggle reports a switch's change with jQuery's change(), so it is heard through jQuery.
+	$(document).on('change', function (e) {
 		var input = e.target;
-		if (input.type !== 'checkbox' || !Page) {
+		if (input.type !== 'checkbox' || !Page || (Binding && Binding.isUpdating())) {
 			return;
 		}
 		var heading = input.closest('.panel-heading');
@@ -101,10 +102,7 @@ $(function () {
 		var toggles = document.querySelectorAll('.content input[type="checkbox"]');
 		for (var i = 0; i < toggles.length; i++) {
 			if (toggles[i].checked !== include) {
-				toggles[i].checked = include;
-				var event = document.createEvent('Event');
-				event.initEvent('change', true, false);
-				toggles[i].dispatchEvent(event);
+				$(toggles[i]).bootstrapToggle(include ? 'on' : 'off');
 			}
 		}
 	}
