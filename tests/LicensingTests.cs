@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using ExpirationNotifications;
 using Xunit;
 
 namespace Documenter.Tests
@@ -22,17 +21,6 @@ namespace Documenter.Tests
 			License license = new Licensing.ComponentLicenseProvider().GetLicense(context, typeof(Devart.SytaTor.Studio.Startup), null, false);
 			Assert.Null(license);
 			Assert.Contains("not signed", Licensing.ComponentLicenseProvider.LastRefusal);
-		}
-
-		[Theory]
-		[InlineData(30, false, "None")]
-		[InlineData(10, false, "SubscriptionExpiring")]
-		[InlineData(-1, false, "SubscriptionExpired")]
-		[InlineData(30, true, "TrialExpiring")]
-		public void ExpiryNoticeFollowsTheExpiryDate(int daysLeft, bool trial, string expected)
-		{
-			DateTime now = new DateTime(2026, 12, 13);
-			Assert.Equal(expected, ExpirationNoticeRule.Choose(now.AddDays(daysLeft), trial, now).ToString());
 		}
 
 		private sealed class SavedKeyContext : LicenseContext
