@@ -28,14 +28,6 @@ namespace LU0Rey7XQK1G0kcV3iR
         /// </summary>
         public Version ServerVersion { get; set; }
 
-        /// <summary>
-        /// The properties read so far, in row order.
-        /// </summary>
-        public IList<SqlExtendedPropertyModel> Properties
-        {
-            get { return properties; }
-        }
-
         public abstract string GetQuery(string context);
 
         public abstract void Read(IDataReader reader);

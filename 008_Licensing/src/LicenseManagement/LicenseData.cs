@@ -26,14 +26,6 @@ namespace LicenseManagement
 		}
 
 		/// <summary>
-		/// The licence the component has granted in this process (unlicensed when none).
-		/// </summary>
-		internal static LicenseRecord FromCurrent()
-		{
-			return new LicenseRecord(ComponentLicenseProvider.CurrentLicense, ComponentLicenseProvider.LastRecord);
-		}
-
-		/// <summary>
 		/// Reads licence data from a file: accepted only when its signature checks out.
 		/// </summary>
 		internal static LicenseRecord Load(string path)

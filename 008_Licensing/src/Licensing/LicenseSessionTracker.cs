@@ -26,14 +26,6 @@ namespace Licensing
 		/// </summary>
 		internal static bool IsActive { get; set; }
 
-		/// <summary>
-		/// True once the licensed session has been shut down.
-		/// </summary>
-		internal static bool IsShutDown
-		{
-			get { lock (sync) { return shutDown; } }
-		}
-
 		internal static void Release()
 		{
 			IsActive = false;
@@ -100,7 +92,6 @@ namespace Licensing
 		{
 			private readonly object stateLock = new object();
 			private LicenseState state;
-			private LicenseState storedState;
 			private StorageKind storage;
 
 			/// <summary>
@@ -124,24 +115,11 @@ namespace Licensing
 			internal int Launches { get; private set; }
 
 			/// <summary>
-			/// The state last written to the store.
-			/// </summary>
-			internal LicenseState StoredState
-			{
-				get { lock (stateLock) { return storedState; } }
-			}
-
-			/// <summary>
 			/// Where states are written; nothing here selects a store, so they stay in memory.
 			/// </summary>
 			internal StorageKind AeU0T0KGo8()
 			{
 				lock (stateLock) { return storage; }
-			}
-
-			internal void SetStorage(StorageKind kind)
-			{
-				lock (stateLock) { storage = kind; }
 			}
 
 			/// <summary>
@@ -191,7 +169,6 @@ namespace Licensing
 				lock (stateLock)
 				{
 					state = value;
-					storedState = value;
 				}
 			}
 		}

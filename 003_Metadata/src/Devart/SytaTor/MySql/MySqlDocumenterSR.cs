@@ -47,7 +47,6 @@ namespace Devart.SytaTor.MySql
 		public static string PropertyNamePartitioned => "Partitioned";
 		public static string PropertyNameConnection => "Connection";
 		public static string PropertyNameTableType => "Table Type";
-		public static string PropertyNameOptions => "Options";
 		public static string MemberNameKeys => "Keys";
 		public static string MemberNameForeignKeys => "Foreign Keys";
 		public static string MemberNameCheckConstraints => "Check Constraints";
@@ -63,7 +62,6 @@ namespace Devart.SytaTor.MySql
 		public static string ColumnColumns => "Columns";
 		public static string ColumnIndexType => "Index Type";
 		public static string ColumnUnique => "Unique";
-		public static string ColumnVisible => "Visible";
 		public static string ColumnReferencedTable => "Referenced Table";
 		public static string ColumnReferencedColumns => "Referenced Columns";
 		public static string ColumnOnUpdate => "On Update";
@@ -84,7 +82,6 @@ namespace Devart.SytaTor.MySql
 
 		// Trigger
 		public static string PropertyNameTable => "Table";
-		public static string PropertyNameTiming => "Timing";
 		public static string PropertyNamePrecedes => "Precedes";
 		public static string PropertyNameFollows => "Follows";
 

@@ -113,7 +113,6 @@ namespace Devart.SytaTor.Oracle
 		public static string PropertyNameUpdateColumns => "Update Of";
 		public static string PropertyNameFollows => "Follows";
 		public static string PropertyNameActionType => "Action Type";
-		public static string PropertyNameEnabled => "Enabled";
 		public static string ColumnDirection => "Direction";
 
 		// Other schema objects

@@ -176,15 +176,6 @@ namespace Devart.SytaTor.Documenter.Oracle
 			ModelBuilderUtils.AddSqlScriptProperty(cache, model, script);
 		}
 
-		/// <summary>
-		/// The "DependsOn" and "UsedBy" members before the dependency builder fills them.
-		/// </summary>
-		public static void AddDependencyPlaceholders(DocModel model)
-		{
-			model.AddMember(new IncludableProperty("DependsOn", null, PresentationType.List, true, DocumenterSR.PropertyNameDependsOn));
-			model.AddMember(new IncludableProperty("UsedBy", null, PresentationType.List, true, DocumenterSR.PropertyNameUsedBy));
-		}
-
 		#region grids
 
 		/// <summary>
