@@ -89,16 +89,6 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 		public IList<SqlExtendedPropertyModel> ExtendedProperties { get; private set; }
 	}
 
-	public class SqlColumnModel : ColumnModel, IColumnModel
-	{
-		public SqlColumnModel(ObjectModelName name, ILocation location)
-			: base(name, location)
-		{
-		}
-
-		public string Collation { get; set; }
-	}
-
 	public class SqlIndexModel : IndexModel
 	{
 		public SqlIndexModel(ObjectModelName name, ILocation location)

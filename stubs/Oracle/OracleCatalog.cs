@@ -27,8 +27,6 @@ namespace Devart.Data.Oracle
       this.path = path;
     }
 
-    public string Path { get { return path; } }
-
     public object SyncRoot { get { return this; } }
 
     /// <summary>Returns the catalog of the file, read again from the file (which holds every change made through it).</summary>

@@ -46,12 +46,6 @@ namespace Devart.Data.Oracle
 
     public override UpdateRowSource UpdatedRowSource { get; set; }
 
-    public new OracleConnection Connection
-    {
-      get { return connection; }
-      set { connection = value; }
-    }
-
     protected override DbConnection DbConnection
     {
       get { return connection; }

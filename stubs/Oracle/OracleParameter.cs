@@ -62,18 +62,6 @@ namespace Devart.Data.Oracle
   {
     private readonly List<OracleParameter> items = new List<OracleParameter>();
 
-    public new OracleParameter this[int index]
-    {
-      get { return items[index]; }
-      set { items[index] = value; }
-    }
-
-    public new OracleParameter this[string parameterName]
-    {
-      get { return items[IndexOf(parameterName)]; }
-      set { items[IndexOf(parameterName)] = value; }
-    }
-
     public OracleParameter Add(string parameterName, object value)
     {
       OracleParameter parameter = new OracleParameter(parameterName, value);

@@ -49,11 +49,6 @@ namespace Devart.SytaTor.SchemaTools
 			}
 		}
 
-		public OptionGroupEditor Editor
-		{
-			get { return editor; }
-		}
-
 		/// <summary>
 		/// Lists the groups (by their captions) when the page is first shown.
 		/// </summary>

@@ -69,8 +69,6 @@ namespace Devart.SytaTor
 		/// </summary>
 		DbObjectType LoadUpMask { get; set; }
 
-		int Count { get; }
-
 		IList<IDbObjectModel> GetMembers();
 
 		IList<IDbObjectModel> GetMembersOfType(DbObjectType type);
@@ -78,8 +76,6 @@ namespace Devart.SytaTor
 		bool HasMemberOfType(DbObjectType type);
 
 		void Add(IDbObjectModel member);
-
-		bool Remove(IDbObjectModel member);
 
 		void Clear();
 	}
@@ -93,8 +89,6 @@ namespace Devart.SytaTor
 		T GetProperty<T>(byte key);
 
 		void SetProperty<T>(byte key, T value);
-
-		bool HasProperty(byte key);
 	}
 
 	/// <summary>
@@ -135,8 +129,6 @@ namespace Devart.SytaTor
 		void AddReference(IDbObjectReference reference);
 
 		void SetCachedString(byte key, string value, IPropertiesCache cache);
-
-		string GetCachedString(byte key);
 	}
 
 	/// <summary>
@@ -287,16 +279,6 @@ namespace Devart.SytaTor
 	public class ConnectionsCancelEventArgs : CancelEventArgs
 	{
 		public ConnectionsCancelEventArgs(IList<IDataConnection> connections)
-		{
-			Connections = connections;
-		}
-
-		public IList<IDataConnection> Connections { get; private set; }
-	}
-
-	public class ConnectionsEventArgs : EventArgs
-	{
-		public ConnectionsEventArgs(IList<IDataConnection> connections)
 		{
 			Connections = connections;
 		}

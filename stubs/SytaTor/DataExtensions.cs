@@ -21,7 +21,6 @@ namespace Devart.SytaTor.Data
 	/// </summary>
 	public interface IDbCommandExtension : IDbCommand
 	{
-		IDbCommand InnerCommand { get; }
 	}
 
 	/// <summary>

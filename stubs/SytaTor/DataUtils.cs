@@ -228,30 +228,9 @@ namespace Devart.SytaTor.Utils
 			return new TolerantDataReader(results, nullString);
 		}
 
-		/// <summary>
-		/// A reader over given rows (for tests and stand-ins).
-		/// </summary>
-		public static TolerantDataReader FromRows(string[] names, IEnumerable<object[]> rows, string nullString)
-		{
-			ResultSet result = new ResultSet { Names = names, Types = new Type[names.Length], DataTypeNames = new string[names.Length] };
-			result.Rows.AddRange(rows);
-			for (int i = 0; i < names.Length; i++)
-			{
-				object sample = result.Rows.Select(r => r[i]).FirstOrDefault(v => v != null && !(v is DBNull));
-				result.Types[i] = sample == null ? typeof(string) : sample.GetType();
-				result.DataTypeNames[i] = result.Types[i].Name;
-			}
-			return new TolerantDataReader(new List<ResultSet> { result }, nullString);
-		}
-
 		private ResultSet Current
 		{
 			get { return results[resultIndex]; }
-		}
-
-		public int RowCount
-		{
-			get { return Current.Rows.Count; }
 		}
 
 		private object Raw(int i)

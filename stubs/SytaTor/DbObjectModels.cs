@@ -135,11 +135,6 @@ namespace Devart.SytaTor.DbObjectModels
 
 		public string ParentUID { get; set; }
 
-		public ISchemaObjectNameConverter NameConverter
-		{
-			get { return converter; }
-		}
-
 		public override string ToString()
 		{
 			return Name ?? string.Empty;
@@ -171,16 +166,6 @@ namespace Devart.SytaTor.DbObjectModels
 		{
 			values[key] = value;
 		}
-
-		public bool HasProperty(byte key)
-		{
-			return values.ContainsKey(key);
-		}
-
-		public IEnumerable<KeyValuePair<byte, object>> GetValues()
-		{
-			return values;
-		}
 	}
 
 	/// <summary>
@@ -191,11 +176,6 @@ namespace Devart.SytaTor.DbObjectModels
 		private readonly List<IDbObjectModel> members = new List<IDbObjectModel>();
 
 		public DbObjectType LoadUpMask { get; set; }
-
-		public int Count
-		{
-			get { return members.Count; }
-		}
 
 		public IList<IDbObjectModel> GetMembers()
 		{
@@ -221,11 +201,6 @@ namespace Devart.SytaTor.DbObjectModels
 			{
 				members.Add(member);
 			}
-		}
-
-		public bool Remove(IDbObjectModel member)
-		{
-			return members.Remove(member);
 		}
 
 		public void Clear()

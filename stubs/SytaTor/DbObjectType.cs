@@ -175,14 +175,6 @@ namespace Devart.SytaTor
 			return (low & type.low) == type.low && (high & type.high) == type.high;
 		}
 
-		/// <summary>
-		/// True when this set and type share at least one kind.
-		/// </summary>
-		public bool Intersects(DbObjectType type)
-		{
-			return type != null && ((low & type.low) != 0 || (high & type.high) != 0);
-		}
-
 		public static DbObjectType operator |(DbObjectType a, DbObjectType b)
 		{
 			if (a == null)
@@ -194,15 +186,6 @@ namespace Devart.SytaTor
 				return a;
 			}
 			return new DbObjectType(a.low | b.low, a.high | b.high);
-		}
-
-		public static DbObjectType operator &(DbObjectType a, DbObjectType b)
-		{
-			if (a == null || b == null)
-			{
-				return null;
-			}
-			return new DbObjectType(a.low & b.low, a.high & b.high);
 		}
 
 		public static bool operator ==(DbObjectType a, DbObjectType b)

@@ -375,12 +375,6 @@ namespace Devart.SytaTor.LanguageService
 			return texts.ContainsKey(number);
 		}
 
-		public static string GetText(int number)
-		{
-			string text;
-			return texts.TryGetValue(number, out text) ? text : null;
-		}
-
 		public static TokenCategory GetCategories(int number)
 		{
 			TokenCategory category;
@@ -849,8 +843,6 @@ namespace Devart.Shell
 	{
 		void SetValue(string name, object value);
 
-		object GetValue(string name);
-
 		bool IsOptionSupported(string name);
 
 		void RegisterOptionGroup(object optionGroup);
@@ -864,12 +856,6 @@ namespace Devart.Shell
 		public void SetValue(string name, object value)
 		{
 			values[name] = value;
-		}
-
-		public object GetValue(string name)
-		{
-			object value;
-			return values.TryGetValue(name, out value) ? value : null;
 		}
 
 		public bool IsOptionSupported(string name)

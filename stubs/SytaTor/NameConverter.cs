@@ -80,8 +80,6 @@ namespace Devart.SytaTor
 		/// removeEmpty drops empty parts.
 		/// </summary>
 		string[] Split(string name, bool clearQuotes, bool removeEmpty);
-
-		string Quote(string name);
 	}
 
 	/// <summary>

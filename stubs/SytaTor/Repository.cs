@@ -148,11 +148,6 @@ namespace Devart.SytaTor.Repository
 				return text;
 			}
 		}
-
-		public int Count
-		{
-			get { return texts.Count; }
-		}
 	}
 
 	/// <summary>
@@ -239,11 +234,6 @@ namespace Devart.SytaTor.Repository
 		}
 
 		public IDbObjectModel Model { get; private set; }
-
-		/// <summary>
-		/// The kinds of member to read; null means the model's Members.LoadUpMask.
-		/// </summary>
-		public DbObjectType Mask { get; set; }
 	}
 
 	/// <summary>

@@ -565,14 +565,6 @@ namespace Devart.SytaTor.Repository
 		}
 
 		/// <summary>
-		/// Every model of the repository.
-		/// </summary>
-		public IEnumerable<IDbObjectModel> GetAllModels()
-		{
-			return models.Values.ToList();
-		}
-
-		/// <summary>
 		/// Gives the model a UID (parent UID / kind : name, made unique), puts it under the model whose
 		/// UID is its ParentUID (or among the roots) and sets its Parent reference's Object.
 		/// </summary>

@@ -1035,11 +1035,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		public string Generated { get; set; }
 
 		public DateTime Modified { get; set; }
-
-		public IEnumerable<string> ColumnNames
-		{
-			get { return References.Where(r => r.Description == "TargetColumns").Select(r => r.Name); }
-		}
 	}
 
 	public class OracleForeignKeyModel : DbObjectModel
@@ -1271,18 +1266,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		public override DbObjectType Type
 		{
 			get { return DbObjectType.Function; }
-		}
-
-		/// <summary>
-		/// The RETURN parameter's type, when read.
-		/// </summary>
-		public IDbObjectReference ReturnType
-		{
-			get
-			{
-				ParameterModel result = Parameters.OfType<ParameterModel>().FirstOrDefault(p => p.Direction == System.Data.ParameterDirection.ReturnValue);
-				return result == null ? null : result.DataType;
-			}
 		}
 	}
 

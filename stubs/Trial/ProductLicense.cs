@@ -16,7 +16,6 @@ namespace Devart.SytaTor.Trial
 		private const string StandAloneRuntime = "Shell";
 		private static string edition = StandAloneRuntime;
 		private static string hardwareId = string.Empty;
-		private static int validations;
 
 		/// <summary>
 		/// The product the last ValidateLicense call was made for (null before the first call).
@@ -24,14 +23,6 @@ namespace Devart.SytaTor.Trial
 		public static IProductInfo Product
 		{
 			get { lock (sync) { return product; } }
-		}
-
-		/// <summary>
-		/// How many times ValidateLicense has run with checkLicense set.
-		/// </summary>
-		public static int ValidationCount
-		{
-			get { lock (sync) { return validations; } }
 		}
 
 		public static string HardwareId
@@ -105,7 +96,6 @@ namespace Devart.SytaTor.Trial
 				{
 					return;
 				}
-				validations++;
 				licensed = false;
 				edition = StandAloneRuntime;
 			}

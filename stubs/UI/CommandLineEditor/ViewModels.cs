@@ -189,8 +189,6 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels
 	/// </summary>
 	public class CmdAttributeViewModel : INotifyPropertyChanged
 	{
-		private readonly List<CmdAttributeViewModel> children = new List<CmdAttributeViewModel>();
-
 		public CmdAttributeViewModel(CmdEditorBuilderModel model, string key, string name, CmdAttributeValueViewModel value,
 			CmdAttributeViewModel parent, bool isRequired, bool isVisible, AttributeDependebcyCheker dependencyChecker)
 		{
@@ -202,7 +200,6 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels
 			IsRequired = isRequired;
 			IsVisible = isVisible;
 			DependencyChecker = dependencyChecker;
-			parent?.children.Add(this);
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -222,11 +219,6 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels
 		public CmdAttributeValueViewModel ValueViewModel { get; }
 
 		public CmdAttributeViewModel Parent { get; }
-
-		public IList<CmdAttributeViewModel> Children
-		{
-			get { return children; }
-		}
 
 		/// <summary>
 		/// Always switched on; the user cannot switch it off.

@@ -139,22 +139,6 @@ namespace DevExpress.XtraTreeList.Columns
             this.treeList = treeList;
         }
 
-        public int Count
-        {
-            get { return list.Count; }
-        }
-
-        public TreeListColumn this[int index]
-        {
-            get { return list[index]; }
-        }
-
-        /// <summary>The column with this FieldName, or null.</summary>
-        public TreeListColumn this[string fieldName]
-        {
-            get { return list.Find(c => c.FieldName == fieldName); }
-        }
-
         public void AddRange(TreeListColumn[] columns)
         {
             foreach (TreeListColumn column in columns)
