@@ -51,12 +51,6 @@ namespace Devart.Cef
       get { lock (sync) return scripts.ToArray(); }
     }
 
-    /// <summary>The names that have a handler registered.</summary>
-    public IList<string> EventHandlerNames
-    {
-      get { lock (sync) return new List<string>(handlers.Keys).ToArray(); }
-    }
-
     /// <summary>Shows the given HTML as a page with the given URL; LoadEnd follows (see the file header).</summary>
     public void LoadString(string html, string url = null)
     {

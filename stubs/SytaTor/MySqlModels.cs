@@ -266,16 +266,6 @@ namespace Devart.SytaTor.DbObjectModels.MySql
 			get { return Members.GetMembersOfType(DbObjectType.Column); }
 		}
 
-		public IList<IDbObjectModel> Indexes
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Index); }
-		}
-
-		public IList<IDbObjectModel> Keys
-		{
-			get { return Members.GetMembersOfType(DbObjectType.UniqueKey | DbObjectType.ForeignKey | DbObjectType.CheckConstraint); }
-		}
-
 		public IList<IDbObjectModel> Partitions
 		{
 			get { return Members.GetMembersOfType(DbObjectType.Partition); }
@@ -556,11 +546,6 @@ namespace Devart.SytaTor.DbObjectModels.MySql
 		public string SqlMode { get; set; }
 
 		public string Language { get; set; }
-
-		public IList<IDbObjectModel> Parameters
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Parameter); }
-		}
 	}
 
 	public class MySqlProcedureModel : MySqlRoutineModel

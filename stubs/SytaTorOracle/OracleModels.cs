@@ -77,14 +77,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		{
 			get { return Members.GetMembersOfType(DbObjectType.Profile); }
 		}
-
-		/// <summary>
-		/// Object grants (to users and roles), kept under the server.
-		/// </summary>
-		public IList<IDbObjectModel> Permissions
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Permission); }
-		}
 	}
 
 	/// <summary>
@@ -791,11 +783,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		{
 			get { return attributeClustered; }
 		}
-
-		public IList<IDbObjectModel> Triggers
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Trigger); }
-		}
 	}
 
 	public class OracleMaterializedViewModel : OracleBaseTableModel
@@ -946,16 +933,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		public IList<IDbObjectModel> Columns
 		{
 			get { return Members.GetMembersOfType(DbObjectType.Column); }
-		}
-
-		public IList<IDbObjectModel> Constraints
-		{
-			get { return Members.GetMembersOfType(DbObjectType.UniqueKey | DbObjectType.ForeignKey | DbObjectType.CheckConstraint); }
-		}
-
-		public IList<IDbObjectModel> Triggers
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Trigger); }
 		}
 	}
 
@@ -1235,11 +1212,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		void IDbObjectModel.SetCachedString(byte key, string value, IPropertiesCache cache)
 		{
 			SetCachedString(key == DbObjectModelPropertyID.Description ? DbObjectModelPropertyID.DefinitionText : key, value, cache);
-		}
-
-		public IList<IDbObjectModel> Parameters
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Parameter); }
 		}
 	}
 
