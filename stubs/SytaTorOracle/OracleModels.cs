@@ -77,14 +77,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		{
 			get { return Members.GetMembersOfType(DbObjectType.Profile); }
 		}
-
-		/// <summary>
-		/// Object grants (to users and roles), kept under the server.
-		/// </summary>
-		public IList<IDbObjectModel> Permissions
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Permission); }
-		}
 	}
 
 	/// <summary>
@@ -791,11 +783,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		{
 			get { return attributeClustered; }
 		}
-
-		public IList<IDbObjectModel> Triggers
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Trigger); }
-		}
 	}
 
 	public class OracleMaterializedViewModel : OracleBaseTableModel
@@ -947,16 +934,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		{
 			get { return Members.GetMembersOfType(DbObjectType.Column); }
 		}
-
-		public IList<IDbObjectModel> Constraints
-		{
-			get { return Members.GetMembersOfType(DbObjectType.UniqueKey | DbObjectType.ForeignKey | DbObjectType.CheckConstraint); }
-		}
-
-		public IList<IDbObjectModel> Triggers
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Trigger); }
-		}
 	}
 
 	/// <summary>
@@ -1035,11 +1012,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		public string Generated { get; set; }
 
 		public DateTime Modified { get; set; }
-
-		public IEnumerable<string> ColumnNames
-		{
-			get { return References.Where(r => r.Description == "TargetColumns").Select(r => r.Name); }
-		}
 	}
 
 	public class OracleForeignKeyModel : DbObjectModel
@@ -1241,11 +1213,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		{
 			SetCachedString(key == DbObjectModelPropertyID.Description ? DbObjectModelPropertyID.DefinitionText : key, value, cache);
 		}
-
-		public IList<IDbObjectModel> Parameters
-		{
-			get { return Members.GetMembersOfType(DbObjectType.Parameter); }
-		}
 	}
 
 	public class OracleProcedureModel : OracleSourceObjectModel
@@ -1271,18 +1238,6 @@ namespace Devart.SytaTor.DbObjectModels.Oracle
 		public override DbObjectType Type
 		{
 			get { return DbObjectType.Function; }
-		}
-
-		/// <summary>
-		/// The RETURN parameter's type, when read.
-		/// </summary>
-		public IDbObjectReference ReturnType
-		{
-			get
-			{
-				ParameterModel result = Parameters.OfType<ParameterModel>().FirstOrDefault(p => p.Direction == System.Data.ParameterDirection.ReturnValue);
-				return result == null ? null : result.DataType;
-			}
 		}
 	}
 
