@@ -502,6 +502,8 @@ namespace Devart.SytaTor
 	/// </summary>
 	public interface IDatabaseProviderService
 	{
+		int Count { get; }
+
 		IDatabaseProvider this[int index] { get; }
 
 		IDatabaseProvider this[Guid provider] { get; }
@@ -545,6 +547,11 @@ namespace Devart.SytaTor
 			DatabaseProvider mySql = new DatabaseProvider(Constants.MySqlProviderId, "MySQL");
 			mySql.Register("LanguageService", () => new MySqlLanguageService());
 			providers.Add(mySql);
+		}
+
+		public int Count
+		{
+			get { return providers.Count; }
 		}
 
 		public IDatabaseProvider this[int index]

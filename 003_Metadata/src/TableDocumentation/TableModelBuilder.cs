@@ -207,9 +207,9 @@ namespace TableDocumentation
 			return rows;
 		}
 
-		private static IncludableList<DocModel> BuildPartitions(MySqlTableModel table, DocModel owner)
+		private static IncludableList<IDocModel> BuildPartitions(MySqlTableModel table, DocModel owner)
 		{
-			IncludableList<DocModel> rows = new IncludableList<DocModel>(4);
+			IncludableList<IDocModel> rows = new IncludableList<IDocModel>(4);
 			foreach (MySqlPartitionModel partition in table.Partitions.OfType<MySqlPartitionModel>())
 			{
 				AddPartition(rows, partition, owner, partition.Name);
@@ -221,7 +221,7 @@ namespace TableDocumentation
 			return rows;
 		}
 
-		private static void AddPartition(IncludableList<DocModel> rows, MySqlPartitionModel partition, DocModel owner, string name)
+		private static void AddPartition(IncludableList<IDocModel> rows, MySqlPartitionModel partition, DocModel owner, string name)
 		{
 			DocModel row = CreateRow("Partition", partition, owner);
 			row.Name = name;
