@@ -4,7 +4,6 @@ using System.Linq;
 using Devart.Shell;
 using Devart.Shell.Actions;
 using Devart.SytaTor;
-using Devart.SytaTor.Documenter.ViewModel;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using Documenter.Html;
@@ -39,8 +38,7 @@ namespace Documenter.Tests
 					WindowDriver.Show(document.GetView());
 					document.GetController().InitializeAsync(new[] { first.Name });
 					var tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = null;
-					WindowDriver.Pump(() => tree.Enabled && (database = tree.FindNode(n => ((TreeNodeViewModel)n.Tag).Name == second.Name)) != null, "the tree");
+					TreeListNode database = WindowDriver.WaitForNode(tree, second.Name);
 					database.Expanded = true;
 					WindowDriver.Pump(() => database.Nodes.Count > 0 && tree.Enabled, "the described database");
 					Assert.True(database.Checked);

@@ -29,9 +29,9 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = WaitForNode(tree, shop.Name);
+					TreeListNode database = WindowDriver.WaitForNode(tree, shop.Name);
 					database.Expanded = true;
-					TreeListNode orders = WaitForNode(tree, "orders");
+					TreeListNode orders = WindowDriver.WaitForNode(tree, "orders");
 					tree.FocusedNode = orders;
 					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
 					Assert.Contains("customer_id", browser.Html);
@@ -58,9 +58,9 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = WaitForNode(tree, shop.Name);
+					TreeListNode database = WindowDriver.WaitForNode(tree, shop.Name);
 					database.Expanded = true;
-					TreeListNode orders = WaitForNode(tree, "orders");
+					TreeListNode orders = WindowDriver.WaitForNode(tree, "orders");
 					tree.FocusedNode = orders;
 					Devart.Cef.WebBrowser browser = WindowDriver.Find<Devart.Cef.WebBrowser>(document.GetView());
 					browser.CompleteLoad();
@@ -93,7 +93,7 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					WaitForNode(tree, other.Name);
+					WindowDriver.WaitForNode(tree, other.Name);
 					foreach (string name in new[] { shop.Name, other.Name })
 					{
 						TreeListNode node = tree.FindNode(n => Model(n).Name == name);
@@ -135,11 +135,11 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = WaitForNode(tree, shop.Name);
+					TreeListNode database = WindowDriver.WaitForNode(tree, shop.Name);
 					database.Checked = true;
 					tree.FocusedNode = database;
 					database.Expanded = true;
-					TreeListNode orders = WaitForNode(tree, "orders");
+					TreeListNode orders = WindowDriver.WaitForNode(tree, "orders");
 					tree.FocusedNode = orders;
 					orders.Checked = false;
 					WindowDriver.Pump(() => document.GetIncludeSelection().Any(p => !p.Value && p.Key.EndsWith(".Table[orders]")), "the check box of orders");
@@ -189,7 +189,7 @@ namespace Documenter.Tests
 				try
 				{
 					TreeList tree = WindowDriver.Find<TreeList>(document.GetView());
-					TreeListNode database = WaitForNode(tree, shop.Name);
+					TreeListNode database = WindowDriver.WaitForNode(tree, shop.Name);
 					tree.FocusedNode = database;
 					database.Checked = true;
 					tree.FocusedNode = tree.FindNode(n => Model(n).DocModel.ObjectType == "CoverPage");
@@ -244,16 +244,6 @@ namespace Documenter.Tests
 			WindowDriver.Show(document.GetView());
 			document.GetController().ReloadAsync();
 			return document;
-		}
-
-		/// <summary>
-		/// The node of the named object, once the tree shows it and takes input.
-		/// </summary>
-		private static TreeListNode WaitForNode(TreeList tree, string name)
-		{
-			TreeListNode node = null;
-			WindowDriver.Pump(() => tree.Enabled && (node = tree.FindNode(n => Model(n).Name == name)) != null, "the node " + name);
-			return node;
 		}
 
 		private static TreeNodeViewModel Model(TreeListNode node)

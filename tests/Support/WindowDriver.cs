@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Devart.SytaTor.Documenter.ViewModel;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
 
 namespace Documenter.Tests.Support
 {
@@ -37,6 +40,16 @@ namespace Documenter.Tests.Support
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
+		}
+
+		/// <summary>
+		/// The node of the named object, once the tree shows it and takes input.
+		/// </summary>
+		public static TreeListNode WaitForNode(TreeList tree, string name)
+		{
+			TreeListNode node = null;
+			Pump(() => tree.Enabled && (node = tree.FindNode(n => ((TreeNodeViewModel)n.Tag).Name == name)) != null, "the node " + name);
+			return node;
 		}
 
 		/// <summary>
