@@ -95,7 +95,7 @@ namespace Devart.SytaTor.Documenter
       // A list is edited in place; any other sequence is copied, edited, and stored back.
       IList<IDocModel> list = prop.Value as IList<IDocModel>;
 
-      if (list != null)
+      if (list != null && !list.IsReadOnly)
       {
         int index = list.IndexOf(model);
 
