@@ -339,7 +339,10 @@ namespace Devart.SytaTor.Documenter.ViewModel
 					if (property != null)
 						uid = CreatePropertyUid(Model, property, string.IsNullOrEmpty(property.Owner) ? "Properties" : property.Owner);
 					else
-						uid = CreateUid(Model, "Properties", "Properties");
+					{
+						var listOwner = sender == Properties ? null : _properties.Concat(_members).FirstOrDefault(p => p.Value == sender);
+						uid = listOwner == null ? CreateUid(Model, "Properties", "Properties") : CreateUid(Model, listOwner.Name, listOwner.Name);
+					}
 					IncludedSection.Add(uid, included.Included);
 				}
 			}
