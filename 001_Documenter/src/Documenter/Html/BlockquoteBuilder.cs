@@ -24,11 +24,11 @@ namespace Documenter.Html {
 		/// </summary>
 		/// <param name="outWriter">Output stream</param>
 		public void Build(TextWriter outWriter) {
-			// Only '\n' is split on, so a '\r' stays at the end of each piece. No newline is
-			// written between the quoted pieces.
+			// Only '\n' is split on, and a trailing '\r' is removed from each piece. Each
+			// quoted piece is written on its own line.
 			foreach (string line in Text.Split(new char[] {'\n'}))  {
 				outWriter.Write("> ");
-				outWriter.Write(line);
+				outWriter.WriteLine(line.TrimEnd('\r'));
 			}
 		}
 	}
