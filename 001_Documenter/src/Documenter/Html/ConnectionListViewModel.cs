@@ -144,9 +144,9 @@ namespace Documenter.Html
 			}
 			else
 			{
-				// Other list changes look only at the row at NewIndex; after Clear the list is
-				// empty and Any() short-circuits the index access.
-				SelectButtonEnabled = Connections.Any() && Connections[e.NewIndex].Included && Connections[e.NewIndex].Connection.IsOpen;
+				// Other list changes re-check every row; after Clear the list is empty and Any()
+				// yields false.
+				SelectButtonEnabled = Connections.Any(e1 => e1.Included && e1.Connection.IsOpen);
 			}
 
 			EditButtonEnabled = Connections.Any();
