@@ -200,8 +200,8 @@ namespace Documenter.Html
 					split[connectionName] = item;
 				}
 			}
-			// units has one slot per root model, in the same order the split loop visits them;
-			// ApplyIncluded relies on units[i] matching models[i].
+			// units has one slot per root model, at the model's index in rootModels, whatever the
+			// order the split loop visits them in; ApplyIncluded relies on units[i] matching models[i].
 			var units = new DescribeItem[rootModels.Length];
 			try
 			{
@@ -212,6 +212,8 @@ namespace Documenter.Html
 					repositoryController = GetDatabaseRepositoryController(serverName);
 					foreach (var model in split[serverName])
 					{
+						j = Array.IndexOf(rootModels, model);
+						while (units[j].Model != null) j = Array.IndexOf(rootModels, model, j + 1);
 						units[j].Model = new DocModel(model.ObjectType);
 						((DocModel)model).CopyTo((DocModel)units[j].Model);
 						// Described models keep a null Controller and ObjectModel, so every later
@@ -222,7 +224,6 @@ namespace Documenter.Html
 							var description = await repositoryController.DescribeObjectAsync(model.Name, DbObjectType.FromString(model.ObjectType), progress);
 							units[j].ObjectModel = description;
 						}
-						j++;
 						progress.CancellationToken.ThrowIfCancellationRequested();
 					}
 				}
@@ -411,7 +412,7 @@ namespace Documenter.Html
 						model.Included = included;
 					}
 					models[i].ApplyObjectsIncluded(includedSection);
-					models[i].GetServer().Owner.ApplyPropertiesIncluded(units[i].Model, includedSection);
+					models[i].GetServer().Owner.ApplyPropertiesIncluded(models[i], includedSection);
 				}
 			}
 			finally
