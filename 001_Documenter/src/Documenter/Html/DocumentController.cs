@@ -394,7 +394,6 @@ namespace Documenter.Html
 			catch (OperationCanceledException)
 			{
 				UpdateUiState(StartupState.Cancelling);
-				throw;
 			}
 			finally
 			{
@@ -762,9 +761,8 @@ namespace Documenter.Html
 				}
 				if (currentDocument.Properties == null || currentDocument.Properties.Connections.Length == 0)
 				{
-					// With no connections, loading is skipped; the exception is not caught here
-					// and escapes this async void method after finally sets NoConnections.
-					throw new InvalidOperationException();
+					// With no connections, loading is skipped; finally then sets NoConnections.
+					return;
 				}
 				if (progressPresenter == null)
 				{
@@ -800,7 +798,7 @@ namespace Documenter.Html
 				// Ready requires an enabled tree and a model; every other outcome, including
 				// cancellation, ends in NoConnections.
 				UpdateUiState((treeController != null && treeController.IsTreeEnabled() && currentDocument.Model != null) ? StartupState.Ready : StartupState.NoConnections);
-				if (setDocumentMoniker && currentDocument.Properties.Connections.Any())
+				if (setDocumentMoniker && currentDocument.Properties != null && currentDocument.Properties.Connections.Any())
 				{
 					currentDocument.SetFileName(CreateMoniker(currentDocument.Properties.Connections));
 				}
