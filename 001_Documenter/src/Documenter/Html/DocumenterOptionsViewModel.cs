@@ -142,7 +142,7 @@ namespace Documenter.Html
 
 		/// <summary>
 		/// Writes only the selected format's settings into the shared options. It then compares
-		/// them with the document's current options and reloads from there, so GetOptionsChanged
+		/// them with the document's current options and stores them there, so GetOptionsChanged
 		/// reports whether saving changed anything.
 		/// </summary>
 		private void OnSave()
@@ -156,7 +156,7 @@ namespace Documenter.Html
 
 			GenerationOptions newOptions = document.Properties.GenerationOptions;
 			optionsChanged = !_options.Equals(newOptions);
-			_options.CopyFrom(newOptions);
+			newOptions.CopyFrom(_options);
 		}
 
 		#region CommandLineEditorCommand

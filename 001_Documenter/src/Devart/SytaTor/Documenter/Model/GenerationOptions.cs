@@ -18,7 +18,7 @@ namespace Devart.SytaTor.Documenter.Model
 		public GenerationOptions(GenerationOptions source)
 			: this()
 		{
-			source.CopyFrom(this);
+			CopyFrom(source);
 		}
 
 		public string FileName { get; set; }
@@ -32,15 +32,15 @@ namespace Devart.SytaTor.Documenter.Model
 		public IGenerationFormatOptions FormatOptions { get; set; }
 
 		/// <summary>
-		/// Copies these options into the target, as the options dialog hands its edits to the project.
+		/// Copies the source's options into these, as the options dialog hands its edits to the project.
 		/// </summary>
-		public void CopyFrom(GenerationOptions target)
+		public void CopyFrom(GenerationOptions source)
 		{
-			target.FileName = FileName;
-			target.FileFormat = FileFormat;
-			target.AppendTimestamp = AppendTimestamp;
-			target.OpenAfterGeneration = OpenAfterGeneration;
-			target.FormatOptions.LoadFrom(FormatOptions);
+			FileName = source.FileName;
+			FileFormat = source.FileFormat;
+			AppendTimestamp = source.AppendTimestamp;
+			OpenAfterGeneration = source.OpenAfterGeneration;
+			FormatOptions.LoadFrom(source.FormatOptions);
 		}
 
 		public override bool Equals(object obj)
