@@ -183,7 +183,10 @@ namespace Documenter.Html
 				IDatabaseTreeBuilder builder = container.Resolve<IDatabaseTreeBuilder>();
 				// The node is looked up again by uid after the await, because ClearTree may have
 				// emptied the list meanwhile.
-				target = listUid[IndexOfUid(dm)];
+				int found = IndexOfUid(dm);
+				if (found < 0)
+					return;
+				target = listUid[found];
 				builder.Build(target, dm);
 			}
 			catch (OperationCanceledException)
@@ -197,9 +200,12 @@ namespace Documenter.Html
 				if (listUid.Count > 0)
 				{
 					int index = IndexOfUid(dm);
-					if (target == null)
-						target = listUid[index];
-					listUid.RemoveAt(index);
+					if (index >= 0)
+					{
+						if (target == null)
+							target = listUid[index];
+						listUid.RemoveAt(index);
+					}
 				}
 				node.EndWaiting();
 			}
