@@ -71,6 +71,7 @@ namespace Documenter.Html
 			if (DataBinding != null)
 			{
 				Document.GetController().EventAggregator().GetEvent<ObjectSelectedEvent>().Unsubscribe(OnEditorObject);
+				Document.GetController().EventAggregator().GetEvent<SettingsChangedEvent>().Unsubscribe(OnSaveDocumenterDocument);
 				View.Browser?.ClearEvents();
 				DataBinding.Dispose();
 				DataBinding = null;
