@@ -47,9 +47,10 @@ namespace Documenter.Html {
 		/// </summary>
 		/// <param name="outStream">Output stream</param>
 		public void Build(TextWriter outStream) {
-			// Disposing this writer disposes outStream, so nothing more can be written to
-			// outStream after Build.
-			using (HtmlTextWriter writer = HtmlWriterExtensions.CreateHtmlWriter(outStream)) {
+			// This writer is flushed but not disposed, so outStream stays open for the caller
+			// after Build.
+			HtmlTextWriter writer = HtmlWriterExtensions.CreateHtmlWriter(outStream);
+			{
 				HtmlWriterExtensions.WriteOpenTagWithClass(writer, "div", "footer");
 				writer.Indent++;
 
@@ -84,12 +85,13 @@ namespace Documenter.Html {
 				writer.Indent--;
 				writer.WriteEndTag("div");
 				writer.WriteLine();
+				writer.Flush();
 			}
 		}
 
 		public void WritePage(TextWriter outStream, string title, ILinkResolver scope) {
-			// The inner Build disposes the writer before WriteDocumentEnd runs, so the end of the
-			// document is written to an already disposed writer.
+			// The inner Build leaves the writer open, so the end of the document is written
+			// after the footer.
 			using (HtmlTextWriter writer = HtmlWriterExtensions.CreateHtmlWriter(outStream)) {
 				string[] resultStyle = {"main.css"};
 				PageBuilder.WriteDocumentStart(writer, "footer", title, scope, new string[0], resultStyle);
