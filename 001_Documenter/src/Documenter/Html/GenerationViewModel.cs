@@ -37,7 +37,7 @@ namespace Documenter.Html
 			_resourceProvider.SetBasePath("app://sytator");
 
 			_generationModel = model;
-			this._technicalInfo = this._resourceProvider.BuildPath(ResourceType.Ref, model.TitleImage);
+			this._technicalInfo = this._resourceProvider.BuildPath(ResourceType.Ref, Path.GetFileName(model.TitleImage));
 
 			this._commandBrowse = new BrowseImageCommand(this);
 			this._commandClear = new ClearImageCommand(this);
