@@ -92,7 +92,7 @@ namespace Documenter.Html {
 			// Building table header using first IDocModel object in list
 			int colCount = 0;
 			foreach (IProperty property in first.Properties) {
-				if (property.Visible) {
+				if (property.Visible && property.PresentationType == PresentationType.Property && property != description) {
 					DrawTableHeader(outStream, property.DisplayName);
 					colCount++;
 				}
@@ -132,8 +132,7 @@ namespace Documenter.Html {
 					foreach (IProperty property in model.Properties) {
 						if (property.Visible) {
 							// Visible properties that are not PresentationType.Property write no
-							// cell, so their header column is left without a matching cell in that
-							// row.
+							// cell; the header skips them as well.
 							if (property.PresentationType == PresentationType.Property)
 								if (property != description) {
 									// A null value still writes a separator, keeping an empty cell
@@ -161,9 +160,8 @@ namespace Documenter.Html {
 
 					// Adding description column
 					if (description != null) {
-						// Throws NullReferenceException if the Description member exists but its
-						// Value is null.
-						DrawTableHeader(outStream, description.Value.ToString());
+						// A null Value writes an empty cell.
+						DrawTableHeader(outStream, description.Value == null ? string.Empty : description.Value.ToString());
 					}
 
 					outStream.Write("|");
