@@ -120,6 +120,7 @@ namespace Documenter.Html
       {
         var exNoConnection = new InvalidOperationException(DocumenterSR.ErrorConnectionNotSpecified);
         progress.SetMessage(exNoConnection);
+        Interlocked.Exchange(ref rawAccessCount, 0);
         throw exNoConnection;
       }
 
@@ -134,6 +135,7 @@ namespace Documenter.Html
       catch (Exception exception) when (exception is OperationCanceledException || exception is DbException)
       {
         ServiceManager.Messages?.ShowError(null, exception);
+        Interlocked.Exchange(ref rawAccessCount, 0);
         // A cancellation that wraps a database error is rethrown as the database error, so callers
         // see the real cause.
         throw exception is OperationCanceledException && exception.InnerException is DbException ? exception.InnerException : exception;
@@ -274,6 +276,11 @@ namespace Documenter.Html
     {
       if (this.fillRepository != null)
       {
+        if (this.modelRepository == this.fillRepository)
+        {
+          this.modelRepository = null;
+        }
+
         this.fillRepository.Dispose();
         this.fillRepository = null;
       }
@@ -290,14 +297,18 @@ namespace Documenter.Html
     /// </summary>
     internal void ReleaseOperation()
     {
-      // The repository is disposed only when no raw access and no model access is left.
+      // The repository is released only when no raw access and no model access is left.
       lock (syncRoot)
       {
         modelAccessCount--;
 
         if (modelRepository != null && rawAccessCount == 0 && modelAccessCount == 0)
         {
-          modelRepository.Dispose();
+          if (modelRepository != fillRepository)
+          {
+            modelRepository.Dispose();
+          }
+
           modelRepository = null;
         }
       }
