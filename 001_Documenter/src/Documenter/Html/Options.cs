@@ -101,7 +101,7 @@ namespace Documenter.Html
 				return;
 			}
 
-			if (options.FileFormat == FileFormat.Html)
+			if (options.FileFormat == FileFormat.Html || options.FileFormat == FileFormat.Markdown)
 			{
 				Directory = options.FileName;
 			}
