@@ -182,9 +182,12 @@ namespace Documenter.Html
         
         if (documenterLongTimeOperations.Count > 0)
         {
-          // The indexer throws KeyNotFoundException when the Tag does not match a registered uid,
-          // so the Tag must name a live operation whenever any are registered.
-          documenterLongTimeOperations[GetControl().Tag as string].Cancel();
+          // The Tag may name an operation that was already dismissed or removed; then there is
+          // nothing registered to cancel for it.
+          var shownUid = GetControl().Tag as string;
+          ProgressReporter shownOperation;
+          if (shownUid != null && documenterLongTimeOperations.TryGetValue(shownUid, out shownOperation))
+            shownOperation.Cancel();
         }
 
         if (generationTask != null)
