@@ -14,6 +14,7 @@ namespace Documenter.Tests
 		{
 			using (var shop = new ShopDatabase())
 			{
+				shop.Execute("ALTER TABLE orders ADD note VARCHAR(20) DEFAULT '<none>'");
 				string output = TestShell.NewFolder();
 				var error = new StringWriter();
 				int code = TestShell.Start().RunCommandLine(new[]
@@ -28,6 +29,8 @@ namespace Documenter.Tests
 				Assert.Contains("Who placed the order", orders);
 				Assert.Contains("Orders placed by customers", orders);
 				Assert.Contains("fk_orders_customer", orders);
+				// A value holding markup is shown as text.
+				Assert.DoesNotContain("<none>", orders);
 				string view = File.ReadAllText(pages.Single(p => Path.GetFileName(p) == "big_orders.html"));
 				Assert.Contains("total", view);
 				Assert.Contains("100", view);

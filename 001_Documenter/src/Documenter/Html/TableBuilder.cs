@@ -119,7 +119,7 @@ namespace Documenter.Html
                     ++writer.Indent;
                     foreach (IProperty col in properties)
                     {
-                        if (!col.Visible)
+                        if (!col.Visible || col.PresentationType != PresentationType.Property || col == prop)
                             continue;
 
                         WriteHeaderCell(writer, col.DisplayName);
@@ -138,8 +138,8 @@ namespace Documenter.Html
                 ++writer.Indent;
                 foreach (IProperty col in properties)
                 {
-                    // Only Property presentation columns become cells, while the header counted
-                    // all visible ones, so header and row cell counts can differ.
+                    // Only Property presentation columns become cells, matching the header
+                    // columns.
                     if (!col.Visible || col.PresentationType != PresentationType.Property || col == prop)
                         continue;
 
@@ -309,13 +309,13 @@ namespace Documenter.Html
                         }
                         else
                         {
-                            writer.Write(value.ToString());
+                            writer.WriteEncodedText(value.ToString());
                         }
                     }
                 }
                 else
                 {
-                    writer.Write(value.ToString());
+                    writer.WriteEncodedText(value.ToString());
                 }
             }
 
