@@ -197,6 +197,7 @@ namespace Documenter.Tests
 					browser.CompleteLoad();
 					Assert.True(browser.RaiseEvent("textChanged", "Title", "Shop handbook"));
 					Assert.True(browser.RaiseEvent("textChanged", "Autor", "Back end"));
+					Assert.True(browser.RaiseEvent("textChanged", "Description", "For the counter staff.\n\nUpdated every week."));
 					ToolStrip bar = WindowDriver.Find<ToolStrip>(document.GetView());
 					bar.Items.OfType<ToolStripComboBox>().Single().SelectedItem = "flatly";
 					// A refresh reloads the model and keeps the edited cover page.
@@ -214,6 +215,7 @@ namespace Documenter.Tests
 					string start = File.ReadAllText(Path.Combine(output, "startpage.html"));
 					Assert.Contains("Shop handbook", start);
 					Assert.Contains("Back end", start);
+					Assert.Contains("Updated every week.", start);
 					Assert.Contains("styles/bootstrap/flatly.css", start);
 				}
 				finally

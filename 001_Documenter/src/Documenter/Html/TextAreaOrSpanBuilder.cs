@@ -94,13 +94,13 @@ namespace Documenter.Html {
 					w.WriteAttribute("class", GetCssClass());
 					w.Write('>');
 
-					// Reading stops at the first empty line, so for "a\n\nb" only "a" is written;
+					// Reading stops at the end of the text, so empty lines are kept as line breaks;
 					// Text must not be null, or the StringReader constructor throws.
 					using(var rdr = new StringReader(this.Text)) {
 						var isFirst = false;
 						while(true) {
 							var line = rdr.ReadLine();
-							if(string.IsNullOrEmpty(line))
+							if(line == null)
 								break;
 
 							// isFirst is false only for the first line, so line breaks go between
