@@ -34,6 +34,8 @@ namespace Documenter.Tests
 		{
 			using (var shop = new ShopDatabase())
 			{
+				// A script token longer than a line is split across lines.
+				shop.Execute("ALTER TABLE customers ADD website VARCHAR(200) COMMENT 'https://example.com/" + new string('w', 130) + "'");
 				string file = Path.Combine(TestShell.NewFolder(), "shop.pdf");
 				Assert.Equal(0, Document(shop, file, "/documentformat:pdf"));
 
