@@ -47,7 +47,7 @@ namespace Metadata.ParentReaders
     protected IDbObjectModel FindModelByParentType(DbObjectType parentType, string typeName, string schemaName)
     {
       IDbObjectModel model;
-      if (!cursors.ContainsKey(parentType) || !TryFindModel(cursors[parentType], typeName, schemaName, out model))
+      if (!cursors.ContainsKey(parentType) || !TryFindModel(cursors[parentType], schemaName, typeName, out model))
         return null;
       else
         return model;
