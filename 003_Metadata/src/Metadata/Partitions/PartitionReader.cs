@@ -39,7 +39,8 @@ namespace Metadata.Partitions
       // Surrounding backquotes and double quotes are stripped from the expression, then
       // whitespace.
       model.PartitionExpression = reader.GetString(reader.GetOrdinal("partition_expression")).Trim(new char[2]{ '`', '"' }).Trim();
-      model.PartitionValue = reader.GetString(reader.GetOrdinal("partition_value"));
+      int valueOrdinal = reader.GetOrdinal("partition_value");
+      model.PartitionValue = reader.IsDBNull(valueOrdinal) ? null : reader.GetString(valueOrdinal);
       model.Description = reader.GetString(reader.GetOrdinal("partition_comment"));
       LinkToParent((IDbObjectModel) model, tableName);
     }

@@ -45,7 +45,8 @@ namespace MySql.Subpartitions
             // Surrounding backticks and double quotes are stripped from the expression, then
             // whitespace; for example "`id`" becomes "id".
             model.PartitionExpression = reader.GetString(reader.GetOrdinal("subpartition_expression")).Trim('`', '"').Trim();
-            model.PartitionValue = reader.GetString(reader.GetOrdinal("subpartition_value"));
+            int valueOrdinal = reader.GetOrdinal("subpartition_value");
+            model.PartitionValue = reader.IsDBNull(valueOrdinal) ? null : reader.GetString(valueOrdinal);
             IDbObjectModel tableModel = FindTableModel(tableName, partitionName);
             // A subpartition whose partition is not in the collection is dropped.
             if (tableModel != null)
