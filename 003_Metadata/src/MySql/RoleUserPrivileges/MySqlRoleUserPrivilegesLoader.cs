@@ -30,6 +30,7 @@ namespace MySql.RoleUserPrivileges
   rm.Host as TO_HOST,
   rm.Role as PrincipalName
 FROM mysql.roles_mapping rm
+WHERE rm.Host <> ''
 ORDER BY PrincipalName, Host;");
             }
             return @"SELECT
