@@ -58,8 +58,8 @@ namespace MySqlColumns
 			string @string = c.GetString(c.GetOrdinal("table_name"));
 			mySqlColumnModel.Name = c.GetString(c.GetOrdinal("column_name"));
 			SetupDataType(mySqlColumnModel, c);
-			mySqlColumnModel.Collation = c.GetString(c.GetOrdinal("COLLATION_NAME"));
-			mySqlColumnModel.Charset = c.GetString(c.GetOrdinal("CHARACTER_SET_NAME"));
+			mySqlColumnModel.Collation = c.IsDBNull(c.GetOrdinal("COLLATION_NAME")) ? null : c.GetString(c.GetOrdinal("COLLATION_NAME"));
+			mySqlColumnModel.Charset = c.IsDBNull(c.GetOrdinal("CHARACTER_SET_NAME")) ? null : c.GetString(c.GetOrdinal("CHARACTER_SET_NAME"));
 			mySqlColumnModel.Nullable = (c.GetString(c.GetOrdinal("is_nullable")) == "YES");
 			mySqlColumnModel.DefaultValue = GetDefaultValue(c, mySqlColumnModel);
 			string @string2 = c.GetString(c.GetOrdinal("COLUMN_KEY"));
@@ -70,7 +70,10 @@ namespace MySqlColumns
 			if (GetDbProviderInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
 			{
 				int ordinal = c.GetOrdinal("SRID");
-				mySqlColumnModel.RefSystemId = c.GetInt32(ordinal);
+				if (!c.IsDBNull(ordinal))
+				{
+					mySqlColumnModel.RefSystemId = c.GetInt32(ordinal);
+				}
 			}
 			LinkToParent(mySqlColumnModel, @string);
 		}
@@ -148,7 +151,7 @@ namespace MySqlColumns
 			// means no default and string values arrive already quoted.
 			bool flag = (MySqlServerType)Context.ServerInfo.GetProperty("MySqlServerType", new object[0]) == MySqlServerType.MariaDB && Context.ServerInfo.ServerVersionNumber >= 100200;
 			int ordinal = c.GetOrdinal("column_default");
-			string text2 = c.GetString(ordinal);
+			string text2 = c.IsDBNull(ordinal) ? null : c.GetString(ordinal);
 			// A missing default is shown as NULL only for nullable columns; a NOT NULL column gets
 			// an empty string, meaning no default.
 			if (c.IsDBNull(ordinal) || (flag && string.Compare(text2, "NULL", StringComparison.InvariantCultureIgnoreCase) == 0))
