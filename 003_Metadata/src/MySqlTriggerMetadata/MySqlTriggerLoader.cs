@@ -80,8 +80,8 @@ FROM
             trigger.Timing = reader.GetString(reader.GetOrdinal("action_timing"));
             // These columns are NULL for the first or last trigger in an order. GetString on such
             // a column depends on the reader's handling of DBNull.
-            trigger.Precedes = reader.GetString(reader.GetOrdinal("precedes_trigger_name"));
-            trigger.Follows = reader.GetString(reader.GetOrdinal("follows_trigger_name"));
+            trigger.Precedes = reader.IsDBNull(reader.GetOrdinal("precedes_trigger_name")) ? null : reader.GetString(reader.GetOrdinal("precedes_trigger_name"));
+            trigger.Follows = reader.IsDBNull(reader.GetOrdinal("follows_trigger_name")) ? null : reader.GetString(reader.GetOrdinal("follows_trigger_name"));
             trigger.CreateDate = reader.GetDateTime(reader.GetOrdinal("created"));
             var condition = reader.GetString(reader.GetOrdinal("action_statement"));
             // The trigger body is stored in the model's cached strings through the intern pool,
