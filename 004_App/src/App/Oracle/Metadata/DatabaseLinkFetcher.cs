@@ -43,7 +43,7 @@ namespace App.Oracle.Metadata
 			{
 				num = reader.GetOrdinal("USERID");
 			}
-			string text = reader.GetString(num);
+			string text = reader.IsDBNull(num) ? string.Empty : reader.GetString(num);
 			// An empty user name is recorded as CONNECTED_USER; any other value, CURRENT_USER
 			// included, is kept as read.
 			if (text.Length == 0)
