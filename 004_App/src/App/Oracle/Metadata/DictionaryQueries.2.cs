@@ -95,7 +95,7 @@ namespace App.Oracle.Metadata
                 // The package body is joined with (+), so a package spec without a body still
                 // yields a row, with NULLs in the body and body_status columns.
                 case "Package":
-                    return string.Format("SELECT p.object_name, p.status, p.created, p.last_ddl_time,\r\n  b.object_name AS body, b.STATUS AS body_status, p.created AS body_created, p.last_ddl_time AS body_last_ddl_time\r\n  FROM user_objects p, (SELECT object_name, status, created, last_ddl_time FROM user_objects WHERE object_type = 'PACKAGE BODY') b\r\n  WHERE p.object_type = 'PACKAGE' AND p.object_name = b.object_name (+) AND p.OBJECT_NAME NOT LIKE 'BIN$%'\r\n  ORDER BY p.object_name", schemaName);
+                    return string.Format("SELECT p.object_name, p.status, p.created, p.last_ddl_time,\r\n  b.object_name AS body, b.STATUS AS body_status, b.created AS body_created, b.last_ddl_time AS body_last_ddl_time\r\n  FROM user_objects p, (SELECT object_name, status, created, last_ddl_time FROM user_objects WHERE object_type = 'PACKAGE BODY') b\r\n  WHERE p.object_type = 'PACKAGE' AND p.object_name = b.object_name (+) AND p.OBJECT_NAME NOT LIKE 'BIN$%'\r\n  ORDER BY p.object_name", schemaName);
 
                 // The GROUP BY over every selected column collapses duplicate rows into one per
                 // distinct combination. The schemaName argument has no placeholder in this text.
@@ -375,7 +375,7 @@ namespace App.Oracle.Metadata
                 case "View Foreign Key Columns":
                     // The scalar subquery reads all_cons_columns rather than a user_ view, so the
                     // referenced columns can belong to another owner.
-                    return string.Format("SELECT\r\ncons.table_name AS view_name,\r\ncons.constraint_name,\r\ncols.column_name,\r\nCASE WHEN cons.r_owner IS NOT NULL THEN\r\n   ( SELECT column_name FROM all_cons_columns\r\n     WHERE constraint_type IN ('R') AND owner = cons.r_owner AND constraint_name = cons.r_constraint_name AND position = cols.position)\r\n     END AS ref_column\r\nFROM \r\n  user_objects o,\r\n  user_constraints cons,\r\n  user_cons_columns cols\r\nWHERE o.owner = '{0}'\r\n  AND o.object_type = 'VIEW' \r\n  AND cons.table_name NOT LIKE 'BIN$%'\r\n  AND cons.constraint_type IN ('R')\r\n  AND o.owner = cons.owner\r\n  AND o.object_name = cons.table_name\r\n  AND cons.owner = cols.owner\r\n  AND cons.constraint_name = cols.constraint_name\r\nORDER BY\r\n cons.table_name,\r\n cons.constraint_name,\r\n cols.position", schemaName);
+                    return string.Format("SELECT\r\ncons.table_name AS view_name,\r\ncons.constraint_name,\r\ncols.column_name,\r\nCASE WHEN cons.r_owner IS NOT NULL THEN\r\n   ( SELECT column_name FROM all_cons_columns\r\n     WHERE constraint_type IN ('R') AND owner = cons.r_owner AND constraint_name = cons.r_constraint_name AND position = cols.position)\r\n     END AS ref_column\r\nFROM \r\n  user_objects o,\r\n  user_constraints cons,\r\n  user_cons_columns cols\r\nWHERE cons.owner = '{0}'\r\n  AND o.object_type = 'VIEW' \r\n  AND cons.table_name NOT LIKE 'BIN$%'\r\n  AND cons.constraint_type IN ('R')\r\n  AND o.object_name = cons.table_name\r\n  AND cons.owner = cols.owner\r\n  AND cons.constraint_name = cols.constraint_name\r\nORDER BY\r\n cons.table_name,\r\n cons.constraint_name,\r\n cols.position", schemaName);
 
                 case "Function Source Text":
                     // Source lines are ordered by NAME and then LINE. The reader can join TEXT in
