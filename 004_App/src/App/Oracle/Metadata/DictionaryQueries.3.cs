@@ -77,8 +77,8 @@ namespace App.Oracle.Metadata
                 case "Package":
                     // The body is outer-joined on both name and owner, so a package spec without a
                     // body is still listed, with NULL body columns. Note that body_created and
-                    // body_last_ddl_time are read from p, not from b.
-                    return string.Format("SELECT p.object_name, p.status, p.created, p.last_ddl_time,\r\n  b.object_name AS body, b.STATUS AS body_status, p.created AS body_created, p.last_ddl_time AS body_last_ddl_time\r\n  FROM all_objects p, (SELECT object_name, owner, status, created, last_ddl_time FROM all_objects WHERE object_type = 'PACKAGE BODY') b\r\n  WHERE p.object_type = 'PACKAGE' AND p.owner = '{0}' AND p.object_name = b.object_name (+) AND p.OBJECT_NAME NOT LIKE 'BIN$%' AND p.owner = b.owner (+)\r\n  ORDER BY p.object_name", owner);
+                    // body_last_ddl_time are read from b, not from p.
+                    return string.Format("SELECT p.object_name, p.status, p.created, p.last_ddl_time,\r\n  b.object_name AS body, b.STATUS AS body_status, b.created AS body_created, b.last_ddl_time AS body_last_ddl_time\r\n  FROM all_objects p, (SELECT object_name, owner, status, created, last_ddl_time FROM all_objects WHERE object_type = 'PACKAGE BODY') b\r\n  WHERE p.object_type = 'PACKAGE' AND p.owner = '{0}' AND p.object_name = b.object_name (+) AND p.OBJECT_NAME NOT LIKE 'BIN$%' AND p.owner = b.owner (+)\r\n  ORDER BY p.object_name", owner);
 
                 case "Function":
                     // The GROUP BY covers every selected column, so it only folds duplicate rows
