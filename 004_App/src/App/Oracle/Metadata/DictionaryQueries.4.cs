@@ -83,8 +83,8 @@ namespace App.Oracle.Metadata
 				case "Package":
 					// The package body is outer-joined, so packages without a body still appear,
 					// with null body columns. The body_created and body_last_ddl_time columns are
-					// taken from the spec row p, not from b.
-					return string.Format("SELECT p.object_name, p.status, p.created, p.last_ddl_time,\r\n  b.object_name AS body, b.STATUS AS body_status, p.created AS body_created, p.last_ddl_time AS body_last_ddl_time\r\n  FROM dba_objects p, (SELECT object_name, owner, status, created, last_ddl_time FROM dba_objects WHERE object_type = 'PACKAGE BODY') b\r\n  WHERE p.object_type = 'PACKAGE' AND p.owner = '{0}' AND p.object_name = b.object_name (+) AND p.OBJECT_NAME NOT LIKE 'BIN$%' AND p.owner = b.owner (+)\r\n  ORDER BY p.object_name", owner);
+					// taken from the body row b.
+					return string.Format("SELECT p.object_name, p.status, p.created, p.last_ddl_time,\r\n  b.object_name AS body, b.STATUS AS body_status, b.created AS body_created, b.last_ddl_time AS body_last_ddl_time\r\n  FROM dba_objects p, (SELECT object_name, owner, status, created, last_ddl_time FROM dba_objects WHERE object_type = 'PACKAGE BODY') b\r\n  WHERE p.object_type = 'PACKAGE' AND p.owner = '{0}' AND p.object_name = b.object_name (+) AND p.OBJECT_NAME NOT LIKE 'BIN$%' AND p.owner = b.owner (+)\r\n  ORDER BY p.object_name", owner);
 				case "Function":
 					// The GROUP BY over every selected column removes duplicate rows, leaving one
 					// row per function.
