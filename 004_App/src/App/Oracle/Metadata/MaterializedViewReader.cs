@@ -162,7 +162,7 @@ namespace App.Oracle.Metadata
 				}
 			}
 			int rowMovementOrdinal;
-			rowMovementOrdinal = reader.GetOrdinal("ROW_MOVEMENT");
+			rowMovementOrdinal = this.FindColumnOrdinal(reader, "ROW_MOVEMENT");
 			if (rowMovementOrdinal != -1)
 			{
 				value = reader.GetString(rowMovementOrdinal);

@@ -156,7 +156,7 @@ namespace App.Oracle.Metadata
 				model.FlashbackArchiveName = ordinal == -1 ? String.Empty : reader.GetString(ordinal);
 			}
 
-			int rowMovementOrdinal = reader.GetOrdinal("ROW_MOVEMENT");
+			int rowMovementOrdinal = FindColumnOrdinal(reader, "ROW_MOVEMENT");
 
 			if (rowMovementOrdinal != -1)
 			{
