@@ -21,8 +21,10 @@ namespace App.Oracle.Metadata
 			string parentTableName = dr.GetString(dr.GetOrdinal("PARENT_TABLE_NAME"));
 			string parentTableColumn = dr.GetString(dr.GetOrdinal("PARENT_TABLE_COLUMN"));
 			// The cast throws if the found model is not an OracleColumnModel, and a null result
-			// would fail on the next line.
+			// means the row is skipped.
 			var parentTableColumnModel = (OracleColumnModel)FindModelByName(parentTableColumn, parentTableName);
+			if (parentTableColumnModel == null)
+				return;
 
 			parentTableColumnModel.NestedTableName = dr.GetString(dr.GetOrdinal("TABLE_NAME"));
 			// An empty nested table name leaves IsNestedTable unset, and the storage and return
