@@ -45,7 +45,7 @@ namespace App.Oracle.Metadata
 			arrayModel.ModifyDate = dr.GetDateTime(dr.GetOrdinal("last_ddl_time"));
 
 			arrayElementTypeName = dr.GetString(dr.GetOrdinal("elem_type_name"));
-			string arrayElementTypeOwner = dr.GetString(dr.GetOrdinal("elem_type_owner"));
+			string arrayElementTypeOwner = dr.IsDBNull(dr.GetOrdinal("elem_type_owner")) ? null : dr.GetString(dr.GetOrdinal("elem_type_owner"));
 
 			// Only elements of a user-defined type have an owner, so built-in element types leave
 			// TypeName and TypeOwner unset.
