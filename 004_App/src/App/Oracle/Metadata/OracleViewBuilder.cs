@@ -60,7 +60,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 		oracleViewModel.Restrictions = ParseRestrictions(ref input);
 		ICodeFormatter codeFormatter = ServiceManager.GetContainer(Context.ServerInfo.Provider).Resolve<ICodeFormatter>();
 		oracleViewModel.SetCachedString(2, codeFormatter.FormatText(input), Cache);
-		int ordinal = reader.GetOrdinal("constraint_name");
+		int ordinal = FindColumnOrdinal(reader, "constraint_name");
 		// Some queries return no constraint columns; then the view gets no check constraint model.
 		if (ordinal > -1) {
 			OracleCheckConstraintModel oracleCheckConstraintModel = new OracleCheckConstraintModel(new ObjectModelName(Context.NameConverter), oracleViewModel.Location);
