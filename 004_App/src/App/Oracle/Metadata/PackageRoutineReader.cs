@@ -49,9 +49,9 @@ namespace App.Oracle.Metadata
 				routine = new OracleProcedureModel(routineModelName, package.Location);
 			}
 			routine.Overload = reader.GetString(reader.GetOrdinal("overload"));
-			// The parent reference is built from the routine's own name and type, while Object
+			// The parent reference is built from the package's name and type, and Object
 			// points at the package.
-			routine.Parent = base.MakeReference(routine.Name, routine.Type, null);
+			routine.Parent = base.MakeReference(package.Name, package.Type, null);
 			routine.Parent.Object = package;
 			this.CreateChildReference(package, routine.Name, routine.Type, "TargetProcedure").Object = routine;
 		}
