@@ -27,7 +27,8 @@ namespace App.Oracle.Metadata
 		{
 			string @string = reader.GetString(reader.GetOrdinal("object_name"));
 			ParameterModel parameterModel = new ParameterModel(GetExecutionState());
-			parameterModel.Name = reader.GetString(reader.GetOrdinal("argument_name"));
+			int argumentNameOrdinal = reader.GetOrdinal("argument_name");
+			parameterModel.Name = reader.IsDBNull(argumentNameOrdinal) ? null : reader.GetString(argumentNameOrdinal);
 			parameterModel.Direction = ToParameterDirection(reader.GetString(reader.GetOrdinal("in_out")));
 
 			// A row with no argument name is treated as the function's return value, overriding
