@@ -58,7 +58,7 @@ namespace OraclePackages
 			base.AddModelToContext(oraclePackageModel, null);
 			// An empty or missing body name means the package has no body. Body status and dates
 			// are read only in that branch.
-			string @string = dataReader.GetString(dataReader.GetOrdinal("body"));
+			string @string = dataReader.IsDBNull(dataReader.GetOrdinal("body")) ? null : dataReader.GetString(dataReader.GetOrdinal("body"));
 			if (!string.IsNullOrEmpty(@string))
 			{
 				ObjectModelName objectModelName2 = new ObjectModelName(base.Context.NameConverter);

@@ -49,7 +49,7 @@ namespace App.Oracle.Metadata
 			// The package is added before its body is attached, and the body is reachable only
 			// through package.Body.
 			this.AddModel(package, null);
-			string bodyName = reader.GetString(reader.GetOrdinal("body"));
+			string bodyName = reader.IsDBNull(reader.GetOrdinal("body")) ? null : reader.GetString(reader.GetOrdinal("body"));
 			// A null or empty body column means the package has no body.
 			if (!string.IsNullOrEmpty(bodyName))
 			{
