@@ -303,7 +303,7 @@ FROM
 INNER JOIN sys.key_encryptions ke WITH(NOLOCK) ON ke.key_id = sk.symmetric_key_id
 LEFT JOIN sys.asymmetric_keys ak WITH(NOLOCK) ON ke.thumbprint = ak.thumbprint AND ke.crypt_type = 'EPUA'
 LEFT JOIN sys.certificates c WITH(NOLOCK) ON ke.thumbprint = c.thumbprint AND ke.crypt_type = 'EPUC'
-LEFT JOIN sys.symmetric_keys sk1 WITH(NOLOCK) ON ke.thumbprint = ak.thumbprint AND ke.crypt_type = 'ESKS'
+LEFT JOIN sys.symmetric_keys sk1 WITH(NOLOCK) ON ke.thumbprint = CAST(sk1.key_guid AS varbinary(16)) AND ke.crypt_type = 'ESKS'
 ORDER BY sk.name";
 
     public const string AsymmetricKeys2005 = @"SELECT
@@ -884,7 +884,7 @@ ORDER BY obj_id";
 FROM sys.server_events e 
 LEFT JOIN sys.server_event_notifications en
   ON e.object_id = en.object_id
-WHERE en.object_id != NULL
+WHERE en.object_id IS NOT NULL
 ORDER BY obj_id";
 
     public const string ExtendedPropertiesClasses = @"SELECT DISTINCT class FROM sys.extended_properties";
