@@ -199,7 +199,7 @@ namespace Devart.SytaTor.Oracle
         [DefaultValue(true)]
         [StringResource(typeof(SR), "DdlOption_UseSchemaNamePrefix")]
         [FullDescription(typeof(SR), "DdlOptionDescription_UseSchemaNamePrefix")]
-        public bool UseSchemaNamePrefix;
+        public bool UseSchemaNamePrefix = true;
 
         [Category("General")]
         [Persistent]

@@ -121,7 +121,7 @@ namespace Devart.SytaTor.Oracle
         [DefaultValue(true)]
         [FullDescription(typeof(SR), "DdlOptionDescription_UseSchemaNamePrefix")]
         [StringResource(typeof(SR), "DdlOption_UseSchemaNamePrefix")]
-        public bool UseSchemaNamePrefix;
+        public bool UseSchemaNamePrefix = true;
 
         /// <summary>
         /// Options from here on appear under the "Tables/Views" category instead of "General".

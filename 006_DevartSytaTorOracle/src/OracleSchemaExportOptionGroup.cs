@@ -74,7 +74,7 @@ namespace Devart.SytaTor.Oracle {
     [Persistent]
     [StringResource(typeof(OracleSR), "DdlOption_IncludeConnectCommand")]
     [FullDescription(typeof(OracleSR), "DdlOptionDescription_IncludeConnectCommand")]
-    public bool IncludeConnectCommand;
+    public bool IncludeConnectCommand = true;
 
     /// <summary>
     /// Editable only while IncludeConnectCommand is on; turning that option off through the
