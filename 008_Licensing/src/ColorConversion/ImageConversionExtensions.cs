@@ -34,7 +34,7 @@ namespace ColorConversion
                 System.Windows.Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
 
-            int stride = (bms.PixelWidth * bms.Format.BitsPerPixel);
+            int stride = (bms.PixelWidth * bms.Format.BitsPerPixel + 7) / 8;
             byte[] bits = new byte[stride * bms.PixelHeight];
             bms.CopyPixels(bits, stride, 0);
 

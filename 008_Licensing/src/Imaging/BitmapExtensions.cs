@@ -16,9 +16,9 @@ namespace Imaging
       IntPtr hBitmap = bitmap.GetHbitmap();
       BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
       // Copies the pixels into a managed buffer so the result no longer depends on the GDI handle.
-      // The stride here is width times bits per pixel, for example 32 × 32 = 1024 for a
+      // The stride is the row size in bytes, for example (32 × 32 + 7) / 8 = 128 for a
       // 32-pixel-wide 32bpp image.
-      int stride = bitmapSource.PixelWidth*bitmapSource.Format.BitsPerPixel;
+      int stride = (bitmapSource.PixelWidth*bitmapSource.Format.BitsPerPixel + 7) / 8;
       byte[] data = new byte[stride * bitmapSource.PixelHeight];
       bitmapSource.CopyPixels(data, stride, 0);
       bitmapSource = BitmapSource.Create(bitmap.Width, bitmap.Height, bitmap.HorizontalResolution, bitmap.VerticalResolution, bitmapSource.Format, bitmapSource.Palette, data, stride);
