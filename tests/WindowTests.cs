@@ -205,7 +205,7 @@ namespace Documenter.Tests
 					WindowDriver.Pump(() => tree.Enabled, "the reloaded tree");
 
 					// The dialog gets the output folder and its Generate button is pressed.
-					answer = WindowDriver.AnswerDialog("hp", dialog =>
+					answer = WindowDriver.AnswerDialog("DocumenterOptionsDialog", dialog =>
 					{
 						WindowDriver.Find<TextBox>(dialog).Text = output;
 						WindowDriver.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Generate").PerformClick();

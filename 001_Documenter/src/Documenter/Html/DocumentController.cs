@@ -373,15 +373,15 @@ namespace Documenter.Html
 		{
 			// The ribbon is locked while the wizard is open; closing it without OK restores Ready.
 			UpdateUiState(StartupState.Generating);
-			hp dialog = new hp();
-			dialog.Qeu(new DocumenterOptionsViewModel(currentDocument));
+			DocumenterOptionsDialog dialog = new DocumenterOptionsDialog();
+			dialog.SetViewModel(new DocumenterOptionsViewModel(currentDocument));
 			if (dialog.ShowDialog() != DialogResult.OK)
 			{
 				UpdateUiState(StartupState.Ready);
 				return;
 			}
 			DocumentExporter exporter = new DocumentExporter(GetContainer());
-			if (dialog.jeZ().GetOptionsChanged())
+			if (dialog.GetViewModel().GetOptionsChanged())
 			{
 				currentDocument.SetModified(true);
 			}

@@ -8,7 +8,7 @@ namespace Documenter.Html
 	/// The documentation generation dialog: the output format, where the output goes, the
 	/// generation options, the PDF page setup and the command-line editor.
 	/// </summary>
-	internal class hp : Form
+	internal class DocumenterOptionsDialog : Form
 	{
 		private DocumenterOptionsViewModel viewModel;
 		private readonly ComboBox formatBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
@@ -17,7 +17,7 @@ namespace Documenter.Html
 		private readonly CheckBox openBox = new CheckBox { Text = "Open after generation", AutoSize = true };
 		private readonly Button pageSetupButton = new Button { Text = "Page Setup...", AutoSize = true };
 
-		public hp()
+		public DocumenterOptionsDialog()
 		{
 			Text = "Generate Documentation";
 			Width = 520;
@@ -52,7 +52,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Sets the options the dialog edits.
 		/// </summary>
-		public void Qeu(DocumenterOptionsViewModel value)
+		public void SetViewModel(DocumenterOptionsViewModel value)
 		{
 			viewModel = value;
 			formatBox.SelectedItem = value.SelectedFormat;
@@ -62,7 +62,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// The options the dialog edits.
 		/// </summary>
-		public DocumenterOptionsViewModel jeZ()
+		public DocumenterOptionsViewModel GetViewModel()
 		{
 			return viewModel;
 		}
