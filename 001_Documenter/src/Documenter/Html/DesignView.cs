@@ -44,7 +44,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Places a pane of the view: the first is the object tree, the second the page preview.
 		/// </summary>
-		public void geg(Control pane)
+		public void AddPane(Control pane)
 		{
 			(split.Panel1.Controls.Count == 0 ? split.Panel1 : split.Panel2).Controls.Add(pane);
 		}
@@ -52,7 +52,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Enables the Generate command.
 		/// </summary>
-		public void S5N(bool enabled)
+		public void SetGenerateEnabled(bool enabled)
 		{
 			generateButton.Enabled = enabled;
 		}
@@ -60,7 +60,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Enables the Refresh command.
 		/// </summary>
-		public void B5Z(bool enabled)
+		public void SetRefreshEnabled(bool enabled)
 		{
 			refreshButton.Enabled = enabled;
 		}
@@ -68,7 +68,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Enables the Connections command.
 		/// </summary>
-		public void A5c(bool enabled)
+		public void SetConnectionsEnabled(bool enabled)
 		{
 			connectionsButton.Enabled = enabled;
 		}
@@ -76,7 +76,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Enables the style gallery.
 		/// </summary>
-		public void g5j(bool enabled)
+		public void SetStyleGalleryEnabled(bool enabled)
 		{
 			styleBox.Enabled = enabled;
 		}
@@ -84,7 +84,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Fills the style gallery and selects the project's style.
 		/// </summary>
-		public void D51(string styleName)
+		public void FillStyleGallery(string styleName)
 		{
 			selectingStyle = true;
 			try

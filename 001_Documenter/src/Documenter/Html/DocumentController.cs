@@ -177,7 +177,7 @@ namespace Documenter.Html
 			treeView.Margin = new Padding(0);
 			treeView.TabIndex = 1;
 			treeView.Dock = DockStyle.Fill;
-			currentDocument.GetView().geg(treeView);
+			currentDocument.GetView().AddPane(treeView);
 			treeView.ResumeLayout(performLayout: false);
 			BrowserHost view = new BrowserHost();
 			view.q5h(documentPresenter = new DocumentPresenter(view, currentDocument));
@@ -185,7 +185,7 @@ namespace Documenter.Html
 			view.Margin = new Padding(0);
 			view.TabIndex = 1;
 			view.Dock = DockStyle.Fill;
-			currentDocument.GetView().geg(view);
+			currentDocument.GetView().AddPane(view);
 			view.ResumeLayout(performLayout: false);
 		}
 
@@ -418,19 +418,19 @@ namespace Documenter.Html
 			switch (state)
 			{
 			case StartupState.Ready:
-				GetRibbonState().S5N(CanGenerate());
-				GetRibbonState().B5Z(true);
-				GetRibbonState().A5c(true);
+				GetRibbonState().SetGenerateEnabled(CanGenerate());
+				GetRibbonState().SetRefreshEnabled(true);
+				GetRibbonState().SetConnectionsEnabled(true);
 				// This ribbon action is enabled in Ready only when the progress host is not
 				// active.
-				GetRibbonState().g5j(progressPresenter != null && !progressPresenter.IsHostActive());
+				GetRibbonState().SetStyleGalleryEnabled(progressPresenter != null && !progressPresenter.IsHostActive());
 				treeController?.SetTreeEnabled(true);
 				break;
 			case StartupState.Cancelling:
-				GetRibbonState().S5N(false);
-				GetRibbonState().B5Z(false);
-				GetRibbonState().A5c(false);
-				GetRibbonState().g5j(false);
+				GetRibbonState().SetGenerateEnabled(false);
+				GetRibbonState().SetRefreshEnabled(false);
+				GetRibbonState().SetConnectionsEnabled(false);
+				GetRibbonState().SetStyleGalleryEnabled(false);
 				treeController?.SetTreeEnabled(false);
 				// The blank page is shown only once the views exist; before BuildViews
 				// documentPresenter is still null.
@@ -441,24 +441,24 @@ namespace Documenter.Html
 				break;
 			case StartupState.Loading:
 			case StartupState.Generating:
-				GetRibbonState().S5N(false);
-				GetRibbonState().B5Z(false);
-				GetRibbonState().A5c(false);
-				GetRibbonState().g5j(false);
+				GetRibbonState().SetGenerateEnabled(false);
+				GetRibbonState().SetRefreshEnabled(false);
+				GetRibbonState().SetConnectionsEnabled(false);
+				GetRibbonState().SetStyleGalleryEnabled(false);
 				treeController?.SetTreeEnabled(false);
 				break;
 			case StartupState.Describing:
-				GetRibbonState().S5N(CanGenerate());
-				GetRibbonState().B5Z(false);
-				GetRibbonState().A5c(false);
-				GetRibbonState().g5j(true);
+				GetRibbonState().SetGenerateEnabled(CanGenerate());
+				GetRibbonState().SetRefreshEnabled(false);
+				GetRibbonState().SetConnectionsEnabled(false);
+				GetRibbonState().SetStyleGalleryEnabled(true);
 				treeController?.SetTreeEnabled(true);
 				break;
 			case StartupState.NoConnections:
-				GetRibbonState().S5N(false);
-				GetRibbonState().B5Z(false);
-				GetRibbonState().A5c(true);
-				GetRibbonState().g5j(false);
+				GetRibbonState().SetGenerateEnabled(false);
+				GetRibbonState().SetRefreshEnabled(false);
+				GetRibbonState().SetConnectionsEnabled(true);
+				GetRibbonState().SetStyleGalleryEnabled(false);
 				treeController?.SetTreeEnabled(false);
 				break;
 			default:
@@ -778,7 +778,7 @@ namespace Documenter.Html
 				if (servers.Objects.Count() > 0)
 				{
 					treeController.RebuildTree(currentDocument.Model, currentDocument.Properties.Connections, initialDatabases);
-					GetRibbonState().D51(Path.GetFileNameWithoutExtension(currentDocument.GetGenerationModel().Style));
+					GetRibbonState().FillStyleGallery(Path.GetFileNameWithoutExtension(currentDocument.GetGenerationModel().Style));
 					if (initialDatabases != null)
 					{
 						// When databases were preselected, the tree's checked state is written

@@ -46,7 +46,7 @@ namespace Documenter.Html
 			{
 				// The view is switched off for the whole export and switched back on in the
 				// finally block, even after an error or cancellation.
-				document.GetView().A5c(false);
+				document.GetView().SetConnectionsEnabled(false);
 				IEnumerable<IDocModel> databases = DocModelUtils.GetDatabasesForDocumentation(document.Model);
 				DocModelUtils utils = m_container.Resolve<DocModelUtils>();
 				foreach (IDocModel model in databases)
@@ -71,7 +71,7 @@ namespace Documenter.Html
 			}
 			finally
 			{
-				document.GetView().A5c(true);
+				document.GetView().SetConnectionsEnabled(true);
 			}
 		}
 
