@@ -32,7 +32,7 @@ namespace Documenter.Html
 		/// <summary>
 		/// Sets the presenter that fills the browser.
 		/// </summary>
-		public void q5h(DocumentPresenter presenter)
+		public void SetPresenter(DocumentPresenter presenter)
 		{
 			Presenter = presenter;
 		}

@@ -180,7 +180,7 @@ namespace Documenter.Html
 			currentDocument.GetView().AddPane(treeView);
 			treeView.ResumeLayout(performLayout: false);
 			BrowserHost view = new BrowserHost();
-			view.q5h(documentPresenter = new DocumentPresenter(view, currentDocument));
+			view.SetPresenter(documentPresenter = new DocumentPresenter(view, currentDocument));
 			view.SuspendLayout();
 			view.Margin = new Padding(0);
 			view.TabIndex = 1;
