@@ -92,9 +92,9 @@ namespace Documenter.Html
 				{
 					// The document root and the cover page both map to startpage.md, so links to
 					// either of them lead to the cover page.
-					m_linkManager.Uf6(documenterModel, string.Format("startpage.md", new object[] { }));
+					m_linkManager.RegisterPage(documenterModel, string.Format("startpage.md", new object[] { }));
 
-					m_linkManager.Uf6(generationModel, string.Format("startpage.md", new object[] { }));
+					m_linkManager.RegisterPage(generationModel, string.Format("startpage.md", new object[] { }));
 				}
 
 				//for content page
@@ -177,7 +177,7 @@ namespace Documenter.Html
 
 		private void ProcessServerCollection(DocModel docModel, GenerationModel generationModel, IProgress progress)
 		{
-			m_linkManager.Uf6(docModel, BuildHref(docModel));
+			m_linkManager.RegisterPage(docModel, BuildHref(docModel));
 		}
 
 		private string BuildHref(DocModel docModel)
@@ -216,7 +216,7 @@ namespace Documenter.Html
 				body.jjw(m_imageProvider);
 				body.GjS(m_linkManager);
 				body.Model = docModel;
-				m_linkManager.t5y(docModel);
+				m_linkManager.SetCurrentPage(docModel);
 				#endregion
 
 				#region build layout
@@ -275,7 +275,7 @@ namespace Documenter.Html
 
 		private StreamWriter CreateWriter(DocModel docModel, string directoryName)
 		{
-			string path = m_linkManager.T5g(docModel, false);
+			string path = m_linkManager.GetUrl(docModel, false);
 			// Each segment but the last is a folder, made below the output folder as needed; the
 			// last segment is the file name, and an existing file is overwritten.
 			string[] paths = path.Split(new char[] { Path.AltDirectorySeparatorChar });

@@ -83,7 +83,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		{
 			// The cover page is in the output folder itself, so links are resolved from there.
 			if (m_linkManager != null)
-				m_linkManager.t5y(null);
+				m_linkManager.SetCurrentPage(null);
 
 			if (!string.IsNullOrEmpty(Header))
 			{
@@ -125,7 +125,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 			bool any = false;
 			foreach (IDocModel model in m_linkManager.GetTopLevelModels())
 			{
-				writer.WriteLine("- " + MarkdownText.Link(model.DisplayName, m_linkManager.T5g(model, true)));
+				writer.WriteLine("- " + MarkdownText.Link(model.DisplayName, m_linkManager.GetUrl(model, true)));
 				any = true;
 
 				IDocModelCollection collection = model as IDocModelCollection;
@@ -134,7 +134,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 
 				foreach (IDocModel item in collection.GetIncludedObjects())
 				{
-					string url = m_linkManager.T5g(item, true);
+					string url = m_linkManager.GetUrl(item, true);
 					if (url != null)
 						writer.WriteLine("  - " + MarkdownText.Link(item.DisplayName, url));
 				}

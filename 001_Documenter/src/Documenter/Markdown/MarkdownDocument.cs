@@ -141,7 +141,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 			{
 				IDocModel model = m_docModels[i];
 				bool last = i == m_docModels.Length - 1 && i > 0;
-				string url = last || m_linkManager == null ? null : m_linkManager.T5g(model, true);
+				string url = last || m_linkManager == null ? null : m_linkManager.GetUrl(model, true);
 				crumbs.Add(MarkdownText.Link(model.DisplayName, url));
 			}
 			return string.Join(" / ", crumbs);

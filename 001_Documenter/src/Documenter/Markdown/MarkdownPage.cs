@@ -169,7 +169,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 			IDocModel model = value as IDocModel;
 			if (model != null)
 			{
-				string url = IsIncluded(model) ? m_linkManager.T5g(model, true) : null;
+				string url = IsIncluded(model) ? m_linkManager.GetUrl(model, true) : null;
 				return MarkdownText.Link(model.Name, url);
 			}
 			return MarkdownText.Cell(value.ToString());
@@ -207,7 +207,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 						objectType = first != null ? first.ObjectType : model.Name;
 					}
 
-					string url = IsIncluded(model) ? m_linkManager.T5g(model, true) : null;
+					string url = IsIncluded(model) ? m_linkManager.GetUrl(model, true) : null;
 					writer.WriteLine("- " + GetIcon(objectType) + MarkdownText.Link(model.DisplayName, url));
 					continue;
 				}

@@ -27,7 +27,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// </summary>
 		/// <param name="model">The model</param>
 		/// <param name="path">The page path below the output folder</param>
-		public void Uf6(IDocModel model, string path)
+		public void RegisterPage(IDocModel model, string path)
 		{
 			if (!m_pages.ContainsKey(model))
 				m_models.Add(model);
@@ -39,7 +39,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// folder. A null or unregistered model stands for a page in the output folder itself.
 		/// </summary>
 		/// <param name="model">The model whose page is written next</param>
-		public void t5y(IDocModel model)
+		public void SetCurrentPage(IDocModel model)
 		{
 			string path = null;
 			if (model != null)
@@ -54,17 +54,12 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// </summary>
 		/// <param name="model">The model</param>
 		/// <param name="relative">Whether a link from the current page is wanted</param>
-		public string T5g(IDocModel model, bool relative)
+		public string GetUrl(IDocModel model, bool relative)
 		{
 			string path;
 			if (model == null || !m_pages.TryGetValue(model, out path))
 				return null;
 			return relative ? MakeRelative(path) : path;
-		}
-
-		public string GetUrl(IDocModel model, bool relative)
-		{
-			return T5g(model, relative);
 		}
 
 		public string GetUrl(string image)
