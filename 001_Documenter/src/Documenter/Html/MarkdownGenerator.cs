@@ -81,7 +81,7 @@ namespace Documenter.Html
 					if (!Directory.Exists(m_directoryName))
 						Directory.CreateDirectory(m_directoryName);
 
-					m_imageProvider.kj7(m_directoryName, generationModel.TitleImage);
+					m_imageProvider.PrepareImageDirectory(m_directoryName, generationModel.TitleImage);
 				}
 				catch (IOException error)
 				{
@@ -227,7 +227,7 @@ namespace Documenter.Html
 					layout.Dfw(new TrialBanner());
 
 				layout.Title = docModel.DisplayName;
-				layout.TitleImage = m_imageProvider.Qjk(docModel.ObjectType);
+				layout.TitleImage = m_imageProvider.GetImage(docModel.ObjectType);
 				layout.EnableBreadcrumbs = generationModel.EnableBreadcrumbs;
 				layout.Header = generationModel.Header;
 				layout.uff(DocumentUtils2.GetAncestorChain(docModel));

@@ -31,7 +31,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// </summary>
 		/// <param name="directoryName">The output folder</param>
 		/// <param name="titleImage">The logo file</param>
-		public void kj7(string directoryName, string titleImage)
+		public void PrepareImageDirectory(string directoryName, string titleImage)
 		{
 			m_imageDirectory = Path.Combine(directoryName, PageRegistry.ImageFolder);
 			if (!Directory.Exists(m_imageDirectory))
@@ -54,7 +54,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// into the images folder on first use; null when the type has no icon file to copy.
 		/// </summary>
 		/// <param name="objectType">The object type</param>
-		public string Qjk(string objectType)
+		public string GetImage(string objectType)
 		{
 			if (m_imageProvider == null)
 				return null;
@@ -73,15 +73,6 @@ namespace Devart.SytaTor.Documenter.Markdown
 				m_copied[image] = copied;
 			}
 			return copied ? image : null;
-		}
-
-		/// <summary>
-		/// The same as Qjk, so that table writers that take an image provider copy the icons they
-		/// show.
-		/// </summary>
-		public string GetImage(string objectType)
-		{
-			return Qjk(objectType);
 		}
 	}
 }

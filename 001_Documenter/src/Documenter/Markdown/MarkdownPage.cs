@@ -274,7 +274,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		{
 			if (m_imageProvider == null)
 				return string.Empty;
-			string image = MarkdownText.Image(objectType, m_linkManager.GetUrl(m_imageProvider.Qjk(objectType)));
+			string image = MarkdownText.Image(objectType, m_linkManager.GetUrl(m_imageProvider.GetImage(objectType)));
 			return image.Length == 0 ? string.Empty : image + " ";
 		}
 
