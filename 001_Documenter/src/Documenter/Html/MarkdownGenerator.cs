@@ -213,8 +213,8 @@ namespace Documenter.Html
 				#region build body
 
 				MarkdownPage body = new MarkdownPage(m_container);
-				body.jjw(m_imageProvider);
-				body.GjS(m_linkManager);
+				body.SetImageProvider(m_imageProvider);
+				body.SetLinkManager(m_linkManager);
 				body.Model = docModel;
 				m_linkManager.SetCurrentPage(docModel);
 				#endregion

@@ -30,7 +30,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the image copier that gives (and copies) the icons of the lists and tables.
 		/// </summary>
 		/// <param name="imageProvider">The image copier</param>
-		public void jjw(ImageCopier imageProvider)
+		public void SetImageProvider(ImageCopier imageProvider)
 		{
 			m_imageProvider = imageProvider;
 		}
@@ -39,7 +39,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the page registry that links to other pages and images are resolved through.
 		/// </summary>
 		/// <param name="linkManager">The page registry</param>
-		public void GjS(PageRegistry linkManager)
+		public void SetLinkManager(PageRegistry linkManager)
 		{
 			m_linkManager = linkManager;
 		}
