@@ -230,13 +230,13 @@ namespace Documenter.Html
 				layout.TitleImage = m_imageProvider.GetImage(docModel.ObjectType);
 				layout.EnableBreadcrumbs = generationModel.EnableBreadcrumbs;
 				layout.Header = generationModel.Header;
-				layout.uff(DocumentUtils2.GetAncestorChain(docModel));
+				layout.SetBreadcrumbChain(DocumentUtils2.GetAncestorChain(docModel));
 
-				layout.Kfu(m_linkManager);
+				layout.SetLinkManager(m_linkManager);
 
-				layout.pfH(body);
+				layout.SetBody(body);
 
-				layout.rfS(new FooterTemplate
+				layout.SetFooter(new FooterTemplate
 				{
 					Author = generationModel.Author,
 					Copyright = generationModel.Copyright,

@@ -63,7 +63,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// (DocumentUtils2.GetAncestorChain).
 		/// </summary>
 		/// <param name="value">The ancestor chain</param>
-		public void uff(IDocModel[] value)
+		public void SetBreadcrumbChain(IDocModel[] value)
 		{
 			m_docModels = value;
 		}
@@ -72,7 +72,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the page registry that breadcrumb and image links are resolved through.
 		/// </summary>
 		/// <param name="value">The page registry</param>
-		public void Kfu(PageRegistry value)
+		public void SetLinkManager(PageRegistry value)
 		{
 			m_linkManager = value;
 		}
@@ -81,7 +81,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the page content.
 		/// </summary>
 		/// <param name="value">The content writer</param>
-		public void pfH(MarkdownPage value)
+		public void SetBody(MarkdownPage value)
 		{
 			m_body = value;
 		}
@@ -90,7 +90,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the footer.
 		/// </summary>
 		/// <param name="value">The footer</param>
-		public void rfS(FooterTemplate value)
+		public void SetFooter(FooterTemplate value)
 		{
 			m_footer = value;
 		}
