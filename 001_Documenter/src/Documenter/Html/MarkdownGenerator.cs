@@ -266,9 +266,9 @@ namespace Documenter.Html
 				footer.Author = generationModel.Author;
 				footer.Copyright = generationModel.Copyright;
 				footer.CreatedDate = DateTime.Now.ToString(generationModel.CreatedDateFormat);
-				index.gjM(footer);
+				index.SetFooter(footer);
 
-				index.kjD(m_linkManager);
+				index.SetLinkManager(m_linkManager);
 				index.Build(writer);
 			}
 		}

@@ -61,7 +61,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the footer.
 		/// </summary>
 		/// <param name="value">The footer</param>
-		public void gjM(FooterTemplate value)
+		public void SetFooter(FooterTemplate value)
 		{
 			m_footer = value;
 		}
@@ -70,7 +70,7 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// Sets the page registry that the logo and the page links are resolved through.
 		/// </summary>
 		/// <param name="value">The page registry</param>
-		public void kjD(PageRegistry value)
+		public void SetLinkManager(PageRegistry value)
 		{
 			m_linkManager = value;
 		}
