@@ -32,29 +32,24 @@ namespace LathtFianCmbOlkQn2
 
 		#region Location of the models (the server the repository reads)
 
-		protected IServerLocation fx3KwFG8H()
-		{
-			return (IServerLocation)GetLocation();
-		}
-
 		protected IServerLocation GetServer()
 		{
-			return fx3KwFG8H();
+			return GetServerLocation();
 		}
 
 		protected IServerLocation GetServerLocation()
 		{
-			return fx3KwFG8H();
+			return (IServerLocation)GetLocation();
 		}
 
 		protected IServerLocation CreateDocType()
 		{
-			return fx3KwFG8H();
+			return GetServerLocation();
 		}
 
 		protected IServerLocation GetDatabaseSchemaModelClass()
 		{
-			return fx3KwFG8H();
+			return GetServerLocation();
 		}
 
 		#endregion

@@ -159,7 +159,7 @@ ORDER BY tc.table_name, tc.constraint_name;", checkJoin);
 			switch ((ReadString(reader, "constraint_type") ?? string.Empty).ToUpperInvariant())
 			{
 				case "UNIQUE":
-					MySqlUniqueKeyModel key = new MySqlUniqueKeyModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+					MySqlUniqueKeyModel key = new MySqlUniqueKeyModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 					key.Name = name;
 					MySqlIndexModel index = FindMember<MySqlIndexModel>(FindTable(tableName), name);
 					if (index != null)
@@ -170,7 +170,7 @@ ORDER BY tc.table_name, tc.constraint_name;", checkJoin);
 					LinkToParent(key, tableName);
 					break;
 				case "FOREIGN KEY":
-					MySqlForeignKeyModel foreignKey = new MySqlForeignKeyModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+					MySqlForeignKeyModel foreignKey = new MySqlForeignKeyModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 					foreignKey.Name = name;
 					foreignKey.UpdateRule = ReadString(reader, "update_rule");
 					foreignKey.DeleteRule = ReadString(reader, "delete_rule");
@@ -183,7 +183,7 @@ ORDER BY tc.table_name, tc.constraint_name;", checkJoin);
 					LinkToParent(foreignKey, tableName);
 					break;
 				case "CHECK":
-					MySqlCheckConstraintModel check = new MySqlCheckConstraintModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+					MySqlCheckConstraintModel check = new MySqlCheckConstraintModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 					check.Name = name;
 					check.Expression = ReadString(reader, "check_clause");
 					LinkToParent(check, tableName);

@@ -36,7 +36,7 @@ namespace Metadata.Indexes
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Read(IDataReader reader)
     {
-      MySqlIndexModel indexModel = new MySqlIndexModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+      MySqlIndexModel indexModel = new MySqlIndexModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
       string str = reader.GetString(reader.GetOrdinal("table_name"));
       ((DbObjectModel) indexModel).Name = reader.GetString(reader.GetOrdinal("index_name"));
       indexModel.IndexType = reader.GetString(reader.GetOrdinal("index_type"));
@@ -58,7 +58,7 @@ namespace Metadata.Indexes
     [MethodImpl(MethodImplOptions.NoInlining)]
     private MySqlUniqueKeyModel CreatePrimaryKey(IIndexModel indexModel)
     {
-      MySqlUniqueKeyModel uniqueKeyModel = new MySqlUniqueKeyModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+      MySqlUniqueKeyModel uniqueKeyModel = new MySqlUniqueKeyModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
       ((UniqueKeyModel) uniqueKeyModel).IsPrimary = true;
       ((DbObjectModel) uniqueKeyModel).Name = ((IDbObjectModel) indexModel).Name;
       whqxD1oy3(indexModel, ((DbObjectModel) uniqueKeyModel).Name, ((DbObjectModel) uniqueKeyModel).Type, "Index_RelatedKey");

@@ -32,7 +32,7 @@ namespace Metadata.Partitions
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Read(IDataReader reader)
     {
-      MySqlPartitionModel model = new MySqlPartitionModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+      MySqlPartitionModel model = new MySqlPartitionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
       string tableName = reader.GetString(reader.GetOrdinal("table_name"));
       ((DbObjectModel) model).Name = reader.GetString(reader.GetOrdinal("partition_name"));
       model.PartitionType = reader.GetString(reader.GetOrdinal("partition_method"));

@@ -78,7 +78,7 @@ namespace Metadata.Readers
       {
         Description = description,
         Name = schemaName,
-        Location = fx3KwFG8H(),
+        Location = GetServerLocation(),
         Type = type,
         Parent = NjU3mHaNS(namespaceName, DbObjectType.Database, (object[]) null)
       };
@@ -96,7 +96,7 @@ namespace Metadata.Readers
       {
         Description = description,
         Name = tableName,
-        Location = fx3KwFG8H(),
+        Location = GetServerLocation(),
         Parent = parent,
         Type = type
       };

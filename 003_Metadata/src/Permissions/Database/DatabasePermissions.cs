@@ -100,7 +100,7 @@ namespace Permissions.Database
 		{
 			foreach (string privilege in GetGrantedPrivileges(c))
 			{
-				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 				permission.PermissionType = privilege;
 				string databaseName = c.GetString(c.GetOrdinal("Db"));
 				permission.Target = NjU3mHaNS(databaseName, DbObjectType.Database, null);

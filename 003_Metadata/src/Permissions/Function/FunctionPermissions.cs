@@ -59,7 +59,7 @@ namespace Permissions.Function
 			});
 			foreach (string text in array)
 			{
-				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 				permission.PermissionType = text.ToUpperInvariant();
 				string routineName = c.GetString(c.GetOrdinal("Routine_name"));
 				permission.Target = NjU3mHaNS(routineName, DbObjectType.Function, null);

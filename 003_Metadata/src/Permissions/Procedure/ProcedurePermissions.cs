@@ -58,7 +58,7 @@ namespace Permissions.Procedure
 			});
 			foreach (string text in array)
 			{
-				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 				permission.PermissionType = text.ToUpperInvariant();
 				string routineName = c.GetString(c.GetOrdinal("Routine_name"));
 				permission.Target = NjU3mHaNS(routineName, DbObjectType.Procedure, null);

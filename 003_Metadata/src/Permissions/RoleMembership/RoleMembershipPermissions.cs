@@ -53,7 +53,7 @@ namespace Permissions.RoleMembership
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override void Read(IDataReader c)
 		{
-			MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), fx3KwFG8H());
+			MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 			string userName = c.GetString(c.GetOrdinal("User"));
 			string hostName = c.GetString(c.GetOrdinal("Host"));
 			// The owner is always created as a User, whatever kind of account the grantee is.
