@@ -58,14 +58,8 @@ namespace LathtFianCmbOlkQn2
 
 		/// <summary>
 		/// A reference to an object of the server; objects that live in a database get the database
-		/// being read as parent. The first argument, when a string, is the description.
+		/// being read as parent.
 		/// </summary>
-		protected IDbObjectReference NjU3mHaNS(string name, DbObjectType type, params object[] args)
-		{
-			string description = args != null && args.Length > 0 ? args[0] as string : null;
-			return CreateLocalReference(name, type, description);
-		}
-
 		protected IDbObjectReference CreateReference(string name, DbObjectType type, string description = null)
 		{
 			return CreateLocalReference(name, type, description);

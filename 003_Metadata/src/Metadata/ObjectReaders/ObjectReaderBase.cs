@@ -26,7 +26,7 @@ namespace Metadata.ObjectReaders
         return;
       subType.RootUID = supertype.RootUID;
       subType.ParentUID = supertype.UID;
-      subType.Parent = NjU3mHaNS(typeName, supertype.Type, (object[]) null);
+      subType.Parent = CreateReference(typeName, supertype.Type, null);
       dKRUp9HZ0(subType, objectType);
     }
 

@@ -80,7 +80,7 @@ namespace Metadata.Readers
         Name = schemaName,
         Location = GetServerLocation(),
         Type = type,
-        Parent = NjU3mHaNS(namespaceName, DbObjectType.Database, (object[]) null)
+        Parent = CreateReference(namespaceName, DbObjectType.Database, null)
       };
     }
 

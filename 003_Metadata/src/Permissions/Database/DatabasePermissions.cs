@@ -103,7 +103,7 @@ namespace Permissions.Database
 				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 				permission.PermissionType = privilege;
 				string databaseName = c.GetString(c.GetOrdinal("Db"));
-				permission.Target = NjU3mHaNS(databaseName, DbObjectType.Database, null);
+				permission.Target = CreateReference(databaseName, DbObjectType.Database, null);
 				permission.Target.Parent = new DbObjectReference
 				{
 					Type = DbObjectType.Server
@@ -116,11 +116,11 @@ namespace Permissions.Database
 				if (IsRoleOrLockedAccount(c))
 				{
 					string roleName = SupportsRolesForServerTypeZero() ? userName + "@" + hostName : userName;
-					permission.Owner = NjU3mHaNS(roleName, DbObjectType.DatabaseRole, "Parent");
+					permission.Owner = CreateReference(roleName, DbObjectType.DatabaseRole, "Parent");
 				}
 				else
 				{
-					permission.Owner = NjU3mHaNS(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
+					permission.Owner = CreateReference(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
 				}
 				permission.RootUID = (permission.ParentUID = serverModel.UID);
 				permission.Parent = new DbObjectReference

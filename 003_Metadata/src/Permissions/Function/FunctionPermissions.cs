@@ -62,10 +62,10 @@ namespace Permissions.Function
 				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 				permission.PermissionType = text.ToUpperInvariant();
 				string routineName = c.GetString(c.GetOrdinal("Routine_name"));
-				permission.Target = NjU3mHaNS(routineName, DbObjectType.Function, null);
+				permission.Target = CreateReference(routineName, DbObjectType.Function, null);
 				string databaseName = c.GetString(c.GetOrdinal("Db"));
 				// The function is placed under its database, not directly under the server.
-				permission.Target.Parent = NjU3mHaNS(databaseName, DbObjectType.Database, null);
+				permission.Target.Parent = CreateReference(databaseName, DbObjectType.Database, null);
 				string userName = c.GetString(c.GetOrdinal("User"));
 				string hostName = c.GetString(c.GetOrdinal("Host"));
 				// A role name keeps "@host" only when SupportsRolesForServerTypeZero() is true.
@@ -73,11 +73,11 @@ namespace Permissions.Function
 				if (IsRoleOrLockedAccount(c))
 				{
 					string roleName = SupportsRolesForServerTypeZero() ? (userName + "@" + hostName) : userName;
-					permission.Owner = NjU3mHaNS(roleName, DbObjectType.DatabaseRole, "Parent");
+					permission.Owner = CreateReference(roleName, DbObjectType.DatabaseRole, "Parent");
 				}
 				else
 				{
-					permission.Owner = NjU3mHaNS(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
+					permission.Owner = CreateReference(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
 				}
 				permission.RootUID = (permission.ParentUID = serverModel.UID);
 				permission.Parent = new DbObjectReference

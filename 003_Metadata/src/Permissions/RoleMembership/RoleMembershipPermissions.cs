@@ -57,17 +57,17 @@ namespace Permissions.RoleMembership
 			string userName = c.GetString(c.GetOrdinal("User"));
 			string hostName = c.GetString(c.GetOrdinal("Host"));
 			// The owner is always created as a User, whatever kind of account the grantee is.
-			permission.Owner = NjU3mHaNS(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
+			permission.Owner = CreateReference(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
 			permission.WithAdminOption = c.GetBoolean(c.GetOrdinal("Admin_option"));
 			// With SupportsRolesForServerTypeZero() the role target keeps its host, e.g.
 			// "app_role@%". Under Mm1AQLndea() only the bare role name is used.
 			if (SupportsRolesForServerTypeZero())
 			{
-				permission.Target = NjU3mHaNS(c.GetString(c.GetOrdinal("Role")) + "@" + c.GetString(c.GetOrdinal("FROM_HOST")), DbObjectType.DatabaseRole, null);
+				permission.Target = CreateReference(c.GetString(c.GetOrdinal("Role")) + "@" + c.GetString(c.GetOrdinal("FROM_HOST")), DbObjectType.DatabaseRole, null);
 			}
 			else if (Mm1AQLndea())
 			{
-				permission.Target = NjU3mHaNS(c.GetString(c.GetOrdinal("Role")), DbObjectType.DatabaseRole, null);
+				permission.Target = CreateReference(c.GetString(c.GetOrdinal("Role")), DbObjectType.DatabaseRole, null);
 			}
 			permission.RootUID = (permission.ParentUID = serverModel.UID);
 			permission.Parent = new DbObjectReference
