@@ -78,11 +78,6 @@ namespace LathtFianCmbOlkQn2
 		/// <summary>
 		/// Records a reference from source to another object (source must not be null).
 		/// </summary>
-		protected IDbObjectReference whqxD1oy3(IDbObjectModel source, string name, DbObjectType type, string description)
-		{
-			return AddReference(source, name, type, description);
-		}
-
 		protected IDbObjectReference ReadPrincipalsRef(IDbObjectModel source, string name, DbObjectType type, string description)
 		{
 			return AddReference(source, name, type, description);

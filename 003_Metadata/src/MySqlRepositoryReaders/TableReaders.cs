@@ -164,8 +164,8 @@ ORDER BY tc.table_name, tc.constraint_name;", checkJoin);
 					MySqlIndexModel index = FindMember<MySqlIndexModel>(FindTable(tableName), name);
 					if (index != null)
 					{
-						whqxD1oy3(index, key.Name, key.Type, "Index_RelatedKey");
-						whqxD1oy3(key, index.Name, index.Type, "Key_RelatedIndex");
+						AddReference(index, key.Name, key.Type, "Index_RelatedKey");
+						AddReference(key, index.Name, index.Type, "Key_RelatedIndex");
 					}
 					LinkToParent(key, tableName);
 					break;

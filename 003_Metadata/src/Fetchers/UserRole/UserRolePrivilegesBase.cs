@@ -44,7 +44,7 @@ namespace Fetchers.UserRole
 						// "app_role@%".
 						defaultRole = defaultRole + "@" + c.GetString(c.GetOrdinal("DEFAULT_ROLE_HOST"));
 					}
-					whqxD1oy3(principal, defaultRole, DbObjectType.DatabaseRole, "DefaultRole");
+					AddReference(principal, defaultRole, DbObjectType.DatabaseRole, "DefaultRole");
 				}
 			}
 		}

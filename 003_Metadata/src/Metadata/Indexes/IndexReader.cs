@@ -61,8 +61,8 @@ namespace Metadata.Indexes
       MySqlUniqueKeyModel uniqueKeyModel = new MySqlUniqueKeyModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
       ((UniqueKeyModel) uniqueKeyModel).IsPrimary = true;
       ((DbObjectModel) uniqueKeyModel).Name = ((IDbObjectModel) indexModel).Name;
-      whqxD1oy3(indexModel, ((DbObjectModel) uniqueKeyModel).Name, ((DbObjectModel) uniqueKeyModel).Type, "Index_RelatedKey");
-      whqxD1oy3((IDbObjectModel) uniqueKeyModel, ((IDbObjectModel) indexModel).Name, ((IDbObjectModel) indexModel).Type, "Key_RelatedIndex");
+      AddReference(indexModel, ((DbObjectModel) uniqueKeyModel).Name, ((DbObjectModel) uniqueKeyModel).Type, "Index_RelatedKey");
+      AddReference((IDbObjectModel) uniqueKeyModel, ((IDbObjectModel) indexModel).Name, ((IDbObjectModel) indexModel).Type, "Key_RelatedIndex");
       return uniqueKeyModel;
     }
   }
