@@ -87,15 +87,6 @@ namespace LathtFianCmbOlkQn2
 
 		#region Handing models to the repository
 
-		/// <summary>
-		/// Adds the model to the repository and to this reader's collection keyed by its type,
-		/// joined with extraType when given (Column|Table).
-		/// </summary>
-		protected void dKRUp9HZ0(IDbObjectModel model, DbObjectType extraType)
-		{
-			AddModel(model, extraType);
-		}
-
 		protected void EmitRootModel(IDbObjectModel model)
 		{
 			AddModel(model);
@@ -106,6 +97,10 @@ namespace LathtFianCmbOlkQn2
 			AddModel(model, extraType);
 		}
 
+		/// <summary>
+		/// Adds the model to the repository and to this reader's collection keyed by its type,
+		/// joined with extraType when given (Column|Table).
+		/// </summary>
 		protected void IntegrateModel(IDbObjectModel model, DbObjectType extraType = null)
 		{
 			AddModel(model, extraType);

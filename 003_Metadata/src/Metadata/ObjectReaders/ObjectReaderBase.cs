@@ -27,7 +27,7 @@ namespace Metadata.ObjectReaders
       subType.RootUID = supertype.RootUID;
       subType.ParentUID = supertype.UID;
       subType.Parent = CreateReference(typeName, supertype.Type, null);
-      dKRUp9HZ0(subType, objectType);
+      AddModel(subType, objectType);
     }
 
     protected abstract IDbObjectModel FindParentModel(string typeName);

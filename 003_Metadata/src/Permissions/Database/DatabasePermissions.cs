@@ -127,7 +127,7 @@ namespace Permissions.Database
 				{
 					Type = DbObjectType.Server
 				};
-				dKRUp9HZ0(permission, null);
+				AddModel(permission, null);
 			}
 		}
 

@@ -84,7 +84,7 @@ namespace Permissions.Function
 				{
 					Type = DbObjectType.Server
 				};
-				dKRUp9HZ0(permission, null);
+				AddModel(permission, null);
 			}
 		}
 	}

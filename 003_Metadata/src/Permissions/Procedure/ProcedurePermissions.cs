@@ -82,7 +82,7 @@ namespace Permissions.Procedure
 				{
 					Type = DbObjectType.Server
 				};
-				dKRUp9HZ0(permission, null);
+				AddModel(permission, null);
 			}
 		}
 	}

@@ -74,7 +74,7 @@ namespace Permissions.RoleMembership
 			{
 				Type = DbObjectType.Server
 			};
-			dKRUp9HZ0(permission, null);
+			AddModel(permission, null);
 		}
 	}
 }
