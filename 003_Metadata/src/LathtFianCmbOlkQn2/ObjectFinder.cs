@@ -115,11 +115,6 @@ namespace LathtFianCmbOlkQn2
 
 		#region Server information
 
-		protected IServerInformation IMmYZgvJL()
-		{
-			return GetServerInfo();
-		}
-
 		protected IServerInformation GetDbProviderInfo()
 		{
 			return GetServerInfo();

@@ -27,7 +27,7 @@ namespace Metadata.Indexes
     {
       // The visibility column is selected only when the server reports support for invisible
       // indexes; Read checks the same property, so both branches must stay in step.
-      if (((IPropertyProvider) IMmYZgvJL()).IsPropertySupported("SupportsIndexInVisible"))
+      if (((IPropertyProvider) GetServerInfo()).IsPropertySupported("SupportsIndexInVisible"))
         return string.Format("SELECT s.table_name\r\n  , s.index_name\r\n  , s.non_unique\r\n  , s.index_type\r\n  , t.constraint_type\r\n  , s.is_visible\r\nFROM information_schema.statistics s LEFT JOIN information_schema.table_constraints t ON s.index_name = t.constraint_name \r\n  AND s.table_schema = t.table_schema \r\n  AND s.table_name = t.table_name\r\nWHERE LOWER(s.table_schema) = LOWER('{0}')\r\nGROUP BY index_name, table_name, s.non_unique, s.index_type, t.constraint_type, s.is_visible\r\nORDER BY table_name, index_name;", (object) QuoteSchemaName(namespaceName));
       else
         return string.Format("SELECT s.table_name\r\n  , s.index_name\r\n  , s.non_unique\r\n  , s.index_type\r\n  , t.constraint_type\r\nFROM information_schema.statistics s LEFT JOIN information_schema.table_constraints t ON s.index_name = t.constraint_name \r\n  AND s.table_schema = t.table_schema \r\n  AND s.table_name = t.table_name\r\nWHERE LOWER(s.table_schema) = LOWER('{0}')\r\nGROUP BY index_name, table_name, s.non_unique, s.index_type, t.constraint_type\r\nORDER BY table_name, index_name;", (object) QuoteSchemaName(namespaceName));
@@ -41,7 +41,7 @@ namespace Metadata.Indexes
       ((DbObjectModel) indexModel).Name = reader.GetString(reader.GetOrdinal("index_name"));
       indexModel.IndexType = reader.GetString(reader.GetOrdinal("index_type"));
       ((IndexModel) indexModel).IsUnique = reader.GetString(reader.GetOrdinal("non_unique")) == "0";
-      if (((IPropertyProvider) IMmYZgvJL()).IsPropertySupported("SupportsIndexInVisible"))
+      if (((IPropertyProvider) GetServerInfo()).IsPropertySupported("SupportsIndexInVisible"))
         indexModel.IsVisible = reader.GetBoolean(reader.GetOrdinal("is_visible"));
       // A primary key is emitted only for a unique index whose joined constraint is PRIMARY KEY; a
       // missing constraint row yields null and fails the comparison.
