@@ -121,18 +121,13 @@ namespace LathtFianCmbOlkQn2
 		}
 
 		/// <summary>
-		/// MariaDB roles (mysql.user.is_role, mysql.roles_mapping): the five names the readers use
+		/// MariaDB roles (mysql.user.is_role, mysql.roles_mapping): the four names the readers use
 		/// for it all mean the same as ReaderBase.SupportsRolesForServerTypeOne.
 		/// </summary>
 		private bool SupportsMariaRoles()
 		{
 			MySqlServerInformation info = GetServerInfo() as MySqlServerInformation;
 			return info != null && info.ServerType == MySqlServerType.Maria && info.IsPropertySupported("DatabaseRole");
-		}
-
-		protected bool Mm1AQLndea()
-		{
-			return SupportsMariaRoles();
 		}
 
 		protected bool SupportsRoles()

@@ -73,7 +73,7 @@ namespace Permissions.Database
 			{
 				return string.Empty;
 			}
-			if (Mm1AQLndea())
+			if (SupportsRoles())
 			{
 				// The inner JOIN drops grant rows that have no matching mysql.user account. The
 				// three variants differ only in which extra user columns they bring along with

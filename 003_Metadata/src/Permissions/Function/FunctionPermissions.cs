@@ -29,7 +29,7 @@ namespace Permissions.Function
 			}
 			// Only FUNCTION rows are selected. The variants differ only in the extra mysql.user
 			// columns they add.
-			if (Mm1AQLndea())
+			if (SupportsRoles())
 			{
 				return string.Format("SELECT pp.Host,\r\n  pp.User,\r\n  pp.Proc_priv,\r\n  pp.Db,\r\n  pp.Routine_name,\r\n  u.is_role\r\n  FROM mysql.procs_priv pp \r\n  JOIN mysql.user u ON u.user = pp.user AND u.host = pp.host\r\n  WHERE pp.Routine_type = 'FUNCTION'\r\nORDER BY pp.user, pp.Host;");
 			}

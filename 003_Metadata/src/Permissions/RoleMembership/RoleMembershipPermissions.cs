@@ -27,7 +27,7 @@ namespace Permissions.RoleMembership
 			{
 				return string.Empty;
 			}
-			if (Mm1AQLndea())
+			if (SupportsRoles())
 			{
 				// In mysql.roles_mapping, User and Host name the grantee and Role names the
 				// granted role.
@@ -60,12 +60,12 @@ namespace Permissions.RoleMembership
 			permission.Owner = CreateReference(string.Format("{0}@{1}", userName, hostName), DbObjectType.User, "Parent");
 			permission.WithAdminOption = c.GetBoolean(c.GetOrdinal("Admin_option"));
 			// With SupportsRolesForServerTypeZero() the role target keeps its host, e.g.
-			// "app_role@%". Under Mm1AQLndea() only the bare role name is used.
+			// "app_role@%". Under SupportsRoles() only the bare role name is used.
 			if (SupportsRolesForServerTypeZero())
 			{
 				permission.Target = CreateReference(c.GetString(c.GetOrdinal("Role")) + "@" + c.GetString(c.GetOrdinal("FROM_HOST")), DbObjectType.DatabaseRole, null);
 			}
-			else if (Mm1AQLndea())
+			else if (SupportsRoles())
 			{
 				permission.Target = CreateReference(c.GetString(c.GetOrdinal("Role")), DbObjectType.DatabaseRole, null);
 			}
