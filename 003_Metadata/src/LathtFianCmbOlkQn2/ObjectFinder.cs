@@ -205,11 +205,6 @@ namespace LathtFianCmbOlkQn2
 
 		#region Finding models read by earlier readers
 
-		public static T wSMy6EimG<T>(IDataReader reader, string column, T defaultValue)
-		{
-			return ReadValue(reader, column, defaultValue);
-		}
-
 		/// <summary>
 		/// The first model named name at or after position (which is moved to it).
 		/// </summary>

@@ -128,16 +128,16 @@ namespace Metadata.Readers
         if (typeName == "time" || typeName == "date" || (typeName == "datetime" || typeName == "timestamp") || typeName == "year")
         {
           if (SupportsDateTimePrecision())
-            nullable = ObjectFinder.wSMy6EimG<int?>(reader, "datetime_precision", new int?());
+            nullable = ObjectFinder.ReadValue<int?>(reader, "datetime_precision", new int?());
           else
             nullable = new int?();
         }
         else
-          nullable = ObjectFinder.wSMy6EimG<int?>(reader, "numeric_precision", new int?());
+          nullable = ObjectFinder.ReadValue<int?>(reader, "numeric_precision", new int?());
         if (nullable.HasValue)
           target.Precision = new int?(nullable.GetValueOrDefault());
       }
-      int? nullable1 = ObjectFinder.wSMy6EimG<int?>(reader, "numeric_scale", new int?());
+      int? nullable1 = ObjectFinder.ReadValue<int?>(reader, "numeric_scale", new int?());
       if (nullable1.HasValue)
         target.Scale = new int?(nullable1.GetValueOrDefault());
       // Length is set only when the column exists and is not null.
