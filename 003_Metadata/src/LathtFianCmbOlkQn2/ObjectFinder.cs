@@ -202,25 +202,5 @@ namespace LathtFianCmbOlkQn2
 				throw e.InnerException;
 			}
 		}
-
-		#region Finding models read by earlier readers
-
-		/// <summary>
-		/// The first model named name at or after position (which is moved to it).
-		/// </summary>
-		protected static IDbObjectModel PFarnCmbO(IDescribeModelCollection models, string name, ref int position)
-		{
-			return FindModelByName(models, name, ref position);
-		}
-
-		/// <summary>
-		/// The first model named name whose parent is named parentName, at or after position.
-		/// </summary>
-		protected static IDbObjectModel EkQpn21rF(IDescribeModelCollection models, string parentName, string name, ref int position)
-		{
-			return FindModelByParent(models, parentName, name, ref position);
-		}
-
-		#endregion
 	}
 }

@@ -33,7 +33,7 @@ namespace Metadata.CollectionReaders
     {
       // Passing Position by ref keeps the search position between rows, which suits rows sorted by
       // table name.
-      return ObjectFinder.PFarnCmbO(collectionCursor.Collection, typeName, ref collectionCursor.Position);
+      return ObjectFinder.FindModelByName(collectionCursor.Collection, typeName, ref collectionCursor.Position);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -43,7 +43,7 @@ namespace Metadata.CollectionReaders
       if (collectionCursor.Collection == null)
         return null;
       else
-        return ObjectFinder.EkQpn21rF(collectionCursor.Collection, schemaName, tableName, ref collectionCursor.Position);
+        return ObjectFinder.FindModelByParent(collectionCursor.Collection, schemaName, tableName, ref collectionCursor.Position);
     }
   }
 }

@@ -72,7 +72,7 @@ namespace Metadata.ParentReaders
       // CollectionCursor is a struct, so the updated position is written back only to this copy.
       int index = modelCollection.Position;
       // A null schema name selects the name-only search.
-      model = schemaName == null ? ObjectFinder.PFarnCmbO(modelCollection.Collection, typeName, ref index) : ObjectFinder.EkQpn21rF(modelCollection.Collection, typeName, schemaName, ref index);
+      model = schemaName == null ? ObjectFinder.FindModelByName(modelCollection.Collection, typeName, ref index) : ObjectFinder.FindModelByParent(modelCollection.Collection, typeName, schemaName, ref index);
       if (model != null)
       {
         modelCollection.Position = index;
