@@ -1,7 +1,7 @@
 using System.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels.MySql;
-using LathtFianCmbOlkQn2;
+using MySqlServerReaders;
 using Metadata.CollectionReaders;
 
 namespace PrincipalModels

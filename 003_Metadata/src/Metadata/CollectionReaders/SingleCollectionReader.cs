@@ -1,7 +1,7 @@
 using Devart.SytaTor;
 using Devart.SytaTor.Repository;
 using System.Runtime.CompilerServices;
-using LathtFianCmbOlkQn2;
+using MySqlServerReaders;
 using Metadata.ObjectReaders;
 
 namespace Metadata.CollectionReaders

@@ -2,7 +2,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.Repository;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using LathtFianCmbOlkQn2;
+using MySqlServerReaders;
 using Metadata.ObjectReaders;
 
 namespace Metadata.ParentReaders

@@ -4,7 +4,7 @@ using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.MySql;
 using Devart.SytaTor.MySql;
 using Devart.Shell;
-using LathtFianCmbOlkQn2;
+using MySqlServerReaders;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -7,7 +7,7 @@ using Devart.SytaTor.Common.MySql;
 using Devart.SytaTor.DbObjectModels.MySql;
 using Devart.SytaTor.Repository;
 
-namespace LathtFianCmbOlkQn2
+namespace MySqlServerReaders
 {
 	/// <summary>
 	/// The reader base the MySQL readers derive from. Its work is done by 004's ServerReaderBase;
