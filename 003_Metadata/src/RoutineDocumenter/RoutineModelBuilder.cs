@@ -75,7 +75,7 @@ namespace RoutineDocumenter
 			WP3wPnUijGBZs132ShY.ParameterDocBuilder parameterDocBuilder = new WP3wPnUijGBZs132ShY.ParameterDocBuilder();
 			// Only members of type Parameter are passed on; the new entry is given as owner of the
 			// parameter entries.
-			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.DvtU7037mL(((DbObjectModel)mySqlFunctionModel).Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(((DbObjectModel)mySqlFunctionModel).Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
 			// Permissions are resolved against the grandparent of the function, two Parent steps
 			// up; this throws if either parent is missing.
 			MySqlModelBuilderUtils.AddPermissionProperties(mySqlFunctionModel, ((DbObjectModel)mySqlFunctionModel).Parent.Object.Parent.Object, docModel2);

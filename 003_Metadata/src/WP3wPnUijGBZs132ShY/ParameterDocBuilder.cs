@@ -14,7 +14,7 @@ namespace WP3wPnUijGBZs132ShY
 	/// </summary>
 	internal class ParameterDocBuilder
 	{
-		public IncludableList<DocModel> DvtU7037mL(IList<IDbObjectModel> parameters, DocModel owner)
+		public IncludableList<DocModel> BuildByObjectCollection(IList<IDbObjectModel> parameters, DocModel owner)
 		{
 			IncludableList<DocModel> rows = new IncludableList<DocModel>(parameters == null ? 0 : parameters.Count);
 			if (parameters == null)
