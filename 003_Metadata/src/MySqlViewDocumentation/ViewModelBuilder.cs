@@ -4,7 +4,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.Documenter;
 using Devart.SytaTor.DbObjectModels.MySql;
 using Devart.SytaTor.MySql;
-using vqxyyRUpqQO63W4CfJm;
+using ColumnDocumentation;
 
 namespace MySqlViewDocumentation
 {

@@ -8,7 +8,7 @@ using Devart.SytaTor.Documenter;
 using Devart.SytaTor.Documenter.MySql.ModelBuilder;
 using Devart.SytaTor.MySql;
 using TriggerDocumenter;
-using vqxyyRUpqQO63W4CfJm;
+using ColumnDocumentation;
 
 namespace TableDocumentation
 {

@@ -7,7 +7,7 @@ using Devart.SytaTor.DbObjectModels.MySql;
 using Devart.SytaTor.Documenter;
 using Devart.SytaTor.MySql;
 
-namespace vqxyyRUpqQO63W4CfJm
+namespace ColumnDocumentation
 {
 	/// <summary>
 	/// Builds the rows of a table's or view's Columns grid: one documentation model per column with
