@@ -72,7 +72,7 @@ namespace RoutineDocumenter
 			docModel2.AddProperty(new IncludableProperty("Language", mySqlFunctionModel.Language, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
 			docModel2.AddProperty(new IncludableProperty("Created", mySqlFunctionModel.CreateDate, PresentationType.Description, DocumenterSR.PropertyNameCreated));
 			docModel2.AddProperty(new IncludableProperty("LastModified", mySqlFunctionModel.ModifyDate, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
-			WP3wPnUijGBZs132ShY.ParameterDocBuilder parameterDocBuilder = new WP3wPnUijGBZs132ShY.ParameterDocBuilder();
+			ParameterDocumentation.ParameterDocBuilder parameterDocBuilder = new ParameterDocumentation.ParameterDocBuilder();
 			// Only members of type Parameter are passed on; the new entry is given as owner of the
 			// parameter entries.
 			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(((DbObjectModel)mySqlFunctionModel).Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));

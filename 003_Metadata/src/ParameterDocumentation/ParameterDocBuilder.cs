@@ -6,7 +6,7 @@ using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.Documenter;
 using Devart.SytaTor.MySql;
 
-namespace WP3wPnUijGBZs132ShY
+namespace ParameterDocumentation
 {
 	/// <summary>
 	/// Builds the rows of a routine's Parameters grid: name, direction and data type, the return
