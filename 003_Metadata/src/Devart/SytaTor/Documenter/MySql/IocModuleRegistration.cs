@@ -5,7 +5,7 @@ namespace Devart.SytaTor.Documenter.MySql
     using BuilderRegistries;
     using MySqlRepositoryReaders;
     using DocModelUtilities;
-    using hw8X7IAZLYbIBpaQH4U;
+    using ViewModelFactories;
     using DependencyBuilding;
     using ImageProviding;
     using DescriptionSaving;

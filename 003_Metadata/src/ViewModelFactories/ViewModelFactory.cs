@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace hw8X7IAZLYbIBpaQH4U
+namespace ViewModelFactories
 {
     using Devart.SytaTor.Documenter;
     using Devart.SytaTor.Documenter.ViewModel;
