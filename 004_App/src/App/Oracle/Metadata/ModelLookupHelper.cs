@@ -9,7 +9,7 @@ namespace App.Oracle.Metadata
 	/// The root base of the Oracle readers. Its work is done by 004's written-out reader base
 	/// ServerReaders.ServerReaderBase (which 003's ObjectFinder also derives from); this class gives
 	/// that work the short and alternative names the Oracle readers call:
-	/// y = AddDependency; LN and its aliases = GetLocation; Xn and its aliases = GetServerInfo;
+	/// LN and its aliases = GetLocation; Xn and its aliases = GetServerInfo;
 	/// XP and its aliases = CreateLocalReference; Tl and its aliases = AddModel; h3 and its aliases =
 	/// AddReference; Tw = FindModelByName; FindChildModel, zH and the four-argument FindModel =
 	/// FindModelByParent; GetValue, GetValueOrDefault and GetField = ReadValue.
@@ -34,18 +34,6 @@ namespace App.Oracle.Metadata
 
 			public const Devart.SytaTor.SchemaType System = Devart.SytaTor.SchemaType.System;
 		}
-
-		#region Dependencies
-
-		/// <summary>
-		/// Names the reader this one depends on (its rows are read after that reader's).
-		/// </summary>
-		public void y(string readerName)
-		{
-			AddDependency(readerName);
-		}
-
-		#endregion
 
 		#region Location of the models (the server the repository reads)
 

@@ -41,7 +41,7 @@ namespace App.Oracle.Metadata {
 			global::App.Oracle.Metadata.SchemaReader schemaReader = new global::App.Oracle.Metadata.SchemaReader ();
 			// Here the schema reader is chained to the server reader and added to the context. On
 			// the Database path it is not added.
-			schemaReader.y (serverReader.Name);
+			schemaReader.AddDependency (serverReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)schemaReader);
 			AddUserReaders (context, serverReader);
 			// The (bool)(object) cast throws if the property is missing or null. Role and profile
@@ -59,18 +59,18 @@ namespace App.Oracle.Metadata {
 		/// </summary>
 		void AddUserReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.ServerReader serverReader) {
 			global::App.Oracle.Metadata.OracleUserLoader users = new global::App.Oracle.Metadata.OracleUserLoader ();
-			users.y (serverReader.Name);
+			users.AddDependency (serverReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)users);
 			global::App.Oracle.Metadata.UserSystemPrivilegeReader systemPrivileges = new global::App.Oracle.Metadata.UserSystemPrivilegeReader ();
-			systemPrivileges.y (users.Name);
+			systemPrivileges.AddDependency (users.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)systemPrivileges);
 			// The same reader class is also used for roles. The DbObjectType argument tells it
 			// which parent kind its rows belong to.
 			global::App.Oracle.Metadata.ObjectPermissionReader objectPermissions = new global::App.Oracle.Metadata.ObjectPermissionReader (global::Devart.SytaTor.DbObjectType.User);
-			objectPermissions.y (users.Name);
+			objectPermissions.AddDependency (users.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)objectPermissions);
 			global::App.Oracle.Metadata.RolePrivilegeReader rolePrivileges = new global::App.Oracle.Metadata.RolePrivilegeReader (global::Devart.SytaTor.DbObjectType.User);
-			rolePrivileges.y (users.Name);
+			rolePrivileges.AddDependency (users.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)rolePrivileges);
 		}
 		/// <summary>
@@ -79,29 +79,29 @@ namespace App.Oracle.Metadata {
 		/// </summary>
 		void AddRoleReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.ServerReader serverReader) {
 			global::App.Oracle.Metadata.RoleReader roles = new global::App.Oracle.Metadata.RoleReader ();
-			roles.y (serverReader.Name);
+			roles.AddDependency (serverReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)roles);
 			global::App.Oracle.Metadata.SystemPrivilegeReader systemPrivileges = new global::App.Oracle.Metadata.SystemPrivilegeReader ();
-			systemPrivileges.y (roles.Name);
+			systemPrivileges.AddDependency (roles.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)systemPrivileges);
 			global::App.Oracle.Metadata.ObjectPermissionReader objectPermissions = new global::App.Oracle.Metadata.ObjectPermissionReader (global::Devart.SytaTor.DbObjectType.DatabaseRole);
-			objectPermissions.y (roles.Name);
+			objectPermissions.AddDependency (roles.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)objectPermissions);
 			global::App.Oracle.Metadata.RolePrivilegeReader rolePrivileges = new global::App.Oracle.Metadata.RolePrivilegeReader (global::Devart.SytaTor.DbObjectType.DatabaseRole);
-			rolePrivileges.y (roles.Name);
+			rolePrivileges.AddDependency (roles.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)rolePrivileges);
 			global::App.Oracle.Metadata.RoleUserPrivilegeReader userPrivileges = new global::App.Oracle.Metadata.RoleUserPrivilegeReader ();
-			userPrivileges.y (roles.Name);
+			userPrivileges.AddDependency (roles.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)userPrivileges);
 		}
 		void AddProfileReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.ServerReader serverReader) {
 			global::App.Oracle.Metadata.ProfileObjectReader profiles = new global::App.Oracle.Metadata.ProfileObjectReader ();
-			profiles.y (serverReader.Name);
+			profiles.AddDependency (serverReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)profiles);
 			// This resources reader comes from a different namespace from the rest. It depends
 			// only on profiles.Name.
 			global::Devart.SytaTor.Documenter.Oracle.ProfileResourcesReader resources = new global::Devart.SytaTor.Documenter.Oracle.ProfileResourcesReader ();
-			resources.y (profiles.Name);
+			resources.AddDependency (profiles.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)resources);
 		}
 		/// <summary>
@@ -118,37 +118,37 @@ namespace App.Oracle.Metadata {
 			AddPackageReaders (context, schemaReader);
 			AddTypeReaders (context, schemaReader);
 			global::App.Oracle.Metadata.SequenceReader sequences = new global::App.Oracle.Metadata.SequenceReader ();
-			sequences.y (schemaReader.Name);
+			sequences.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)sequences);
 			AddMaterializedViewReaders (context, schemaReader);
 			AddMaterializedViewLogReaders (context, schemaReader);
 			AddSynonymReaders (context, schemaReader);
 			AddClusterReaders (context, schemaReader);
 			global::App.Oracle.Metadata.DatabaseLinkFetcher databaseLinks = new global::App.Oracle.Metadata.DatabaseLinkFetcher ();
-			databaseLinks.y (schemaReader.Name);
+			databaseLinks.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)databaseLinks);
 			// XML schema readers are added only when the server reports support for them.
 			// Otherwise that reader is never created.
 			if (context.ServerInfo.IsPropertySupported ("SupportsXmlSchemas"))
 			{
 				global::App.Oracle.Metadata.OracleXmlSchemaBuilder xmlSchemas = new global::App.Oracle.Metadata.OracleXmlSchemaBuilder ();
-				xmlSchemas.y (schemaReader.Name);
+				xmlSchemas.AddDependency (schemaReader.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)xmlSchemas);
 			}
 		}
 		void AddTableReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleTableLoader tables = new global::App.Oracle.Metadata.OracleTableLoader ();
-			tables.y (schemaReader.Name);
+			tables.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)tables);
 			// IotTablePropertiesReader is also used for materialized views. The DbObjectType
 			// argument selects which parent type it reads for.
 			global::App.Oracle.Metadata.IotTablePropertiesReader iotProperties = new global::App.Oracle.Metadata.IotTablePropertiesReader (global::Devart.SytaTor.DbObjectType.Table);
-			iotProperties.y (tables.Name);
+			iotProperties.AddDependency (tables.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)iotProperties);
 			if (context.ServerInfo.IsPropertySupported ("SupportsXmlTables"))
 			{
 				global::App.Oracle.Metadata.XmlTablePropertiesReader xmlProperties = new global::App.Oracle.Metadata.XmlTablePropertiesReader ();
-				xmlProperties.y (tables.Name);
+				xmlProperties.AddDependency (tables.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)xmlProperties);
 			}
 			// The "NestedTables" check appears twice. The first time it adds the nested table
@@ -157,16 +157,16 @@ namespace App.Oracle.Metadata {
 			if (context.ServerInfo.IsPropertySupported ("NestedTables"))
 			{
 				global::App.Oracle.Metadata.NestedTablesReader nestedTables = new global::App.Oracle.Metadata.NestedTablesReader ();
-				nestedTables.y (tables.Name);
+				nestedTables.AddDependency (tables.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)nestedTables);
 			}
 			global::App.Oracle.Metadata.TableColumnReader columns = new global::App.Oracle.Metadata.TableColumnReader ();
-			columns.y (tables.Name);
+			columns.AddDependency (tables.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)columns);
 			if (context.ServerInfo.IsPropertySupported ("NestedTables"))
 			{
 				global::App.Oracle.Metadata.NestedTableColumnsReader nestedColumns = new global::App.Oracle.Metadata.NestedTableColumnsReader ();
-				nestedColumns.y (columns.Name);
+				nestedColumns.AddDependency (columns.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)nestedColumns);
 			}
 			// Clustered column data is read only when the session has DBA privileges or the schema
@@ -175,11 +175,11 @@ namespace App.Oracle.Metadata {
 				|| connectionSupport.SchemaType == global::Devart.SytaTor.SchemaType.Current)
 			{
 				global::App.Oracle.Metadata.TableClusteredColumnsReader clusteredColumns = new global::App.Oracle.Metadata.TableClusteredColumnsReader (global::Devart.SytaTor.DbObjectType.Table);
-				clusteredColumns.y (tables.Name);
+				clusteredColumns.AddDependency (tables.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)clusteredColumns);
 			}
 			global::App.Oracle.Metadata.IndexReader indexes = new global::App.Oracle.Metadata.IndexReader (global::Devart.SytaTor.DbObjectType.Table);
-			indexes.y (tables.Name);
+			indexes.AddDependency (tables.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexes);
 			// Three ClusteredAttributeReader instances are chained to tables.Name, one for each
 			// string key. The attributeClustered variable is reused, so every instance must be
@@ -187,124 +187,124 @@ namespace App.Oracle.Metadata {
 			if (context.ServerInfo.IsPropertySupported ("SupportsAttributeClustered"))
 			{
 				global::App.Oracle.Metadata.ClusteredAttributeReader attributeClustered = new global::App.Oracle.Metadata.ClusteredAttributeReader ("AttributeClustered");
-				attributeClustered.y (tables.Name);
+				attributeClustered.AddDependency (tables.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)attributeClustered);
 				attributeClustered = new global::App.Oracle.Metadata.ClusteredAttributeReader ("AttributeClusteredOrders");
-				attributeClustered.y (tables.Name);
+				attributeClustered.AddDependency (tables.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)attributeClustered);
 				attributeClustered = new global::App.Oracle.Metadata.ClusteredAttributeReader ("AttributeClusteredJoins");
-				attributeClustered.y (tables.Name);
+				attributeClustered.AddDependency (tables.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)attributeClustered);
 			}
 			// Index columns point to indexes.Name, so the index reader must already be registered.
 			// The attribute-clustered block in between does not change that.
 			global::App.Oracle.Metadata.IndexColumnReader indexColumns = new global::App.Oracle.Metadata.IndexColumnReader (global::Devart.SytaTor.DbObjectType.Table);
-			indexColumns.y (indexes.Name);
+			indexColumns.AddDependency (indexes.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexColumns);
 			global::App.Oracle.Metadata.TableConstraintsReader constraints = new global::App.Oracle.Metadata.TableConstraintsReader ();
-			constraints.y (tables.Name);
+			constraints.AddDependency (tables.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraints);
 			// One constraint column reader is used for each constraint kind: unique key and check.
 			// Both hang off constraints.Name.
 			global::App.Oracle.Metadata.TableConstraintColumnsReader uniqueKeyColumns = new global::App.Oracle.Metadata.TableConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.UniqueKey);
-			uniqueKeyColumns.y (constraints.Name);
+			uniqueKeyColumns.AddDependency (constraints.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)uniqueKeyColumns);
 			global::App.Oracle.Metadata.TableConstraintColumnsReader checkColumns = new global::App.Oracle.Metadata.TableConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.CheckConstraint);
-			checkColumns.y (constraints.Name);
+			checkColumns.AddDependency (constraints.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)checkColumns);
 			global::App.Oracle.Metadata.TableForeignKeyReader foreignKeys = new global::App.Oracle.Metadata.TableForeignKeyReader ();
-			foreignKeys.y (tables.Name);
+			foreignKeys.AddDependency (tables.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeys);
 			// Foreign key columns for tables hang off the foreign key reader. For materialized
 			// views they hang off the constraints reader instead.
 			global::App.Oracle.Metadata.ForeignKeyColumnReader foreignKeyColumns = new global::App.Oracle.Metadata.ForeignKeyColumnReader (global::Devart.SytaTor.DbObjectType.Table);
-			foreignKeyColumns.y (foreignKeys.Name);
+			foreignKeyColumns.AddDependency (foreignKeys.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeyColumns);
 		}
 		void AddViewReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleViewBuilder views = new global::App.Oracle.Metadata.OracleViewBuilder ();
-			views.y (schemaReader.Name);
+			views.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)views);
 			global::App.Oracle.Metadata.ViewColumnLoader columns = new global::App.Oracle.Metadata.ViewColumnLoader ();
-			columns.y (views.Name);
+			columns.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)columns);
 			global::App.Oracle.Metadata.ViewConstraintLoader constraints = new global::App.Oracle.Metadata.ViewConstraintLoader ();
-			constraints.y (views.Name);
+			constraints.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraints);
 			global::App.Oracle.Metadata.ViewConstraintColumnLoader constraintColumns = new global::App.Oracle.Metadata.ViewConstraintColumnLoader ();
-			constraintColumns.y (constraints.Name);
+			constraintColumns.AddDependency (constraints.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraintColumns);
 			global::App.Oracle.Metadata.ViewForeignKeyLoader foreignKeys = new global::App.Oracle.Metadata.ViewForeignKeyLoader ();
-			foreignKeys.y (views.Name);
+			foreignKeys.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeys);
 			global::App.Oracle.Metadata.ViewForeignKeyColumnLoader foreignKeyColumns = new global::App.Oracle.Metadata.ViewForeignKeyColumnLoader ();
-			foreignKeyColumns.y (foreignKeys.Name);
+			foreignKeyColumns.AddDependency (foreignKeys.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeyColumns);
 		}
 		void AddRoutineReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.FunctionFetcher functions = new global::App.Oracle.Metadata.FunctionFetcher ();
-			functions.y (schemaReader.Name);
+			functions.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)functions);
 			global::App.Oracle.Metadata.SourceTextReader functionSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.Function);
-			functionSource.y (functions.Name);
+			functionSource.AddDependency (functions.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)functionSource);
 			global::App.Oracle.Metadata.ParameterReader functionParameters = new global::App.Oracle.Metadata.ParameterReader (global::Devart.SytaTor.DbObjectType.Function);
-			functionParameters.y (functions.Name);
+			functionParameters.AddDependency (functions.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)functionParameters);
 			global::App.Oracle.Metadata.ProcedureReader procedures = new global::App.Oracle.Metadata.ProcedureReader ();
-			procedures.y (schemaReader.Name);
+			procedures.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)procedures);
 			global::App.Oracle.Metadata.SourceTextReader procedureSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.Procedure);
-			procedureSource.y (procedures.Name);
+			procedureSource.AddDependency (procedures.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)procedureSource);
 			global::App.Oracle.Metadata.ParameterReader procedureParameters = new global::App.Oracle.Metadata.ParameterReader (global::Devart.SytaTor.DbObjectType.Procedure);
-			procedureParameters.y (procedures.Name);
+			procedureParameters.AddDependency (procedures.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)procedureParameters);
 		}
 		void AddPackageReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.PackageReader packages = new global::App.Oracle.Metadata.PackageReader ();
-			packages.y (schemaReader.Name);
+			packages.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)packages);
 			global::App.Oracle.Metadata.SourceTextReader packageSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.Package);
-			packageSource.y (packages.Name);
+			packageSource.AddDependency (packages.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)packageSource);
 			global::App.Oracle.Metadata.PackageRoutineReader routines = new global::App.Oracle.Metadata.PackageRoutineReader ();
-			routines.y (packages.Name);
+			routines.AddDependency (packages.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)routines);
 			global::App.Oracle.Metadata.PackageBodySourceReader bodySource = new global::App.Oracle.Metadata.PackageBodySourceReader ();
-			bodySource.y (packages.Name);
+			bodySource.AddDependency (packages.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)bodySource);
 		}
 		void AddTriggerReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleTriggerLoader triggers = new global::App.Oracle.Metadata.OracleTriggerLoader ();
-			triggers.y (schemaReader.Name);
+			triggers.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)triggers);
 		}
 		void AddTypeReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleArrayTypeReader arrayTypes = new global::App.Oracle.Metadata.OracleArrayTypeReader ();
-			arrayTypes.y (schemaReader.Name);
+			arrayTypes.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)arrayTypes);
 			global::App.Oracle.Metadata.TableTypeReader tableTypes = new global::App.Oracle.Metadata.TableTypeReader ();
-			tableTypes.y (schemaReader.Name);
+			tableTypes.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)tableTypes);
 			global::App.Oracle.Metadata.ObjectTypeReader objectTypes = new global::App.Oracle.Metadata.ObjectTypeReader ();
-			objectTypes.y (schemaReader.Name);
+			objectTypes.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)objectTypes);
 			global::App.Oracle.Metadata.SourceTextReader typeSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.ObjectType);
-			typeSource.y (objectTypes.Name);
+			typeSource.AddDependency (objectTypes.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)typeSource);
 			global::App.Oracle.Metadata.ObjectTypeBodySourceReader bodySource = new global::App.Oracle.Metadata.ObjectTypeBodySourceReader ();
-			bodySource.y (objectTypes.Name);
+			bodySource.AddDependency (objectTypes.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)bodySource);
 		}
 		void AddMaterializedViewReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.MaterializedViewReader views = new global::App.Oracle.Metadata.MaterializedViewReader ();
-			views.y (schemaReader.Name);
+			views.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)views);
 			// The reader variable is typed as ModelLookupHelper and reused for several reader
 			// classes. Each instance is chained and added before the next assignment.
 			global::App.Oracle.Metadata.ModelLookupHelper reader = new global::App.Oracle.Metadata.IotTablePropertiesReader (global::Devart.SytaTor.DbObjectType.MaterializedView);
-			reader.y (views.Name);
+			reader.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
 			// This is the same gate as for tables: DBA privileges or the current schema. Without
 			// it, clustered columns are not read for materialized views.
@@ -312,65 +312,65 @@ namespace App.Oracle.Metadata {
 				|| connectionSupport.SchemaType == global::Devart.SytaTor.SchemaType.Current)
 			{
 				reader = new global::App.Oracle.Metadata.TableClusteredColumnsReader (global::Devart.SytaTor.DbObjectType.MaterializedView);
-				reader.y (views.Name);
+				reader.AddDependency (views.Name);
 				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
 			}
 			reader = new global::App.Oracle.Metadata.MaterializedViewColumnFetcher ();
-			reader.y (views.Name);
+			reader.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
 			global::App.Oracle.Metadata.MaterializedViewIndexFetcher indexes = new global::App.Oracle.Metadata.MaterializedViewIndexFetcher ();
-			indexes.y (views.Name);
+			indexes.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexes);
 			// Index columns are chained to indexes.Name. The variable reader still points to the
 			// column fetcher until this assignment.
 			reader = new global::App.Oracle.Metadata.MaterializedViewIndexColumnFetcher (global::Devart.SytaTor.DbObjectType.MaterializedView);
-			reader.y (indexes.Name);
+			reader.AddDependency (indexes.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
 			global::App.Oracle.Metadata.MaterializedViewConstraintsReader constraints = new global::App.Oracle.Metadata.MaterializedViewConstraintsReader ();
-			constraints.y (views.Name);
+			constraints.AddDependency (views.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraints);
 			global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader uniqueKeyColumns = new global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.UniqueKey);
-			uniqueKeyColumns.y (constraints.Name);
+			uniqueKeyColumns.AddDependency (constraints.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)uniqueKeyColumns);
 			global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader checkColumns = new global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.CheckConstraint);
-			checkColumns.y (constraints.Name);
+			checkColumns.AddDependency (constraints.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)checkColumns);
 			// The foreign key columns hang off constraints.Name, because no separate foreign key
 			// reader is registered for materialized views.
 			global::App.Oracle.Metadata.ForeignKeyColumnReader foreignKeyColumns = new global::App.Oracle.Metadata.ForeignKeyColumnReader (global::Devart.SytaTor.DbObjectType.MaterializedView);
-			foreignKeyColumns.y (constraints.Name);
+			foreignKeyColumns.AddDependency (constraints.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeyColumns);
 		}
 		void AddMaterializedViewLogReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.MaterializedViewLogFetcher logs = new global::App.Oracle.Metadata.MaterializedViewLogFetcher ();
-			logs.y (schemaReader.Name);
+			logs.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)logs);
 			global::App.Oracle.Metadata.MaterializedViewLogColumnFetcher logColumns = new global::App.Oracle.Metadata.MaterializedViewLogColumnFetcher ();
-			logColumns.y (logs.Name);
+			logColumns.AddDependency (logs.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)logColumns);
 		}
 		void AddSynonymReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.SynonymReader synonyms = new global::App.Oracle.Metadata.SynonymReader ();
-			synonyms.y (schemaReader.Name);
+			synonyms.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)synonyms);
 			global::App.Oracle.Metadata.SynonymBaseObjectReader baseObjects = new global::App.Oracle.Metadata.SynonymBaseObjectReader ();
-			baseObjects.y (synonyms.Name);
+			baseObjects.AddDependency (synonyms.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)baseObjects);
 		}
 		void AddClusterReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.ClusterFetcher clusters = new global::App.Oracle.Metadata.ClusterFetcher ();
-			clusters.y (schemaReader.Name);
+			clusters.AddDependency (schemaReader.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)clusters);
 			global::App.Oracle.Metadata.ClusterColumnsReader columns = new global::App.Oracle.Metadata.ClusterColumnsReader ();
-			columns.y (clusters.Name);
+			columns.AddDependency (clusters.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)columns);
 			// IndexReader and IndexColumnReader are reused here with the Cluster parent type,
 			// chained to clusters.Name and indexes.Name.
 			global::App.Oracle.Metadata.IndexReader indexes = new global::App.Oracle.Metadata.IndexReader (global::Devart.SytaTor.DbObjectType.Cluster);
-			indexes.y (clusters.Name);
+			indexes.AddDependency (clusters.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexes);
 			global::App.Oracle.Metadata.IndexColumnReader indexColumns = new global::App.Oracle.Metadata.IndexColumnReader (global::Devart.SytaTor.DbObjectType.Cluster);
-			indexColumns.y (indexes.Name);
+			indexColumns.AddDependency (indexes.Name);
 			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexColumns);
 		}
 	}
