@@ -22,7 +22,7 @@ namespace App.Oracle.Metadata
 		protected OracleColumnModel ReadColumn(IDataReader reader)
 		{
 			ColumnSourceBase.ColumnDataTypeContext context = new ColumnSourceBase.ColumnDataTypeContext();
-			OracleColumnModel oracleColumnModel = new OracleColumnModel(new ObjectModelName(base.Context.NameConverter), this.LN());
+			OracleColumnModel oracleColumnModel = new OracleColumnModel(new ObjectModelName(base.Context.NameConverter), this.GetLocation());
 			oracleColumnModel.Name = reader.GetString(reader.GetOrdinal("COLUMN_NAME"));
 			context.dataTypeName = CollectionReaderBase.StripParentheses(reader.GetString(reader.GetOrdinal("DATA_TYPE")));
 			IDbObjectReference dbObjectReference = base.Context.TypeHelper.CreateTypeReference(new List <string>

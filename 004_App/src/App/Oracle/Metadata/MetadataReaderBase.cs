@@ -15,7 +15,7 @@ namespace App.Oracle.Metadata
 		
 		protected string BuildQuery(string spName, string objectName)
 		{
-			return DictionaryQueries.BuildQuotedObjectName(spName, this.Xn(), ((IServerLocation)this.LN()).Connection.SchemaType, objectName);
+			return DictionaryQueries.BuildQuotedObjectName(spName, this.Xn(), ((IServerLocation)this.GetLocation()).Connection.SchemaType, objectName);
 		}
 		
 		/// <summary>
@@ -40,7 +40,7 @@ namespace App.Oracle.Metadata
 			{
 Description = description,
 Name = name,
-Location = this.LN(),
+Location = this.GetLocation(),
 Type = type,
 Parent = this.XP(schemaName, DbObjectType.Database, null)
 			};
@@ -56,7 +56,7 @@ Parent = this.XP(schemaName, DbObjectType.Database, null)
 			{
 Description = description,
 Name = columnName,
-Location = this.LN(),
+Location = this.GetLocation(),
 Parent = parent,
 Type = type
 			};

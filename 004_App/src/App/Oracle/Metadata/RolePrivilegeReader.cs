@@ -33,7 +33,7 @@ namespace App.Oracle.Metadata
 				// Records both a reference to the granted role and a permission carrying the admin
 				// and default flags.
 				this.h3(oraclePrincipalModel, text, DbObjectType.DatabaseRole, "TargetObject");
-				OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.LN());
+				OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.GetLocation());
 				oraclePermissionModel.PermissionType = "GRANT";
 				oraclePermissionModel.Action = text;
 				oraclePermissionModel.AdminOption = reader.GetString(reader.GetOrdinal("ADMIN_OPTION")).Equals("YES", StringComparison.OrdinalIgnoreCase);

@@ -35,7 +35,7 @@ namespace App.Oracle.Metadata
 			objectModelName.Parts.Add("Name", reader.GetString(reader.GetOrdinal("ROLE")));
 			ObjectModelName objectModelName2 = objectModelName;
 			objectModelName2.RootUID = (objectModelName2.ParentUID = this.serverModel.UID);
-			OracleRoleModel oracleRoleModel = new OracleRoleModel(objectModelName, this.LN());
+			OracleRoleModel oracleRoleModel = new OracleRoleModel(objectModelName, this.GetLocation());
 			oracleRoleModel.PasswordRequired = reader.GetString(reader.GetOrdinal("PASSWORD_REQUIRED"));
 			// Any value other than No, Yes or EXTERNAL, and GLOBAL where user authentication is
 			// unsupported, leaves Authentication unset.

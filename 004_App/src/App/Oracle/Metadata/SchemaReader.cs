@@ -35,7 +35,7 @@ namespace App.Oracle.Metadata
 			objectModelName.Parts.Add("Name", reader.GetString(0));
 			ObjectModelName objectModelName2 = objectModelName;
 			objectModelName2.RootUID = (objectModelName2.ParentUID = this.serverModel.UID);
-			OracleSchemaModel oracleSchemaModel = new OracleSchemaModel(objectModelName, this.LN());
+			OracleSchemaModel oracleSchemaModel = new OracleSchemaModel(objectModelName, this.GetLocation());
 			oracleSchemaModel.Members.LoadUpMask = DbObjectType.Schema;
 			this.AddSchema(oracleSchemaModel);
 		}

@@ -28,7 +28,7 @@ namespace App.Oracle.Metadata
 			OraclePrincipalModel oraclePrincipalModel = (OraclePrincipalModel)this.FindModel(name);
 			if (oraclePrincipalModel != null)
 			{
-				OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.LN());
+				OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.GetLocation());
 				oraclePermissionModel.PermissionType = "GRANT";
 				oraclePermissionModel.Action = reader.GetString(reader.GetOrdinal("PRIVILEGE"));
 				oraclePermissionModel.AdminOption = reader.GetString(reader.GetOrdinal("ADMIN_OPTION")).Equals("YES", StringComparison.OrdinalIgnoreCase);

@@ -28,7 +28,7 @@ namespace App.Oracle.Metadata
 		{
 			// Table grants are stored under the server with references to the role and the table.
 			// They are not attached to the role model.
-			OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(base.Context.NameConverter), this.LN());
+			OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(base.Context.NameConverter), this.GetLocation());
 			oraclePermissionModel.PermissionType = "GRANT";
 			oraclePermissionModel.Action = reader.GetString(reader.GetOrdinal("PRIVILEGE"));
 			string text = reader.GetString(reader.GetOrdinal("ROLE"));

@@ -30,7 +30,7 @@ namespace App.Oracle.Metadata
 		public override void Read(IDataReader reader)
 		{
 			TableTypeReader.ElementTypeContext context = new TableTypeReader.ElementTypeContext();
-			OracleTableTypeModel oracleTableTypeModel = new OracleTableTypeModel(new ObjectModelName(base.Context.NameConverter), this.LN());
+			OracleTableTypeModel oracleTableTypeModel = new OracleTableTypeModel(new ObjectModelName(base.Context.NameConverter), this.GetLocation());
 			oracleTableTypeModel.Name = reader.GetString(reader.GetOrdinal("type_name"));
 			oracleTableTypeModel.Status = reader.GetString(reader.GetOrdinal("status"));
 			oracleTableTypeModel.CreateDate = reader.GetDateTime(reader.GetOrdinal("created"));

@@ -21,7 +21,7 @@ namespace App.Oracle.Metadata
 		
 		public override void Read(IDataReader reader)
 		{
-			OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.LN());
+			OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.GetLocation());
 			oraclePermissionModel.PermissionType = "GRANT";
 			oraclePermissionModel.Action = reader.GetString(reader.GetOrdinal("PRIVILEGE"));
 			oraclePermissionModel.AdminOption = reader.GetString(reader.GetOrdinal("ADMIN_OPTION")).Equals("YES", StringComparison.OrdinalIgnoreCase);
