@@ -15,7 +15,7 @@ namespace App.Oracle.Metadata
 		
 		protected string BuildQuery(string spName, string objectName)
 		{
-			return DictionaryQueries.BuildQuotedObjectName(spName, this.Xn(), ((IServerLocation)this.GetLocation()).Connection.SchemaType, objectName);
+			return DictionaryQueries.BuildQuotedObjectName(spName, this.GetServerInfo(), ((IServerLocation)this.GetLocation()).Connection.SchemaType, objectName);
 		}
 		
 		/// <summary>

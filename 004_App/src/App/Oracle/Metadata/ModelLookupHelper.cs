@@ -9,7 +9,7 @@ namespace App.Oracle.Metadata
 	/// The root base of the Oracle readers. Its work is done by 004's written-out reader base
 	/// ServerReaders.ServerReaderBase (which 003's ObjectFinder also derives from); this class gives
 	/// that work the short and alternative names the Oracle readers call:
-	/// the aliases of GetLocation; Xn and its aliases = GetServerInfo;
+	/// the aliases of GetLocation; the aliases of GetServerInfo;
 	/// XP and its aliases = CreateLocalReference; Tl and its aliases = AddModel; h3 and its aliases =
 	/// AddReference; Tw = FindModelByName; FindChildModel, zH and the four-argument FindModel =
 	/// FindModelByParent; GetValue, GetValueOrDefault and GetField = ReadValue.
@@ -60,11 +60,6 @@ namespace App.Oracle.Metadata
 		#endregion
 
 		#region Server information
-
-		public IServerInformation Xn()
-		{
-			return GetServerInfo();
-		}
 
 		protected IServerInformation GetConnection()
 		{

@@ -47,7 +47,7 @@ namespace App.Oracle.Metadata {
 			// The (bool)(object) cast throws if the property is missing or null. Role and profile
 			// readers are registered only when the property is true, so without it the output has
 			// users and no roles or profiles.
-			if ((bool)(object)serverReader.Xn ().GetProperty ("HasDbaPrivileges"))
+			if ((bool)(object)serverReader.GetServerInfo ().GetProperty ("HasDbaPrivileges"))
 			{
 				AddRoleReaders (context, serverReader);
 				AddProfileReaders (context, serverReader);

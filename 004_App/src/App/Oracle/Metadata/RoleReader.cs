@@ -51,7 +51,7 @@ namespace App.Oracle.Metadata
 			{
 				oracleRoleModel.Authentication = Authentications.External.ToString();
 			}
-			else if (this.Xn().IsPropertySupported("SupportsUserAuthentication") && oracleRoleModel.PasswordRequired.Equals("GLOBAL", System.StringComparison.InvariantCultureIgnoreCase))
+			else if (this.GetServerInfo().IsPropertySupported("SupportsUserAuthentication") && oracleRoleModel.PasswordRequired.Equals("GLOBAL", System.StringComparison.InvariantCultureIgnoreCase))
 			{
 				oracleRoleModel.Authentication = Authentications.Global.ToString();
 			}
