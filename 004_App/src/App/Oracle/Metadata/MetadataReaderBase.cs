@@ -42,7 +42,7 @@ Description = description,
 Name = name,
 Location = this.GetLocation(),
 Type = type,
-Parent = this.XP(schemaName, DbObjectType.Database, null)
+Parent = this.CreateLocalReference(schemaName, DbObjectType.Database, null)
 			};
 		}
 		

@@ -10,7 +10,7 @@ namespace App.Oracle.Metadata
 	/// ServerReaders.ServerReaderBase (which 003's ObjectFinder also derives from); this class gives
 	/// that work the short and alternative names the Oracle readers call:
 	/// the aliases of GetLocation; the aliases of GetServerInfo;
-	/// XP and its aliases = CreateLocalReference; Tl and its aliases = AddModel; h3 and its aliases =
+	/// the aliases of CreateLocalReference; Tl and its aliases = AddModel; h3 and its aliases =
 	/// AddReference; Tw = FindModelByName; FindChildModel, zH and the four-argument FindModel =
 	/// FindModelByParent; GetValue, GetValueOrDefault and GetField = ReadValue.
 	/// </summary>
@@ -74,15 +74,6 @@ namespace App.Oracle.Metadata
 		#endregion
 
 		#region References
-
-		/// <summary>
-		/// A reference to an object of the server; objects that live in a schema get the schema
-		/// being read as parent.
-		/// </summary>
-		protected IDbObjectReference XP(string name, DbObjectType type, string description = null)
-		{
-			return CreateLocalReference(name, type, description);
-		}
 
 		protected IDbObjectReference MakeReference(string name, DbObjectType type, string description = null)
 		{

@@ -32,13 +32,13 @@ namespace App.Oracle.Metadata
 			oraclePermissionModel.PermissionType = "GRANT";
 			oraclePermissionModel.Action = reader.GetString(reader.GetOrdinal("PRIVILEGE"));
 			string text = reader.GetString(reader.GetOrdinal("ROLE"));
-			oraclePermissionModel.Owner = base.XP(text, DbObjectType.DatabaseRole, null);
+			oraclePermissionModel.Owner = base.CreateLocalReference(text, DbObjectType.DatabaseRole, null);
 			string text2 = reader.GetString(reader.GetOrdinal("TABLE_NAME"));
-			oraclePermissionModel.Target = base.XP(text2, DbObjectType.Table, null);
+			oraclePermissionModel.Target = base.CreateLocalReference(text2, DbObjectType.Table, null);
 			string text3 = reader.GetString(reader.GetOrdinal("OWNER"));
 			// The table's schema comes from OWNER, so tables with the same name in different
 			// schemas stay apart.
-			oraclePermissionModel.Target.Parent = this.XP(text3, DbObjectType.Database, null);
+			oraclePermissionModel.Target.Parent = this.CreateLocalReference(text3, DbObjectType.Database, null);
 			oraclePermissionModel.RootUID = (oraclePermissionModel.ParentUID = this.serverModel.UID);
 			oraclePermissionModel.Parent = new DbObjectReference
 			{

@@ -70,7 +70,7 @@ context.elementTypeName
 			oracleTableTypeModel.DataType = dbObjectReference;
 			// Table types are parented to the database root model loaded in BeforeFetch.
 			oracleTableTypeModel.RootUID = (oracleTableTypeModel.ParentUID = this.databaseModel.UID);
-			oracleTableTypeModel.Parent = this.XP(this.databaseModel.Name, DbObjectType.Database, null);
+			oracleTableTypeModel.Parent = this.CreateLocalReference(this.databaseModel.Name, DbObjectType.Database, null);
 			this.Tl(oracleTableTypeModel, null);
 		}
 		
