@@ -10,7 +10,7 @@ namespace App.Oracle.Metadata
 	/// ServerReaders.ServerReaderBase (which 003's ObjectFinder also derives from); this class gives
 	/// that work the short and alternative names the Oracle readers call:
 	/// the aliases of GetLocation; the aliases of GetServerInfo;
-	/// the aliases of CreateLocalReference; Tl and its aliases = AddModel; h3 and its aliases =
+	/// the aliases of CreateLocalReference; Tl and its aliases = AddModel; the aliases of
 	/// AddReference; Tw = FindModelByName; FindChildModel, zH and the four-argument FindModel =
 	/// FindModelByParent; GetValue, GetValueOrDefault and GetField = ReadValue.
 	/// </summary>
@@ -108,14 +108,6 @@ namespace App.Oracle.Metadata
 		protected IDbObjectReference CreateReference(string name, DbObjectType type, string description = null)
 		{
 			return CreateLocalReference(name, type, description);
-		}
-
-		/// <summary>
-		/// Records a reference from source to another object (source must not be null).
-		/// </summary>
-		protected IDbObjectReference h3(IDbObjectModel source, string name, DbObjectType type, string description)
-		{
-			return AddReference(source, name, type, description);
 		}
 
 		protected IDbObjectReference AppendConstraintColumn(IDbObjectModel source, string name, DbObjectType type, string description)

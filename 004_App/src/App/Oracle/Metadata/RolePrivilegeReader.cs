@@ -32,7 +32,7 @@ namespace App.Oracle.Metadata
 				string text = reader.GetString(reader.GetOrdinal("GRANTED_ROLE"));
 				// Records both a reference to the granted role and a permission carrying the admin
 				// and default flags.
-				this.h3(oraclePrincipalModel, text, DbObjectType.DatabaseRole, "TargetObject");
+				this.AddReference(oraclePrincipalModel, text, DbObjectType.DatabaseRole, "TargetObject");
 				OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.GetLocation());
 				oraclePermissionModel.PermissionType = "GRANT";
 				oraclePermissionModel.Action = text;

@@ -25,7 +25,7 @@ namespace App.Oracle.Metadata
 			{
 				// Links the granted role to the grantee user by name. Rows for roles that were not
 				// loaded are ignored.
-				this.h3(oraclePrincipalModel, reader.GetString(reader.GetOrdinal("GRANTEE")), DbObjectType.User, "TargetObject");
+				this.AddReference(oraclePrincipalModel, reader.GetString(reader.GetOrdinal("GRANTEE")), DbObjectType.User, "TargetObject");
 			}
 		}
 	}
