@@ -10,7 +10,7 @@ namespace App.Oracle.Metadata
 	/// ServerReaders.ServerReaderBase (which 003's ObjectFinder also derives from); this class gives
 	/// that work the short and alternative names the Oracle readers call:
 	/// the aliases of GetLocation; the aliases of GetServerInfo;
-	/// the aliases of CreateLocalReference; Tl and its aliases = AddModel; the aliases of
+	/// the aliases of CreateLocalReference; the aliases of AddModel; the aliases of
 	/// AddReference; Tw = FindModelByName; FindChildModel, zH and the four-argument FindModel =
 	/// FindModelByParent; GetValue, GetValueOrDefault and GetField = ReadValue.
 	/// </summary>
@@ -138,15 +138,6 @@ namespace App.Oracle.Metadata
 		#endregion
 
 		#region Handing models to the repository
-
-		/// <summary>
-		/// Adds the model to the repository and to this reader's collection keyed by its type,
-		/// joined with extraType when given (Column|Table).
-		/// </summary>
-		protected void Tl(IDbObjectModel model, DbObjectType extraType = null)
-		{
-			AddModel(model, extraType);
-		}
 
 		protected void RegisterModel(IDbObjectModel model, DbObjectType extraType = null)
 		{

@@ -60,7 +60,7 @@ namespace App.Oracle.Metadata
 			{
 Type = DbObjectType.Server
 			};
-			this.Tl(oracleRoleModel, null);
+			this.AddModel(oracleRoleModel, null);
 		}
 		
 		public static string DatabaseRoleName = "DatabaseRole";

@@ -52,7 +52,7 @@ namespace App.Oracle.Metadata
 			{
 Type = DbObjectType.Server
 			};
-			this.Tl(schemaModel, null);
+			this.AddModel(schemaModel, null);
 		}
 		
 		private IDbObjectModel serverModel;

@@ -44,7 +44,7 @@ namespace App.Oracle.Metadata
 			{
 Type = DbObjectType.Server
 			};
-			this.Tl(oraclePermissionModel, null);
+			this.AddModel(oraclePermissionModel, null);
 		}
 		
 		private IDbObjectModel serverModel;

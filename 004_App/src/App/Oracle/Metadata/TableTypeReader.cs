@@ -71,7 +71,7 @@ context.elementTypeName
 			// Table types are parented to the database root model loaded in BeforeFetch.
 			oracleTableTypeModel.RootUID = (oracleTableTypeModel.ParentUID = this.databaseModel.UID);
 			oracleTableTypeModel.Parent = this.CreateLocalReference(this.databaseModel.Name, DbObjectType.Database, null);
-			this.Tl(oracleTableTypeModel, null);
+			this.AddModel(oracleTableTypeModel, null);
 		}
 		
 		public static string TableTypesName = "Table Types";
