@@ -80,7 +80,7 @@ namespace App.Oracle.Metadata
 			// Works on a copy of the position and stores it back only on a hit, so a miss does not
 			// move the cursor.
 			int num = pos.currentIndex;
-			fromList = ((schemaName == null) ? ModelLookupHelper.Tw(pos.collection, parentName, ref num) : ModelLookupHelper.zH(pos.collection, parentName, schemaName, ref num));
+			fromList = ((schemaName == null) ? ModelLookupHelper.FindModelByName(pos.collection, parentName, ref num) : ModelLookupHelper.FindModelByParent(pos.collection, schemaName, parentName, ref num));
 			if (fromList != null)
 			{
 				pos.currentIndex = num;

@@ -8,11 +8,10 @@ namespace App.Oracle.Metadata
 	/// <summary>
 	/// The root base of the Oracle readers. Its work is done by 004's written-out reader base
 	/// ServerReaders.ServerReaderBase (which 003's ObjectFinder also derives from); this class gives
-	/// that work the short and alternative names the Oracle readers call:
-	/// the aliases of GetLocation; the aliases of GetServerInfo;
-	/// the aliases of CreateLocalReference; the aliases of AddModel; the aliases of
-	/// AddReference; Tw = FindModelByName; FindChildModel, zH and the four-argument FindModel =
-	/// FindModelByParent; GetValue, GetValueOrDefault and GetField = ReadValue.
+	/// that work the alternative names the Oracle readers call: aliases of GetLocation,
+	/// GetServerInfo, CreateLocalReference, AddModel and AddReference; the three-argument FindModel =
+	/// FindModelByName; FindChildModel and the four-argument FindModel = FindModelByParent; GetValue,
+	/// GetValueOrDefault and GetField = ReadValue.
 	/// </summary>
 	internal abstract class ModelLookupHelper : ServerReaders.ServerReaderBase
 	{
@@ -171,11 +170,6 @@ namespace App.Oracle.Metadata
 			return FindModelByName(models, name, ref position);
 		}
 
-		internal static IDbObjectModel Tw(IDescribeModelCollection models, string name, ref int position)
-		{
-			return FindModelByName(models, name, ref position);
-		}
-
 		/// <summary>
 		/// The first model named name whose parent is named parentName, at or after position.
 		/// </summary>
@@ -185,14 +179,6 @@ namespace App.Oracle.Metadata
 		}
 
 		internal static IDbObjectModel FindChildModel(IDescribeModelCollection models, string parentName, string name, ref int position)
-		{
-			return FindModelByParent(models, parentName, name, ref position);
-		}
-
-		/// <summary>
-		/// CollectionSourceBase passes the model's name first and its parent's name second.
-		/// </summary>
-		internal static IDbObjectModel zH(IDescribeModelCollection models, string name, string parentName, ref int position)
 		{
 			return FindModelByParent(models, parentName, name, ref position);
 		}
