@@ -193,7 +193,7 @@ namespace App.Oracle.Metadata
             // only the message; the inner exception and stack are not kept.
             try
             {
-                var reader = new Lyo();
+                var reader = new CodeDependencyReader();
                 foreach (var dependency in reader.qdV(context, connection, uidGenerator))
                 {
                     var dependentDoc = FindByEntry(dependency.pdF, documents);

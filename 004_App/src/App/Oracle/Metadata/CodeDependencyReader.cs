@@ -12,7 +12,7 @@ namespace App.Oracle.Metadata
 	/// "Dependencies" query of DictionaryQueries) for OracleDependenciesBuilder: which object
 	/// (view, routine, package, trigger, type ...) refers to which.
 	/// </summary>
-	internal class Lyo
+	internal class CodeDependencyReader
 	{
 		/// <summary>
 		/// One row: pdF depends on udU.
