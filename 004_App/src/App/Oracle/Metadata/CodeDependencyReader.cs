@@ -28,7 +28,7 @@ namespace App.Oracle.Metadata
 		/// The dependencies of the objects of schema context (and, with the all_/dba_ views, of the
 		/// objects of other schemas on it), read through connection.
 		/// </summary>
-		public IEnumerable<Dependency> qdV(string context, IDataConnectionSupport connection, IDbObjectUIDGenerator uidGenerator)
+		public IEnumerable<Dependency> ReadDependencies(string context, IDataConnectionSupport connection, IDbObjectUIDGenerator uidGenerator)
 		{
 			List<Dependency> result = new List<Dependency>();
 			IServerInformation serverInformation = connection.ServerInformation;

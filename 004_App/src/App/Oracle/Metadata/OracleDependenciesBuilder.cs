@@ -194,7 +194,7 @@ namespace App.Oracle.Metadata
             try
             {
                 var reader = new CodeDependencyReader();
-                foreach (var dependency in reader.qdV(context, connection, uidGenerator))
+                foreach (var dependency in reader.ReadDependencies(context, connection, uidGenerator))
                 {
                     var dependentDoc = FindByEntry(dependency.pdF, documents);
                     if (dependentDoc != null)
