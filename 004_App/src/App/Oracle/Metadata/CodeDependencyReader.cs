@@ -15,13 +15,13 @@ namespace App.Oracle.Metadata
 	internal class CodeDependencyReader
 	{
 		/// <summary>
-		/// One row: pdF depends on udU.
+		/// One row: Dependent depends on Referenced.
 		/// </summary>
 		internal sealed class Dependency
 		{
-			public Yyf pdF;
+			public Yyf Dependent;
 
-			public Yyf udU;
+			public Yyf Referenced;
 		}
 
 		/// <summary>
@@ -57,7 +57,7 @@ namespace App.Oracle.Metadata
 					Yyf referenced = CreateEntry(server, Text(reader, "REFERENCED_OWNER"), Text(reader, "REFERENCED_NAME"), Text(reader, "REFERENCED_TYPE"), Text(reader, "TYPECODE"), uidGenerator);
 					if (dependent != null && referenced != null)
 					{
-						result.Add(new Dependency { pdF = dependent, udU = referenced });
+						result.Add(new Dependency { Dependent = dependent, Referenced = referenced });
 					}
 				}
 			});

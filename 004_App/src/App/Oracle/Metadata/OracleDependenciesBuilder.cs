@@ -196,12 +196,12 @@ namespace App.Oracle.Metadata
                 var reader = new CodeDependencyReader();
                 foreach (var dependency in reader.ReadDependencies(context, connection, uidGenerator))
                 {
-                    var dependentDoc = FindByEntry(dependency.pdF, documents);
+                    var dependentDoc = FindByEntry(dependency.Dependent, documents);
                     if (dependentDoc != null)
                     {
-                        var referencedDoc = FindByEntry(dependency.udU, documents);
+                        var referencedDoc = FindByEntry(dependency.Referenced, documents);
                         if (referencedDoc == null)
-                            dependencies.Add(CreateEntryIdentifier(dependency.udU), dependentDoc);
+                            dependencies.Add(CreateEntryIdentifier(dependency.Referenced), dependentDoc);
                         else if (referencedDoc != dependentDoc)
                             dependencies.Add(referencedDoc, dependentDoc);
 
