@@ -19,9 +19,9 @@ namespace App.Oracle.Metadata
 		/// </summary>
 		internal sealed class Dependency
 		{
-			public Yyf Dependent;
+			public DependencyEntry Dependent;
 
-			public Yyf Referenced;
+			public DependencyEntry Referenced;
 		}
 
 		/// <summary>
@@ -53,8 +53,8 @@ namespace App.Oracle.Metadata
 			{
 				while (reader.Read())
 				{
-					Yyf dependent = CreateEntry(server, Text(reader, "OWNER"), Text(reader, "NAME"), Text(reader, "TYPE"), null, uidGenerator);
-					Yyf referenced = CreateEntry(server, Text(reader, "REFERENCED_OWNER"), Text(reader, "REFERENCED_NAME"), Text(reader, "REFERENCED_TYPE"), Text(reader, "TYPECODE"), uidGenerator);
+					DependencyEntry dependent = CreateEntry(server, Text(reader, "OWNER"), Text(reader, "NAME"), Text(reader, "TYPE"), null, uidGenerator);
+					DependencyEntry referenced = CreateEntry(server, Text(reader, "REFERENCED_OWNER"), Text(reader, "REFERENCED_NAME"), Text(reader, "REFERENCED_TYPE"), Text(reader, "TYPECODE"), uidGenerator);
 					if (dependent != null && referenced != null)
 					{
 						result.Add(new Dependency { Dependent = dependent, Referenced = referenced });
@@ -121,7 +121,7 @@ namespace App.Oracle.Metadata
 			return type;
 		}
 
-		private static Yyf CreateEntry(DbObjectReference server, string owner, string name, string type, string typeCode, IDbObjectUIDGenerator uidGenerator)
+		private static DependencyEntry CreateEntry(DbObjectReference server, string owner, string name, string type, string typeCode, IDbObjectUIDGenerator uidGenerator)
 		{
 			if (string.IsNullOrEmpty(name))
 			{
@@ -131,7 +131,7 @@ namespace App.Oracle.Metadata
 			DbObjectReference schema = new DbObjectReference { Name = owner, Type = DbObjectType.Database, Parent = server };
 			DbObjectReference reference = new DbObjectReference { Name = name, Type = objectType, Parent = schema };
 			DbObjectReference document = new DbObjectReference { Name = name, Type = GetDocumentType(objectType), Parent = schema };
-			return new Yyf
+			return new DependencyEntry
 			{
 				AdJ = reference,
 				nd6 = uidGenerator == null ? null : uidGenerator.Generate(document)
@@ -143,7 +143,7 @@ namespace App.Oracle.Metadata
 	/// One end of a code dependency: the object (AdJ) and the UID of the page it is documented on
 	/// (nd6; a body's is its specification's).
 	/// </summary>
-	internal sealed class Yyf
+	internal sealed class DependencyEntry
 	{
 		public IDbObjectReference AdJ;
 

@@ -281,7 +281,7 @@ namespace App.Oracle.Metadata
             };
         }
 
-        private DocModelIdentifier CreateEntryIdentifier(Yyf entry)
+        private DocModelIdentifier CreateEntryIdentifier(DependencyEntry entry)
         {
             return CreateIdentifier(entry.AdJ);
         }
@@ -303,7 +303,7 @@ namespace App.Oracle.Metadata
             return FindDocument(model.Type, model.UID, documents);
         }
 
-        private IDocModel FindByEntry(Yyf entry, IDictionary<DbObjectType, IDictionary<string, IDocModel>> documents)
+        private IDocModel FindByEntry(DependencyEntry entry, IDictionary<DbObjectType, IDictionary<string, IDocModel>> documents)
         {
             // The entry's type may be a combination of flags; each single type is tried in order
             // and the first matching document wins.
