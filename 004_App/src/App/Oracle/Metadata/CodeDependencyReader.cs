@@ -133,20 +133,20 @@ namespace App.Oracle.Metadata
 			DbObjectReference document = new DbObjectReference { Name = name, Type = GetDocumentType(objectType), Parent = schema };
 			return new DependencyEntry
 			{
-				AdJ = reference,
-				nd6 = uidGenerator == null ? null : uidGenerator.Generate(document)
+				Reference = reference,
+				DocumentUID = uidGenerator == null ? null : uidGenerator.Generate(document)
 			};
 		}
 	}
 
 	/// <summary>
-	/// One end of a code dependency: the object (AdJ) and the UID of the page it is documented on
-	/// (nd6; a body's is its specification's).
+	/// One end of a code dependency: the object (Reference) and the UID of the page it is
+	/// documented on (DocumentUID; a body's is its specification's).
 	/// </summary>
 	internal sealed class DependencyEntry
 	{
-		public IDbObjectReference AdJ;
+		public IDbObjectReference Reference;
 
-		public string nd6;
+		public string DocumentUID;
 	}
 }

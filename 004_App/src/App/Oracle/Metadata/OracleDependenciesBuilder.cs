@@ -283,7 +283,7 @@ namespace App.Oracle.Metadata
 
         private DocModelIdentifier CreateEntryIdentifier(DependencyEntry entry)
         {
-            return CreateIdentifier(entry.AdJ);
+            return CreateIdentifier(entry.Reference);
         }
 
         private IDocModel FindByReference(IDbObjectReference reference, IDictionary<DbObjectType, IDictionary<string, IDocModel>> documents)
@@ -307,7 +307,7 @@ namespace App.Oracle.Metadata
         {
             // The entry's type may be a combination of flags; each single type is tried in order
             // and the first matching document wins.
-            foreach (DbObjectType type in ((BitSet)entry.AdJ.Type).Split())
+            foreach (DbObjectType type in ((BitSet)entry.Reference.Type).Split())
             {
                 var objectType = type;
 
@@ -318,7 +318,7 @@ namespace App.Oracle.Metadata
                 else if (objectType == DbObjectType.PackageBody)
                     objectType = DbObjectType.Package;
 
-                var doc = FindDocument(objectType, entry.nd6, documents);
+                var doc = FindDocument(objectType, entry.DocumentUID, documents);
                 if (doc != null)
                     return doc;
             }
