@@ -1,4 +1,4 @@
-namespace IRKx5kngStDIFZqr7K
+namespace OracleFunctions
 {
 	using System;
 	using System.Data;
