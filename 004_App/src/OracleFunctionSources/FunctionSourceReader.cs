@@ -1,4 +1,4 @@
-namespace yY9ug8JOgntV18N6C4
+namespace OracleFunctionSources
 {
 	using System.Data;
 	using System.Runtime.CompilerServices;
