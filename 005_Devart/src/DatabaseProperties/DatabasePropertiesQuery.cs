@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using Devart.SytaTor.DbObjectModels.SqlServer;
-using LU0Rey7XQK1G0kcV3iR;
+using PropertyQueryBases;
 
 namespace DatabaseProperties
 {

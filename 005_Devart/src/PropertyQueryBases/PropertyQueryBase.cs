@@ -4,7 +4,7 @@ using System.Data;
 using System.Globalization;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 
-namespace LU0Rey7XQK1G0kcV3iR
+namespace PropertyQueryBases
 {
     /// <summary>
     /// A named query of SQL Server extended properties (sys.extended_properties): GetQuery gives its
