@@ -1,5 +1,5 @@
 using Devart.SytaTor.DbObjectModels.SqlServer;
-using HYPqE0WUWr3d7VdGug0;
+using ObjectPropertyQueryBases;
 using Devart.SytaTor;
 
 namespace SymmetricKeyProperties

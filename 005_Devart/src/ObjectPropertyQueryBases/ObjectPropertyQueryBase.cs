@@ -3,7 +3,7 @@ using System.Data;
 using Devart.SytaTor;
 using PropertyQueryBases;
 
-namespace HYPqE0WUWr3d7VdGug0
+namespace ObjectPropertyQueryBases
 {
     /// <summary>
     /// The extended properties of the objects of one type: a fixed query whose rows name the object
