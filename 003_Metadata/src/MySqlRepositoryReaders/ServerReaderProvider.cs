@@ -77,7 +77,7 @@ namespace MySqlRepositoryReaders
 			DatabasesLoader databases = new DatabasesLoader();
 			// The databases reader takes its parameter from the server reader, so the server
 			// reader goes first.
-			databases.SetStringParameter(server.Name);
+			databases.AddDependency(server.Name);
 			context.AddReader(databases);
 
 			GetServerReaders(context, server);
@@ -94,7 +94,7 @@ namespace MySqlRepositoryReaders
 		void GetServerReaders(IServerReaderContext context, MySqlServerLoader server)
 		{
 			UserDataProvider users = new UserDataProvider();
-			users.SetStringParameter(server.Name);
+			users.AddDependency(server.Name);
 			context.AddReader(users);
 
 			// The multiple-default-roles query is checked first, so when both properties are
@@ -102,46 +102,46 @@ namespace MySqlRepositoryReaders
 			if (_serverInfo.IsPropertySupported("SupportsMultipleDefaultRoles"))
 			{
 				DefaultRolesQuery defaultRoles = new DefaultRolesQuery();
-				defaultRoles.SetStringParameter(users.Name);
+				defaultRoles.AddDependency(users.Name);
 				context.AddReader(defaultRoles);
 			}
 			else if (_serverInfo.IsPropertySupported("SupportsDefaultRole"))
 			{
 				UserDefaultRolesQuery defaultRoles = new UserDefaultRolesQuery();
-				defaultRoles.SetStringParameter(users.Name);
+				defaultRoles.AddDependency(users.Name);
 				context.AddReader(defaultRoles);
 			}
 
 			DatabasePermissions databasePermissions = new DatabasePermissions();
-			databasePermissions.SetStringParameter(server.Name);
+			databasePermissions.AddDependency(server.Name);
 			context.AddReader(databasePermissions);
 
 			TablePermissionProvider tablePermissions = new TablePermissionProvider();
-			tablePermissions.SetStringParameter(server.Name);
+			tablePermissions.AddDependency(server.Name);
 			context.AddReader(tablePermissions);
 
 			MySqlColumnPermissionLoader columnPermissions = new MySqlColumnPermissionLoader();
-			columnPermissions.SetStringParameter(users.Name);
+			columnPermissions.AddDependency(users.Name);
 			context.AddReader(columnPermissions);
 
 			if (_serverInfo.IsPropertySupported("Function"))
 			{
 				FunctionPermissions functionPermissions = new FunctionPermissions();
-				functionPermissions.SetStringParameter(users.Name);
+				functionPermissions.AddDependency(users.Name);
 				context.AddReader(functionPermissions);
 			}
 
 			if (_serverInfo.IsPropertySupported("Procedure"))
 			{
 				ProcedurePermissions procedurePermissions = new ProcedurePermissions();
-				procedurePermissions.SetStringParameter(users.Name);
+				procedurePermissions.AddDependency(users.Name);
 				context.AddReader(procedurePermissions);
 			}
 
 			if (_serverInfo.IsPropertySupported("DatabaseRole"))
 			{
 				RoleMembershipPermissions membership = new RoleMembershipPermissions();
-				membership.SetStringParameter(server.Name);
+				membership.AddDependency(server.Name);
 				context.AddReader(membership);
 			}
 
@@ -150,7 +150,7 @@ namespace MySqlRepositoryReaders
 			if (!_serverInfo.IsPropertySupported("SupportsMariaEngine") && _serverInfo.ServerVersionNumber > 80000)
 			{
 				GlobalGrantsLoader principals = new GlobalGrantsLoader(DbObjectType.User);
-				principals.SetStringParameter(users.Name);
+				principals.AddDependency(users.Name);
 				context.AddReader(principals);
 			}	
 		}
@@ -158,17 +158,17 @@ namespace MySqlRepositoryReaders
 		void GetDbRoleReaders(IServerReaderContext context, MySqlServerLoader server)
 		{
 			MySqlRolesLoader roles = new MySqlRolesLoader();
-			roles.SetStringParameter(server.Name);
+			roles.AddDependency(server.Name);
 			context.AddReader(roles);
 			
 			MySqlRolePermissionsLoader rolePermissions = new MySqlRolePermissionsLoader();
-			rolePermissions.SetStringParameter(server.Name);
+			rolePermissions.AddDependency(server.Name);
 			context.AddReader(rolePermissions);
 
 			MySqlRoleUserPrivilegesLoader roleUsers = new MySqlRoleUserPrivilegesLoader();
 			// Role users take the roles reader as their parent, so the roles reader has to be
 			// added before them.
-			roleUsers.SetStringParameter(roles.Name);
+			roleUsers.AddDependency(roles.Name);
 			context.AddReader(roleUsers);
 
 			// Same version and engine condition as for users, but here the global grants are read
@@ -176,7 +176,7 @@ namespace MySqlRepositoryReaders
 			if (!_serverInfo.IsPropertySupported("SupportsMariaEngine") && _serverInfo.ServerVersionNumber > 80000)
 			{
 				GlobalGrantsLoader principals = new GlobalGrantsLoader(DbObjectType.DatabaseRole);
-				principals.SetStringParameter(roles.Name);
+				principals.AddDependency(roles.Name);
 				context.AddReader(principals);
 			}
 		}
@@ -208,46 +208,46 @@ namespace MySqlRepositoryReaders
 		void GetTableReaders(IServerReaderContext context, DatabasesLoader orgParentReader)
 		{
 			MySqlTableLoader tables = new MySqlTableLoader();
-			tables.SetStringParameter(orgParentReader.Name);
+			tables.AddDependency(orgParentReader.Name);
 			context.AddReader(tables);
 
 			ColumnsLoader tableColumns = new ColumnsLoader(DbObjectType.Table);
-			tableColumns.SetStringParameter(tables.Name);
+			tableColumns.AddDependency(tables.Name);
 			context.AddReader(tableColumns);
 
 			// Primary key flags are set on columns that the column reader loaded, so this reader
 			// must follow tableColumns. Its Read throws if a column is missing.
 			PrimaryKeyColumnReader primaryKeysReader = new PrimaryKeyColumnReader();
-			primaryKeysReader.SetStringParameter(tableColumns.Name);
+			primaryKeysReader.AddDependency(tableColumns.Name);
 			context.AddReader(primaryKeysReader);
 			
 			IndexReader indexReader = new IndexReader();
-			indexReader.SetStringParameter(tables.Name);
+			indexReader.AddDependency(tables.Name);
 			context.AddReader(indexReader);
 			
 			// This reader takes the index reader's Name as its parent, not the table reader's.
 			TableObjectsReader tableObjects = new TableObjectsReader(DbObjectType.Table);
-			tableObjects.SetStringParameter(indexReader.Name);
+			tableObjects.AddDependency(indexReader.Name);
 			context.AddReader(tableObjects);
 
 			TableDetailsReader tableDetails = new TableDetailsReader();
-			tableDetails.SetStringParameter(tables.Name);
+			tableDetails.AddDependency(tables.Name);
 			context.AddReader(tableDetails);
 
 			TableKeysReader tableKeys = new TableKeysReader();
-			tableKeys.SetStringParameter(tableDetails.Name);
+			tableKeys.AddDependency(tableDetails.Name);
 			context.AddReader(tableKeys);
 
 			if (_serverInfo.IsPropertySupported("SupportsPartitioning"))
 			{
 				PartitionReader partitions= new PartitionReader();
-				partitions.SetStringParameter(tables.Name);
+				partitions.AddDependency(tables.Name);
 				context.AddReader(partitions);
 				
 				MySqlSubpartitionsLoader subpartitions = new MySqlSubpartitionsLoader();
 				// Subpartitions take the partition reader as their parent and are only read when
 				// partitioning is supported.
-				subpartitions.SetStringParameter(partitions.Name);
+				subpartitions.AddDependency(partitions.Name);
 				context.AddReader(subpartitions);
 			}
 		}
@@ -255,47 +255,47 @@ namespace MySqlRepositoryReaders
 		void GetViewReaders(IServerReaderContext context, DatabasesLoader orgParentReader)
 		{
 			ViewListProvider views = new ViewListProvider();
-			views.SetStringParameter(orgParentReader.Name);
+			views.AddDependency(orgParentReader.Name);
 			context.AddReader(views);
 			
 			ColumnsLoader viewColumns = new ColumnsLoader(DbObjectType.View);
-			viewColumns.SetStringParameter(views.Name);
+			viewColumns.AddDependency(views.Name);
 			context.AddReader(viewColumns);
 		}
 		
 		void GetFunctionReaders(IServerReaderContext context, DatabasesLoader orgParentReader)
 		{
 			FunctionContainerReader functions = new FunctionContainerReader();
-			functions.SetStringParameter(orgParentReader.Name);
+			functions.AddDependency(orgParentReader.Name);
 			context.AddReader(functions);
 			
 			FunctionDetailsReader parameters = new FunctionDetailsReader();
-			parameters.SetStringParameter(functions.Name);
+			parameters.AddDependency(functions.Name);
 			context.AddReader(parameters);
 		}
 		
 		void GetProcedureReaders(IServerReaderContext context, DatabasesLoader orgParentReader)
 		{
 			MySqlProceduresLoader procedures = new MySqlProceduresLoader();
-			procedures.SetStringParameter(orgParentReader.Name);
+			procedures.AddDependency(orgParentReader.Name);
 			context.AddReader(procedures);
 			
 			MySqlProcedureParametersLoader parameters = new MySqlProcedureParametersLoader();
-			parameters.SetStringParameter(procedures.Name);
+			parameters.AddDependency(procedures.Name);
 			context.AddReader(parameters);
 		}
 		
 		void GetTriggerReaders(IServerReaderContext context, DatabasesLoader orgParentReader)
 		{
 			MySqlTriggerLoader triggers = new MySqlTriggerLoader();
-			triggers.SetStringParameter(orgParentReader.Name);
+			triggers.AddDependency(orgParentReader.Name);
 			context.AddReader(triggers);
 		}
 		
 		void GetEventReaders(IServerReaderContext context, DatabasesLoader orgParentReader)
 		{
 			EventReader events = new EventReader();
-			events.SetStringParameter(orgParentReader.Name);
+			events.AddDependency(orgParentReader.Name);
 			context.AddReader(events);
 		}
 	}

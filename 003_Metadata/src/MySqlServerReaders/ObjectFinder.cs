@@ -22,14 +22,6 @@ namespace MySqlServerReaders
 		{
 		}
 
-		/// <summary>
-		/// Names the reader this one depends on (its rows are read after that reader's).
-		/// </summary>
-		public void SetStringParameter(string readerName)
-		{
-			AddDependency(readerName);
-		}
-
 		#region Location of the models (the server the repository reads)
 
 		protected IServerLocation GetServer()
