@@ -54,7 +54,7 @@ namespace MySqlColumns
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Read(IDataReader c)
 		{
-			MySqlColumnModel mySqlColumnModel = new MySqlColumnModel(new ObjectModelName(this.Context.NameConverter), GetDatabaseSchemaModelClass());
+			MySqlColumnModel mySqlColumnModel = new MySqlColumnModel(new ObjectModelName(this.Context.NameConverter), GetServerLocation());
 			string @string = c.GetString(c.GetOrdinal("table_name"));
 			mySqlColumnModel.Name = c.GetString(c.GetOrdinal("column_name"));
 			SetupDataType(mySqlColumnModel, c);

@@ -38,7 +38,7 @@ namespace MySqlDatabases
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Read(IDataReader c)
 		{
-			MySqlDatabaseModel mySqlDatabaseModel = new MySqlDatabaseModel(new ObjectModelName(this.Context.NameConverter), GetDatabaseSchemaModelClass());
+			MySqlDatabaseModel mySqlDatabaseModel = new MySqlDatabaseModel(new ObjectModelName(this.Context.NameConverter), GetServerLocation());
 			mySqlDatabaseModel.Members.LoadUpMask = DbObjectType.Schema;
 			// The name is read by position because SHOW DATABASES does not return a column called
 			// name.

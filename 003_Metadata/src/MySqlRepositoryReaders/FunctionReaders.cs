@@ -52,7 +52,7 @@ namespace MySqlRepositoryReaders
 
 		public override void Read(IDataReader reader)
 		{
-			MySqlFunctionModel function = new MySqlFunctionModel(new ObjectModelName(Context.NameConverter), CreateDocType());
+			MySqlFunctionModel function = new MySqlFunctionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 			function.Name = reader.GetString(reader.GetOrdinal("routine_name"));
 			function.SqlAccess = reader.GetString(reader.GetOrdinal("sql_data_access"));
 			function.IsDeterministic = reader.GetBoolean(reader.GetOrdinal("is_deterministic"));
@@ -99,7 +99,7 @@ namespace MySqlRepositoryReaders
 
 		public override void Read(IDataReader reader)
 		{
-			ParameterModel parameter = new ParameterModel(CreateDocType());
+			ParameterModel parameter = new ParameterModel(GetServerLocation());
 			parameter.Name = reader.GetString(reader.GetOrdinal("parameter_name"));
 			if (string.IsNullOrEmpty(parameter.Name))
 			{

@@ -34,16 +34,6 @@ namespace MySqlServerReaders
 			return (IServerLocation)GetLocation();
 		}
 
-		protected IServerLocation CreateDocType()
-		{
-			return GetServerLocation();
-		}
-
-		protected IServerLocation GetDatabaseSchemaModelClass()
-		{
-			return GetServerLocation();
-		}
-
 		#endregion
 
 		#region References

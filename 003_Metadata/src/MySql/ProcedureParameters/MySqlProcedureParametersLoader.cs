@@ -76,7 +76,7 @@ namespace MySql.ProcedureParameters
             // different columns.
             if (SupportsInformationSchema())
             {
-                ParameterModel paramModel = new ParameterModel(CreateDocType());
+                ParameterModel paramModel = new ParameterModel(GetServerLocation());
                 paramModel.Name = reader.GetString(reader.GetOrdinal("parameter_name"));
                 // A row with an empty parameter_name is treated as the return value rather than a
                 // named parameter.
@@ -118,7 +118,7 @@ namespace MySql.ProcedureParameters
                     MySqlProcedure.ParseParamList(null, null, Encoding.UTF8.GetString(bytes), paramsList, null);
                     foreach (DbParameter dbParam in paramsList)
                     {
-                        ParameterModel paramModel = new ParameterModel(CreateDocType());
+                        ParameterModel paramModel = new ParameterModel(GetServerLocation());
                         paramModel.Name = dbParam.Name;
                         paramModel.DataType = GetDataTypeReference(dbParam.DataType);
                         LinkToParent(paramModel, specificName);

@@ -58,7 +58,7 @@ namespace MySql.Procedures
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]        
         public override void Read(IDataReader reader)
         {
-                MySqlProcedureModel procedure = new MySqlProcedureModel(new ObjectModelName(Context.NameConverter), CreateDocType());
+                MySqlProcedureModel procedure = new MySqlProcedureModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
                 procedure.Name = reader.GetString(reader.GetOrdinal("routine_name"));
                 procedure.SqlAccess = reader.GetString(reader.GetOrdinal("sql_data_access"));
                 // is_deterministic is read as a boolean, so the provider must convert the column

@@ -55,7 +55,7 @@ WHERE account_locked = 'Y' AND password_expired = 'Y'
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]        
         public override void Read(IDataReader reader)
         {
-            MySqlPermissionModel roleModel = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), CreateDocType());
+            MySqlPermissionModel roleModel = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
             // Column names differ between the two queries, so this branch has to agree with the
             // one in GetQuery.
             if (SupportsRolesForServerTypeZero())

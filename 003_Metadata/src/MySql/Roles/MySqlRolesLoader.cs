@@ -115,7 +115,7 @@ ORDER BY USER;");
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]        
         public override void Read(IDataReader reader)
         {
-            MySqlRoleModel model = new MySqlRoleModel(new ObjectModelName(Context.NameConverter), CreateDocType());
+            MySqlRoleModel model = new MySqlRoleModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
             
             model.Name = reader.GetString(reader.GetOrdinal("User"));
             // Host is read only under this check; it must line up with the query that includes

@@ -35,7 +35,7 @@ namespace MySql.Subpartitions
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]        
         public override void Read(IDataReader reader)
         {
-            MySqlPartitionModel model = new MySqlPartitionModel(new ObjectModelName(Context.NameConverter), CreateDocType());
+            MySqlPartitionModel model = new MySqlPartitionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
 
             string partitionName = reader.GetString(reader.GetOrdinal("partition_name"));
             string tableName = reader.GetString(reader.GetOrdinal("table_name"));
