@@ -57,14 +57,6 @@ namespace MySqlServerReaders
 			return CreateLocalReference(name, type, description);
 		}
 
-		/// <summary>
-		/// Records a reference from source to another object (source must not be null).
-		/// </summary>
-		protected IDbObjectReference ReadPrincipalsRef(IDbObjectModel source, string name, DbObjectType type, string description)
-		{
-			return AddReference(source, name, type, description);
-		}
-
 		#endregion
 
 		#region Handing models to the repository

@@ -53,7 +53,7 @@ ORDER BY PrincipalName;";
             {
                 // The target user is addressed as "user@host", the same form used for accounts
                 // elsewhere.
-                ReadPrincipalsRef(principalModel, reader.GetString(reader.GetOrdinal("TO_USER")) + "@" + reader.GetString(reader.GetOrdinal("TO_HOST")), DbObjectType.User, "TargetUser");
+                AddReference(principalModel, reader.GetString(reader.GetOrdinal("TO_USER")) + "@" + reader.GetString(reader.GetOrdinal("TO_HOST")), DbObjectType.User, "TargetUser");
             }
         }
     }
