@@ -100,7 +100,7 @@ ORDER BY cp.user, cp.Host;");
                 // The parent reference carries only the type and no name, because a single server
                 // model exists.
                 tablePermission.Parent = new DbObjectReference { Type = DbObjectType.Server };
-                EmitRootModel(tablePermission);
+                AddModel(tablePermission);
             }
         }
     }

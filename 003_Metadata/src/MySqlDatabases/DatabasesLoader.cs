@@ -74,7 +74,7 @@ namespace MySqlDatabases
 			{
 				Type = DbObjectType.Server
 			};
-			this.PassResultToHandler(c, null);
+			this.AddModel(c, null);
 		}
 
 		private IDbObjectModel rootModel;

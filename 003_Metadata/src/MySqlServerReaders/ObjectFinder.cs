@@ -61,26 +61,11 @@ namespace MySqlServerReaders
 
 		#region Handing models to the repository
 
-		protected void EmitRootModel(IDbObjectModel model)
-		{
-			AddModel(model);
-		}
-
-		protected void OnObjectRead(IDbObjectModel model, DbObjectType extraType)
-		{
-			AddModel(model, extraType);
-		}
-
 		/// <summary>
 		/// Adds the model to the repository and to this reader's collection keyed by its type,
 		/// joined with extraType when given (Column|Table).
 		/// </summary>
 		protected void IntegrateModel(IDbObjectModel model, DbObjectType extraType = null)
-		{
-			AddModel(model, extraType);
-		}
-
-		protected void PassResultToHandler(IDbObjectModel model, DbObjectType extraType)
 		{
 			AddModel(model, extraType);
 		}

@@ -89,7 +89,7 @@ ORDER BY t.TABLE_NAME;", QuoteSchemaName(schemaName));
             tableModel.RootUID = tableModel.ParentUID = Database.UID;
             tableModel.Parent = CreateReference(Database.Name, DbObjectType.Database);
 
-            EmitRootModel(tableModel);
+            AddModel(tableModel);
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ FROM
             trigger.SetCachedString((byte)TriggerModel.CachedIndex.Body, condition, Context.InternPool);
             trigger.RootUID = trigger.ParentUID = Database.UID;
             trigger.Parent = CreateReference(Database.Name, DbObjectType.Database);
-            EmitRootModel(trigger);
+            AddModel(trigger);
         }
     }
 }

@@ -538,7 +538,7 @@ ORDER BY USER, HOST;";
             // Users hang directly under the server, so the root and the parent are the same UID.
             userModel.RootUID = userModel.ParentUID = serverModel.UID;
             userModel.Parent = new DbObjectReference() { Type = DbObjectType.Server };
-            OnObjectRead(userModel, null);
+            AddModel(userModel, null);
         }
 
         public static string DefaultNodeName = "Users";

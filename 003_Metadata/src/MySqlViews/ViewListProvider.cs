@@ -67,7 +67,7 @@ namespace MySqlViews
             ExecuteCreateViewQuery(GetServerLocation().Connection, viewModel);
             viewModel.RootUID = viewModel.ParentUID = databaseModel.UID;
             viewModel.Parent = CreateObjectReference(databaseModel.Name, DbObjectType.Database, null);
-            OnObjectRead(viewModel, null);
+            AddModel(viewModel, null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -120,7 +120,7 @@ ORDER BY tt.user, tt.Host;");
                 permission.RootUID = permission.ParentUID = serverModel.UID;
                 permission.Parent = new DbObjectReference() { Type = DbObjectType.Server };
 
-                OnObjectRead(permission, null);
+                AddModel(permission, null);
             }
         }
     }
