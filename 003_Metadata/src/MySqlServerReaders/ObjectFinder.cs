@@ -80,7 +80,7 @@ namespace MySqlServerReaders
 		}
 
 		/// <summary>
-		/// MariaDB roles (mysql.user.is_role, mysql.roles_mapping): the four names the readers use
+		/// MariaDB roles (mysql.user.is_role, mysql.roles_mapping): the names the readers use
 		/// for it all mean the same as ReaderBase.SupportsRolesForServerTypeOne.
 		/// </summary>
 		private bool SupportsMariaRoles()
@@ -95,11 +95,6 @@ namespace MySqlServerReaders
 		}
 
 		protected bool ServerSupportsRoles()
-		{
-			return SupportsMariaRoles();
-		}
-
-		protected bool IsUseRoleGraphml()
 		{
 			return SupportsMariaRoles();
 		}

@@ -25,7 +25,7 @@ namespace MySql.RolePermissions
             // Returns an empty query when the property is missing, so no rows are read.
             if (!HasModelPropertyValue()) return string.Empty;
 
-            if (IsUseRoleGraphml())
+            if (SupportsRoles())
             {
                 // Only roles_mapping rows with an empty host are taken; in this query form they
                 // are the role grants.

@@ -22,7 +22,7 @@ namespace MySql.RoleUserPrivileges
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]        
         public override string GetQuery(string tableSchema)
         {
-            if (IsUseRoleGraphml())
+            if (SupportsRoles())
             {
                 return string.Format(
                     @"SELECT

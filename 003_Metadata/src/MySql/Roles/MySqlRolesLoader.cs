@@ -25,7 +25,7 @@ namespace MySql.Roles
         public override string GetQuery(string tableSchema)
         {
             // This query picks roles by the is_role flag and returns no HOST column.
-            if (IsUseRoleGraphml())
+            if (SupportsRoles())
             {
                 return string.Format(@"SELECT
   u.USER,
