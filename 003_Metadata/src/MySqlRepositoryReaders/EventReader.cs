@@ -55,7 +55,7 @@ namespace MySqlRepositoryReaders
 			model.Name = reader.GetString(reader.GetOrdinal("event_name"));
 			model.Definer = reader.GetString(reader.GetOrdinal("definer"));
 			model.TimeZone = reader.GetString(reader.GetOrdinal("time_zone"));
-			model.SetCachedString(DbObjectModelPropertyID.DefinitionText, reader.GetString(reader.GetOrdinal("event_definition")), GetScriptBuilder());
+			model.SetCachedString(DbObjectModelPropertyID.DefinitionText, reader.GetString(reader.GetOrdinal("event_definition")), Cache);
 			model.EventType = reader.GetString(reader.GetOrdinal("event_type"));
 			model.ExecuteAt = ReadValue<DateTime?>(reader, "execute_at", null);
 			model.IntervalValue = reader.GetString(reader.GetOrdinal("interval_value"));

@@ -63,7 +63,7 @@ namespace MySqlRepositoryReaders
 			function.CreateDate = reader.GetDateTime(reader.GetOrdinal("created"));
 			function.ModifyDate = reader.GetDateTime(reader.GetOrdinal("last_altered"));
 			function.Description = reader.GetString(reader.GetOrdinal("routine_comment"));
-			function.SetCachedString(DbObjectModelPropertyID.DefinitionText, reader.GetString(reader.GetOrdinal("routine_definition")), GetScriptBuilder());
+			function.SetCachedString(DbObjectModelPropertyID.DefinitionText, reader.GetString(reader.GetOrdinal("routine_definition")), Cache);
 			function.ReturnType = CreateDataTypeReference(reader, "data_type");
 			function.RootUID = function.ParentUID = database.UID;
 			function.Parent = GetReference(database.Name, DbObjectType.Database);

@@ -111,19 +111,6 @@ namespace MySqlServerReaders
 		#endregion
 
 		/// <summary>
-		/// The pool long texts (sources, definitions) are kept in.
-		/// </summary>
-		protected IPropertiesCache GetScriptBuilder()
-		{
-			return Cache;
-		}
-
-		protected IPropertiesCache GetCacheOptions()
-		{
-			return Cache;
-		}
-
-		/// <summary>
 		/// Copies the global privilege columns of the row onto the account (users and roles): the
 		/// privilege readers' ReadSystemPrivileges.
 		/// </summary>

@@ -139,7 +139,7 @@ namespace MySqlViews
                 }
                 
                 viewModel.SetCachedString(SqlDefinitionPropertyId, parsedView.Sql,
-                    GetCacheOptions());
+                    Cache);
                 // parsedView is reset so a later view whose parse fails cannot inherit this view's
                 // values.
                 parsedView = null;

@@ -76,7 +76,7 @@ namespace MySql.Procedures
                 string routineDefinition = reader.GetString(reader.GetOrdinal("routine_definition"));
                 // The definition is cached with the script builder instead of being set as a plain
                 // property.
-                procedure.SetCachedString(ScriptTextIndex, routineDefinition, GetScriptBuilder());
+                procedure.SetCachedString(ScriptTextIndex, routineDefinition, Cache);
 
                 // Root and parent are both the database, because procedures sit directly under it.
                 procedure.RootUID = procedure.ParentUID = documenter.UID;
