@@ -119,11 +119,6 @@ namespace MySqlServerReaders
 			ReadSystemPrivileges(reader, principal);
 		}
 
-		protected void ObtainGraphMlPermission(IDataReader reader, MySqlPrincipalModel principal)
-		{
-			ReadSystemPrivileges(reader, principal);
-		}
-
 		private void ReadSystemPrivileges(IDataReader reader, MySqlPrincipalModel principal)
 		{
 			if (readSystemPrivileges == null)

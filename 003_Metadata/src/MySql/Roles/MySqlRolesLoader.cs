@@ -126,7 +126,7 @@ ORDER BY USER;");
             }
 
             // Copies the privilege flag columns from the current row onto the model.
-            ObtainGraphMlPermission(reader, model);
+            FetchGrantedPermission(reader, model);
             
             model.RootUID = model.ParentUID = documenter.UID;
             // The parent reference has a type but no name, since there is a single server root.
