@@ -36,11 +36,11 @@ namespace MySqlColumns
 			// The query variant must match what Read and SetupExtra later read. SRID is selected
 			// only when geometry columns are supported, and generation_expression only when
 			// compute expressions are.
-			if (Context.ServerInfo.IsPropertySupported("SupportsComputeExpressionFromIS") && GetDbProviderInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
+			if (Context.ServerInfo.IsPropertySupported("SupportsComputeExpressionFromIS") && GetServerInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
 			{
 				return string.Format("SELECT c.table_name\r\n, c.column_name\r\n, c.column_type\r\n, c.DATA_TYPE\r\n, c.COLLATION_NAME\r\n, c.CHARACTER_SET_NAME\r\n, c.is_nullable\r\n, c.column_default\r\n, c.column_key\r\n, c.extra\r\n, c.column_comment\r\n, c.generation_expression\r\n, gc.SRID\r\nFROM information_schema.columns c\r\nLEFT OUTER JOIN information_schema.GEOMETRY_COLUMNS gc ON (c.TABLE_SCHEMA = gc.F_TABLE_SCHEMA AND c.table_name = gc.F_TABLE_NAME AND c.column_name = gc.G_GEOMETRY_COLUMN)\r\nWHERE LOWER(c.table_schema) = LOWER('{0}')\r\nORDER BY c.table_name, c.ORDINAL_POSITION;", QuoteSchemaName(c));
 			}
-			if (GetDbProviderInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
+			if (GetServerInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
 			{
 				return string.Format("SELECT c.table_name\r\n, c.column_name\r\n, c.column_type\r\n, c.DATA_TYPE\r\n, c.COLLATION_NAME\r\n, c.CHARACTER_SET_NAME\r\n, c.is_nullable\r\n, c.column_default\r\n, c.column_key\r\n, c.extra\r\n, c.column_comment\r\n, gc.SRID\r\nFROM information_schema.columns c\r\nLEFT OUTER JOIN information_schema.GEOMETRY_COLUMNS gc ON (c.table_name = gc.F_TABLE_NAME AND c.column_name = gc.G_GEOMETRY_COLUMN)\r\nWHERE LOWER(c.table_schema) = LOWER('{0}')\r\nORDER BY c.table_name, c.ORDINAL_POSITION;", QuoteSchemaName(c));
 			}
@@ -67,7 +67,7 @@ namespace MySqlColumns
 			mySqlColumnModel.IsUnique = (@string2 == "UNI");
 			SetupExtra(mySqlColumnModel, c);
 			mySqlColumnModel.Description = c.GetString(c.GetOrdinal("column_comment"));
-			if (GetDbProviderInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
+			if (GetServerInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
 			{
 				int ordinal = c.GetOrdinal("SRID");
 				if (!c.IsDBNull(ordinal))

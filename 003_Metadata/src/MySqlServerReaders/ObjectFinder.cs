@@ -74,11 +74,6 @@ namespace MySqlServerReaders
 
 		#region Server information
 
-		protected IServerInformation GetDbProviderInfo()
-		{
-			return GetServerInfo();
-		}
-
 		/// <summary>
 		/// MariaDB roles (mysql.user.is_role, mysql.roles_mapping): the names the readers use
 		/// for it all mean the same as ReaderBase.SupportsRolesForServerTypeOne.
