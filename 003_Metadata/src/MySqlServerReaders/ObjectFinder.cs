@@ -97,7 +97,7 @@ namespace MySqlServerReaders
 		/// <summary>
 		/// information_schema.PARAMETERS has DATETIME_PRECISION.
 		/// </summary>
-		protected bool IsUseParametersTable()
+		protected bool SupportsParameterDateTimePrecision()
 		{
 			IServerInformation info = GetServerInfo();
 			return info != null && info.IsPropertySupported("SupportsInformationSchema") && info.IsPropertySupported("SupportsDateTimePrecision");

@@ -31,7 +31,7 @@ namespace MySql.ProcedureParameters
             // The first query also returns datetime_precision; the information_schema query
             // without it is used when only that view is available, and mysql.proc is the last
             // fallback.
-            if (IsUseParametersTable())
+            if (SupportsParameterDateTimePrecision())
             {
                 return string.Format(@"SELECT p.specific_name
 , p.parameter_name
