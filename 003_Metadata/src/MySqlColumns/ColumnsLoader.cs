@@ -55,16 +55,16 @@ namespace MySqlColumns
 		public override void Read(IDataReader c)
 		{
 			MySqlColumnModel mySqlColumnModel = new MySqlColumnModel(new ObjectModelName(this.Context.NameConverter), GetServerLocation());
-			string @string = c.GetString(c.GetOrdinal("table_name"));
+			string tableName = c.GetString(c.GetOrdinal("table_name"));
 			mySqlColumnModel.Name = c.GetString(c.GetOrdinal("column_name"));
 			SetupDataType(mySqlColumnModel, c);
 			mySqlColumnModel.Collation = c.IsDBNull(c.GetOrdinal("COLLATION_NAME")) ? null : c.GetString(c.GetOrdinal("COLLATION_NAME"));
 			mySqlColumnModel.Charset = c.IsDBNull(c.GetOrdinal("CHARACTER_SET_NAME")) ? null : c.GetString(c.GetOrdinal("CHARACTER_SET_NAME"));
 			mySqlColumnModel.Nullable = (c.GetString(c.GetOrdinal("is_nullable")) == "YES");
 			mySqlColumnModel.DefaultValue = GetDefaultValue(c, mySqlColumnModel);
-			string @string2 = c.GetString(c.GetOrdinal("COLUMN_KEY"));
-			mySqlColumnModel.IsPrimary = (@string2 == "PRI");
-			mySqlColumnModel.IsUnique = (@string2 == "UNI");
+			string columnKey = c.GetString(c.GetOrdinal("COLUMN_KEY"));
+			mySqlColumnModel.IsPrimary = (columnKey == "PRI");
+			mySqlColumnModel.IsUnique = (columnKey == "UNI");
 			SetupExtra(mySqlColumnModel, c);
 			mySqlColumnModel.Description = c.GetString(c.GetOrdinal("column_comment"));
 			if (GetServerInfo().IsPropertySupported("SupportsGeometryColumnsFromIS"))
@@ -75,7 +75,7 @@ namespace MySqlColumns
 					mySqlColumnModel.RefSystemId = c.GetInt32(ordinal);
 				}
 			}
-			LinkToParent(mySqlColumnModel, @string);
+			LinkToParent(mySqlColumnModel, tableName);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -96,32 +96,32 @@ namespace MySqlColumns
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetupExtra(MySqlColumnModel c, IDataReader m)
 		{
-			string @string = m.GetString(m.GetOrdinal("extra"));
-			if (string.IsNullOrEmpty(@string))
+			string extra = m.GetString(m.GetOrdinal("extra"));
+			if (string.IsNullOrEmpty(extra))
 			{
 				return;
 			}
 			// The extra column is tokenized with the MySQL token source, so keyword matching does
 			// not depend on spacing or letter case.
-			ISqlTokenSource tokens = ServiceManager.GetContainer(Constants.MySqlProviderId).Resolve<ITokenSourceProvider>(new object[0]).GetTokens(@string, true);
+			ISqlTokenSource tokens = ServiceManager.GetContainer(Constants.MySqlProviderId).Resolve<ITokenSourceProvider>(new object[0]).GetTokens(extra, true);
 			while (tokens.NextToken())
 			{
 				switch (tokens.CurrentToken.Type)
 				{
-				case 126:
+				case (int)SqlTokenType.AutoIncrement:
 					c.IsAutoIncrement = true;
 					break;
-				case 1471:
+				case (int)SqlTokenType.Virtual:
 					c.ComputedValuesStorageType = MySqlComputedValuesStorageType.Virtual;
 					break;
-				case 998:
-				case 1329:
+				case (int)SqlTokenType.Persistent:
+				case (int)SqlTokenType.Stored:
 					c.ComputedValuesStorageType = MySqlComputedValuesStorageType.Persistent;
 					break;
-				case 948:
+				case (int)SqlTokenType.On:
 					// Only the three-token sequence sets the flag; a partial match consumes the
 					// tokens it checked and sets nothing.
-					if (tokens.NextToken() && tokens.CurrentToken.Type == 1435 && tokens.NextToken() && tokens.CurrentToken.Type == 293)
+					if (tokens.NextToken() && tokens.CurrentToken.Type == (int)SqlTokenType.Update && tokens.NextToken() && tokens.CurrentToken.Type == (int)SqlTokenType.CurrentTimestamp)
 					{
 						c.OnUpdateCurrentTimestamp = true;
 					}
@@ -146,15 +146,15 @@ namespace MySqlColumns
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string GetDefaultValue(IDataReader c, MySqlColumnModel m)
 		{
-			string text = m.DataType.Name.ToLower();
+			string dataTypeName = m.DataType.Name.ToLower();
 			// MariaDB 10.2 and later reports column defaults as SQL literals, so the text NULL
 			// means no default and string values arrive already quoted.
-			bool flag = (MySqlServerType)Context.ServerInfo.GetProperty("MySqlServerType", new object[0]) == MySqlServerType.MariaDB && Context.ServerInfo.ServerVersionNumber >= 100200;
+			bool mariaDbLiteralDefaults = (MySqlServerType)Context.ServerInfo.GetProperty("MySqlServerType", new object[0]) == MySqlServerType.MariaDB && Context.ServerInfo.ServerVersionNumber >= 100200;
 			int ordinal = c.GetOrdinal("column_default");
-			string text2 = c.IsDBNull(ordinal) ? null : c.GetString(ordinal);
+			string defaultValue = c.IsDBNull(ordinal) ? null : c.GetString(ordinal);
 			// A missing default is shown as NULL only for nullable columns; a NOT NULL column gets
 			// an empty string, meaning no default.
-			if (c.IsDBNull(ordinal) || (flag && string.Compare(text2, "NULL", StringComparison.InvariantCultureIgnoreCase) == 0))
+			if (c.IsDBNull(ordinal) || (mariaDbLiteralDefaults && string.Compare(defaultValue, "NULL", StringComparison.InvariantCultureIgnoreCase) == 0))
 			{
 				if (!m.Nullable)
 				{
@@ -166,7 +166,7 @@ namespace MySqlColumns
 			{
 				// An empty default on a character, enum or set column is a real empty string, so
 				// it is emitted as two quotes rather than nothing.
-				if (string.IsNullOrEmpty(text2) && (IsStringType(text) || IsEnumOrSet(text)))
+				if (string.IsNullOrEmpty(defaultValue) && (IsStringType(dataTypeName) || IsEnumOrSet(dataTypeName)))
 				{
 					return "''";
 				}
@@ -175,36 +175,36 @@ namespace MySqlColumns
 				// CURRENT_TIMESTAMP stay bare so they read as a function call. For datetime, date
 				// and time this applies only when the server supports CURRENT_TIMESTAMP as a
 				// default.
-				if (IsStringType(text) || IsBinaryType(text) || IsEnumOrSet(text) || text == "year" || (text == "timestamp" && !text2.StartsWith("CURRENT_TIMESTAMP", StringComparison.OrdinalIgnoreCase) && !text2.StartsWith("CURRENT_TIMESTAMP()", StringComparison.OrdinalIgnoreCase)) || ((text == "datetime" || text == "date" || text == "time") && ((!text2.StartsWith("CURRENT_TIMESTAMP", StringComparison.OrdinalIgnoreCase) && !text2.StartsWith("CURRENT_TIMESTAMP()", StringComparison.OrdinalIgnoreCase)) || !Context.ServerInfo.IsPropertySupported("SupportsCurrentTimestampDefaultValue"))))
+				if (IsStringType(dataTypeName) || IsBinaryType(dataTypeName) || IsEnumOrSet(dataTypeName) || dataTypeName == "year" || (dataTypeName == "timestamp" && !defaultValue.StartsWith("CURRENT_TIMESTAMP", StringComparison.OrdinalIgnoreCase) && !defaultValue.StartsWith("CURRENT_TIMESTAMP()", StringComparison.OrdinalIgnoreCase)) || ((dataTypeName == "datetime" || dataTypeName == "date" || dataTypeName == "time") && ((!defaultValue.StartsWith("CURRENT_TIMESTAMP", StringComparison.OrdinalIgnoreCase) && !defaultValue.StartsWith("CURRENT_TIMESTAMP()", StringComparison.OrdinalIgnoreCase)) || !Context.ServerInfo.IsPropertySupported("SupportsCurrentTimestampDefaultValue"))))
 				{
 					// Quotes added by newer MariaDB servers are removed first so the value is not
 					// quoted twice.
-					if (flag)
+					if (mariaDbLiteralDefaults)
 					{
-						text2 = ServiceManager.GetContainer(Constants.MySqlProviderId).Resolve<ISchemaObjectNameConverter>(new object[0]).ClearStringQuotes(text2);
+						defaultValue = ServiceManager.GetContainer(Constants.MySqlProviderId).Resolve<ISchemaObjectNameConverter>(new object[0]).ClearStringQuotes(defaultValue);
 					}
-					if (IsBinaryType(text))
+					if (IsBinaryType(dataTypeName))
 					{
 						// Trailing backslashes and zeros are removed from binary defaults. For
 						// example, ab\0\0 becomes ab.
-						text2 = text2.TrimEnd(new char[]
+						defaultValue = defaultValue.TrimEnd(new char[]
 						{
 							'\\',
 							'0'
 						});
 					}
-					return "'" + MiscUtils.EscapeString(text2) + "'";
+					return "'" + MiscUtils.EscapeString(defaultValue) + "'";
 				}
 				// A bit default that is already in b'0101' form is returned unchanged; any other
 				// value is treated as raw bytes.
-				if (text == "bit" && !Regex.IsMatch(text2, "\\A[bB]'(|[01]+)'\\Z"))
+				if (dataTypeName == "bit" && !Regex.IsMatch(defaultValue, "\\A[bB]'(|[01]+)'\\Z"))
 				{
 					if (Context.ServerInfo.IsPropertySupported("SupportsBitLiteralSyntax"))
 					{
 						StringBuilder stringBuilder = new StringBuilder();
-						foreach (byte c2 in Encoding.Default.GetBytes(text2))
+						foreach (byte valueByte in Encoding.Default.GetBytes(defaultValue))
 						{
-							stringBuilder.Append(ToBinaryString(c2));
+							stringBuilder.Append(ToBinaryString(valueByte));
 						}
 						// Leading zeros are dropped but at least one digit is kept. For example,
 						// the single byte 5 gives 00000101, then b'101'.
@@ -216,9 +216,9 @@ namespace MySqlColumns
 						stringBuilder.Append("'");
 						return stringBuilder.ToString();
 					}
-					return "'" + text2 + "'";
+					return "'" + defaultValue + "'";
 				}
-				return text2;
+				return defaultValue;
 			}
 		}
 
@@ -226,13 +226,13 @@ namespace MySqlColumns
 		private void SetupDataType(MySqlColumnModel c, IDataReader m)
 		{
 			ColumnsLoader.DataTypeContext g = new ColumnsLoader.DataTypeContext();
-			string @string = m.GetString(m.GetOrdinal("DATA_TYPE"));
+			string dataTypeName = m.GetString(m.GetOrdinal("DATA_TYPE"));
 			// Hex numbers are enabled and the decimal separator is cleared so that a size such as
 			// (10,2) lexes as two integers separated by a comma.
 			Lexer lexer = new Lexer(m.GetString(m.GetOrdinal("column_type")), SqlLexem.Symbols, SqlLexem.Keywords, LexerBehavior.LeaveWhitespaces | LexerBehavior.RaiseExceptionOnErrors | LexerBehavior.ProcessLineFeeders | LexerBehavior.SupportsHexNumbers);
 			lexer.DecimalSeparator = string.Empty;
 			Token nextToken = lexer.GetNextToken();
-			g.dataType = @string.ToLower();
+			g.dataType = dataTypeName.ToLower();
 			IDbObjectReference description = this.Context.TypeHelper.CreateTypeReference(new List<string>
 			{
 				g.dataType
@@ -280,16 +280,16 @@ namespace MySqlColumns
 				{
 					if (nextToken.Type == TokenType.Keyword)
 					{
-						string text = nextToken.Value.ToString();
-						if (text == "UNSIGNED")
+						string keyword = nextToken.Value.ToString();
+						if (keyword == "UNSIGNED")
 						{
 							c.IsUnsigned = true;
 						}
-						else if (text == "ZEROFILL")
+						else if (keyword == "ZEROFILL")
 						{
 							c.IsZerofill = true;
 						}
-						else if (text == "BINARY")
+						else if (keyword == "BINARY")
 						{
 							c.IsBinary = true;
 						}
@@ -333,18 +333,18 @@ namespace MySqlColumns
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string ToBinaryString(byte c)
 		{
-			string text = string.Empty;
+			string bits = string.Empty;
 			// Bits are emitted from most significant to least. For example, 5 gives 00000101. The
 			// loop stops after the 1 bit, because shifting 1 right would wrap to 0.
-			for (byte b = 128;; b = (byte)(b >> 1))
+			for (byte mask = 128;; mask = (byte)(mask >> 1))
 			{
-				text += (((int)c & (int)b) == (int)b ? "1" : "0");
-				if (b <= 1)
+				bits += ((c & mask) == mask ? "1" : "0");
+				if (mask <= 1)
 				{
 					break;
 				}
 			}
-			return text;
+			return bits;
 		}
 
 		private sealed class DataTypeContext
