@@ -26,14 +26,14 @@ namespace Metadata.Readers
     [SpecialName]
     protected bool SupportsDateTimePrecision()
     {
-      return ((IPropertyProvider) Context.ServerInfo).IsPropertySupported("SupportsDateTimePrecision");
+      return Context.ServerInfo.IsPropertySupported("SupportsDateTimePrecision");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     [SpecialName]
     protected bool SupportsInformationSchema()
     {
-      return ((IPropertyProvider) Context.ServerInfo).IsPropertySupported("SupportsInformationSchema");
+      return Context.ServerInfo.IsPropertySupported("SupportsInformationSchema");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -42,7 +42,7 @@ namespace Metadata.Readers
     {
       // Role support is checked per server type: the Maria variant here, the MySql variant below.
       if (((MySqlServerInformation) Context.ServerInfo).ServerType == MySqlServerType.Maria)
-        return ((IPropertyProvider) Context.ServerInfo).IsPropertySupported("DatabaseRole");
+        return Context.ServerInfo.IsPropertySupported("DatabaseRole");
       else
         return false;
     }
@@ -52,7 +52,7 @@ namespace Metadata.Readers
     protected bool SupportsRolesForServerTypeZero()
     {
       if (((MySqlServerInformation) Context.ServerInfo).ServerType == MySqlServerType.MySql)
-        return ((IPropertyProvider) Context.ServerInfo).IsPropertySupported("DatabaseRole");
+        return Context.ServerInfo.IsPropertySupported("DatabaseRole");
       else
         return false;
     }
@@ -157,8 +157,8 @@ namespace Metadata.Readers
         int length = sourceOffset.End - sourceOffset.Start;
         if (length > 0)
         {
-          string str = sourceCode.Substring(sourceOffset.Start, length);
-          model.Properties.SetProperty<string>(sourceOffset.PropertyKey, str);
+          string propertySource = sourceCode.Substring(sourceOffset.Start, length);
+          model.Properties.SetProperty<string>(sourceOffset.PropertyKey, propertySource);
         }
       }
     }
