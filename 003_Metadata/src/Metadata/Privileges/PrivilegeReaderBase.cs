@@ -52,7 +52,7 @@ namespace Metadata.Privileges
         privilegeColumns.Add("Repl_slave_priv", "REPLICATION SLAVE");
         // Optional columns are added only when the server reports the feature, because GetOrdinal
         // on a column the server lacks would fail in ReadSystemPrivileges.
-        if (((IPropertyProvider) Context.ServerInfo).IsPropertySupported("SupportsGrantOptionsMaxUserConnections"))
+        if (Context.ServerInfo.IsPropertySupported("SupportsGrantOptionsMaxUserConnections"))
         {
           privilegeColumns.Add("Create_view_priv", "CREATE VIEW");
           privilegeColumns.Add("Show_view_priv", "SHOW VIEW");
@@ -60,11 +60,11 @@ namespace Metadata.Privileges
           privilegeColumns.Add("Alter_routine_priv", "ALTER ROUTINE");
           privilegeColumns.Add("Create_user_priv", "CREATE USER");
         }
-        if (((IPropertyProvider) Context.ServerInfo).IsPropertySupported("Trigger"))
+        if (Context.ServerInfo.IsPropertySupported("Trigger"))
           privilegeColumns.Add("Trigger_priv", "TRIGGER");
-        if (((IPropertyProvider) Context.ServerInfo).IsPropertySupported("Event"))
+        if (Context.ServerInfo.IsPropertySupported("Event"))
           privilegeColumns.Add("Event_priv", "EVENT");
-        if (((IPropertyProvider) Context.ServerInfo).IsPropertySupported("SupportsAuthenticationPlugins"))
+        if (Context.ServerInfo.IsPropertySupported("SupportsAuthenticationPlugins"))
           privilegeColumns.Add("Create_tablespace_priv", "CREATE TABLESPACE");
         // Role privilege columns are added only for the MySql server type with role support.
         if (SupportsRolesForServerTypeZero())
