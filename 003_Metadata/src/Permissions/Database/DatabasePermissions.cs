@@ -47,17 +47,17 @@ namespace Permissions.Database
 				// Each name added here is looked up with GetOrdinal on every row, which throws if
 				// the column is absent. Only add a column when the server's mysql.db is sure to
 				// have it.
-				if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsGrantOptionsMaxUserConnections"))
+				if (Context.ServerInfo.IsPropertySupported("SupportsGrantOptionsMaxUserConnections"))
 				{
 					privilegeColumns.Add("Create_view_priv", "CREATE VIEW");
 					privilegeColumns.Add("Alter_routine_priv", "ALTER ROUTINE");
 					privilegeColumns.Add("Execute_priv", "EXECUTE");
 				}
-				if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("Trigger"))
+				if (Context.ServerInfo.IsPropertySupported("Trigger"))
 				{
 					privilegeColumns.Add("Trigger_priv", "TRIGGER");
 				}
-				if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("Event"))
+				if (Context.ServerInfo.IsPropertySupported("Event"))
 				{
 					privilegeColumns.Add("Event_priv", "EVENT");
 				}
@@ -134,17 +134,17 @@ namespace Permissions.Database
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private IEnumerable<string> GetGrantedPrivileges(IDataReader c)
 		{
-			List<string> list = new List<string>(GetPrivilegeColumns().Count);
+			List<string> privileges = new List<string>(GetPrivilegeColumns().Count);
 			foreach (KeyValuePair<string, string> item in GetPrivilegeColumns())
 			{
 				// Flags are compared with 'Y', so any other value, such as 'N', grants nothing.
 				int ordinal = c.GetOrdinal(item.Key);
 				if (c.GetChar(ordinal) == 'Y')
 				{
-					list.Add(item.Value);
+					privileges.Add(item.Value);
 				}
 			}
-			return list;
+			return privileges;
 		}
 	}
 }
