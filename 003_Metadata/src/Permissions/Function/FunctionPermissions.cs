@@ -53,14 +53,14 @@ namespace Permissions.Function
 		{
 			// Proc_priv holds a comma list, e.g. "Execute,Alter Routine". It becomes "EXECUTE" and
 			// "ALTER ROUTINE" after ToUpperInvariant.
-			string[] array = c.GetString(c.GetOrdinal("Proc_priv")).Split(new char[1]
+			string[] privileges = c.GetString(c.GetOrdinal("Proc_priv")).Split(new char[1]
 			{
 				','
 			});
-			foreach (string text in array)
+			foreach (string privilege in privileges)
 			{
 				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
-				permission.PermissionType = text.ToUpperInvariant();
+				permission.PermissionType = privilege.ToUpperInvariant();
 				string routineName = c.GetString(c.GetOrdinal("Routine_name"));
 				permission.Target = CreateReference(routineName, DbObjectType.Function, null);
 				string databaseName = c.GetString(c.GetOrdinal("Db"));

@@ -52,14 +52,14 @@ namespace Permissions.Procedure
 		{
 			// Proc_priv holds a comma list. Each entry is upper-cased into its own permission,
 			// e.g. "Execute" becomes "EXECUTE".
-			string[] array = c.GetString(c.GetOrdinal("Proc_priv")).Split(new char[1]
+			string[] privileges = c.GetString(c.GetOrdinal("Proc_priv")).Split(new char[1]
 			{
 				','
 			});
-			foreach (string text in array)
+			foreach (string privilege in privileges)
 			{
 				MySqlPermissionModel permission = new MySqlPermissionModel(new ObjectModelName(Context.NameConverter), GetServerLocation());
-				permission.PermissionType = text.ToUpperInvariant();
+				permission.PermissionType = privilege.ToUpperInvariant();
 				string routineName = c.GetString(c.GetOrdinal("Routine_name"));
 				permission.Target = CreateReference(routineName, DbObjectType.Procedure, null);
 				string databaseName = c.GetString(c.GetOrdinal("Db"));
