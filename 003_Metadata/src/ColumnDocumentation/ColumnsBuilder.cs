@@ -118,10 +118,10 @@ namespace ColumnDocumentation
 
 		private static void AddKeys(KeyModelReference keys, string objectType, string member, IEnumerable<string> descriptions)
 		{
-			List<string> list = descriptions.ToList();
-			if (list.Count > 0)
+			List<string> descriptionList = descriptions.ToList();
+			if (descriptionList.Count > 0)
 			{
-				keys.Keys.Add(new KeyModelInfo { ObjectType = objectType, KeyMember = member, KeyCount = list.Count, Description = string.Join(Environment.NewLine, list) });
+				keys.Keys.Add(new KeyModelInfo { ObjectType = objectType, KeyMember = member, KeyCount = descriptionList.Count, Description = string.Join(Environment.NewLine, descriptionList) });
 			}
 		}
 
