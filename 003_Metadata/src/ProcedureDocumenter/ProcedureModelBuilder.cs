@@ -75,10 +75,10 @@ namespace ProcedureDocumenter
 			ParameterDocumentation.ParameterDocBuilder parameterDocBuilder = new ParameterDocumentation.ParameterDocBuilder();
 			// Only members of type Parameter are passed on; the new entry is given as owner of the
 			// parameter entries.
-			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(((DbObjectModel)mySqlProcedureModel).Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(mySqlProcedureModel.Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
 			// Permissions are resolved against the grandparent of the procedure, two Parent steps
 			// up; this throws if either parent is missing.
-			MySqlModelBuilderUtils.AddPermissionProperties(mySqlProcedureModel, ((DbObjectModel)mySqlProcedureModel).Parent.Object.Parent.Object, docModel2);
+			MySqlModelBuilderUtils.AddPermissionProperties(mySqlProcedureModel, mySqlProcedureModel.Parent.Object.Parent.Object, docModel2);
 			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlProcedureModel, docModel2);
 			return docModel2;
 		}

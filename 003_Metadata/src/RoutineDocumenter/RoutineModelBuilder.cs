@@ -75,10 +75,10 @@ namespace RoutineDocumenter
 			ParameterDocumentation.ParameterDocBuilder parameterDocBuilder = new ParameterDocumentation.ParameterDocBuilder();
 			// Only members of type Parameter are passed on; the new entry is given as owner of the
 			// parameter entries.
-			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(((DbObjectModel)mySqlFunctionModel).Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(mySqlFunctionModel.Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
 			// Permissions are resolved against the grandparent of the function, two Parent steps
 			// up; this throws if either parent is missing.
-			MySqlModelBuilderUtils.AddPermissionProperties(mySqlFunctionModel, ((DbObjectModel)mySqlFunctionModel).Parent.Object.Parent.Object, docModel2);
+			MySqlModelBuilderUtils.AddPermissionProperties(mySqlFunctionModel, mySqlFunctionModel.Parent.Object.Parent.Object, docModel2);
 			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlFunctionModel, docModel2);
 			return docModel2;
 		}

@@ -33,11 +33,11 @@ namespace TriggerDocumenter
         {
             MySqlTriggerModel trigger = (MySqlTriggerModel)dbObjectModel;
             // Id comes from the trigger's UID so other models can refer to this one.
-            DocModel docModel = new DocModel("DmlTrigger") { Id = ((DbObjectModel)trigger).UID, Owner = owner };
+            DocModel docModel = new DocModel("DmlTrigger") { Id = trigger.UID, Owner = owner };
             // The "Name" property is looked up rather than added, so the DocModel constructor is
             // expected to supply it.
             Property nameProperty = (Property)docModel.GetProperty("Name");
-            nameProperty.Value = ((DbObjectModel)trigger).Name;
+            nameProperty.Value = trigger.Name;
             nameProperty.Visible = true;
             // The "Type" row shows the trigger's timing, not a separate type value.
             docModel.AddProperty(new IncludableProperty("Type", trigger.Timing, PresentationType.Vertical, DocumenterSR.PropertyNameType));
