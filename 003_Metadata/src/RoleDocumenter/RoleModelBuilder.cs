@@ -75,7 +75,7 @@ namespace RoleDocumenter
 		{
 			// Reads the server information and discards the result; the read still throws if the
 			// role's location has no connection.
-			_ = ((IServerLocation)(object)((DbObjectModel)role).Location).Connection.ServerInformation;
+			_ = ((IServerLocation)role.Location).Connection.ServerInformation;
 			// Without a Users member on the server there is nothing to link to, so an empty list
 			// is returned rather than null.
 			if (!server.HasMember("Users"))
@@ -113,7 +113,7 @@ namespace RoleDocumenter
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool SupportsMultipleDefaultRoles(IDocModel server)
 		{
-			return ((IPropertyProvider)server.GetPropertyValue<IServerInformation>("ServerInformation")).IsPropertySupported("SupportsMultipleDefaultRoles");
+			return server.GetPropertyValue<IServerInformation>("ServerInformation").IsPropertySupported("SupportsMultipleDefaultRoles");
 		}
 	}
 }

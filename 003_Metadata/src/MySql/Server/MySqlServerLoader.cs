@@ -47,7 +47,7 @@ namespace MySql.Server
             serverModel.ServerVersion = info.ServerVersionNumber;
 
             // Hostname and port come from the connection string, not from the server variables.
-            IDataConnectionSupport connection = ((IServerLocation)(object)serverModel.Location).Connection;
+            IDataConnectionSupport connection = ((IServerLocation)serverModel.Location).Connection;
             serverModel.ServerName = connection.DataConnection.Name;
             MySqlConnectionStringBuilder csb = new MySqlConnectionStringBuilder(connection.ConnectionString);
             serverModel.Hostname = csb.Host;
