@@ -78,19 +78,19 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 		/// </summary>
 		public override IDictionary<string, string> GetOptionsDescription(string argument, CommandLineOutputFormatType formatType)
 		{
-			IDictionary<string, string> dictionary = base.GetOptionsDescription(argument, formatType);
-			dictionary.Add("projfile", DocumenterSR.ProjfileCommandLineParameterDescription);
-			dictionary.Add("database", DatabaseDescription);
-			dictionary.Add("documentformat", DocumenterSR.DocumentFormatCommandLineParameterDescription);
-			dictionary.Add("author", DocumenterSR.AuthorCommandLineParameterDescription);
-			dictionary.Add("copyright", DocumenterSR.CopyrightCommandLineParameterDescription);
-			dictionary.Add("created", DocumenterSR.CreatedCommandLineParameterDescription);
-			dictionary.Add("doclogo", DocumenterSR.DocLogoCommandLineParameterDescription);
-			dictionary.Add("doctitle", DocumenterSR.DocTitleCommandLineParameterDescription);
-			dictionary.Add("docdescription", DocumenterSR.DocDescriptionCommandLineParameterDescription);
-			dictionary.Add("breadcrumbs", DocumenterSR.BreadcrumbsCommandLineParameterDescription);
-			dictionary.Add("outputfile", DocumenterSR.OutpuFileCommandLineParameterDescription);
-			return dictionary;
+			IDictionary<string, string> descriptions = base.GetOptionsDescription(argument, formatType);
+			descriptions.Add("projfile", DocumenterSR.ProjfileCommandLineParameterDescription);
+			descriptions.Add("database", DatabaseDescription);
+			descriptions.Add("documentformat", DocumenterSR.DocumentFormatCommandLineParameterDescription);
+			descriptions.Add("author", DocumenterSR.AuthorCommandLineParameterDescription);
+			descriptions.Add("copyright", DocumenterSR.CopyrightCommandLineParameterDescription);
+			descriptions.Add("created", DocumenterSR.CreatedCommandLineParameterDescription);
+			descriptions.Add("doclogo", DocumenterSR.DocLogoCommandLineParameterDescription);
+			descriptions.Add("doctitle", DocumenterSR.DocTitleCommandLineParameterDescription);
+			descriptions.Add("docdescription", DocumenterSR.DocDescriptionCommandLineParameterDescription);
+			descriptions.Add("breadcrumbs", DocumenterSR.BreadcrumbsCommandLineParameterDescription);
+			descriptions.Add("outputfile", DocumenterSR.OutpuFileCommandLineParameterDescription);
+			return descriptions;
 		}
 
 		/// <summary>
@@ -99,9 +99,9 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 		/// </summary>
 		public override void ReadOption(string argument, ICommandLineOption option)
 		{
-			string text = option.Name.ToLowerInvariant();
-			base.ValidateOption(argument, text);
-			switch (text)
+			string optionName = option.Name.ToLowerInvariant();
+			base.ValidateOption(argument, optionName);
+			switch (optionName)
 			{
 			case "outputfile":
 				outputFile = option.Value;
@@ -113,28 +113,28 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 			// html or markdown is rejected with exit code 15.
 			case "documentformat":
 			{
-				string text2 = option.Value.ToLower();
-				if (string.Compare(text2, FileFormat.Pdf.ToString().ToLower()) == 0)
+				string pdfCandidate = option.Value.ToLower();
+				if (string.Compare(pdfCandidate, FileFormat.Pdf.ToString().ToLower()) == 0)
 				{
 					documentFormat = FileFormat.Pdf;
 				}
 				else
 				{
-					string text3 = option.Value.ToLower();
-					if (string.Compare(text3, FileFormat.Html.ToString().ToLower()) == 0)
+					string htmlCandidate = option.Value.ToLower();
+					if (string.Compare(htmlCandidate, FileFormat.Html.ToString().ToLower()) == 0)
 					{
 						documentFormat = FileFormat.Html;
 					}
 					else
 					{
-						string text4 = option.Value.ToLower();
-						if (string.Compare(text4, FileFormat.Markdown.ToString().ToLower()) == 0)
+						string markdownCandidate = option.Value.ToLower();
+						if (string.Compare(markdownCandidate, FileFormat.Markdown.ToString().ToLower()) == 0)
 						{
 							documentFormat = FileFormat.Markdown;
 						}
 						else
 						{
-							throw new CommandLineException(15, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
+							throw new CommandLineException(CommandLineUsageException.UsageExitCode, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
 						}
 					}
 				}
@@ -150,7 +150,7 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 				bool? value = BaseCommandLineProvider.ConvertToBool(option.Value);
 				if (value == null)
 				{
-					throw new CommandLineException(15, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
+					throw new CommandLineException(CommandLineUsageException.UsageExitCode, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
 				}
 				breadcrumbs = value.Value;
 				break;
