@@ -31,21 +31,21 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
     /// </summary>
     protected override IList<CmdAttributeViewModel> BuildAttributesViewModel()
     {
-      List<CmdAttributeViewModel> list = new List<CmdAttributeViewModel>();
-      list.Add(this.GetAttributeViewModel("projfile", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("connection", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("database", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("password", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("documentformat", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("outputfile", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("author", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("copyright", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("created", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("doctitle", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("doclogo", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("docdescription", (CmdAttributeViewModel) null, false, true));
-      list.Add(this.GetAttributeViewModel("breadcrumbs", (CmdAttributeViewModel) null, false, true));
-      return (IList<CmdAttributeViewModel>) list;
+      List<CmdAttributeViewModel> attributes = new List<CmdAttributeViewModel>();
+      attributes.Add(this.GetAttributeViewModel("projfile", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("connection", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("database", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("password", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("documentformat", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("outputfile", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("author", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("copyright", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("created", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("doctitle", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("doclogo", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("docdescription", null, false, true));
+      attributes.Add(this.GetAttributeViewModel("breadcrumbs", null, false, true));
+      return attributes;
     }
 
     /// <summary>
