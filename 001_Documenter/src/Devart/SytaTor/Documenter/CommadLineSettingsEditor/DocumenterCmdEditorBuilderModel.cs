@@ -24,7 +24,7 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
 
     public override string GetCmdText()
     {
-      List<string> list = new List<string>()
+      List<string> commandParts = new List<string>()
       {
         "document"
       };
@@ -32,8 +32,8 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
       // when the generator reads it.
       this.UpdateParams();
       // Adds every enabled key, and always "breadcrumbs", after the "document" command name.
-      list.AddRange((IEnumerable<string>) this.AttributesToEnabledStatus.Where<KeyValuePair<string, bool>>(new Func<KeyValuePair<string, bool>, bool>(this.GetAttributesEnableStatus)).Select<KeyValuePair<string, bool>, string>((Func<KeyValuePair<string, bool>, string>) (el => el.Key)));
-      return this.generator.GetCommandLineText((IEnumerable<string>) list);
+      commandParts.AddRange(this.AttributesToEnabledStatus.Where<KeyValuePair<string, bool>>(new Func<KeyValuePair<string, bool>, bool>(this.GetAttributesEnableStatus)).Select<KeyValuePair<string, bool>, string>(el => el.Key));
+      return this.generator.GetCommandLineText(commandParts);
     }
 
     public override string GetGeneratorType() => "Documenter";
