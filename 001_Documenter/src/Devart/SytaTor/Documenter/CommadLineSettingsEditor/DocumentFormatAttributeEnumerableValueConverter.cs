@@ -47,13 +47,13 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
     private ObservableCollection<SourceItem> PrepareCollection()
     {
       ObservableCollection<SourceItem> observableCollection = new ObservableCollection<SourceItem>();
-      foreach (object obj in Enum.GetValues(typeof (FileFormat)))
+      foreach (object value in Enum.GetValues(typeof (FileFormat)))
       {
-        FileFormat fileFormat = (FileFormat) obj;
+        FileFormat fileFormat = (FileFormat) value;
         observableCollection.Add(new SourceItem()
         {
-          Key = (object) fileFormat,
-          Value = (object) fileFormat.ToString().ToUpper()
+          Key = fileFormat,
+          Value = fileFormat.ToString().ToUpper()
         });
       }
       return observableCollection;
