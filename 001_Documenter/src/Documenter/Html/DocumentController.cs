@@ -559,17 +559,17 @@ namespace Documenter.Html
 			// node's own state is stored; descendants are written back only when it is fully
 			// checked.
 			currentDocument.GetIncludeSelection().Remove(treeNodeViewModel.Uid);
-			foreach (string item2 in IncludeMapExtensions.KeysStartingWith(currentDocument.GetIncludeSelection(), treeNodeViewModel.Uid))
+			foreach (string key in IncludeMapExtensions.KeysStartingWith(currentDocument.GetIncludeSelection(), treeNodeViewModel.Uid))
 			{
-				currentDocument.GetIncludeSelection().Remove(item2);
+				currentDocument.GetIncludeSelection().Remove(key);
 			}
-			bool flag = treeNodeViewModel.CheckState == CheckState.Checked;
-			currentDocument.GetIncludeSelection().Add(treeNodeViewModel.Uid, flag);
-			if (flag)
+			bool fullyChecked = treeNodeViewModel.CheckState == CheckState.Checked;
+			currentDocument.GetIncludeSelection().Add(treeNodeViewModel.Uid, fullyChecked);
+			if (fullyChecked)
 			{
-				foreach (TreeNodeViewModel item3 in GetAllChildren(treeNodeViewModel))
+				foreach (TreeNodeViewModel child in GetAllChildren(treeNodeViewModel))
 				{
-					currentDocument.GetIncludeSelection().Add(item3.Uid, flag);
+					currentDocument.GetIncludeSelection().Add(child.Uid, fullyChecked);
 				}
 			}
 			currentDocument.SetModified(true);
@@ -816,16 +816,16 @@ namespace Documenter.Html
 			foreach (IDataConnection connection in connections)
 			{
 				IServerInformation serverInformation = connection.ConnectionSupport.ServerInformation;
-				string text = string.Empty;
+				string serverName = string.Empty;
 				if (serverInformation.IsPropertySupported("ServerName"))
 				{
-					text = (string)serverInformation.GetProperty("ServerName");
+					serverName = (string)serverInformation.GetProperty("ServerName");
 				}
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(serverName))
 				{
-					text = connection.Name;
+					serverName = connection.Name;
 				}
-				stringBuilder.Append(text).Append("_");
+				stringBuilder.Append(serverName).Append("_");
 			}
 			// Drops the trailing separator; example: servers "a" and "b" give "a_b". An empty list
 			// would make Length - 1 negative and throw.
