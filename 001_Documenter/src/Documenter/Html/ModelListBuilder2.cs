@@ -70,8 +70,8 @@ namespace Documenter.Html
             using HtmlTextWriter textWriter = HtmlWriterExtensions.CreateHtmlWriter(writer);
             // Count is taken up front because an empty list gets a muted "not found" span instead
             // of a list, and the closing ul and indent are then skipped at the end.
-            bool flag = Enumerable.Count(List) > 0;
-            if (flag)
+            bool hasItems = Enumerable.Count(List) > 0;
+            if (hasItems)
             {
                 HtmlWriterExtensions.WriteOpenTagWithClass(textWriter, "ul", "items-list");
                 ++textWriter.Indent;
@@ -96,8 +96,8 @@ namespace Documenter.Html
                     {
                         // Excluded models are dropped entirely when filtering, not shown muted.
                         if (GetFilterIncluded() && !((IIncludable)docModel1).Included) continue;
-                        string str = PageBuilder.ResolveLink(GetLinkResolver(), docModel1);
-                        if (!string.IsNullOrEmpty(str))
+                        string link = PageBuilder.ResolveLink(GetLinkResolver(), docModel1);
+                        if (!string.IsNullOrEmpty(link))
                         {
                             textWriter.WriteFullBeginTag("li");
                             // A collection gets one titled icon before the link, typed by its
@@ -122,7 +122,7 @@ namespace Documenter.Html
                             if (GetAlwaysLink() || ((IIncludable)docModel1).Included)
                             {
                                 textWriter.WriteBeginTag("a");
-                                textWriter.WriteAttribute("href", HttpUtility.HtmlEncode(str));
+                                textWriter.WriteAttribute("href", HttpUtility.HtmlEncode(link));
                                 textWriter.WriteAttribute("data-mapping-enabled", "true");
                                 textWriter.Write('>');
                                 // Collections already got their icon above, so only single models
@@ -157,7 +157,7 @@ namespace Documenter.Html
                 textWriter.WriteEndTag("li");
                 textWriter.WriteLine();
             }
-            if (!flag)
+            if (!hasItems)
             {
                 return;
             }
