@@ -92,12 +92,12 @@ namespace Documenter.Html
             }
             dataConnection.SuppressConnectForm = true;
             dataConnection.Open();
-            List<IDataConnection> list = new List<IDataConnection>
+            List<IDataConnection> connections = new List<IDataConnection>
             {
                 dataConnection
             };
-            documentOptions = new DocumentOptions(list, null);
-            BuildModel(list.ToArray());
+            documentOptions = new DocumentOptions(connections, null);
+            BuildModel(connections.ToArray());
             // A fresh connection has no saved selection, so the cover page is included by default
             // and the generated document gets a title page.
             if (!GetIncludedItems().Any())
@@ -178,12 +178,12 @@ namespace Documenter.Html
         private void BuildModel(IDataConnection[] connections)
         {
             describer.CreateControllers(connections);
-            List<IProgress> list = new List<IProgress>(connections.Length);
+            List<IProgress> progresses = new List<IProgress>(connections.Length);
             foreach (IDataConnection dataConnection in connections)
             {
-                list.Add(commandLineProvider.CreateProgress(ProgressKind.Server, dataConnection.Name));
+                progresses.Add(commandLineProvider.CreateProgress(ProgressKind.Server, dataConnection.Name));
             }
-            Task<DocModel> task = describer.BuildModelAsync(GetIncludedItems(), list.ToArray());
+            Task<DocModel> task = describer.BuildModelAsync(GetIncludedItems(), progresses.ToArray());
             TaskExtensions.WaitForTask(task);
             model = task.GetAwaiter().GetResult();
         }
@@ -196,7 +196,7 @@ namespace Documenter.Html
         private static DocModel[] CollectDatabases(DocModel root, bool includeAll)
         {
             IEnumerable<IDocModel> memberValue = root.GetMemberValue<IEnumerable<IDocModel>>("Servers");
-            List<DocModel> list = new List<DocModel>(5);
+            List<DocModel> databases = new List<DocModel>(5);
             foreach (IDocModel docModel in memberValue)
             {
                 DocModelCollection serverCollection = docModel as DocModelCollection;
@@ -208,10 +208,10 @@ namespace Documenter.Html
                         // here.
                         if (docModel2.Included | includeAll)
                         {
-                            list.Add(docModel2);
+                            databases.Add(docModel2);
                         }
                     }
-                    return list.ToArray();
+                    return databases.ToArray();
                 }
                 foreach (IProperty property in docModel.Members)
                 {
@@ -222,29 +222,29 @@ namespace Documenter.Html
                         {
                             if (docModel3.Included | includeAll)
                             {
-                                list.Add(docModel3);
+                                databases.Add(docModel3);
                             }
                         }
                     }
                 }
             }
-            return list.ToArray();
+            return databases.ToArray();
         }
 
         private static DocModel[] FilterDatabases(DocModel root, IncludeSelection selection, string[] names)
         {
             // Names are compared case-insensitively, and duplicates collapse. An empty set keeps
             // every database.
-            HashSet<string> hashSet = new HashSet<string>();
+            HashSet<string> wantedNames = new HashSet<string>();
             if (names != null)
             {
-                foreach (string text in names)
+                foreach (string name in names)
                 {
-                    hashSet.Add(text.ToLowerInvariant());
+                    wantedNames.Add(name.ToLowerInvariant());
                 }
             }
             IEnumerable<IDocModel> memberValue = root.GetMemberValue<IEnumerable<IDocModel>>("Servers");
-            List<DocModel> list = new List<DocModel>(5);
+            List<DocModel> databases = new List<DocModel>(5);
             foreach (IDocModel docModel in memberValue)
             {
                 ((IIncludable)docModel).Included = true;
@@ -254,11 +254,11 @@ namespace Documenter.Html
                 {
                     foreach (DocModel docModel2 in docModelCollection)
                     {
-                        if (hashSet.Count == 0 || hashSet.Contains(docModel2.Name.ToLowerInvariant()))
+                        if (wantedNames.Count == 0 || wantedNames.Contains(docModel2.Name.ToLowerInvariant()))
                         {
                             docModel2.Included = true;
                             selection.Add(UidHelper.CreateUid(docModel2), true);
-                            list.Add(docModel2);
+                            databases.Add(docModel2);
                         }
                         else if (docModel2.Included)
                         {
@@ -266,7 +266,7 @@ namespace Documenter.Html
                             selection.Remove(UidHelper.CreateUid(docModel2));
                         }
                     }
-                    return list.ToArray();
+                    return databases.ToArray();
                 }
                 foreach (IProperty property in docModel.Members)
                 {
@@ -275,11 +275,11 @@ namespace Documenter.Html
                     {
                         foreach (DocModel docModel3 in docModelCollection2)
                         {
-                            if (hashSet.Count == 0 || hashSet.Contains(docModel3.Name.ToLowerInvariant()))
+                            if (wantedNames.Count == 0 || wantedNames.Contains(docModel3.Name.ToLowerInvariant()))
                             {
                                 docModel3.Included = true;
                                 selection.Add(UidHelper.CreateUid(docModel3), true);
-                                list.Add(docModel3);
+                                databases.Add(docModel3);
                             }
                             else if (docModel3.Included)
                             {
@@ -290,7 +290,7 @@ namespace Documenter.Html
                     }
                 }
             }
-            return list.ToArray();
+            return databases.ToArray();
         }
 
         private void DescribeTargetDatabases()
@@ -300,11 +300,11 @@ namespace Documenter.Html
             foreach (DocModel docModel in targetDatabases)
             {
                 DescriberController controller = describer;
-                IDocModel[] array = new DocModel[]
+                IDocModel[] models = new DocModel[]
                 {
                     docModel
                 };
-                TaskExtensions.WaitForTask(controller.DescribeAsync(array, GetIncludedItems(), commandLineProvider.CreateProgress(ProgressKind.Database, docModel.Name)));
+                TaskExtensions.WaitForTask(controller.DescribeAsync(models, GetIncludedItems(), commandLineProvider.CreateProgress(ProgressKind.Database, docModel.Name)));
             }
         }
 
