@@ -120,10 +120,10 @@ namespace Devart.SytaTor.Documenter.Markdown
 		/// </summary>
 		public static void WriteHeading(TextWriter writer, string title, string count)
 		{
-			string text = Escape(title);
+			string heading = Escape(title);
 			if (!string.IsNullOrEmpty(count))
-				text += " (" + count + ")";
-			writer.WriteLine("## " + text);
+				heading += " (" + count + ")";
+			writer.WriteLine("## " + heading);
 			writer.WriteLine();
 		}
 
