@@ -331,10 +331,10 @@ namespace Documenter.Html {
 
 			writer.WritePropertyName("nodes");
 			writer.WriteStartArray();
-			foreach(var obj in objects) {
+			foreach(var model in objects) {
 				writer.WriteStartObject();
-				WriteJsonNodeHeaderProps(writer, obj);
-				WriteCollectionNode_Via_Json(writer, obj.GetIncludedCollections());
+				WriteJsonNodeHeaderProps(writer, model);
+				WriteCollectionNode_Via_Json(writer, model.GetIncludedCollections());
 				writer.WriteEndObject();
 			}
 			writer.WriteEndArray();
@@ -350,13 +350,13 @@ namespace Documenter.Html {
 
 			writer.WritePropertyName("nodes");
 			writer.WriteStartArray();
-			foreach(var obj in classifiers) {
+			foreach(var classifier in classifiers) {
 				writer.WriteStartObject();
-				WriteJsonNodeHeaderProps(writer, obj);
-				if(obj.ObjectsCount > 0)
-					WriteChildNodesJson(writer, obj.GetIncludedObjects());
+				WriteJsonNodeHeaderProps(writer, classifier);
+				if(classifier.ObjectsCount > 0)
+					WriteChildNodesJson(writer, classifier.GetIncludedObjects());
 				else
-					WriteCollectionNode_Via_Json(writer, obj.GetIncludedCollections());
+					WriteCollectionNode_Via_Json(writer, classifier.GetIncludedCollections());
 				writer.WriteEndObject();
 			}
 			writer.WriteEndArray();
