@@ -261,29 +261,29 @@ namespace Devart.SytaTor.Documenter.ViewModel
 		{
 			((IIncludable)wrapper.Properties).Included = ((IIncludable)model.Properties).Included;
 
-			var list = new List<IProperty>(model.Properties);
-			var firstMemberIndex = list.Count;
-			list.AddRange(model.Members);
+			var propertiesAndMembers = new List<IProperty>(model.Properties);
+			var firstMemberIndex = propertiesAndMembers.Count;
+			propertiesAndMembers.AddRange(model.Members);
 
-			for (var i = 0; i < list.Count; i++)
+			for (var i = 0; i < propertiesAndMembers.Count; i++)
 			{
-				var property = list[i];
+				var property = propertiesAndMembers[i];
 				// Wrappers start with a null owner; only nested list items get the parent
 				// property's name as owner, which becomes the uid section name.
 				IProperty prop = property is IIncludable ? new IncludablePropertyWrapper(property, null) : new PropertyWrapper(property, null);
 				var includableList = property.Value as IncludableList<IProperty>;
 				if (includableList != null)
 				{
-					var list2 = new IncludablePropertyList(includableList);
-					prop.Value = list2;
+					var wrappedList = new IncludablePropertyList(includableList);
+					prop.Value = wrappedList;
 
-					list2.PropertyChanged += OnPropertyChanged;
+					wrappedList.PropertyChanged += OnPropertyChanged;
 					for (var j = 0; j < includableList.Count; j++)
 					{
 						var property2 = includableList[j];
 						IProperty prop2 = property2 is IIncludable ? new IncludablePropertyWrapper(property2, property.Name) : new PropertyWrapper(property2, property.Name);
 						((INotifyPropertyChanged)prop2).PropertyChanged += OnPropertyChanged;
-						list2.Add(prop2);
+						wrappedList.Add(prop2);
 					}
 				}
 
