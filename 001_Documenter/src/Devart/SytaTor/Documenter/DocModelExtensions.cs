@@ -123,10 +123,10 @@ namespace Devart.SytaTor.Documenter
 		{
 			string uid = UidHelper.CreateUid(model);
 			bool included;
-			var list = model.Properties as IIncludable;
-			if (list != null && section.TryGetValue(uid + ".Properties[Properties]", out included))
+			var properties = model.Properties as IIncludable;
+			if (properties != null && section.TryGetValue(uid + ".Properties[Properties]", out included))
 			{
-				list.Included = included;
+				properties.Included = included;
 			}
 			string collectionUid = model.Owner is IDocModelCollection ? UidHelper.CreateUid(model.Owner) : null;
 			foreach (IIncludable property in model.Properties.Concat(model.Members).OfType<IIncludable>())
