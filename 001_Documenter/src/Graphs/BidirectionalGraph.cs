@@ -15,22 +15,22 @@ namespace Graphs {
 		}
 
 		public void AddEdge(T source, T target) {
-			HashSet<T> b = null;
+			HashSet<T> adjacent = null;
 			if (this.predecessors.ContainsKey(target)) {
-				b = this.predecessors[target];
+				adjacent = this.predecessors[target];
 			} else {
-				b = new HashSet<T>();
-				this.predecessors.Add(target, b);
+				adjacent = new HashSet<T>();
+				this.predecessors.Add(target, adjacent);
 			}
 			// HashSet drops a repeated edge, so adding the same link twice changes nothing.
-			b.Add(source);
+			adjacent.Add(source);
 			if (this.successors.ContainsKey(source)) {
-				b = this.successors[source];
+				adjacent = this.successors[source];
 			} else {
-				b = new HashSet<T>();
-				this.successors.Add(source, b);
+				adjacent = new HashSet<T>();
+				this.successors.Add(source, adjacent);
 			}
-			b.Add(target);
+			adjacent.Add(target);
 		}
 
 		public void Clear() {
