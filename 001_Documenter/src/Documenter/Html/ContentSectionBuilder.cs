@@ -292,13 +292,13 @@ namespace Documenter.Html
 			}
 			else if (property.PresentationType == PresentationType.Text)
 			{
-				InlineEditorBuilder p = new InlineEditorBuilder();
+				InlineEditorBuilder editor = new InlineEditorBuilder();
 
-				p.SetIsEditing(IsIncludable());
-				p.Text = property.Value.ToString();
-				p.Id = DocumentBindingExtensions.PropertyKey(property);
-				p.SetPlaceholder(property.DisplayName);
-				builder = p;
+				editor.SetIsEditing(IsIncludable());
+				editor.Text = property.Value.ToString();
+				editor.Id = DocumentBindingExtensions.PropertyKey(property);
+				editor.SetPlaceholder(property.DisplayName);
+				builder = editor;
 			}
 			else if (property.PresentationType == PresentationType.Code)
 			{
@@ -307,25 +307,25 @@ namespace Documenter.Html
 
 			// Any presentation type not matched above leaves builder null, and the panel is built
 			// with no body.
-			CollapsiblePanelBuilder list = new CollapsiblePanelBuilder();
-			list.SetLinkResolver(GetResources());
-			list.SetTitle(property.DisplayName);
+			CollapsiblePanelBuilder panel = new CollapsiblePanelBuilder();
+			panel.SetLinkResolver(GetResources());
+			panel.SetTitle(property.DisplayName);
 			// The panel id is the property name, so two members with the same name get the same
 			// id.
-			list.Id = property.Name;
-			list.SetShowToggle(IsExpandable());
+			panel.Id = property.Name;
+			panel.SetShowToggle(IsExpandable());
 
 			IIncludable item = property as IIncludable;
 			if (item != null && IsIncludable())
 			{
-				list.SetCheckBoxId(DocumentBindingExtensions.IncludableKey(item));
-				list.SetChecked(item.Included);
+				panel.SetCheckBoxId(DocumentBindingExtensions.IncludableKey(item));
+				panel.SetChecked(item.Included);
 			}
 	
-			list.SetBadgeText(badgeText);
-			list.SetBodyBuilder(builder);
+			panel.SetBadgeText(badgeText);
+			panel.SetBodyBuilder(builder);
 
-			return list;
+			return panel;
 		}
 
 		/// <summary>
@@ -383,14 +383,14 @@ namespace Documenter.Html
 				return true;
 			}
 
-			var i = obj as IIncludable;
+			var includable = obj as IIncludable;
 
-			if (i == null)
+			if (includable == null)
 			{
 				return true;
 			}
 
-			return i.Included;
+			return includable.Included;
 		}
 	}
 }
