@@ -40,18 +40,18 @@ namespace Documenter.Html
 
         public string BuildPath(ResourceType resourceType, string name)
         {
-            string text = string.Empty;
+            string folder = string.Empty;
             // Ref and other types get no folder, so a Ref path is just base path plus name.
             switch (resourceType)
             {
                 case ResourceType.Script:
-                    text = "scripts";
+                    folder = "scripts";
                     break;
                 case ResourceType.Style:
-                    text = "styles";
+                    folder = "styles";
                     break;
                 case ResourceType.Image:
-                    text = "images";
+                    folder = "images";
                     break;
             }
             // Each part is added only if non-empty, so e.g. base "docs", Image, "t.png" gives
@@ -61,9 +61,9 @@ namespace Documenter.Html
             {
                 stringBuilder.Append(GetBasePath()).Append("/");
             }
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(folder))
             {
-                stringBuilder.Append(text).Append("/");
+                stringBuilder.Append(folder).Append("/");
             }
             stringBuilder.Append(name);
             return stringBuilder.ToString();
