@@ -59,7 +59,7 @@ namespace Documenter.Html
                 if (this.currentValueField == value)
                     return;
                 this.currentValueField = value;
-                ProgressValue value2 = new ProgressValue()
+                ProgressValue progressValue = new ProgressValue()
                 {
                     Max = this.MaxValue,
                     Min = this.StartValue,
@@ -67,7 +67,7 @@ namespace Documenter.Html
                 };
                 ServiceManager.SyncInvoke.Invoke(this.setProgressValueHandler, new object[]
                 {
-                    value2
+                    progressValue
                 });
             }
         }
@@ -117,24 +117,24 @@ namespace Documenter.Html
 
         private TaskViewModel[] CreateTasks(string title)
         {
-            TaskViewModel[] array = new TaskViewModel[4];
-            array[0] = new TaskViewModel
+            TaskViewModel[] steps = new TaskViewModel[4];
+            steps[0] = new TaskViewModel
             {
                 Description = title
             };
-            array[1] = new TaskViewModel
+            steps[1] = new TaskViewModel
             {
                 Description = DocumenterSR.BuildDocument
             };
-            array[2] = new TaskViewModel
+            steps[2] = new TaskViewModel
             {
                 Description = DocumenterSR.BuildDocumentDependencies
             };
-            array[3] = new TaskViewModel
+            steps[3] = new TaskViewModel
             {
                 Description = DocumenterSR.ApplyDocumentSettings
             };
-            return array;
+            return steps;
         }
 
         private void OnStartProgress(string progressAction)
