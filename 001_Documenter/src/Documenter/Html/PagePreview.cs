@@ -606,20 +606,20 @@ namespace Documenter.Html
     private TaskViewModel[] GetViewModels(IEnumerable<IDocModel> docModels)
     {
       // The capacity of 5 matches the fixed steps appended after the per-model tasks.
-      var list = new List<TaskViewModel>(5);
+      var tasks = new List<TaskViewModel>(5);
       foreach (IDocModel docModel in docModels)
       {
-        list.Add(new TaskViewModel { Description = docModel.Name });
+        tasks.Add(new TaskViewModel { Description = docModel.Name });
       }
       // These five steps always follow the model tasks in this order, and FinishProgress walks
       // them by index.
-      list.Add(new TaskViewModel { Description = DocumenterSR.BuildDocument });
-      list.Add(new TaskViewModel { Description = DocumenterSR.BuildDocumentDependencies });
-      list.Add(new TaskViewModel { Description = DocumenterSR.ApplyDocumentSettings });
-      list.Add(new TaskViewModel { Description = DocumenterSR.GenerateDocumetation });
-      list.Add(new TaskViewModel { Description = DocumenterSR.Completed });
+      tasks.Add(new TaskViewModel { Description = DocumenterSR.BuildDocument });
+      tasks.Add(new TaskViewModel { Description = DocumenterSR.BuildDocumentDependencies });
+      tasks.Add(new TaskViewModel { Description = DocumenterSR.ApplyDocumentSettings });
+      tasks.Add(new TaskViewModel { Description = DocumenterSR.GenerateDocumetation });
+      tasks.Add(new TaskViewModel { Description = DocumenterSR.Completed });
 
-      return list.ToArray();
+      return tasks.ToArray();
     }
 
     private void InvokeStartProgress(string message)
