@@ -203,9 +203,9 @@ namespace Documenter.Html
 
 		private void OnEditorObject(ObjectViewModel value)
 		{
-			IProperty m = value.GetMember("Description");
+			IProperty description = value.GetMember("Description");
 			// Only a visible Description member is saved to the database.
-			if (!m.Visible)
+			if (!description.Visible)
 				return;
 
 			IDescriptionSaveController controller = Document.GetContainer().Resolve<IDescriptionSaveController>();
@@ -214,10 +214,10 @@ namespace Documenter.Html
 			// First throws if no project connection has the server's ConnectionName id.
 			IDataConnection conn = Document.Properties.Connections.First(c => c.Id.Equals(guid));
 			IDocModel selectedObject  = FindDMModel(value.Model, value);
-			controller.Save(conn, selectedObject, m.Value.ToString());
+			controller.Save(conn, selectedObject, description.Value.ToString());
 			// The in-memory model is updated only after Save returns, so a failing save leaves it
 			// unchanged.
-			selectedObject.GetMember("Description").Value = m.Value.ToString();
+			selectedObject.GetMember("Description").Value = description.Value.ToString();
 		}
 
 		private void OnSaveDocumenterDocument(object sender)
@@ -238,11 +238,11 @@ namespace Documenter.Html
 
 			foreach (var value in main.Members)
 			{
-				IList<IDocModel> list = value.Value as IList<IDocModel>;
+				IList<IDocModel> models = value.Value as IList<IDocModel>;
 
-				if (list != null)
+				if (models != null)
 				{
-					var found = list.FirstOrDefault(m => m.ObjectType == current.ObjectType && m.Name == current.Name);
+					var found = models.FirstOrDefault(m => m.ObjectType == current.ObjectType && m.Name == current.Name);
 					if (found != null)
 					{
 						return found;
