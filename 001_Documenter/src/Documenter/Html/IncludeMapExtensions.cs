@@ -10,13 +10,13 @@ namespace Documenter.Html
 		/// </summary>
 		public static IEnumerable<string> KeysStartingWith(this IncludeSelection includedSection, string parentKey)
 		{
-			List<string> list = new List<string>();
+			List<string> keys = new List<string>();
 			foreach (KeyValuePair<string, bool> item in includedSection)
 			{
 				if (item.Key.StartsWith(parentKey))
-					list.Add(item.Key);
+					keys.Add(item.Key);
 			}
-			return list;
+			return keys;
 		}
 	}
 }
