@@ -125,12 +125,12 @@ namespace Devart.SytaTor.Documenter
 
         protected virtual List<object> GetListOfDependencies(IEnumerable<DocModelIdentifier> dependencies, IDictionary<string, IList<IDocModel>> collections)
         {
-            List<object> list = new List<object>();
+            List<object> items = new List<object>();
             foreach (var targetIdentifier in dependencies)
             {
-                list.Add(GetItemOfDependency(targetIdentifier, collections));
+                items.Add(GetItemOfDependency(targetIdentifier, collections));
             }
-            return list;
+            return items;
         }
 
         /// <summary>
