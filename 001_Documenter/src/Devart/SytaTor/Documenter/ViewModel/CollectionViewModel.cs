@@ -56,12 +56,12 @@ namespace Devart.SytaTor.Documenter.ViewModel
 		{
 			foreach (IProperty memberInfo in sections)
 			{
-				IEnumerable<IProperty> list = memberInfo.Value as IEnumerable<IProperty>;
-				if (list != null)
+				IEnumerable<IProperty> nestedSections = memberInfo.Value as IEnumerable<IProperty>;
+				if (nestedSections != null)
 				{
 					if (memberInfo is IIncludable)
 						DocumentBindingExtensions.BindToggle(binding, memberInfo, DocumentBindingExtensions.PropertyKey(memberInfo), "CheckState");
-					BindSectionsToInclude(binding, list);
+					BindSectionsToInclude(binding, nestedSections);
 				}
 				else
 					DocumentBindingExtensions.BindToggle(binding, memberInfo, DocumentBindingExtensions.PropertyKey(memberInfo), "CheckState");
