@@ -133,8 +133,8 @@ namespace Devart.SytaTor.Documenter
 		{
 			PropertyInfo property = entry.Model.GetType().GetProperty(entry.PropertyName);
 			object value = property != null ? property.GetValue(entry.Model) : GetModelProperty(entry)?.Value;
-			string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
-			_browser.ExecuteJavaScript(string.Format("{0}('{1}', '{2}');", entry.UpdateFn, Escape(entry.DataSource), Escape(text)));
+			string valueText = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
+			_browser.ExecuteJavaScript(string.Format("{0}('{1}', '{2}');", entry.UpdateFn, Escape(entry.DataSource), Escape(valueText)));
 		}
 
 		/// <summary>
