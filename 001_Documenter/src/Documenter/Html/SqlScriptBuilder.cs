@@ -86,8 +86,8 @@ namespace Documenter.Html {
 
 		bool IsPublishableObject(int token, string tokenText) {
 			if (token == StringToken) {
-				string text = objectNameConverter.ClearStringQuotes(tokenText).Trim();
-				if (text.StartsWith("<schema") && text.EndsWith("</schema>"))
+				string content = objectNameConverter.ClearStringQuotes(tokenText).Trim();
+				if (content.StartsWith("<schema") && content.EndsWith("</schema>"))
 					return true;
 			}
 			return false;

@@ -180,10 +180,10 @@ namespace Documenter.Html {
 
 		bool IsPublishableObject(int token, string tokenText) {
 			if (token == StringToken) {
-				string text = nameConverter.ClearStringQuotes(tokenText).Trim();
+				string content = nameConverter.ClearStringQuotes(tokenText).Trim();
 				// The check is case-sensitive and runs after the surrounding quotes are removed
 				// and the text is trimmed.
-				if (text.StartsWith("<schema") && text.EndsWith("</schema>"))
+				if (content.StartsWith("<schema") && content.EndsWith("</schema>"))
 					return true;
 			}
 			return false;
