@@ -241,8 +241,8 @@ namespace Devart.SytaTor.Documenter.Markdown
 				if (hasDescription)
 				{
 					IProperty description = model.GetMember("Description");
-					string text = description != null && description.Value != null ? description.Value.ToString() : string.Empty;
-					row.AddMember(new Property("Description", MarkdownText.Cell(text), PresentationType.Text, DocumenterSR.DescriptionColumn));
+					string descriptionText = description != null && description.Value != null ? description.Value.ToString() : string.Empty;
+					row.AddMember(new Property("Description", MarkdownText.Cell(descriptionText), PresentationType.Text, DocumenterSR.DescriptionColumn));
 				}
 				rows.Add(row);
 			}
