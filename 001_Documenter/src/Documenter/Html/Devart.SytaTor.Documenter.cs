@@ -412,18 +412,18 @@ namespace Documenter.Html
 				}
 				else
 				{
-					List<InternalLinkElement> list;
+					List<InternalLinkElement> pendingForHref;
 					if (this.pendingLinks.ContainsKey(href))
 					{
-						list = this.pendingLinks[href];
+						pendingForHref = this.pendingLinks[href];
 					}
 					else
 					{
-						list = new List<InternalLinkElement>();
-						this.pendingLinks.Add(href, list);
+						pendingForHref = new List<InternalLinkElement>();
+						this.pendingLinks.Add(href, pendingForHref);
 					}
 					
-					list.Add(intLink);
+					pendingForHref.Add(intLink);
 				}
 				
 				// The link is placed on the page where the element was rendered. That can be a
