@@ -15,10 +15,10 @@ namespace Documenter.Html {
 		public static HtmlTextWriter CreateHtmlWriter (TextWriter writer) {
 			// Reusing an existing HtmlTextWriter keeps its current indent level, so nested
 			// builders line up with the caller's markup.
-			var b = (writer as HtmlTextWriter)
+			var htmlWriter = (writer as HtmlTextWriter)
 					?? new HtmlTextWriter(writer, "  ") { NewLine = Environment.NewLine };       // 2 space
 
-			return b;
+			return htmlWriter;
 		}
 
 		public static void WriteOpenTagWithClass (this HtmlTextWriter writer, string tag, string classAttr) {
