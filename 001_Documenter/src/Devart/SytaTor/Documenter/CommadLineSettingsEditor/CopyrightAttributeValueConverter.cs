@@ -8,7 +8,7 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
   {
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      return (object) ((DocumenterCommandLineParameters) model.Parameters).Copyright;
+      return ((DocumenterCommandLineParameters) model.Parameters).Copyright;
     }
 
     /// <summary>

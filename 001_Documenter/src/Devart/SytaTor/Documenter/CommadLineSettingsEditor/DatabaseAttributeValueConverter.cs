@@ -11,7 +11,7 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
   {
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      return (object) ((DocumenterCommandLineParameters) model.Parameters).Databases;
+      return ((DocumenterCommandLineParameters) model.Parameters).Databases;
     }
 
     /// <summary>

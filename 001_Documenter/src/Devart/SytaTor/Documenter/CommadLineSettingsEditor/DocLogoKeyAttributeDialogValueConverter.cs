@@ -16,13 +16,13 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
       // The dialog opens from the project file path, not from the current logo.
       return CmdSettingsEditorUtils.GetOpenFileDialogValue(out newValue, parameters.ProjFile, new object[1]
       {
-        (object) filter
+        filter
       });
     }
 
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      return (object) ((DocumenterCommandLineParameters) model.Parameters).DocLogo;
+      return ((DocumenterCommandLineParameters) model.Parameters).DocLogo;
     }
 
     /// <summary>

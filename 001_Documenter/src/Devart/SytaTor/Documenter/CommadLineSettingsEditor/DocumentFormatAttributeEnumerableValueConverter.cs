@@ -22,7 +22,7 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
 
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      return (object) ((DocumenterCommandLineParameters) model.Parameters).DocumentFormat;
+      return ((DocumenterCommandLineParameters) model.Parameters).DocumentFormat;
     }
 
     public void SetValueToModel(CmdEditorBuilderModel model, object value)

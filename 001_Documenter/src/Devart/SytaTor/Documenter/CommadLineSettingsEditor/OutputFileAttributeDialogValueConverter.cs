@@ -15,10 +15,10 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
       if (parameters.DocumentFormat == FileFormat.Pdf)
       {
         // Builds the filter "(*.pdf) | *.pdf".
-        string filter = string.Format("(*.{0}) | *.{0}", (object) "pdf");
+        string filter = string.Format("(*.{0}) | *.{0}", "pdf");
         return CmdSettingsEditorUtils.GetOpenFileDialogValue(out newValue, parameters.OutputFile, new object[1]
         {
-          (object) filter
+          filter
         });
       }
       return CmdSettingsEditorUtils.GetFolderBrowserDialogValue(out newValue, parameters.OutputFile);
@@ -26,7 +26,7 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
 
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      return (object) ((DocumenterCommandLineParameters) model.Parameters).OutputFile;
+      return ((DocumenterCommandLineParameters) model.Parameters).OutputFile;
     }
 
     public void SetValueToModel(CmdEditorBuilderModel model, object value)

@@ -10,16 +10,16 @@ namespace Devart.SytaTor.Documenter.CommadLineSettingsEditor
     {
       DocumenterCommandLineParameters parameters = (DocumenterCommandLineParameters) model.Parameters;
       // Only ".ddoc" project files are listed.
-      string filter = string.Format("(*{0}) | *{0}", (object) ".ddoc");
+      string filter = string.Format("(*{0}) | *{0}", ".ddoc");
       return CmdSettingsEditorUtils.GetOpenFileDialogValue(out newValue, parameters.ProjFile, new object[1]
       {
-        (object) filter
+        filter
       });
     }
 
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      return (object) ((DocumenterCommandLineParameters) model.Parameters).ProjFile;
+      return ((DocumenterCommandLineParameters) model.Parameters).ProjFile;
     }
 
     /// <summary>
