@@ -225,7 +225,7 @@ namespace Documenter.Html
         }
 
         IList<IDbObjectModel> listOfMembers = 
-          ((IDbObjectModel)rootObjects.First()).Members.GetMembersOfType(rootObjectType);
+          rootObjects.First().Members.GetMembersOfType(rootObjectType);
 
         container.Resolve<ISchemaObjectNameConverter>();
         IDbObjectModel rootDbObjectModel = null;

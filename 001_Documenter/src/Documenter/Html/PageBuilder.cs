@@ -424,7 +424,7 @@ namespace Documenter.Html {
                 if (GetIsEditMode()) {
                     // Include/Exclude All appear only in edit mode for a single-model content
                     // section, not for a collection.
-                    ContentSectionBuilder section = (object)GetContent() as ContentSectionBuilder;
+                    ContentSectionBuilder section = GetContent() as ContentSectionBuilder;
                     if (section != null && !(section.Model is IDocModelCollection)) {
                         writer.WriteBeginTag("li");
                         writer.WriteAttribute("class", "divider");

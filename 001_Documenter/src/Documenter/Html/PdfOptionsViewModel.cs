@@ -106,7 +106,7 @@ namespace Documenter.Html
 			{
 				// Assumes the shared format options hold PDF export options. Any other type makes
 				// this cast throw.
-				PdfExportOptions formatOptions = (PdfExportOptions)(object)_options.FormatOptions;
+				PdfExportOptions formatOptions = (PdfExportOptions)_options.FormatOptions;
 
 				PageSetupForm form = new PageSetupForm();
 				form.SetMargins(formatOptions.GetMargins());

@@ -167,7 +167,7 @@ namespace Documenter.Html {
                 return true;
             }
             if (!GetShowInclusion()) {
-                IIncludable includable = (object)property as IIncludable;
+                IIncludable includable = property as IIncludable;
                 if (includable != null) {
                     return !includable.Included;
                 }
