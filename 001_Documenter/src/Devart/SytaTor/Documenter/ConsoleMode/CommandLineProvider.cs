@@ -221,7 +221,7 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 			base.BeforeDoWork(commandLine);
 			if (string.IsNullOrEmpty(projectFile) && string.IsNullOrEmpty(base.ConnectionString))
 			{
-				throw new CommandLineException(12, string.Format(DocumenterSR.CommandLineCheckOptionsErrorMessageTemplate, "connection", "projfile"));
+				throw new CommandLineException(BaseCommandLineProvider.MissingOptionExitCode, string.Format(DocumenterSR.CommandLineCheckOptionsErrorMessageTemplate, "connection", "projfile"));
 			}
 		}
 
