@@ -525,12 +525,11 @@ namespace Documenter.Html
 
 		private void UpdateSelectedObjectCheckedState(TreeNodeViewModel node)
 		{
-			TreeNodeViewModel treeNodeViewModel = node;
-			if (treeNodeViewModel == null)
+			if (node == null)
 			{
 				return;
 			}
-			DocModel docModel = treeNodeViewModel.DocModel;
+			DocModel docModel = node.DocModel;
 			// A node whose describe is still in progress shows its progress view instead of the
 			// preview.
 			if (progressPresenter.HasDocument(docModel))
