@@ -31,23 +31,22 @@ namespace ProcedureDocumenter
 		{
 			DocModel docModel = new DocModel("Procedure");
 			docModel.Owner = owner;
-			DocModel docModel2 = docModel;
-			docModel2.AddProperty(new IncludableProperty("SqlAccess", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlAccess));
-			docModel2.AddProperty(new IncludableProperty("Deterministic", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameDeterministic));
-			docModel2.AddProperty(new IncludableProperty("Security", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSecurity));
-			docModel2.AddProperty(new IncludableProperty("Definer", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameDefiner));
-			docModel2.AddProperty(new IncludableProperty("SqlMode", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlMode));
-			docModel2.AddProperty(new IncludableProperty("Language", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
-			docModel2.AddProperty(new IncludableProperty("Created", null, PresentationType.Description, DocumenterSR.PropertyNameCreated));
-			docModel2.AddProperty(new IncludableProperty("LastModified", null, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
-			docModel2.AddMember(new IncludableProperty("Description", null, PresentationType.Details, DocumenterSR.PropertyNameDescription));
-			docModel2.AddMember(new IncludableProperty("Parameters", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
-			docModel2.AddMember(new IncludableProperty("Permissions", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNamePermissions));
-			docModel2.AddMember(new IncludableProperty("SqlScript", null, PresentationType.Script, true, DocumenterSR.PropertyNameSqlScript));
+			docModel.AddProperty(new IncludableProperty("SqlAccess", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlAccess));
+			docModel.AddProperty(new IncludableProperty("Deterministic", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameDeterministic));
+			docModel.AddProperty(new IncludableProperty("Security", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSecurity));
+			docModel.AddProperty(new IncludableProperty("Definer", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameDefiner));
+			docModel.AddProperty(new IncludableProperty("SqlMode", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlMode));
+			docModel.AddProperty(new IncludableProperty("Language", null, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
+			docModel.AddProperty(new IncludableProperty("Created", null, PresentationType.Description, DocumenterSR.PropertyNameCreated));
+			docModel.AddProperty(new IncludableProperty("LastModified", null, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
+			docModel.AddMember(new IncludableProperty("Description", null, PresentationType.Details, DocumenterSR.PropertyNameDescription));
+			docModel.AddMember(new IncludableProperty("Parameters", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			docModel.AddMember(new IncludableProperty("Permissions", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNamePermissions));
+			docModel.AddMember(new IncludableProperty("SqlScript", null, PresentationType.Script, true, DocumenterSR.PropertyNameSqlScript));
 			// DependsOn and UsedBy exist only in the template; the filled build never adds them.
-			docModel2.AddMember(new IncludableProperty("DependsOn", null, PresentationType.List, true, DocumenterSR.PropertyNameDependsOn));
-			docModel2.AddMember(new IncludableProperty("UsedBy", null, PresentationType.List, true, DocumenterSR.PropertyNameUsedBy));
-			return docModel2;
+			docModel.AddMember(new IncludableProperty("DependsOn", null, PresentationType.List, true, DocumenterSR.PropertyNameDependsOn));
+			docModel.AddMember(new IncludableProperty("UsedBy", null, PresentationType.List, true, DocumenterSR.PropertyNameUsedBy));
+			return docModel;
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -61,26 +60,25 @@ namespace ProcedureDocumenter
 			// Uses the bare name from ModelName, without any schema prefix.
 			docModel.Name = mySqlProcedureModel.ModelName.Name;
 			docModel.Owner = owner;
-			DocModel docModel2 = docModel;
 			// Description is added as a member, unlike the settings below, which are properties.
-			docModel2.AddMember(new IncludableProperty("Description", mySqlProcedureModel.Description, PresentationType.Details, DocumenterSR.PropertyNameDescription));
-			docModel2.AddProperty(new IncludableProperty("SqlAccess", mySqlProcedureModel.SqlAccess, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlAccess));
-			docModel2.AddProperty(new IncludableProperty("Deterministic", mySqlProcedureModel.IsDeterministic, PresentationType.Description, MySqlDocumenterSR.PropertyNameDeterministic));
-			docModel2.AddProperty(new IncludableProperty("Security", mySqlProcedureModel.Security, PresentationType.Description, MySqlDocumenterSR.PropertyNameSecurity));
-			docModel2.AddProperty(new IncludableProperty("Definer", mySqlProcedureModel.Definer, PresentationType.Description, MySqlDocumenterSR.PropertyNameDefiner));
-			docModel2.AddProperty(new IncludableProperty("SqlMode", mySqlProcedureModel.SqlMode, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlMode));
-			docModel2.AddProperty(new IncludableProperty("Language", mySqlProcedureModel.Language, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
-			docModel2.AddProperty(new IncludableProperty("Created", mySqlProcedureModel.CreateDate, PresentationType.Description, DocumenterSR.PropertyNameCreated));
-			docModel2.AddProperty(new IncludableProperty("LastModified", mySqlProcedureModel.ModifyDate, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
+			docModel.AddMember(new IncludableProperty("Description", mySqlProcedureModel.Description, PresentationType.Details, DocumenterSR.PropertyNameDescription));
+			docModel.AddProperty(new IncludableProperty("SqlAccess", mySqlProcedureModel.SqlAccess, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlAccess));
+			docModel.AddProperty(new IncludableProperty("Deterministic", mySqlProcedureModel.IsDeterministic, PresentationType.Description, MySqlDocumenterSR.PropertyNameDeterministic));
+			docModel.AddProperty(new IncludableProperty("Security", mySqlProcedureModel.Security, PresentationType.Description, MySqlDocumenterSR.PropertyNameSecurity));
+			docModel.AddProperty(new IncludableProperty("Definer", mySqlProcedureModel.Definer, PresentationType.Description, MySqlDocumenterSR.PropertyNameDefiner));
+			docModel.AddProperty(new IncludableProperty("SqlMode", mySqlProcedureModel.SqlMode, PresentationType.Description, MySqlDocumenterSR.PropertyNameSqlMode));
+			docModel.AddProperty(new IncludableProperty("Language", mySqlProcedureModel.Language, PresentationType.Description, MySqlDocumenterSR.PropertyNameLanguage));
+			docModel.AddProperty(new IncludableProperty("Created", mySqlProcedureModel.CreateDate, PresentationType.Description, DocumenterSR.PropertyNameCreated));
+			docModel.AddProperty(new IncludableProperty("LastModified", mySqlProcedureModel.ModifyDate, PresentationType.Description, DocumenterSR.PropertyNameLastModified));
 			ParameterDocumentation.ParameterDocBuilder parameterDocBuilder = new ParameterDocumentation.ParameterDocBuilder();
 			// Only members of type Parameter are passed on; the new entry is given as owner of the
 			// parameter entries.
-			docModel2.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(mySqlProcedureModel.Members.GetMembersOfType(DbObjectType.Parameter), docModel2), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
+			docModel.AddMember(new IncludableProperty("Parameters", parameterDocBuilder.BuildByObjectCollection(mySqlProcedureModel.Members.GetMembersOfType(DbObjectType.Parameter), docModel), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameParameters));
 			// Permissions are resolved against the grandparent of the procedure, two Parent steps
 			// up; this throws if either parent is missing.
-			MySqlModelBuilderUtils.AddPermissionProperties(mySqlProcedureModel, mySqlProcedureModel.Parent.Object.Parent.Object, docModel2);
-			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlProcedureModel, docModel2);
-			return docModel2;
+			MySqlModelBuilderUtils.AddPermissionProperties(mySqlProcedureModel, mySqlProcedureModel.Parent.Object.Parent.Object, docModel);
+			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlProcedureModel, docModel);
+			return docModel;
 		}
 
 		/// <summary>

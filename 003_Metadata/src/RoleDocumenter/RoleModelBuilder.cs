@@ -33,13 +33,12 @@ namespace RoleDocumenter
 		{
 			DocModel docModel = new DocModel("Role");
 			docModel.Owner = owner;
-			DocModel docModel2 = docModel;
-			docModel2.AddMember(new IncludableProperty("UserMembers", null, PresentationType.NameOnly, MySqlDocumenterSR.MemberNameUserMembers));
-			docModel2.AddMember(new IncludableProperty("DatabaseLevelPermissions", null, PresentationType.BreadCrumbs, DocumenterSR.PropertyNameDatabaseLevelPermissions));
-			docModel2.AddMember(new IncludableProperty("ObjectLevelPermissions", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameObjectLevelPermissions));
-			docModel2.AddMember(new IncludableProperty("RolePrivileges", null, PresentationType.BreadCrumbs, true, MySqlDocumenterSR.MemberNameRolePrivileges));
-			docModel2.AddMember(new IncludableProperty("SqlScript", null, PresentationType.Script, true, DocumenterSR.PropertyNameSqlScript));
-			return docModel2;
+			docModel.AddMember(new IncludableProperty("UserMembers", null, PresentationType.NameOnly, MySqlDocumenterSR.MemberNameUserMembers));
+			docModel.AddMember(new IncludableProperty("DatabaseLevelPermissions", null, PresentationType.BreadCrumbs, DocumenterSR.PropertyNameDatabaseLevelPermissions));
+			docModel.AddMember(new IncludableProperty("ObjectLevelPermissions", null, PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameObjectLevelPermissions));
+			docModel.AddMember(new IncludableProperty("RolePrivileges", null, PresentationType.BreadCrumbs, true, MySqlDocumenterSR.MemberNameRolePrivileges));
+			docModel.AddMember(new IncludableProperty("SqlScript", null, PresentationType.Script, true, DocumenterSR.PropertyNameSqlScript));
+			return docModel;
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -58,16 +57,15 @@ namespace RoleDocumenter
 				docModel.Name = docModel.Name + "@" + mySqlRoleModel.Host;
 			}
 			docModel.Owner = owner;
-			DocModel docModel2 = docModel;
 			// Members are taken from the server's already built Users entries, so the users must
 			// be documented before roles to be linked here.
-			docModel2.AddMember(new IncludableProperty("UserMembers", BuildUserMembers(owner.GetServer(), mySqlRoleModel), PresentationType.NameOnly, MySqlDocumenterSR.MemberNameUserMembers));
+			docModel.AddMember(new IncludableProperty("UserMembers", BuildUserMembers(owner.GetServer(), mySqlRoleModel), PresentationType.NameOnly, MySqlDocumenterSR.MemberNameUserMembers));
 			PermissionDocumenter.PermissionModelBuilder permissionModelBuilder = new PermissionDocumenter.PermissionModelBuilder(mySqlRoleModel);
-			docModel2.AddMember(new IncludableProperty("DatabaseLevelPermissions", permissionModelBuilder.BuildSystemPrivileges(), PresentationType.BreadCrumbs, true, MySqlDocumenterSR.PropertyNameGlobalPermissions));
-			docModel2.AddMember(new IncludableProperty("ObjectLevelPermissions", permissionModelBuilder.BuildPermissionList(), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameObjectLevelPermissions));
-			docModel2.AddMember(new IncludableProperty("RolePrivileges", permissionModelBuilder.BuildRolePrivileges(), PresentationType.BreadCrumbs, true, MySqlDocumenterSR.MemberNameRolePrivileges));
-			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlRoleModel, docModel2);
-			return docModel2;
+			docModel.AddMember(new IncludableProperty("DatabaseLevelPermissions", permissionModelBuilder.BuildSystemPrivileges(), PresentationType.BreadCrumbs, true, MySqlDocumenterSR.PropertyNameGlobalPermissions));
+			docModel.AddMember(new IncludableProperty("ObjectLevelPermissions", permissionModelBuilder.BuildPermissionList(), PresentationType.BreadCrumbs, true, DocumenterSR.PropertyNameObjectLevelPermissions));
+			docModel.AddMember(new IncludableProperty("RolePrivileges", permissionModelBuilder.BuildRolePrivileges(), PresentationType.BreadCrumbs, true, MySqlDocumenterSR.MemberNameRolePrivileges));
+			MySqlModelBuilderUtils.AddSqlScriptProperty(context.Container, context.ConnectionSupport, textCache, mySqlRoleModel, docModel);
+			return docModel;
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -89,14 +87,13 @@ namespace RoleDocumenter
 			foreach (IDbObjectReference user in role.Users)
 			{
 				IDocModel docModel = null;
-				IDbObjectReference userRef = user;
 				// Matches by name only; users not documented on the server are skipped, and the
 				// first entry with that name wins.
-				docModel = memberValue.FirstOrDefault((IDocModel u) => u.Name == userRef.Name);
+				docModel = memberValue.FirstOrDefault((IDocModel u) => u.Name == user.Name);
 				// Two references that resolve to the same entry are added once.
-				if (docModel != null && !((List<IDocModel>)includableList).Contains(docModel))
+				if (docModel != null && !includableList.Contains(docModel))
 				{
-					((List<IDocModel>)includableList).Add(docModel);
+					includableList.Add(docModel);
 				}
 			}
 			return includableList;
