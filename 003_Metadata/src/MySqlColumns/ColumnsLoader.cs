@@ -225,18 +225,18 @@ namespace MySqlColumns
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetupDataType(MySqlColumnModel c, IDataReader m)
 		{
-			ColumnsLoader.DataTypeContext g = new ColumnsLoader.DataTypeContext();
+			ColumnsLoader.DataTypeContext typeContext = new ColumnsLoader.DataTypeContext();
 			string dataTypeName = m.GetString(m.GetOrdinal("DATA_TYPE"));
 			// Hex numbers are enabled and the decimal separator is cleared so that a size such as
 			// (10,2) lexes as two integers separated by a comma.
 			Lexer lexer = new Lexer(m.GetString(m.GetOrdinal("column_type")), SqlLexem.Symbols, SqlLexem.Keywords, LexerBehavior.LeaveWhitespaces | LexerBehavior.RaiseExceptionOnErrors | LexerBehavior.ProcessLineFeeders | LexerBehavior.SupportsHexNumbers);
 			lexer.DecimalSeparator = string.Empty;
 			Token nextToken = lexer.GetNextToken();
-			g.dataType = dataTypeName.ToLower();
+			typeContext.dataType = dataTypeName.ToLower();
 			IDbObjectReference description = this.Context.TypeHelper.CreateTypeReference(new List<string>
 			{
-				g.dataType
-			}, null, new List<string>(), new ReferenceCreator(g.CreateReference));
+				typeContext.dataType
+			}, null, new List<string>(), new ReferenceCreator(typeContext.CreateReference));
 			MySqlDataTypeModel mySqlDataTypeModel = (MySqlDataTypeModel)description.Object;
 			// The first token read was the type name itself; this token is what follows it, such
 			// as an open bracket or a modifier keyword.
@@ -245,7 +245,7 @@ namespace MySqlColumns
 			{
 				if (nextToken.Id == OpenBracketId)
 				{
-					if (IsNumericType(g.dataType) || IsTimeType(g.dataType))
+					if (IsNumericType(typeContext.dataType) || IsTimeType(typeContext.dataType))
 					{
 						// Precision comes first; if the next token is not a close bracket, it is
 						// the comma and the scale follows it.
@@ -257,7 +257,7 @@ namespace MySqlColumns
 							nextToken = lexer.GetNextToken();
 						}
 					}
-					else if (!IsEnumOrSet(g.dataType))
+					else if (!IsEnumOrSet(typeContext.dataType))
 					{
 						mySqlDataTypeModel.Length = new int?(Convert.ToInt32(lexer.GetNextToken().Value));
 						nextToken = lexer.GetNextToken();
