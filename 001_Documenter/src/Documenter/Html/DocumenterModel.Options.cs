@@ -38,8 +38,8 @@ namespace Documenter.Html
 
 		public override bool Equals(object obj)
 		{
-			FormatOptions g = obj as FormatOptions;
-			if (g != null && GetIsEnabled() == g.GetIsEnabled())
+			FormatOptions other = obj as FormatOptions;
+			if (other != null && GetIsEnabled() == other.GetIsEnabled())
 			{
 				return true;
 			}
