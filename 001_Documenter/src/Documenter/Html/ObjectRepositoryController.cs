@@ -75,7 +75,7 @@ namespace Documenter.Html
 
       var source = container.Resolve<IDbObjectSourceConnection>("ServerSource", support, string.Empty);
       RepositoryOptions options = new RepositoryOptions(source);
-      options.ErrorHandler = (IErrorHandler)this;
+      options.ErrorHandler = this;
       options.DetectDependencies = true;
       this.fillRepository = container.Resolve<IObjectRepository>(options);
 
@@ -146,7 +146,7 @@ namespace Documenter.Html
       try
       {
         progress.CancellationToken.ThrowIfCancellationRequested();
-        result = (IDbObjectModel)this.fillRepository.GetRootObjects(DbObjectType.Server).First();
+        result = this.fillRepository.GetRootObjects(DbObjectType.Server).First();
       }
       finally
       {
