@@ -25,7 +25,7 @@ namespace Metadata.CollectionReaders
       base.BeforeFetch();
       // The cursor is reset on each fetch so searches start from the beginning of the fresh
       // collection.
-      collectionCursor = new ObjectReaderBase.CollectionCursor(Context.GetCollection((IServerReader) this, objectType), 0);
+      collectionCursor = new ObjectReaderBase.CollectionCursor(Context.GetCollection(this, objectType), 0);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

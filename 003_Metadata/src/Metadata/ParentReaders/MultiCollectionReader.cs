@@ -29,7 +29,7 @@ namespace Metadata.ParentReaders
       cursors = new SortedList<DbObjectType, ObjectReaderBase.CollectionCursor>();
       foreach (DbObjectType parentType in parentTypes)
       {
-        IDescribeModelCollection collection = Context.GetCollection((IServerReader) this, parentType);
+        IDescribeModelCollection collection = Context.GetCollection(this, parentType);
         // Parent types without a collection get no cursor, so lookups for them return null.
         if (collection != null)
           cursors.Add(parentType, new ObjectReaderBase.CollectionCursor(collection, 0));
@@ -40,7 +40,7 @@ namespace Metadata.ParentReaders
     protected override IDbObjectModel FindParentModel(string typeName)
     {
       // Searches every collection by name only, ignoring schema.
-      return FindModelInAllCollections((string) null, typeName);
+      return FindModelInAllCollections(null, typeName);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
