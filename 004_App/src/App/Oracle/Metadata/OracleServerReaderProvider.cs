@@ -17,7 +17,7 @@ namespace App.Oracle.Metadata {
 			connectionSupport = connection;
 		}
 		public global::Devart.SytaTor.IDbObjectModel GetServerModel (global::Devart.SytaTor.ILocation location) {
-			return (global::Devart.SytaTor.IDbObjectModel)new global::Devart.SytaTor.DbObjectModels.Oracle.OracleServerModel (location);
+			return new global::Devart.SytaTor.DbObjectModels.Oracle.OracleServerModel (location);
 		}
 		/// <summary>
 		/// A Server parent gets the server-level readers and a Database parent gets the
@@ -37,17 +37,17 @@ namespace App.Oracle.Metadata {
 		/// </summary>
 		void FillServerReaders (global::Devart.SytaTor.Repository.IServerReaderContext context) {
 			global::App.Oracle.Metadata.ServerReader serverReader = new global::App.Oracle.Metadata.ServerReader ();
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)serverReader);
+			context.AddReader (serverReader);
 			global::App.Oracle.Metadata.SchemaReader schemaReader = new global::App.Oracle.Metadata.SchemaReader ();
 			// Here the schema reader is chained to the server reader and added to the context. On
 			// the Database path it is not added.
 			schemaReader.AddDependency (serverReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)schemaReader);
+			context.AddReader (schemaReader);
 			AddUserReaders (context, serverReader);
-			// The (bool)(object) cast throws if the property is missing or null. Role and profile
+			// The (bool) cast throws if the property is missing or null. Role and profile
 			// readers are registered only when the property is true, so without it the output has
 			// users and no roles or profiles.
-			if ((bool)(object)serverReader.GetServerInfo ().GetProperty ("HasDbaPrivileges"))
+			if ((bool)serverReader.GetServerInfo ().GetProperty ("HasDbaPrivileges"))
 			{
 				AddRoleReaders (context, serverReader);
 				AddProfileReaders (context, serverReader);
@@ -60,18 +60,18 @@ namespace App.Oracle.Metadata {
 		void AddUserReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.ServerReader serverReader) {
 			global::App.Oracle.Metadata.OracleUserLoader users = new global::App.Oracle.Metadata.OracleUserLoader ();
 			users.AddDependency (serverReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)users);
+			context.AddReader (users);
 			global::App.Oracle.Metadata.UserSystemPrivilegeReader systemPrivileges = new global::App.Oracle.Metadata.UserSystemPrivilegeReader ();
 			systemPrivileges.AddDependency (users.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)systemPrivileges);
+			context.AddReader (systemPrivileges);
 			// The same reader class is also used for roles. The DbObjectType argument tells it
 			// which parent kind its rows belong to.
 			global::App.Oracle.Metadata.ObjectPermissionReader objectPermissions = new global::App.Oracle.Metadata.ObjectPermissionReader (global::Devart.SytaTor.DbObjectType.User);
 			objectPermissions.AddDependency (users.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)objectPermissions);
+			context.AddReader (objectPermissions);
 			global::App.Oracle.Metadata.RolePrivilegeReader rolePrivileges = new global::App.Oracle.Metadata.RolePrivilegeReader (global::Devart.SytaTor.DbObjectType.User);
 			rolePrivileges.AddDependency (users.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)rolePrivileges);
+			context.AddReader (rolePrivileges);
 		}
 		/// <summary>
 		/// This mirrors the user readers but uses DatabaseRole as the parent type. It adds one more
@@ -80,29 +80,29 @@ namespace App.Oracle.Metadata {
 		void AddRoleReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.ServerReader serverReader) {
 			global::App.Oracle.Metadata.RoleReader roles = new global::App.Oracle.Metadata.RoleReader ();
 			roles.AddDependency (serverReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)roles);
+			context.AddReader (roles);
 			global::App.Oracle.Metadata.SystemPrivilegeReader systemPrivileges = new global::App.Oracle.Metadata.SystemPrivilegeReader ();
 			systemPrivileges.AddDependency (roles.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)systemPrivileges);
+			context.AddReader (systemPrivileges);
 			global::App.Oracle.Metadata.ObjectPermissionReader objectPermissions = new global::App.Oracle.Metadata.ObjectPermissionReader (global::Devart.SytaTor.DbObjectType.DatabaseRole);
 			objectPermissions.AddDependency (roles.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)objectPermissions);
+			context.AddReader (objectPermissions);
 			global::App.Oracle.Metadata.RolePrivilegeReader rolePrivileges = new global::App.Oracle.Metadata.RolePrivilegeReader (global::Devart.SytaTor.DbObjectType.DatabaseRole);
 			rolePrivileges.AddDependency (roles.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)rolePrivileges);
+			context.AddReader (rolePrivileges);
 			global::App.Oracle.Metadata.RoleUserPrivilegeReader userPrivileges = new global::App.Oracle.Metadata.RoleUserPrivilegeReader ();
 			userPrivileges.AddDependency (roles.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)userPrivileges);
+			context.AddReader (userPrivileges);
 		}
 		void AddProfileReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.ServerReader serverReader) {
 			global::App.Oracle.Metadata.ProfileObjectReader profiles = new global::App.Oracle.Metadata.ProfileObjectReader ();
 			profiles.AddDependency (serverReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)profiles);
+			context.AddReader (profiles);
 			// This resources reader comes from a different namespace from the rest. It depends
 			// only on profiles.Name.
 			global::Devart.SytaTor.Documenter.Oracle.ProfileResourcesReader resources = new global::Devart.SytaTor.Documenter.Oracle.ProfileResourcesReader ();
 			resources.AddDependency (profiles.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)resources);
+			context.AddReader (resources);
 		}
 		/// <summary>
 		/// The calls run in a fixed order: tables, views, routines, triggers, packages, types,
@@ -119,37 +119,37 @@ namespace App.Oracle.Metadata {
 			AddTypeReaders (context, schemaReader);
 			global::App.Oracle.Metadata.SequenceReader sequences = new global::App.Oracle.Metadata.SequenceReader ();
 			sequences.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)sequences);
+			context.AddReader (sequences);
 			AddMaterializedViewReaders (context, schemaReader);
 			AddMaterializedViewLogReaders (context, schemaReader);
 			AddSynonymReaders (context, schemaReader);
 			AddClusterReaders (context, schemaReader);
 			global::App.Oracle.Metadata.DatabaseLinkFetcher databaseLinks = new global::App.Oracle.Metadata.DatabaseLinkFetcher ();
 			databaseLinks.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)databaseLinks);
+			context.AddReader (databaseLinks);
 			// XML schema readers are added only when the server reports support for them.
 			// Otherwise that reader is never created.
 			if (context.ServerInfo.IsPropertySupported ("SupportsXmlSchemas"))
 			{
 				global::App.Oracle.Metadata.OracleXmlSchemaBuilder xmlSchemas = new global::App.Oracle.Metadata.OracleXmlSchemaBuilder ();
 				xmlSchemas.AddDependency (schemaReader.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)xmlSchemas);
+				context.AddReader (xmlSchemas);
 			}
 		}
 		void AddTableReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleTableLoader tables = new global::App.Oracle.Metadata.OracleTableLoader ();
 			tables.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)tables);
+			context.AddReader (tables);
 			// IotTablePropertiesReader is also used for materialized views. The DbObjectType
 			// argument selects which parent type it reads for.
 			global::App.Oracle.Metadata.IotTablePropertiesReader iotProperties = new global::App.Oracle.Metadata.IotTablePropertiesReader (global::Devart.SytaTor.DbObjectType.Table);
 			iotProperties.AddDependency (tables.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)iotProperties);
+			context.AddReader (iotProperties);
 			if (context.ServerInfo.IsPropertySupported ("SupportsXmlTables"))
 			{
 				global::App.Oracle.Metadata.XmlTablePropertiesReader xmlProperties = new global::App.Oracle.Metadata.XmlTablePropertiesReader ();
 				xmlProperties.AddDependency (tables.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)xmlProperties);
+				context.AddReader (xmlProperties);
 			}
 			// The "NestedTables" check appears twice. The first time it adds the nested table
 			// reader, which hangs off tables. The second time it adds the nested column reader,
@@ -158,29 +158,29 @@ namespace App.Oracle.Metadata {
 			{
 				global::App.Oracle.Metadata.NestedTablesReader nestedTables = new global::App.Oracle.Metadata.NestedTablesReader ();
 				nestedTables.AddDependency (tables.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)nestedTables);
+				context.AddReader (nestedTables);
 			}
 			global::App.Oracle.Metadata.TableColumnReader columns = new global::App.Oracle.Metadata.TableColumnReader ();
 			columns.AddDependency (tables.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)columns);
+			context.AddReader (columns);
 			if (context.ServerInfo.IsPropertySupported ("NestedTables"))
 			{
 				global::App.Oracle.Metadata.NestedTableColumnsReader nestedColumns = new global::App.Oracle.Metadata.NestedTableColumnsReader ();
 				nestedColumns.AddDependency (columns.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)nestedColumns);
+				context.AddReader (nestedColumns);
 			}
 			// Clustered column data is read only when the session has DBA privileges or the schema
 			// being read is the current one. Otherwise this reader is skipped.
-			if ((bool)(object)connectionSupport.ServerInformation.GetProperty ("HasDbaPrivileges")
+			if ((bool)connectionSupport.ServerInformation.GetProperty ("HasDbaPrivileges")
 				|| connectionSupport.SchemaType == global::Devart.SytaTor.SchemaType.Current)
 			{
 				global::App.Oracle.Metadata.TableClusteredColumnsReader clusteredColumns = new global::App.Oracle.Metadata.TableClusteredColumnsReader (global::Devart.SytaTor.DbObjectType.Table);
 				clusteredColumns.AddDependency (tables.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)clusteredColumns);
+				context.AddReader (clusteredColumns);
 			}
 			global::App.Oracle.Metadata.IndexReader indexes = new global::App.Oracle.Metadata.IndexReader (global::Devart.SytaTor.DbObjectType.Table);
 			indexes.AddDependency (tables.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexes);
+			context.AddReader (indexes);
 			// Three ClusteredAttributeReader instances are chained to tables.Name, one for each
 			// string key. The attributeClustered variable is reused, so every instance must be
 			// added before the next one replaces it.
@@ -188,190 +188,190 @@ namespace App.Oracle.Metadata {
 			{
 				global::App.Oracle.Metadata.ClusteredAttributeReader attributeClustered = new global::App.Oracle.Metadata.ClusteredAttributeReader ("AttributeClustered");
 				attributeClustered.AddDependency (tables.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)attributeClustered);
+				context.AddReader (attributeClustered);
 				attributeClustered = new global::App.Oracle.Metadata.ClusteredAttributeReader ("AttributeClusteredOrders");
 				attributeClustered.AddDependency (tables.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)attributeClustered);
+				context.AddReader (attributeClustered);
 				attributeClustered = new global::App.Oracle.Metadata.ClusteredAttributeReader ("AttributeClusteredJoins");
 				attributeClustered.AddDependency (tables.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)attributeClustered);
+				context.AddReader (attributeClustered);
 			}
 			// Index columns point to indexes.Name, so the index reader must already be registered.
 			// The attribute-clustered block in between does not change that.
 			global::App.Oracle.Metadata.IndexColumnReader indexColumns = new global::App.Oracle.Metadata.IndexColumnReader (global::Devart.SytaTor.DbObjectType.Table);
 			indexColumns.AddDependency (indexes.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexColumns);
+			context.AddReader (indexColumns);
 			global::App.Oracle.Metadata.TableConstraintsReader constraints = new global::App.Oracle.Metadata.TableConstraintsReader ();
 			constraints.AddDependency (tables.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraints);
+			context.AddReader (constraints);
 			// One constraint column reader is used for each constraint kind: unique key and check.
 			// Both hang off constraints.Name.
 			global::App.Oracle.Metadata.TableConstraintColumnsReader uniqueKeyColumns = new global::App.Oracle.Metadata.TableConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.UniqueKey);
 			uniqueKeyColumns.AddDependency (constraints.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)uniqueKeyColumns);
+			context.AddReader (uniqueKeyColumns);
 			global::App.Oracle.Metadata.TableConstraintColumnsReader checkColumns = new global::App.Oracle.Metadata.TableConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.CheckConstraint);
 			checkColumns.AddDependency (constraints.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)checkColumns);
+			context.AddReader (checkColumns);
 			global::App.Oracle.Metadata.TableForeignKeyReader foreignKeys = new global::App.Oracle.Metadata.TableForeignKeyReader ();
 			foreignKeys.AddDependency (tables.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeys);
+			context.AddReader (foreignKeys);
 			// Foreign key columns for tables hang off the foreign key reader. For materialized
 			// views they hang off the constraints reader instead.
 			global::App.Oracle.Metadata.ForeignKeyColumnReader foreignKeyColumns = new global::App.Oracle.Metadata.ForeignKeyColumnReader (global::Devart.SytaTor.DbObjectType.Table);
 			foreignKeyColumns.AddDependency (foreignKeys.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeyColumns);
+			context.AddReader (foreignKeyColumns);
 		}
 		void AddViewReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleViewBuilder views = new global::App.Oracle.Metadata.OracleViewBuilder ();
 			views.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)views);
+			context.AddReader (views);
 			global::App.Oracle.Metadata.ViewColumnLoader columns = new global::App.Oracle.Metadata.ViewColumnLoader ();
 			columns.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)columns);
+			context.AddReader (columns);
 			global::App.Oracle.Metadata.ViewConstraintLoader constraints = new global::App.Oracle.Metadata.ViewConstraintLoader ();
 			constraints.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraints);
+			context.AddReader (constraints);
 			global::App.Oracle.Metadata.ViewConstraintColumnLoader constraintColumns = new global::App.Oracle.Metadata.ViewConstraintColumnLoader ();
 			constraintColumns.AddDependency (constraints.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraintColumns);
+			context.AddReader (constraintColumns);
 			global::App.Oracle.Metadata.ViewForeignKeyLoader foreignKeys = new global::App.Oracle.Metadata.ViewForeignKeyLoader ();
 			foreignKeys.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeys);
+			context.AddReader (foreignKeys);
 			global::App.Oracle.Metadata.ViewForeignKeyColumnLoader foreignKeyColumns = new global::App.Oracle.Metadata.ViewForeignKeyColumnLoader ();
 			foreignKeyColumns.AddDependency (foreignKeys.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeyColumns);
+			context.AddReader (foreignKeyColumns);
 		}
 		void AddRoutineReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.FunctionFetcher functions = new global::App.Oracle.Metadata.FunctionFetcher ();
 			functions.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)functions);
+			context.AddReader (functions);
 			global::App.Oracle.Metadata.SourceTextReader functionSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.Function);
 			functionSource.AddDependency (functions.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)functionSource);
+			context.AddReader (functionSource);
 			global::App.Oracle.Metadata.ParameterReader functionParameters = new global::App.Oracle.Metadata.ParameterReader (global::Devart.SytaTor.DbObjectType.Function);
 			functionParameters.AddDependency (functions.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)functionParameters);
+			context.AddReader (functionParameters);
 			global::App.Oracle.Metadata.ProcedureReader procedures = new global::App.Oracle.Metadata.ProcedureReader ();
 			procedures.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)procedures);
+			context.AddReader (procedures);
 			global::App.Oracle.Metadata.SourceTextReader procedureSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.Procedure);
 			procedureSource.AddDependency (procedures.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)procedureSource);
+			context.AddReader (procedureSource);
 			global::App.Oracle.Metadata.ParameterReader procedureParameters = new global::App.Oracle.Metadata.ParameterReader (global::Devart.SytaTor.DbObjectType.Procedure);
 			procedureParameters.AddDependency (procedures.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)procedureParameters);
+			context.AddReader (procedureParameters);
 		}
 		void AddPackageReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.PackageReader packages = new global::App.Oracle.Metadata.PackageReader ();
 			packages.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)packages);
+			context.AddReader (packages);
 			global::App.Oracle.Metadata.SourceTextReader packageSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.Package);
 			packageSource.AddDependency (packages.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)packageSource);
+			context.AddReader (packageSource);
 			global::App.Oracle.Metadata.PackageRoutineReader routines = new global::App.Oracle.Metadata.PackageRoutineReader ();
 			routines.AddDependency (packages.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)routines);
+			context.AddReader (routines);
 			global::App.Oracle.Metadata.PackageBodySourceReader bodySource = new global::App.Oracle.Metadata.PackageBodySourceReader ();
 			bodySource.AddDependency (packages.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)bodySource);
+			context.AddReader (bodySource);
 		}
 		void AddTriggerReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleTriggerLoader triggers = new global::App.Oracle.Metadata.OracleTriggerLoader ();
 			triggers.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)triggers);
+			context.AddReader (triggers);
 		}
 		void AddTypeReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.OracleArrayTypeReader arrayTypes = new global::App.Oracle.Metadata.OracleArrayTypeReader ();
 			arrayTypes.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)arrayTypes);
+			context.AddReader (arrayTypes);
 			global::App.Oracle.Metadata.TableTypeReader tableTypes = new global::App.Oracle.Metadata.TableTypeReader ();
 			tableTypes.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)tableTypes);
+			context.AddReader (tableTypes);
 			global::App.Oracle.Metadata.ObjectTypeReader objectTypes = new global::App.Oracle.Metadata.ObjectTypeReader ();
 			objectTypes.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)objectTypes);
+			context.AddReader (objectTypes);
 			global::App.Oracle.Metadata.SourceTextReader typeSource = new global::App.Oracle.Metadata.SourceTextReader (global::Devart.SytaTor.DbObjectType.ObjectType);
 			typeSource.AddDependency (objectTypes.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)typeSource);
+			context.AddReader (typeSource);
 			global::App.Oracle.Metadata.ObjectTypeBodySourceReader bodySource = new global::App.Oracle.Metadata.ObjectTypeBodySourceReader ();
 			bodySource.AddDependency (objectTypes.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)bodySource);
+			context.AddReader (bodySource);
 		}
 		void AddMaterializedViewReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.MaterializedViewReader views = new global::App.Oracle.Metadata.MaterializedViewReader ();
 			views.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)views);
+			context.AddReader (views);
 			// The reader variable is typed as ModelLookupHelper and reused for several reader
 			// classes. Each instance is chained and added before the next assignment.
 			global::App.Oracle.Metadata.ModelLookupHelper reader = new global::App.Oracle.Metadata.IotTablePropertiesReader (global::Devart.SytaTor.DbObjectType.MaterializedView);
 			reader.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
+			context.AddReader (reader);
 			// This is the same gate as for tables: DBA privileges or the current schema. Without
 			// it, clustered columns are not read for materialized views.
-			if ((bool)(object)connectionSupport.ServerInformation.GetProperty ("HasDbaPrivileges")
+			if ((bool)connectionSupport.ServerInformation.GetProperty ("HasDbaPrivileges")
 				|| connectionSupport.SchemaType == global::Devart.SytaTor.SchemaType.Current)
 			{
 				reader = new global::App.Oracle.Metadata.TableClusteredColumnsReader (global::Devart.SytaTor.DbObjectType.MaterializedView);
 				reader.AddDependency (views.Name);
-				context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
+				context.AddReader (reader);
 			}
 			reader = new global::App.Oracle.Metadata.MaterializedViewColumnFetcher ();
 			reader.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
+			context.AddReader (reader);
 			global::App.Oracle.Metadata.MaterializedViewIndexFetcher indexes = new global::App.Oracle.Metadata.MaterializedViewIndexFetcher ();
 			indexes.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexes);
+			context.AddReader (indexes);
 			// Index columns are chained to indexes.Name. The variable reader still points to the
 			// column fetcher until this assignment.
 			reader = new global::App.Oracle.Metadata.MaterializedViewIndexColumnFetcher (global::Devart.SytaTor.DbObjectType.MaterializedView);
 			reader.AddDependency (indexes.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)reader);
+			context.AddReader (reader);
 			global::App.Oracle.Metadata.MaterializedViewConstraintsReader constraints = new global::App.Oracle.Metadata.MaterializedViewConstraintsReader ();
 			constraints.AddDependency (views.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)constraints);
+			context.AddReader (constraints);
 			global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader uniqueKeyColumns = new global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.UniqueKey);
 			uniqueKeyColumns.AddDependency (constraints.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)uniqueKeyColumns);
+			context.AddReader (uniqueKeyColumns);
 			global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader checkColumns = new global::App.Oracle.Metadata.MaterializedViewConstraintColumnsReader (global::Devart.SytaTor.DbObjectType.CheckConstraint);
 			checkColumns.AddDependency (constraints.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)checkColumns);
+			context.AddReader (checkColumns);
 			// The foreign key columns hang off constraints.Name, because no separate foreign key
 			// reader is registered for materialized views.
 			global::App.Oracle.Metadata.ForeignKeyColumnReader foreignKeyColumns = new global::App.Oracle.Metadata.ForeignKeyColumnReader (global::Devart.SytaTor.DbObjectType.MaterializedView);
 			foreignKeyColumns.AddDependency (constraints.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)foreignKeyColumns);
+			context.AddReader (foreignKeyColumns);
 		}
 		void AddMaterializedViewLogReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.MaterializedViewLogFetcher logs = new global::App.Oracle.Metadata.MaterializedViewLogFetcher ();
 			logs.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)logs);
+			context.AddReader (logs);
 			global::App.Oracle.Metadata.MaterializedViewLogColumnFetcher logColumns = new global::App.Oracle.Metadata.MaterializedViewLogColumnFetcher ();
 			logColumns.AddDependency (logs.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)logColumns);
+			context.AddReader (logColumns);
 		}
 		void AddSynonymReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.SynonymReader synonyms = new global::App.Oracle.Metadata.SynonymReader ();
 			synonyms.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)synonyms);
+			context.AddReader (synonyms);
 			global::App.Oracle.Metadata.SynonymBaseObjectReader baseObjects = new global::App.Oracle.Metadata.SynonymBaseObjectReader ();
 			baseObjects.AddDependency (synonyms.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)baseObjects);
+			context.AddReader (baseObjects);
 		}
 		void AddClusterReaders (global::Devart.SytaTor.Repository.IServerReaderContext context, global::App.Oracle.Metadata.SchemaReader schemaReader) {
 			global::App.Oracle.Metadata.ClusterFetcher clusters = new global::App.Oracle.Metadata.ClusterFetcher ();
 			clusters.AddDependency (schemaReader.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)clusters);
+			context.AddReader (clusters);
 			global::App.Oracle.Metadata.ClusterColumnsReader columns = new global::App.Oracle.Metadata.ClusterColumnsReader ();
 			columns.AddDependency (clusters.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)columns);
+			context.AddReader (columns);
 			// IndexReader and IndexColumnReader are reused here with the Cluster parent type,
 			// chained to clusters.Name and indexes.Name.
 			global::App.Oracle.Metadata.IndexReader indexes = new global::App.Oracle.Metadata.IndexReader (global::Devart.SytaTor.DbObjectType.Cluster);
 			indexes.AddDependency (clusters.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexes);
+			context.AddReader (indexes);
 			global::App.Oracle.Metadata.IndexColumnReader indexColumns = new global::App.Oracle.Metadata.IndexColumnReader (global::Devart.SytaTor.DbObjectType.Cluster);
 			indexColumns.AddDependency (indexes.Name);
-			context.AddReader ((global::Devart.SytaTor.Repository.IServerReader)indexColumns);
+			context.AddReader (indexColumns);
 		}
 	}
 }
