@@ -34,7 +34,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"MaterializedView", filter);
+			return this.BuildQuery("MaterializedView", filter);
 		}
 
 		public override void Read(IDataReader reader)
@@ -54,23 +54,23 @@ namespace App.Oracle.Metadata
 			// unset (null) on servers without IOT support.
 			if (Context.ServerInfo.IsPropertySupported("SupportsIot"))
 			{
-				((OracleBaseTableModel)model).IsIndexOrganized = new bool?(value != null && value == "IOT");
+				model.IsIndexOrganized = new bool?(value != null && value == "IOT");
 			}
 			model.BuildMode = reader.GetString(reader.GetOrdinal("BUILD_MODE"));
 			value = reader.GetString(reader.GetOrdinal("TEMPORARY"));
-			((OracleBaseTableModel)model).IsTemporary = string.Compare(value, "Y", true) == 0;
+			model.IsTemporary = string.Compare(value, "Y", true) == 0;
 			// DURATION is only read for temporary views, so a null duration on permanent ones is
 			// never touched.
-			if (((OracleBaseTableModel)model).IsTemporary)
+			if (model.IsTemporary)
 			{
 				value = reader.GetString(reader.GetOrdinal("DURATION"));
-				((OracleBaseTableModel)model).IsTemporarySession = value.IndexOf("SESSION", StringComparison.InvariantCultureIgnoreCase) != -1;
+				model.IsTemporarySession = value.IndexOf("SESSION", StringComparison.InvariantCultureIgnoreCase) != -1;
 			}
 			string clusterName = reader.GetString(reader.GetOrdinal("CLUSTER_NAME"));
 			if (!string.IsNullOrEmpty(clusterName))
 			{
 				string clusterOwner = reader.GetString(reader.GetOrdinal("CLUSTER_OWNER"));
-				((OracleBaseTableModel)model).Cluster = this.CreateReference(clusterOwner, clusterName, DbObjectType.Cluster, "Cluster");
+				model.Cluster = this.CreateReference(clusterOwner, clusterName, DbObjectType.Cluster, "Cluster");
 			}
 			if (Context.ServerInfo.IsPropertySupported("SupportsCompression"))
 			{
@@ -78,11 +78,11 @@ namespace App.Oracle.Metadata
 			}
 			object rawValue;
 			rawValue = reader.GetValue(reader.GetOrdinal("degree"));
-			((OracleBaseTableModel)model).Degree = rawValue == DBNull.Value ? null : rawValue.ToString().Trim();
+			model.Degree = rawValue == DBNull.Value ? null : rawValue.ToString().Trim();
 			rawValue = reader.GetValue(reader.GetOrdinal("instances"));
-			((OracleBaseTableModel)model).Instances = rawValue == DBNull.Value ? null : rawValue.ToString().Trim();
+			model.Instances = rawValue == DBNull.Value ? null : rawValue.ToString().Trim();
 			rawValue = reader.GetValue(reader.GetOrdinal("cache"));
-			((OracleBaseTableModel)model).Caching = rawValue == DBNull.Value ? string.Empty : rawValue.ToString().Trim();
+			model.Caching = rawValue == DBNull.Value ? string.Empty : rawValue.ToString().Trim();
 			int loggingOrdinal;
 			// The logging column is looked up optionally, so the reader still works when the query
 			// omits it, leaving Logging empty.
@@ -90,25 +90,25 @@ namespace App.Oracle.Metadata
 			if (loggingOrdinal >= 0)
 			{
 				rawValue = reader.GetValue(loggingOrdinal);
-				((OracleBaseTableModel)model).Logging = rawValue == DBNull.Value ? string.Empty : rawValue.ToString();
+				model.Logging = rawValue == DBNull.Value ? string.Empty : rawValue.ToString();
 			}
 			else
 			{
-				((OracleBaseTableModel)model).Logging = string.Empty;
+				model.Logging = string.Empty;
 			}
 
-			((OracleBaseTableModel)model).TablespaceName = reader.GetString(reader.GetOrdinal("TABLESPACE_NAME"));
+			model.TablespaceName = reader.GetString(reader.GetOrdinal("TABLESPACE_NAME"));
 
 			PhysicalOptions options = new PhysicalOptions(false);
-			options.Initialize(reader, model, (long)this.GetServerInfo().ServerVersionNumber);
-			((OracleBaseTableModel)model).PhysicalOptions = options;
+			options.Initialize(reader, model, this.GetServerInfo().ServerVersionNumber);
+			model.PhysicalOptions = options;
 
 			model.Error = reader.GetInt32(reader.GetOrdinal("ERROR"));
 			model.FastRefreshable = reader.GetString(reader.GetOrdinal("FAST_REFRESHABLE"));
 			if (Context.ServerInfo.IsPropertySupported("SupportsReadonlyTableProperty"))
 			{
 				string readOnly = reader.GetString(reader.GetOrdinal("READ_ONLY"));
-				((OracleBaseTableModel)model).IsReadOnly = new bool?(string.Equals(readOnly, "YES", StringComparison.OrdinalIgnoreCase));
+				model.IsReadOnly = new bool?(string.Equals(readOnly, "YES", StringComparison.OrdinalIgnoreCase));
 			}
 			object dateValue = reader.GetValue(reader.GetOrdinal("LAST_REFRESH_DATE"));
 			if (dateValue != DBNull.Value)
@@ -125,7 +125,7 @@ namespace App.Oracle.Metadata
 				model.Next = string.Empty;
 			}
 			value = reader.GetString(reader.GetOrdinal("PARTITIONED"));
-			((OracleBaseTableModel)model).IsPartitioned = string.Equals(value, "YES", StringComparison.OrdinalIgnoreCase);
+			model.IsPartitioned = string.Equals(value, "YES", StringComparison.OrdinalIgnoreCase);
 			// 100000 is compared against the server version number. UNKNOWN_PREBUILT is only read
 			// at or above it, otherwise IsRebuilt stays null.
 			if (Context.ServerInfo.ServerVersionNumber >= 100000)
@@ -169,11 +169,11 @@ namespace App.Oracle.Metadata
 				// Any value other than DISABLED, in any case, counts as row movement enabled.
 				if (value.ToUpperInvariant() == "DISABLED")
 				{
-					((OracleBaseTableModel)model).IsRowMovement = new bool?(false);
+					model.IsRowMovement = new bool?(false);
 				}
 				else
 				{
-					((OracleBaseTableModel)model).IsRowMovement = new bool?(true);
+					model.IsRowMovement = new bool?(true);
 				}
 			}
 			model.Staleness = reader.GetString(reader.GetOrdinal("STALENESS"));
@@ -189,17 +189,17 @@ namespace App.Oracle.Metadata
 			{
 				model.IsUseIndex = true;
 			}
-			((OracleBaseTableModel)model).Status = reader.GetString(reader.GetOrdinal("STATUS"));
-			((OracleBaseTableModel)model).CreateDate = ModelLookupHelper.GetValueOrDefault<DateTime>(reader, "CREATED", DateTime.MinValue);
-			((OracleBaseTableModel)model).ModifyDate = ModelLookupHelper.GetValueOrDefault<DateTime>(reader, "LAST_DDL_TIME", DateTime.MinValue);
+			model.Status = reader.GetString(reader.GetOrdinal("STATUS"));
+			model.CreateDate = ModelLookupHelper.GetValueOrDefault<DateTime>(reader, "CREATED", DateTime.MinValue);
+			model.ModifyDate = ModelLookupHelper.GetValueOrDefault<DateTime>(reader, "LAST_DDL_TIME", DateTime.MinValue);
 			int commentsOrdinal;
 			commentsOrdinal = this.FindColumnOrdinal(reader, "COMMENTS");
 			if (commentsOrdinal != -1)
 			{
-				((OracleBaseTableModel)model).Description = reader.GetString(commentsOrdinal);
+				model.Description = reader.GetString(commentsOrdinal);
 			}
-			((DbObjectModel)model).Parent = this.MakeReference(this.databaseModel.Name, DbObjectType.Database, null);
-			((DbObjectModel)model).Parent.Object = this.databaseModel;
+			model.Parent = this.MakeReference(this.databaseModel.Name, DbObjectType.Database, null);
+			model.Parent.Object = this.databaseModel;
 			// Parent reference and its Object are filled before adding, so the model reaches the
 			// collection fully linked.
 			this.AddModel(model, null);
