@@ -168,20 +168,20 @@ namespace App.Oracle.Metadata
 
 			while (tokenSource.NextToken())
 			{
-				IToken token = (IToken)tokenSource.CurrentToken;
+				IToken token = tokenSource.CurrentToken;
 
 				if (token.Type == triggerUpdateX)
 				{
 					if (tokenSource.NextToken())
 					{
-						token = (IToken)tokenSource.CurrentToken;
+						token = tokenSource.CurrentToken;
 						if (token.Type == ofX)
 						{
 							model.UpdateColumns = ReadUpdateColumns(tokenSource);
 							// ReadUpdateColumns leaves the source on the first token after the
 							// list. The token is re-read here so the FOLLOWS check looks at that
 							// token and does not skip it.
-							token = (IToken)tokenSource.CurrentToken;
+							token = tokenSource.CurrentToken;
 						}
 					}
 				}
@@ -189,7 +189,7 @@ namespace App.Oracle.Metadata
 				if (token.Type == followsX && Context.ServerInfo.IsPropertySupported("SupportsTriggerFollows"))
 				{
 					model.FollowTriggers = ReadTriggerNames(tokenSource);
-					token = (IToken)tokenSource.CurrentToken;
+					token = tokenSource.CurrentToken;
 				}
 			}
 		}
@@ -200,15 +200,15 @@ namespace App.Oracle.Metadata
 
 			if (tokens.NextToken() && !tokens.CurrentToken.IsEof)
 			{
-				columns.Add(Context.NameConverter.Validate(((IToken)tokens.CurrentToken).Text, ValidateOptions.Default));
+				columns.Add(Context.NameConverter.Validate(tokens.CurrentToken.Text, ValidateOptions.Default));
 				tokens.NextToken();
 			}
 
 			// Each comma must be followed by a token. The list ends at the first token that is not
 			// a comma.
-			for (; ((IToken)tokens.CurrentToken).Type == commaX && tokens.NextToken(); )
+			for (; tokens.CurrentToken.Type == commaX && tokens.NextToken(); )
 			{
-				columns.Add(Context.NameConverter.Validate(((IToken)tokens.CurrentToken).Text, ValidateOptions.Default));
+				columns.Add(Context.NameConverter.Validate(tokens.CurrentToken.Text, ValidateOptions.Default));
 				tokens.NextToken();
 			}
 
@@ -221,14 +221,14 @@ namespace App.Oracle.Metadata
 
 			if (tokens.NextToken() && !tokens.CurrentToken.IsEof)
 			{
-				var tokenName = Context.NameConverter.Validate(((IToken)tokens.CurrentToken).Text, ValidateOptions.Default);
+				var tokenName = Context.NameConverter.Validate(tokens.CurrentToken.Text, ValidateOptions.Default);
 				tokens.NextToken();
 
 				// A dotted pair such as "owner.trigger" is joined into one entry, and a single
 				// name is added as it is.
-				if (((IToken)tokens.CurrentToken).Type == dotX && tokens.NextToken())
+				if (tokens.CurrentToken.Type == dotX && tokens.NextToken())
 				{
-					triggers.Add(tokenName + "." + Context.NameConverter.Validate(((IToken)tokens.CurrentToken).Text, ValidateOptions.Default));
+					triggers.Add(tokenName + "." + Context.NameConverter.Validate(tokens.CurrentToken.Text, ValidateOptions.Default));
 					tokens.NextToken();
 				}
 				else
@@ -237,14 +237,14 @@ namespace App.Oracle.Metadata
 				}
 			}
 
-			for (; ((IToken)tokens.CurrentToken).Type == commaX && tokens.NextToken(); )
+			for (; tokens.CurrentToken.Type == commaX && tokens.NextToken(); )
 			{
-				var tokenName = Context.NameConverter.Validate(((IToken)tokens.CurrentToken).Text, ValidateOptions.Default);
+				var tokenName = Context.NameConverter.Validate(tokens.CurrentToken.Text, ValidateOptions.Default);
 				tokens.NextToken();
 
-				if (((IToken)tokens.CurrentToken).Type == dotX && tokens.NextToken())
+				if (tokens.CurrentToken.Type == dotX && tokens.NextToken())
 				{
-					triggers.Add(tokenName + "." + Context.NameConverter.Validate(((IToken)tokens.CurrentToken).Text, ValidateOptions.Default));
+					triggers.Add(tokenName + "." + Context.NameConverter.Validate(tokens.CurrentToken.Text, ValidateOptions.Default));
 					tokens.NextToken();
 				}
 				else
