@@ -45,7 +45,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 		oracleViewModel.ModifyDate = ModelLookupHelper.GetValue(reader, "LAST_DDL_TIME", DateTime.MinValue);
 		oracleViewModel.Description = reader.GetString(reader.GetOrdinal("COMMENTS"));
 		// The EDITIONING_VIEW column is only read when the server reports editioning support.
-		if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsEditioning")) {
+		if (Context.ServerInfo.IsPropertySupported("SupportsEditioning")) {
 			oracleViewModel.IsEditioning = reader.GetString(reader.GetOrdinal("EDITIONING_VIEW")) == "Y";
 		}
 
@@ -145,7 +145,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 	/// to the view's schema if needed and switching back afterwards.
 	/// </summary>
 	private void ExtractColumnNames(IDataConnectionSupport connection, OracleViewModel viewModel) {
-		string text = ((SourceObjectModel)viewModel).DefinitionText;
+		string text = viewModel.DefinitionText;
 		if (!string.IsNullOrEmpty(text)) {
 			// A trailing semicolon is removed so the text can be sent as a single query.
 			text = text.TrimEnd().TrimEnd(';').TrimEnd();
@@ -155,7 +155,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 			DataTable schemaTable = null;
 			Devart.SytaTor.Data.IDbConnectionExtension dbConnectionExtension = connection.LockIDbConnection();
 			Devart.SytaTor.Data.IDbCommandExtension dbCommandExtension = connection.CreateCommand();
-			((IDbCommand)dbCommandExtension).Connection = (IDbConnection)dbConnectionExtension;
+			dbCommandExtension.Connection = dbConnectionExtension;
 			string database = connection.Database;
 			try {
 				if (databaseModel.Name != database) {
@@ -165,7 +165,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 						return;
 					}
 
-					connection.ChangeDatabase((IDbConnection)dbConnectionExtension, databaseModel.Name);
+					connection.ChangeDatabase(dbConnectionExtension, databaseModel.Name);
 				}
 
 				schemaTable = QueryHelper.GetSchemaTable(dbCommandExtension, text, connection.ServerInformation);
@@ -174,13 +174,13 @@ internal class OracleViewBuilder : MetadataReaderBase {
 			} finally {
 				// The original schema is restored only while the connection is still open and a
 				// schema name was recorded.
-				if (((IDbConnection)dbConnectionExtension).State == ConnectionState.Open && !string.IsNullOrEmpty(database) && databaseModel.Name != database) {
-					connection.ChangeDatabase((IDbConnection)dbConnectionExtension, database);
+				if (dbConnectionExtension.State == ConnectionState.Open && !string.IsNullOrEmpty(database) && databaseModel.Name != database) {
+					connection.ChangeDatabase(dbConnectionExtension, database);
 				}
 
 				// The lock must always be released, whether the query succeeded, failed or
 				// returned early.
-				connection.UnlockIDbConnection((IDbConnection)dbConnectionExtension, true, false);
+				connection.UnlockIDbConnection(dbConnectionExtension, true, false);
 			}
 
 			if (schemaTable != null) {
