@@ -25,7 +25,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"ObjectType", filter);
+			return this.BuildQuery("ObjectType", filter);
 		}
 
 		public override void BeforeFetch()
@@ -60,13 +60,13 @@ namespace App.Oracle.Metadata
 				ObjectModelName bodyNameRef = bodyModelName;
 				// The body's name is rooted at the type's UID, so body names resolve under their
 				// type.
-				bodyNameRef.RootUID = bodyNameRef.ParentUID = ((OracleSourceModel)objectType).UID;
+				bodyNameRef.RootUID = bodyNameRef.ParentUID = objectType.UID;
 				OracleTypeBodyModel body = new OracleTypeBodyModel(bodyModelName, this.GetLocation());
 				body.Status = reader.GetString(reader.GetOrdinal("body_status"));
 				body.CreateDate = reader.GetDateTime(reader.GetOrdinal("body_created"));
 				body.ModifyDate = reader.GetDateTime(reader.GetOrdinal("body_last_ddl_time"));
-				((DbObjectModel)body).Parent = this.MakeReference(((DbObjectModel)objectType).Name, DbObjectType.ObjectType, null);
-				((DbObjectModel)body).Parent.Object = (IDbObjectModel)objectType;
+				body.Parent = this.MakeReference(objectType.Name, DbObjectType.ObjectType, null);
+				body.Parent.Object = objectType;
 				objectType.Body = body;
 			}
 		}

@@ -24,7 +24,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"Package", filter);
+			return this.BuildQuery("Package", filter);
 		}
 
 		public override void BeforeFetch()
@@ -57,13 +57,13 @@ namespace App.Oracle.Metadata
 				bodyModelName.Parts.Add("Name", bodyName);
 				ObjectModelName bodyNameRef = bodyModelName;
 				// The body's name is rooted at the package UID.
-				bodyNameRef.RootUID = bodyNameRef.ParentUID = ((DbObjectModel)package).UID;
+				bodyNameRef.RootUID = bodyNameRef.ParentUID = package.UID;
 				OraclePackageBodyModel body = new OraclePackageBodyModel(bodyModelName, this.GetLocation());
 				body.Status = reader.GetString(reader.GetOrdinal("body_status"));
 				body.CreateDate = reader.GetDateTime(reader.GetOrdinal("body_created"));
 				body.ModifyDate = reader.GetDateTime(reader.GetOrdinal("body_last_ddl_time"));
-				((DbObjectModel)body).Parent = this.MakeReference(((DbObjectModel)package).Name, DbObjectType.Package, null);
-				((DbObjectModel)body).Parent.Object = (IDbObjectModel)package;
+				body.Parent = this.MakeReference(package.Name, DbObjectType.Package, null);
+				body.Parent.Object = package;
 				package.Body = body;
 			}
 
