@@ -56,7 +56,7 @@ namespace App.Oracle.Metadata
 			}
 			column.DataType = dataTypeReference;
 
-			if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsCharLengthSemantics"))
+			if (Context.ServerInfo.IsPropertySupported("SupportsCharLengthSemantics"))
 			{
 				// GetOrdinal on an IDataReader usually throws for a missing column rather than
 				// returning -1, so this check may not catch an absent column.

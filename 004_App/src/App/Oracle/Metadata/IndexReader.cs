@@ -51,7 +51,7 @@ namespace App.Oracle.Metadata
 			oracleIndexModel.IsUnique = reader.GetString(reader.GetOrdinal("UNIQUENESS")) == "UNIQUE";
 			oracleIndexModel.IsGenerated = reader.GetString(reader.GetOrdinal("GENERATED")) == "Y";
 
-			if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsIndexVisibility"))
+			if (Context.ServerInfo.IsPropertySupported("SupportsIndexVisibility"))
 			{
 				oracleIndexModel.IsVisible = new System.Nullable<bool>(string.Equals(reader.GetString(reader.GetOrdinal("VISIBILITY")), "VISIBLE",  System.StringComparison.InvariantCultureIgnoreCase));
 			}
@@ -121,7 +121,7 @@ namespace App.Oracle.Metadata
 			}
 
 			PhysicalOptions physicalOptions = new PhysicalOptions(true);
-			physicalOptions.Initialize(reader, oracleIndexModel, (long)GetServerInfo().ServerVersionNumber);
+			physicalOptions.Initialize(reader, oracleIndexModel, GetServerInfo().ServerVersionNumber);
 			oracleIndexModel.PhysicalOptions = physicalOptions;
 
 			// A non-null constraint type links the index to a key of the same name.

@@ -91,7 +91,7 @@ namespace App.Oracle.Metadata
 
 			// session_flag and keep_value are read only when the server supports them; otherwise
 			// both stay null.
-			if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsSequenceKeepAndSession"))
+			if (Context.ServerInfo.IsPropertySupported("SupportsSequenceKeepAndSession"))
 			{
 				oracleSequenceModel.IsSession = new bool?(reader.GetChar(reader.GetOrdinal("session_flag")) == 'Y');
 				oracleSequenceModel.IsKeepValues = new bool?(reader.GetChar(reader.GetOrdinal("keep_value")) == 'Y');

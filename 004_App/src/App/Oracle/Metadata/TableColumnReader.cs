@@ -28,7 +28,7 @@ namespace App.Oracle.Metadata
 
 			// A column is flagged system only when the server supports system columns and
 			// USER_GENERATED is exactly "NO".
-			columnModel.IsSystem = ((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsSystemColumns")
+			columnModel.IsSystem = Context.ServerInfo.IsPropertySupported("SupportsSystemColumns")
 									&& reader.GetString(reader.GetOrdinal("USER_GENERATED")) == "NO";
 
 			columnModel.IsNestedTable = string.Equals(reader.GetString(reader.GetOrdinal("NESTED")), "YES",
@@ -58,7 +58,7 @@ namespace App.Oracle.Metadata
 				string.Equals(reader.GetString(reader.GetOrdinal("HIDDEN_COLUMN")), "YES",
 					System.StringComparison.OrdinalIgnoreCase);
 
-			if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsColumnIdentity") &&
+			if (Context.ServerInfo.IsPropertySupported("SupportsColumnIdentity") &&
 				reader.GetString(reader.GetOrdinal("IDENTITY_COLUMN")).Equals("YES",
 					System.StringComparison.CurrentCultureIgnoreCase))
 			{
@@ -72,7 +72,7 @@ namespace App.Oracle.Metadata
 			// XML schema details apply only to XMLTYPE columns on servers supporting them, and
 			// only when the xmlschema column is present.
 			if (columnModel.DataType.Name == "XMLTYPE"
-				&& ((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsXmlSchemaForXmlTypeColumns"))
+				&& Context.ServerInfo.IsPropertySupported("SupportsXmlSchemaForXmlTypeColumns"))
 			{
 				ordInVlCol = FindColumnOrdinal(reader, "xmlschema");
 

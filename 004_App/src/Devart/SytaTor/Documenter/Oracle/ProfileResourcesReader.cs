@@ -92,7 +92,7 @@ namespace Devart.SytaTor.Documenter.Oracle
 
 				// Password limits are applied only when the server reports user-authentication
 				// support; otherwise these rows are ignored.
-				if (((IPropertyProvider)Context.ServerInfo).IsPropertySupported("SupportsUserAuthentication"))
+				if (Context.ServerInfo.IsPropertySupported("SupportsUserAuthentication"))
 				{
 					if (@string.Equals("PASSWORD_LIFE_TIME"))
 					{
