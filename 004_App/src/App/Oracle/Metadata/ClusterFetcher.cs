@@ -76,7 +76,7 @@ namespace App.Oracle.Metadata
 			oracleClusterModel.Caching = ((value == DBNull.Value) ? string.Empty : value.ToString().Trim());
 			oracleClusterModel.TablespaceName = reader.GetString(reader.GetOrdinal("TABLESPACE_NAME"));
 			PhysicalOptions physicalOptions = new PhysicalOptions(false);
-			physicalOptions.Initialize(reader, oracleClusterModel, (long)GetServerInfo().ServerVersionNumber);
+			physicalOptions.Initialize(reader, oracleClusterModel, GetServerInfo().ServerVersionNumber);
 			oracleClusterModel.PhysicalOptions = physicalOptions;
 			oracleClusterModel.RowDependencies = reader.GetString(reader.GetOrdinal("DEPENDENCIES"));
 			string text2 = reader.GetString(reader.GetOrdinal("KEY_SIZE"));

@@ -42,7 +42,7 @@ namespace App.Oracle.Metadata
 				}
 				oracleBaseTableModel.TablespaceName = reader.GetString(reader.GetOrdinal("TABLESPACE_NAME"));
 				PhysicalOptions physicalOptions = new PhysicalOptions(true);
-				physicalOptions.Initialize(reader, oracleBaseTableModel, (long)this.GetServerInfo().ServerVersionNumber);
+				physicalOptions.Initialize(reader, oracleBaseTableModel, this.GetServerInfo().ServerVersionNumber);
 				oracleBaseTableModel.PhysicalOptions = physicalOptions;
 			}
 		}

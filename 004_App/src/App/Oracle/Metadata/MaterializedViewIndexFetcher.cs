@@ -93,7 +93,7 @@ namespace App.Oracle.Metadata
 			AttachModel(oracleIndexModel, safeName);
 			// Physical options are filled after attaching, using the server version number.
 			PhysicalOptions physicalOptions = new PhysicalOptions(true);
-			physicalOptions.Initialize(reader, oracleIndexModel, (long)GetServerInfo().ServerVersionNumber);
+			physicalOptions.Initialize(reader, oracleIndexModel, GetServerInfo().ServerVersionNumber);
 			oracleIndexModel.PhysicalOptions = physicalOptions;
 		}
 

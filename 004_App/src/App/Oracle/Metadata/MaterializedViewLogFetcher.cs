@@ -95,7 +95,7 @@ namespace App.Oracle.Metadata
 				oracleMaterializedViewLogModel.StagingLogName = reader.GetString(reader.GetOrdinal("LOG_TABLE"));
 			}
 			PhysicalOptions physicalOptions = new PhysicalOptions(false);
-			physicalOptions.Initialize(reader, oracleMaterializedViewLogModel, (long)GetServerInfo().ServerVersionNumber);
+			physicalOptions.Initialize(reader, oracleMaterializedViewLogModel, GetServerInfo().ServerVersionNumber);
 			oracleMaterializedViewLogModel.PhysicalOptions = physicalOptions;
 			oracleMaterializedViewLogModel.Status = reader.GetString(reader.GetOrdinal("STATUS"));
 			oracleMaterializedViewLogModel.CreateDate = ModelLookupHelper.GetValueOrDefault(reader, "CREATED", DateTime.MinValue);
