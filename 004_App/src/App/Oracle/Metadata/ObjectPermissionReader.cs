@@ -27,7 +27,7 @@ namespace App.Oracle.Metadata
 		{
 			// The reader name doubles as the query key, so renaming the label changes which query
 			// runs.
-			return this.BuildQuery((string)this.Name, filter);
+			return this.BuildQuery(this.Name, filter);
 		}
 
 		public override void BeforeFetch()

@@ -34,7 +34,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"Object Type Body Source Text", filter);
+			return this.BuildQuery("Object Type Body Source Text", filter);
 		}
 
 		public override void Read(IDataReader reader)

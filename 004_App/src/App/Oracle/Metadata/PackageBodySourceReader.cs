@@ -32,7 +32,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"Package Body Source Text", filter);
+			return this.BuildQuery("Package Body Source Text", filter);
 		}
 
 		public override void Read(IDataReader reader)

@@ -19,7 +19,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"Package Routines", filter);
+			return this.BuildQuery("Package Routines", filter);
 		}
 
 		public override void Read(IDataReader reader)

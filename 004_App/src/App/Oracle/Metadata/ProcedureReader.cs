@@ -25,7 +25,7 @@ namespace App.Oracle.Metadata
 
 		public override string GetQuery(string filter)
 		{
-			return this.BuildQuery((string)"Procedure", filter);
+			return this.BuildQuery("Procedure", filter);
 		}
 
 		public override void BeforeFetch()
