@@ -18,7 +18,7 @@ namespace App.Oracle.Metadata
 		{
 			base.BeforeFetch();
 			// The combined flag selects foreign keys belonging to the chosen owner type.
-			foreignKeyCollection = Context.GetCollection((IServerReader)this, objectType | DbObjectType.ForeignKey);
+			foreignKeyCollection = Context.GetCollection(this, objectType | DbObjectType.ForeignKey);
 		}
 
 		public override string GetQuery(string roleName)

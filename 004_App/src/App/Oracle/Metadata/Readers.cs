@@ -58,7 +58,7 @@ namespace App.Oracle.Metadata
 		public override void BeforeFetch()
 		{
 			base.BeforeFetch();
-			lookup = new ModelReaderBase.LookupState(Context.GetCollection((IServerReader)this, this.objectType), 0);
+			lookup = new ModelReaderBase.LookupState(Context.GetCollection(this, this.objectType), 0);
 		}
 
 		protected override Devart.SytaTor.IDbObjectModel FindModel(string tableName)
