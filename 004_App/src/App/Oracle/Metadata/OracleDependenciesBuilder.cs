@@ -307,7 +307,7 @@ namespace App.Oracle.Metadata
         {
             // The entry's type may be a combination of flags; each single type is tried in order
             // and the first matching document wins.
-            foreach (DbObjectType type in ((BitSet)entry.Reference.Type).Split())
+            foreach (DbObjectType type in entry.Reference.Type.Split())
             {
                 var objectType = type;
 
