@@ -18,14 +18,14 @@ namespace Devart.SytaTor.Documenter.Oracle.ModelBuilder
             PermissionDocBuilder permissions = dbObjectModel is OracleTypeModel || dbObjectModel is OracleObjectTypeModel ? new PermissionDocBuilder(dbObjectModel, DbObjectType.Type) : new PermissionDocBuilder(dbObjectModel, null);
             // Permissions link to the grandparent document when one exists, otherwise to the
             // direct owner; model.Owner must not be null.
-            var root = model.Owner.Owner != null ? (IDocModel)model.Owner.Owner : (IDocModel)model.Owner;
+            var root = model.Owner.Owner != null ? model.Owner.Owner : model.Owner;
 
             model.AddMember(new IncludableProperty("Permissions", permissions.BuildPermissionsOnModel(dbModel.Members.GetMembersOfType(DbObjectType.Permission), root), PresentationType.List, true, DocumenterSR.PropertyNamePermissions));
         }
 
         public static void BuildPermissionDependencies(IDocModel docModel)
         {
-            PermissionDocBuilder permissionDocBuilder = new PermissionDocBuilder((IDbObjectReference)null);
+            PermissionDocBuilder permissionDocBuilder = new PermissionDocBuilder(null);
             // Expects a "Permissions" member, as added by AddPermissionProperties, whose value is
             // a sequence of IDocModel.
             foreach (IDocModel permissionModel in (IEnumerable<IDocModel>)docModel.GetMember("Permissions").Value)
