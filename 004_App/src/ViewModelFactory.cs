@@ -26,11 +26,11 @@ internal class ViewModelFactory : IViewModelFactory
 		{
 			// The names "Servers" and "Databases" get dedicated list views. Every other collection
 			// uses the generic view.
-			if (((DocModel)docModelCollection).Name == "Servers")
+			if (docModelCollection.Name == "Servers")
 			{
 				return new ServerListViewModel(docModelCollection, section, Events);
 			}
-			if (((DocModel)docModelCollection).Name == "Databases")
+			if (docModelCollection.Name == "Databases")
 			{
 				return new DatabaseListViewModel(docModelCollection, section, Events);
 			}
