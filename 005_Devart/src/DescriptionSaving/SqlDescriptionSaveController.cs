@@ -83,7 +83,7 @@ namespace DescriptionSaving
             {
                 // Only DbException is shown to the user. Any other exception propagates to the
                 // caller.
-                ServiceManager.Messages.ShowError((IWin32Window)null, e);
+                ServiceManager.Messages.ShowError(null, e);
             }
         }
 

@@ -129,7 +129,7 @@ namespace SqlViewDocumenterModels
       model.AddMember(new IncludableProperty("DmlTriggers", builderTriggers.BuildModel(view.Triggers, model), PresentationType.Grid, true, SqlDocumenterSR.PropertyNameTriggers));
 
       // Permissions
-      ViewDocumenterHelpers.AddPermissionsProperty(view, ((DbObjectModel)view).Parent.Object.Parent.Object, model);
+      ViewDocumenterHelpers.AddPermissionsProperty(view, view.Parent.Object.Parent.Object, model);
 
       // ExtendedProperties
       ViewDocumenterHelpers.AddExtendedProperties(view, model);
