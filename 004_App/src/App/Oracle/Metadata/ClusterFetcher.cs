@@ -51,14 +51,14 @@ namespace App.Oracle.Metadata
 			// negative key count resets both to empty and false.
 			if (oracleClusterModel.HashKey > 0)
 			{
-				string text = reader.GetString(reader.GetOrdinal("FUNCTION"));
+				string hashFunction = reader.GetString(reader.GetOrdinal("FUNCTION"));
 				// For these function values the stored hash expression text replaces the bare
 				// keyword.
-				if (text == "DEFAULT2" || text == "DEFAULT" || text == "HASH EXPRESSION")
+				if (hashFunction == "DEFAULT2" || hashFunction == "DEFAULT" || hashFunction == "HASH EXPRESSION")
 				{
-					text = reader.GetString(reader.GetOrdinal("hash_expression"));
+					hashFunction = reader.GetString(reader.GetOrdinal("hash_expression"));
 				}
-				oracleClusterModel.HashFunction = text;
+				oracleClusterModel.HashFunction = hashFunction;
 				oracleClusterModel.IsSingleTable = reader.GetString(reader.GetOrdinal("SINGLE_TABLE")).Trim() == "Y";
 			}
 			else
@@ -79,20 +79,20 @@ namespace App.Oracle.Metadata
 			physicalOptions.Initialize(reader, oracleClusterModel, GetServerInfo().ServerVersionNumber);
 			oracleClusterModel.PhysicalOptions = physicalOptions;
 			oracleClusterModel.RowDependencies = reader.GetString(reader.GetOrdinal("DEPENDENCIES"));
-			string text2 = reader.GetString(reader.GetOrdinal("KEY_SIZE"));
+			string stringValue = reader.GetString(reader.GetOrdinal("KEY_SIZE"));
 			// An empty key size leaves Size unset instead of failing in Convert.ToInt64.
-			if (text2 != null && text2 != string.Empty)
+			if (stringValue != null && stringValue != string.Empty)
 			{
-				oracleClusterModel.Size = Convert.ToInt64(text2);
+				oracleClusterModel.Size = Convert.ToInt64(stringValue);
 			}
-			text2 = reader.GetString(reader.GetOrdinal("TEMPORARY"));
-			oracleClusterModel.IsTemporary = string.Compare(text2, "Y", ignoreCase: true) == 0;
+			stringValue = reader.GetString(reader.GetOrdinal("TEMPORARY"));
+			oracleClusterModel.IsTemporary = string.Compare(stringValue, "Y", ignoreCase: true) == 0;
 			// Duration is read only for temporary clusters; a value containing SESSION in any case
 			// marks session scope.
 			if (oracleClusterModel.IsTemporary)
 			{
-				text2 = reader.GetString(reader.GetOrdinal("DURATION"));
-				oracleClusterModel.IsTemporarySession = text2.IndexOf("SESSION", StringComparison.InvariantCultureIgnoreCase) != -1;
+				stringValue = reader.GetString(reader.GetOrdinal("DURATION"));
+				oracleClusterModel.IsTemporarySession = stringValue.IndexOf("SESSION", StringComparison.InvariantCultureIgnoreCase) != -1;
 			}
 			oracleClusterModel.RowMovement = reader.GetString(reader.GetOrdinal("ROW_MOVEMENT"));
 			// The READ_ONLY column is read only when the server reports support for it, so older
