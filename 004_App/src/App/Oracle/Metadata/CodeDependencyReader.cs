@@ -88,15 +88,15 @@ namespace App.Oracle.Metadata
 		/// </summary>
 		private static DbObjectType GetObjectType(string type, string typeCode)
 		{
-			string text = (type ?? string.Empty).Trim().ToUpperInvariant();
-			switch (text)
+			string normalizedType = (type ?? string.Empty).Trim().ToUpperInvariant();
+			switch (normalizedType)
 			{
 				case "TYPE":
 					return string.Equals(typeCode, "COLLECTION", StringComparison.OrdinalIgnoreCase) ? DbObjectType.CollectionType | DbObjectType.UserTableType : DbObjectType.ObjectType;
 				case "TYPE BODY":
 					return DbObjectType.ObjectTypeBody;
 				default:
-					return DbObjectType.FromString(text);
+					return DbObjectType.FromString(normalizedType);
 			}
 		}
 
