@@ -79,11 +79,11 @@ namespace App.Oracle.Metadata
 		{
 			// Works on a copy of the position and stores it back only on a hit, so a miss does not
 			// move the cursor.
-			int num = pos.currentIndex;
-			fromList = ((schemaName == null) ? ModelLookupHelper.FindModelByName(pos.collection, parentName, ref num) : ModelLookupHelper.FindModelByParent(pos.collection, schemaName, parentName, ref num));
+			int index = pos.currentIndex;
+			fromList = ((schemaName == null) ? ModelLookupHelper.FindModelByName(pos.collection, parentName, ref index) : ModelLookupHelper.FindModelByParent(pos.collection, schemaName, parentName, ref index));
 			if (fromList != null)
 			{
-				pos.currentIndex = num;
+				pos.currentIndex = index;
 				return true;
 			}
 			return false;
