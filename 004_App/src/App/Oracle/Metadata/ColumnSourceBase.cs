@@ -49,10 +49,10 @@ context.dataTypeName
 				}
 				else if (oracleDataTypeModel.IsTimeStamp || oracleDataTypeModel.IsInterval)
 				{
-					object value2 = reader.GetValue(reader.GetOrdinal("DATA_PRECISION"));
-					if (value2 != DBNull.Value)
+					object precision = reader.GetValue(reader.GetOrdinal("DATA_PRECISION"));
+					if (precision != DBNull.Value)
 					{
-						oracleDataTypeModel.Precision = new int?(Convert.ToInt32(value2));
+						oracleDataTypeModel.Precision = new int?(Convert.ToInt32(precision));
 					}
 					// Of the interval types, only INTERVAL DAY TO SECOND has a seconds scale. The
 					// value is read as an int, so a null DATA_SCALE would throw.
@@ -88,10 +88,10 @@ context.dataTypeName
 				// than "B" is treated as "Char".
 				if (ordinal != -1)
 				{
-					string text = reader.GetString(ordinal);
-					if (!string.IsNullOrEmpty(text))
+					string charUsed = reader.GetString(ordinal);
+					if (!string.IsNullOrEmpty(charUsed))
 					{
-						if (string.Compare(text, "B", true) == 0)
+						if (string.Compare(charUsed, "B", true) == 0)
 						{
 							oracleColumnModel.CharUsed = "Byte";
 						}
@@ -116,8 +116,8 @@ context.dataTypeName
 			{
 				this.SetSequenceDefault(oracleColumnModel);
 			}
-			string text2 = reader.GetString(reader.GetOrdinal("DATA_TYPE_MOD"));
-			oracleColumnModel.IsReference = (text2 == "REF");
+			string dataTypeMod = reader.GetString(reader.GetOrdinal("DATA_TYPE_MOD"));
+			oracleColumnModel.IsReference = (dataTypeMod == "REF");
 			if (base.Context.ServerInfo.IsPropertySupported("SupportsColumnDefaultOnNull"))
 			{
 				oracleColumnModel.IsDefaultOnNulls = new bool?(string.Equals(reader.GetString(reader.GetOrdinal("DEFAULT_ON_NULL")), "YES", StringComparison.OrdinalIgnoreCase));
@@ -133,15 +133,15 @@ context.dataTypeName
 		
 		private void SetSequenceDefault(OracleColumnModel column)
 		{
-			string[] array = base.Context.NameConverter.Split(column.DefaultValue, true, true);
+			string[] nameParts = base.Context.NameConverter.Split(column.DefaultValue, true, true);
 			// With fewer than three parts, for example "SEQ.NEXTVAL", there is no schema part.
 			// With three, for example "HR.SEQ.NEXTVAL", the parts are schema then sequence.
-			if (array.Length < 3)
+			if (nameParts.Length < 3)
 			{
-				column.SequenceAsDefaultValue = this.CreateReference(null, base.Context.NameConverter.Validate(array[0], ValidateOptions.Optimal), DbObjectType.Sequence, null);
+				column.SequenceAsDefaultValue = this.CreateReference(null, base.Context.NameConverter.Validate(nameParts[0], ValidateOptions.Optimal), DbObjectType.Sequence, null);
 				return;
 			}
-			column.SequenceAsDefaultValue = this.CreateReference(array[0], base.Context.NameConverter.Validate(array[1], ValidateOptions.Optimal), DbObjectType.Sequence, null);
+			column.SequenceAsDefaultValue = this.CreateReference(nameParts[0], base.Context.NameConverter.Validate(nameParts[1], ValidateOptions.Optimal), DbObjectType.Sequence, null);
 		}
 		private sealed class ColumnDataTypeContext
 		{
