@@ -32,40 +32,40 @@ namespace App.Oracle.Metadata
 			OracleDatabaseLinkModel oracleDatabaseLinkModel = new OracleDatabaseLinkModel(new ObjectModelName(base.Context.NameConverter), GetModelContext());
 			// Either of two column names is accepted for each value, trying the first and falling
 			// back to the second.
-			int num = FindColumnOrdinal(reader, "DB_LINK");
-			if (num == -1)
+			int ordinal = FindColumnOrdinal(reader, "DB_LINK");
+			if (ordinal == -1)
 			{
-				num = reader.GetOrdinal("NAME");
+				ordinal = reader.GetOrdinal("NAME");
 			}
-			oracleDatabaseLinkModel.Name = reader.GetString(num);
-			num = FindColumnOrdinal(reader, "USERNAME");
-			if (num == -1)
+			oracleDatabaseLinkModel.Name = reader.GetString(ordinal);
+			ordinal = FindColumnOrdinal(reader, "USERNAME");
+			if (ordinal == -1)
 			{
-				num = reader.GetOrdinal("USERID");
+				ordinal = reader.GetOrdinal("USERID");
 			}
-			string text = reader.IsDBNull(num) ? string.Empty : reader.GetString(num);
+			string userName = reader.IsDBNull(ordinal) ? string.Empty : reader.GetString(ordinal);
 			// An empty user name is recorded as CONNECTED_USER; any other value, CURRENT_USER
 			// included, is kept as read.
-			if (text.Length == 0)
+			if (userName.Length == 0)
 			{
 				oracleDatabaseLinkModel.ConnectTo = "CONNECTED_USER";
 			}
-			else if (text == "CURRENT_USER")
+			else if (userName == "CURRENT_USER")
 			{
 				oracleDatabaseLinkModel.ConnectTo = "CURRENT_USER";
 			}
 			else
 			{
-				oracleDatabaseLinkModel.ConnectTo = text;
+				oracleDatabaseLinkModel.ConnectTo = userName;
 			}
 			oracleDatabaseLinkModel.ServiceName = reader.GetString(reader.GetOrdinal("HOST"));
-			num = FindColumnOrdinal(reader, "CREATED");
-			if (num == -1)
+			ordinal = FindColumnOrdinal(reader, "CREATED");
+			if (ordinal == -1)
 			{
-				num = reader.GetOrdinal("CTIME");
+				ordinal = reader.GetOrdinal("CTIME");
 			}
 			// Unlike the other fetchers, a null creation time here is not replaced by a default.
-			oracleDatabaseLinkModel.CreateDate = reader.GetDateTime(num);
+			oracleDatabaseLinkModel.CreateDate = reader.GetDateTime(ordinal);
 			oracleDatabaseLinkModel.RootUID = (oracleDatabaseLinkModel.ParentUID = databaseModel.UID);
 			oracleDatabaseLinkModel.Parent = CreateReference(databaseModel.Name, DbObjectType.Database);
 			AddModel(oracleDatabaseLinkModel);
