@@ -16,10 +16,10 @@ internal class DescriptionSaveController : IDescriptionSaveController {
 		ISchemaObjectNameConverter iSchemaObjectNameConverter = ServiceManager.GetContainer(Constants.OracleProviderId).Resolve<ISchemaObjectNameConverter>();
 		// A column is named by schema, table and column, so its owner chain is one level deeper
 		// than other objects.
-		string text = ((!(docModel.ObjectType == "Column")) ? iSchemaObjectNameConverter.Validate(iSchemaObjectNameConverter.Build(docModel.Owner.Owner.Name, docModel.Name)) : iSchemaObjectNameConverter.Validate(iSchemaObjectNameConverter.Build(docModel.Owner.Owner.Owner.Name, docModel.Owner.Name, docModel.Name)));
+		string objectName = ((!(docModel.ObjectType == "Column")) ? iSchemaObjectNameConverter.Validate(iSchemaObjectNameConverter.Build(docModel.Owner.Owner.Name, docModel.Name)) : iSchemaObjectNameConverter.Validate(iSchemaObjectNameConverter.Build(docModel.Owner.Owner.Owner.Name, docModel.Owner.Name, docModel.Name)));
 		// Doubling single quotes keeps the description inside the '{1}' literal of the template.
 		string escapedDescription = description == null ? null : description.Replace("'", "''");
-		string query = string.Format(GetCommentTemplate(docModel), text, escapedDescription);
+		string query = string.Format(GetCommentTemplate(docModel), objectName, escapedDescription);
 		QueryHelper.ExecuteNonQuery(connection.ConnectionSupport, query);
 	}
 
