@@ -113,11 +113,11 @@ namespace App.Oracle.Metadata
 				oracleIndexModel.IndexTypeName = reader.GetString(reader.GetOrdinal("ITYP_NAME"));
 				// Parameters are upper-cased before the JSON search markers are matched, so the
 				// match ignores case.
-				string text = reader.GetString(reader.GetOrdinal("PARAMETERS")).Trim().ToUpper();
+				string parameters = reader.GetString(reader.GetOrdinal("PARAMETERS")).Trim().ToUpper();
 
-				oracleIndexModel.IsJsonSearch = text.Contains("SECTION GROUP CTXSYS.JSON_SECTION_GROUP SYNC (ON COMMIT)") || text.Contains("SIMPLIFIED_JSON");
+				oracleIndexModel.IsJsonSearch = parameters.Contains("SECTION GROUP CTXSYS.JSON_SECTION_GROUP SYNC (ON COMMIT)") || parameters.Contains("SIMPLIFIED_JSON");
 
-				oracleIndexModel.Parameters = text;
+				oracleIndexModel.Parameters = parameters;
 			}
 
 			PhysicalOptions physicalOptions = new PhysicalOptions(true);
