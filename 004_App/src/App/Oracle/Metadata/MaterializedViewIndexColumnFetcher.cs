@@ -29,16 +29,16 @@ namespace App.Oracle.Metadata
 
 		public override void Read(IDataReader reader)
 		{
-			string name = reader.GetString(reader.GetOrdinal("table_name"));
-			string name2 = reader.GetString(reader.GetOrdinal("index_name"));
-			string name3 = reader.GetString(reader.GetOrdinal("column_name"));
+			string tableName = reader.GetString(reader.GetOrdinal("table_name"));
+			string indexName = reader.GetString(reader.GetOrdinal("index_name"));
+			string columnName = reader.GetString(reader.GetOrdinal("column_name"));
 			// The cast assumes the index was found; a row for an unknown index fails here.
-			OracleIndexModel oracleIndexModel = (OracleIndexModel)FindModelByName(name2, name);
-			string text = reader.GetString(reader.GetOrdinal("descend"));
+			OracleIndexModel oracleIndexModel = (OracleIndexModel)FindModelByName(indexName, tableName);
+			string descend = reader.GetString(reader.GetOrdinal("descend"));
 			// Only an exact ASC in any case gives ascending; every other value counts as
 			// descending.
-			oracleIndexModel.SortOrders.Add(name3, text.ToUpperInvariant() == "ASC" ? SortDirection.Asc : SortDirection.Desc);
-			AddReference(oracleIndexModel, name3, DbObjectType.Column, "TargetColumns");
+			oracleIndexModel.SortOrders.Add(columnName, descend.ToUpperInvariant() == "ASC" ? SortDirection.Asc : SortDirection.Desc);
+			AddReference(oracleIndexModel, columnName, DbObjectType.Column, "TargetColumns");
 		}
 	}
 }
