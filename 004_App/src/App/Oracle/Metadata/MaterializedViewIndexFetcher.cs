@@ -25,13 +25,13 @@ namespace App.Oracle.Metadata
 			string safeName = reader.GetString(reader.GetOrdinal("TABLE_NAME"));
 			oracleIndexModel.Name = reader.GetString(reader.GetOrdinal("INDEX_NAME"));
 			oracleIndexModel.IsUnique = reader.GetString(reader.GetOrdinal("UNIQUENESS")) == "UNIQUE";
-			string text = reader.GetString(reader.GetOrdinal("INDEX_TYPE"));
+			string indexType = reader.GetString(reader.GetOrdinal("INDEX_TYPE"));
 			// The raw type is parsed before the /REV suffix is cut, which ParseIndexType copes
 			// with by stripping it itself.
-			oracleIndexModel.IndexType = ParseIndexType(text);
-			if (text.EndsWith("/REV"))
+			oracleIndexModel.IndexType = ParseIndexType(indexType);
+			if (indexType.EndsWith("/REV"))
 			{
-				text = text.Substring(0, text.IndexOf("/REV"));
+				indexType = indexType.Substring(0, indexType.IndexOf("/REV"));
 				oracleIndexModel.IsReverse = true;
 			}
 			oracleIndexModel.IsBitmap = oracleIndexModel.IndexType == IndexTypes.Bitmap;
@@ -41,31 +41,31 @@ namespace App.Oracle.Metadata
 			}
 			oracleIndexModel.TablespaceName = reader.GetString(reader.GetOrdinal("TABLESPACE_NAME"));
 			// A missing or null LOGGING column both give an empty string.
-			int num = FindColumnOrdinal(reader, "LOGGING");
-			if (num >= 0)
+			int loggingOrdinal = FindColumnOrdinal(reader, "LOGGING");
+			if (loggingOrdinal >= 0)
 			{
-				object value = reader.GetValue(num);
+				object value = reader.GetValue(loggingOrdinal);
 				oracleIndexModel.Logging = ((value == DBNull.Value) ? string.Empty : value.ToString());
 			}
 			else
 			{
 				oracleIndexModel.Logging = string.Empty;
 			}
-			string text2 = reader.GetString(reader.GetOrdinal("DEGREE"));
-			if (!string.IsNullOrEmpty(text2))
+			string stringValue = reader.GetString(reader.GetOrdinal("DEGREE"));
+			if (!string.IsNullOrEmpty(stringValue))
 			{
-				oracleIndexModel.Degree = text2.Trim();
+				oracleIndexModel.Degree = stringValue.Trim();
 			}
-			text2 = reader.GetString(reader.GetOrdinal("INSTANCES"));
-			if (!string.IsNullOrEmpty(text2))
+			stringValue = reader.GetString(reader.GetOrdinal("INSTANCES"));
+			if (!string.IsNullOrEmpty(stringValue))
 			{
-				oracleIndexModel.Instances = text2.Trim();
+				oracleIndexModel.Instances = stringValue.Trim();
 			}
 			// Partitioning stays at its default when the PARTITIONED column is absent.
-			int num2 = FindColumnOrdinal(reader, "PARTITIONED");
-			if (num2 > -1)
+			int partitionedOrdinal = FindColumnOrdinal(reader, "PARTITIONED");
+			if (partitionedOrdinal > -1)
 			{
-				oracleIndexModel.IsPartitioned = string.Equals(reader.GetString(num2), "YES", StringComparison.OrdinalIgnoreCase);
+				oracleIndexModel.IsPartitioned = string.Equals(reader.GetString(partitionedOrdinal), "YES", StringComparison.OrdinalIgnoreCase);
 			}
 			oracleIndexModel.Status = reader.GetString(reader.GetOrdinal("STATUS"));
 			oracleIndexModel.CompressionState = reader.GetString(reader.GetOrdinal("COMPRESSION"));
@@ -80,9 +80,9 @@ namespace App.Oracle.Metadata
 				oracleIndexModel.IndexTypeName = reader.GetString(reader.GetOrdinal("ITYP_NAME"));
 				// Parameters are kept trimmed and upper-cased, so the JSON markers are matched
 				// case-insensitively.
-				string text3 = reader.GetString(reader.GetOrdinal("PARAMETERS")).Trim().ToUpper();
-				oracleIndexModel.IsJsonSearch = text3.Contains("SECTION GROUP CTXSYS.JSON_SECTION_GROUP SYNC (ON COMMIT)") || text3.Contains("SIMPLIFIED_JSON");
-				oracleIndexModel.Parameters = text3;
+				string parameters = reader.GetString(reader.GetOrdinal("PARAMETERS")).Trim().ToUpper();
+				oracleIndexModel.IsJsonSearch = parameters.Contains("SECTION GROUP CTXSYS.JSON_SECTION_GROUP SYNC (ON COMMIT)") || parameters.Contains("SIMPLIFIED_JSON");
+				oracleIndexModel.Parameters = parameters;
 			}
 			// Any non-null constraint type links the index to a unique key with the index's own
 			// name.
