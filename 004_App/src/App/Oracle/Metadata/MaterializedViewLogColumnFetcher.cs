@@ -28,10 +28,10 @@ namespace App.Oracle.Metadata
 			oracleColumnModel.Name = reader.GetString(reader.GetOrdinal("COLUMN_NAME"));
 			oracleColumnModel.IsPrimary = string.Equals(reader.GetString(reader.GetOrdinal("primary")), "YES", StringComparison.OrdinalIgnoreCase);
 			// Parentheses are stripped from the type, so the reference names the bare data type.
-			string text = CollectionReaderBase.StripParentheses(reader.GetString(reader.GetOrdinal("DATA_TYPE")));
+			string dataTypeName = CollectionReaderBase.StripParentheses(reader.GetString(reader.GetOrdinal("DATA_TYPE")));
 			oracleColumnModel.DataType = new DbObjectReference
 			{
-				Name = text,
+				Name = dataTypeName,
 				Type = DbObjectType.Type,
 				Description = "DataType"
 			};
