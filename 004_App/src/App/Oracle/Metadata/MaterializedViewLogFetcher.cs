@@ -51,31 +51,31 @@ namespace App.Oracle.Metadata
 			oracleMaterializedViewLogModel.Master = CreateReference(reader.GetString(reader.GetOrdinal("MASTER")), DbObjectType.Table);
 			oracleMaterializedViewLogModel.IsPartitioned = string.Equals(reader.GetString(reader.GetOrdinal("PARTITIONED")), "Yes", StringComparison.OrdinalIgnoreCase);
 			oracleMaterializedViewLogModel.TablespaceName = reader.GetString(reader.GetOrdinal("TABLESPACE_NAME"));
-			string text = reader.GetString(reader.GetOrdinal("DEGREE"));
-			if (!string.IsNullOrEmpty(text))
+			string stringValue = reader.GetString(reader.GetOrdinal("DEGREE"));
+			if (!string.IsNullOrEmpty(stringValue))
 			{
-				oracleMaterializedViewLogModel.Degree = text.Trim();
+				oracleMaterializedViewLogModel.Degree = stringValue.Trim();
 			}
-			text = reader.GetString(reader.GetOrdinal("INSTANCES"));
-			if (!string.IsNullOrEmpty(text))
+			stringValue = reader.GetString(reader.GetOrdinal("INSTANCES"));
+			if (!string.IsNullOrEmpty(stringValue))
 			{
-				oracleMaterializedViewLogModel.Instances = text.Trim();
+				oracleMaterializedViewLogModel.Instances = stringValue.Trim();
 			}
 			if (base.Context.ServerInfo.IsPropertySupported("SupportsMViewLogPurge"))
 			{
 				oracleMaterializedViewLogModel.IsPurgeAsynchronous = string.Equals(reader.GetString(reader.GetOrdinal("PURGE_ASYNCHRONOUS")), "Yes", StringComparison.OrdinalIgnoreCase);
 				// The ordinal is taken without checking for -1, so this assumes the column is
 				// present whenever purge is supported.
-				int num = FindColumnOrdinal(reader, "PURGE_START");
-				if (!reader.IsDBNull(num))
+				int purgeStartOrdinal = FindColumnOrdinal(reader, "PURGE_START");
+				if (!reader.IsDBNull(purgeStartOrdinal))
 				{
-					oracleMaterializedViewLogModel.PurgeStart = reader.GetDateTime(num);
+					oracleMaterializedViewLogModel.PurgeStart = reader.GetDateTime(purgeStartOrdinal);
 				}
-				string text2 = reader.GetString(reader.GetOrdinal("PURGE_INTERVAL"));
+				string purgeInterval = reader.GetString(reader.GetOrdinal("PURGE_INTERVAL"));
 				// ParsePurgeIntervalType may shorten the interval text, so PurgeInterval must be
 				// assigned after this call.
-				oracleMaterializedViewLogModel.PurgeIntervalType = ParsePurgeIntervalType(ref text2);
-				oracleMaterializedViewLogModel.PurgeInterval = text2;
+				oracleMaterializedViewLogModel.PurgeIntervalType = ParsePurgeIntervalType(ref purgeInterval);
+				oracleMaterializedViewLogModel.PurgeInterval = purgeInterval;
 				oracleMaterializedViewLogModel.IsCommitScn = string.Equals(reader.GetString(reader.GetOrdinal("COMMIT_SCN_BASED")), "Yes", StringComparison.OrdinalIgnoreCase);
 			}
 			oracleMaterializedViewLogModel.IsWithRowId = string.Equals(reader.GetString(reader.GetOrdinal("ROWIDS")), "Yes", StringComparison.OrdinalIgnoreCase);
@@ -117,14 +117,14 @@ namespace App.Oracle.Metadata
 			{
 				return "None";
 			}
-			int num = query.IndexOf("SYSDATE + INTERVAL", StringComparison.InvariantCultureIgnoreCase);
-			if (num < 0)
+			int prefixIndex = query.IndexOf("SYSDATE + INTERVAL", StringComparison.InvariantCultureIgnoreCase);
+			if (prefixIndex < 0)
 			{
 				return "Next";
 			}
 			// 19 is the prefix length 18 plus one separator, so "SYSDATE + INTERVAL '1' DAY"
 			// leaves "'1' DAY".
-			query = query.Substring(num + 19);
+			query = query.Substring(prefixIndex + 19);
 			return "Repeat";
 		}
 	}
