@@ -67,12 +67,12 @@ Type = type
 			model.DefinitionText = definition;
 			foreach (PropertyOffset propertyOffset in base.Context.SourceHelper.GetSourceOffsets(model.Type, definition))
 			{
-				int num = propertyOffset.End - propertyOffset.Start;
+				int length = propertyOffset.End - propertyOffset.Start;
 				// Zero-length or reversed offsets are skipped, so the property they would set
 				// stays unset.
-				if (num > 0)
+				if (length > 0)
 				{
-					string value = definition.Substring(propertyOffset.Start, num);
+					string value = definition.Substring(propertyOffset.Start, length);
 					model.Properties.SetProperty<string>(propertyOffset.PropertyKey, value);
 				}
 			}
