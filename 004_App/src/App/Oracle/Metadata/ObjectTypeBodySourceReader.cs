@@ -48,10 +48,10 @@ namespace App.Oracle.Metadata
 			OracleObjectTypeModel objectType = ModelLookupHelper.FindModel(this.objectTypes, owner, name, ref this.lookupIndex) as OracleObjectTypeModel;
 			if (objectType != null)
 			{
-				string text = objectType.Body.DefinitionText;
+				string definitionText = objectType.Body.DefinitionText;
 				// Each row adds one normalized chunk to the text accumulated so far.
-				text += OracleSourceObjectUtils.NormalizeSources(reader.GetString(reader.GetOrdinal("TEXT")));
-				objectType.Body.SetCachedString(OracleSourceBodyModel.BindingPropertyType.DefinitionText, text, Cache);
+				definitionText += OracleSourceObjectUtils.NormalizeSources(reader.GetString(reader.GetOrdinal("TEXT")));
+				objectType.Body.SetCachedString(OracleSourceBodyModel.BindingPropertyType.DefinitionText, definitionText, Cache);
 			}
 		}
 	}

@@ -48,10 +48,10 @@ namespace App.Oracle.Metadata
 			OraclePackageModel package = ModelLookupHelper.FindModel(this.packages, owner, name, ref this.lookupIndex) as OraclePackageModel;
 			if (package != null)
 			{
-				string text;
-				text = package.Body.DefinitionText;
-				text += OracleSourceObjectUtils.NormalizeSources(reader.GetString(reader.GetOrdinal("TEXT")));
-				package.Body.SetCachedString(OracleSourceBodyModel.BindingPropertyType.DefinitionText, text, Cache);
+				string definitionText;
+				definitionText = package.Body.DefinitionText;
+				definitionText += OracleSourceObjectUtils.NormalizeSources(reader.GetString(reader.GetOrdinal("TEXT")));
+				package.Body.SetCachedString(OracleSourceBodyModel.BindingPropertyType.DefinitionText, definitionText, Cache);
 			}
 		}
 	}
