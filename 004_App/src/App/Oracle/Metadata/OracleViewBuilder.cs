@@ -86,19 +86,19 @@ internal class OracleViewBuilder : MetadataReaderBase {
 	/// found, it returns an empty string and leaves textSql as it is.
 	/// </summary>
 	private string ParseRestrictions(ref string textSql) {
-		bool flag = false;
-		bool flag2 = false;
+		bool hasCheckOption = false;
+		bool isReadOnly = false;
 		string text = textSql.ToUpper();
-		// The search runs on an upper-cased copy, but num is then used as an index into textSql,
+		// The search runs on an upper-cased copy, but clauseStart is then used as an index into textSql,
 		// so the two strings must keep the same length.
-		int num = text.IndexOf("WITH CHECK", 0);
-		if (num == -1) {
-			num = text.IndexOf("WITH READ", 0);
-			if (num == -1 || num > textSql.Length) {
+		int clauseStart = text.IndexOf("WITH CHECK", 0);
+		if (clauseStart == -1) {
+			clauseStart = text.IndexOf("WITH READ", 0);
+			if (clauseStart == -1 || clauseStart > textSql.Length) {
 				return string.Empty;
 			}
 		}
-		text = textSql.Substring(num, textSql.Length - num);
+		text = textSql.Substring(clauseStart, textSql.Length - clauseStart);
 		Devart.Common.Lexer lexer = new Devart.Common.Lexer(text, OracleLexerTables.Keywords, OracleLexerTables.Symbols, Devart.Common.LexerBehavior.IgnoreComments | Devart.Common.LexerBehavior.IgnoreExtendedKeywordsCase | Devart.Common.LexerBehavior.IgnoreSpaces | Devart.Common.LexerBehavior.IdentifyDefault);
 		Devart.Common.Token nextToken = lexer.GetNextToken();
 		while (nextToken.Type != Devart.Common.TokenType.EOF) {
@@ -107,17 +107,17 @@ internal class OracleViewBuilder : MetadataReaderBase {
 			if (nextToken.Id == 3010) {
 				nextToken = lexer.GetNextToken();
 				if (nextToken.ToString() == "CHECK") {
-					flag = true;
+					hasCheckOption = true;
 				} else if (nextToken.ToString() == "READ") {
 					nextToken = lexer.GetNextToken();
 					if (nextToken.ToString() == "ONLY") {
-						flag2 = true;
+						isReadOnly = true;
 					}
 				}
 				// textSql is cut only at the first match, so a later clause never moves the cut
 				// point.
-				if ((flag2 | flag)) {
-					textSql = textSql.Substring(0, num);
+				if ((isReadOnly | hasCheckOption)) {
+					textSql = textSql.Substring(0, clauseStart);
 					break;
 				}
 			}
@@ -125,11 +125,11 @@ internal class OracleViewBuilder : MetadataReaderBase {
 		}
 
 		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-		if (flag2) {
+		if (isReadOnly) {
 			stringBuilder.Append("Read Only");
 		}
 
-		if (flag) {
+		if (hasCheckOption) {
 			if (stringBuilder.Length > 0) {
 				stringBuilder.Append(", ");
 			}
@@ -145,13 +145,13 @@ internal class OracleViewBuilder : MetadataReaderBase {
 	/// to the view's schema if needed and switching back afterwards.
 	/// </summary>
 	private void ExtractColumnNames(IDataConnectionSupport connection, OracleViewModel viewModel) {
-		string text = viewModel.DefinitionText;
-		if (!string.IsNullOrEmpty(text)) {
+		string query = viewModel.DefinitionText;
+		if (!string.IsNullOrEmpty(query)) {
 			// A trailing semicolon is removed so the text can be sent as a single query.
-			text = text.TrimEnd().TrimEnd(';').TrimEnd();
+			query = query.TrimEnd().TrimEnd(';').TrimEnd();
 		}
 
-		if (!string.IsNullOrEmpty(text)) {
+		if (!string.IsNullOrEmpty(query)) {
 			DataTable schemaTable = null;
 			Devart.SytaTor.Data.IDbConnectionExtension dbConnectionExtension = connection.LockIDbConnection();
 			Devart.SytaTor.Data.IDbCommandExtension dbCommandExtension = connection.CreateCommand();
@@ -168,7 +168,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 					connection.ChangeDatabase(dbConnectionExtension, databaseModel.Name);
 				}
 
-				schemaTable = QueryHelper.GetSchemaTable(dbCommandExtension, text, connection.ServerInformation);
+				schemaTable = QueryHelper.GetSchemaTable(dbCommandExtension, query, connection.ServerInformation);
 			} catch (System.Data.Common.DbException ex) {
 				ServiceManager.TraceException(this, new MessageException(DbErrorsRes.UnableToExtractColumns + " " + DbErrorsRes.InvalidQueryText, ex));
 			} finally {
