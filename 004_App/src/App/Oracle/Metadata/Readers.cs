@@ -80,15 +80,15 @@ namespace App.Oracle.Metadata
 		protected static string StripParentheses(string value)
 		{
 			string result = string.Empty;
-			string[] array = value.Split(new char[]
+			string[] parts = value.Split(new char[]
 			{
 				'(',
 				')'
 			});
 
-			for (int i = 0; i < array.Length; i += 2)
+			for (int i = 0; i < parts.Length; i += 2)
 			{
-				result += array[i];
+				result += parts[i];
 			}
 
 			return result;
