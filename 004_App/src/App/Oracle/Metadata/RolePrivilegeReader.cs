@@ -29,13 +29,13 @@ namespace App.Oracle.Metadata
 			OraclePrincipalModel oraclePrincipalModel = (OraclePrincipalModel)this.FindModel(name);
 			if (oraclePrincipalModel != null)
 			{
-				string text = reader.GetString(reader.GetOrdinal("GRANTED_ROLE"));
+				string grantedRole = reader.GetString(reader.GetOrdinal("GRANTED_ROLE"));
 				// Records both a reference to the granted role and a permission carrying the admin
 				// and default flags.
-				this.AddReference(oraclePrincipalModel, text, DbObjectType.DatabaseRole, "TargetObject");
+				this.AddReference(oraclePrincipalModel, grantedRole, DbObjectType.DatabaseRole, "TargetObject");
 				OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(this.Context.NameConverter), this.GetLocation());
 				oraclePermissionModel.PermissionType = "GRANT";
-				oraclePermissionModel.Action = text;
+				oraclePermissionModel.Action = grantedRole;
 				oraclePermissionModel.AdminOption = reader.GetString(reader.GetOrdinal("ADMIN_OPTION")).Equals("YES", StringComparison.OrdinalIgnoreCase);
 				oraclePermissionModel.DefaultOption = reader.GetString(reader.GetOrdinal("DEFAULT_ROLE")).Equals("YES", StringComparison.OrdinalIgnoreCase);
 				oraclePrincipalModel.AddRolesPermission(oraclePermissionModel);
