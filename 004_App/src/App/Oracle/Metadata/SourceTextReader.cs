@@ -51,14 +51,14 @@ namespace App.Oracle.Metadata
 		public override void Read(IDataReader dr)
 		{
 			string name = dr.GetString(dr.GetOrdinal("NAME"));
-			IDbObjectModel obj = FindModel(name);
+			IDbObjectModel objectModel = FindModel(name);
 
 			// A change of object flushes the text gathered so far before the buffer starts on the
 			// new object.
-			if (!ReferenceEquals(currentObject, obj))
+			if (!ReferenceEquals(currentObject, objectModel))
 			{
 				FlushCurrentObject();
-				currentObject = obj;
+				currentObject = objectModel;
 			}
 
 			// Rows for unknown objects are dropped, and their nulls still trigger a flush of the
