@@ -80,11 +80,11 @@ namespace App.Oracle.Metadata
 				{
 					columnModel.XmlSchema = reader.GetString(ordInVlCol);
 					columnModel.ElementName = reader.GetString(reader.GetOrdinal("element_name"));
-					string str = reader.GetString(reader.GetOrdinal("storage_type"));
+					string storageType = reader.GetString(reader.GetOrdinal("storage_type"));
 
 					// An empty storage type leaves StorageType unset.
-					if (!string.IsNullOrEmpty(str))
-						columnModel.StorageType = OracleColumnStorageType.GetStorageTypeFromReaderString(str);
+					if (!string.IsNullOrEmpty(storageType))
+						columnModel.StorageType = OracleColumnStorageType.GetStorageTypeFromReaderString(storageType);
 				}
 			}
 
