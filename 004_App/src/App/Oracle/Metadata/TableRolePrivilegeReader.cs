@@ -31,14 +31,14 @@ namespace App.Oracle.Metadata
 			OraclePermissionModel oraclePermissionModel = new OraclePermissionModel(new ObjectModelName(base.Context.NameConverter), this.GetLocation());
 			oraclePermissionModel.PermissionType = "GRANT";
 			oraclePermissionModel.Action = reader.GetString(reader.GetOrdinal("PRIVILEGE"));
-			string text = reader.GetString(reader.GetOrdinal("ROLE"));
-			oraclePermissionModel.Owner = base.CreateLocalReference(text, DbObjectType.DatabaseRole, null);
-			string text2 = reader.GetString(reader.GetOrdinal("TABLE_NAME"));
-			oraclePermissionModel.Target = base.CreateLocalReference(text2, DbObjectType.Table, null);
-			string text3 = reader.GetString(reader.GetOrdinal("OWNER"));
+			string roleName = reader.GetString(reader.GetOrdinal("ROLE"));
+			oraclePermissionModel.Owner = base.CreateLocalReference(roleName, DbObjectType.DatabaseRole, null);
+			string tableName = reader.GetString(reader.GetOrdinal("TABLE_NAME"));
+			oraclePermissionModel.Target = base.CreateLocalReference(tableName, DbObjectType.Table, null);
+			string tableOwner = reader.GetString(reader.GetOrdinal("OWNER"));
 			// The table's schema comes from OWNER, so tables with the same name in different
 			// schemas stay apart.
-			oraclePermissionModel.Target.Parent = this.CreateLocalReference(text3, DbObjectType.Database, null);
+			oraclePermissionModel.Target.Parent = this.CreateLocalReference(tableOwner, DbObjectType.Database, null);
 			oraclePermissionModel.RootUID = (oraclePermissionModel.ParentUID = this.serverModel.UID);
 			oraclePermissionModel.Parent = new DbObjectReference
 			{
