@@ -167,11 +167,11 @@ namespace Devart.SytaTor.Documenter.Oracle
 		public IDocModel Build(IDbObjectModel objectModel, IDocModel ownerModel, BuilderContext builderContext)
 		{
 			OracleTypeModel collection = (OracleTypeModel)objectModel;
-			bool array = type == DbObjectType.CollectionType;
-			DocModel model = OracleDocBuilder.CreateModel(DbObjectType.ToString(type, true), collection, ownerModel, array ? OracleDocBuilder.ImageCollectionType : OracleDocBuilder.ImageUserTableType);
-			OracleDocBuilder.AddProperty(model, "Kind", array ? "VARRAY" : "TABLE", OracleDocumenterSR.PropertyNameCollectionKind);
+			bool isVarray = type == DbObjectType.CollectionType;
+			DocModel model = OracleDocBuilder.CreateModel(DbObjectType.ToString(type, true), collection, ownerModel, isVarray ? OracleDocBuilder.ImageCollectionType : OracleDocBuilder.ImageUserTableType);
+			OracleDocBuilder.AddProperty(model, "Kind", isVarray ? "VARRAY" : "TABLE", OracleDocumenterSR.PropertyNameCollectionKind);
 			OracleDocBuilder.AddProperty(model, "ElementType", collection.GetElementTypeName(), OracleDocumenterSR.PropertyNameElementType);
-			if (array)
+			if (isVarray)
 			{
 				OracleDocBuilder.AddProperty(model, "Limit", collection.ArraySize, OracleDocumenterSR.PropertyNameLimit);
 			}
