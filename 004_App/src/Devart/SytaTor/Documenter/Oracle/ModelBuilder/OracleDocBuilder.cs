@@ -313,32 +313,32 @@ namespace Devart.SytaTor.Documenter.Oracle
 
 		private static string GetIndexType(OracleIndexModel index)
 		{
-			string text;
+			string indexType;
 			switch (index.IndexType)
 			{
 				case IndexTypes.Bitmap:
-					text = "BITMAP";
+					indexType = "BITMAP";
 					break;
 				case IndexTypes.FunctionBasedNormal:
-					text = "FUNCTION-BASED NORMAL";
+					indexType = "FUNCTION-BASED NORMAL";
 					break;
 				case IndexTypes.FunctionBasedBitmap:
-					text = "FUNCTION-BASED BITMAP";
+					indexType = "FUNCTION-BASED BITMAP";
 					break;
 				case IndexTypes.Domain:
-					text = "DOMAIN" + (string.IsNullOrEmpty(index.IndexTypeName) ? string.Empty : " (" + index.IndexTypeOwner + "." + index.IndexTypeName + ")");
+					indexType = "DOMAIN" + (string.IsNullOrEmpty(index.IndexTypeName) ? string.Empty : " (" + index.IndexTypeOwner + "." + index.IndexTypeName + ")");
 					break;
 				case IndexTypes.IotTop:
-					text = "IOT - TOP";
+					indexType = "IOT - TOP";
 					break;
 				case IndexTypes.Lob:
-					text = "LOB";
+					indexType = "LOB";
 					break;
 				default:
-					text = "NORMAL";
+					indexType = "NORMAL";
 					break;
 			}
-			return index.IsReverse ? text + " REVERSE" : text;
+			return index.IsReverse ? indexType + " REVERSE" : indexType;
 		}
 
 		public static IncludableList<DocModel> BuildKeys(IDbObjectModel owner, DocModel model)
