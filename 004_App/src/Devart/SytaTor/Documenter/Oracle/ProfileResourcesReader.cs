@@ -25,68 +25,68 @@ namespace Devart.SytaTor.Documenter.Oracle
 
 		public override void Read(IDataReader reader)
 		{
-			string text = reader.GetString(reader.GetOrdinal("PROFILE"));
+			string profileName = reader.GetString(reader.GetOrdinal("PROFILE"));
 			// FindModel advances a shared cursor, so rows are expected in the same profile order
 			// as the collection.
-			OracleProfileModel oracleProfileModel = (OracleProfileModel)FindModel(text);
+			OracleProfileModel oracleProfileModel = (OracleProfileModel)FindModel(profileName);
 
 			if (oracleProfileModel != null)
 			{
-				string @string = reader.GetString(reader.GetOrdinal("resource_name"));
-				string string2 = reader.GetString(reader.GetOrdinal("limit"));
+				string resourceName = reader.GetString(reader.GetOrdinal("resource_name"));
+				string limit = reader.GetString(reader.GetOrdinal("limit"));
 				// Resource names are compared case-sensitively; an unrecognised name leaves the
 				// profile unchanged.
-				if (@string.Equals("CPU_PER_SESSION"))
+				if (resourceName.Equals("CPU_PER_SESSION"))
 				{
-					oracleProfileModel.CpuPerSession = string2;
+					oracleProfileModel.CpuPerSession = limit;
 					return;
 				}
 
-				if (@string.Equals("CPU_PER_CALL"))
+				if (resourceName.Equals("CPU_PER_CALL"))
 				{
-					oracleProfileModel.CpuPerCall = string2;
+					oracleProfileModel.CpuPerCall = limit;
 					return;
 				}
 
-				if (@string.Equals("CONNECT_TIME"))
+				if (resourceName.Equals("CONNECT_TIME"))
 				{
-					oracleProfileModel.ConnectTime = string2;
+					oracleProfileModel.ConnectTime = limit;
 					return;
 				}
 
-				if (@string.Equals("IDLE_TIME"))
+				if (resourceName.Equals("IDLE_TIME"))
 				{
-					oracleProfileModel.IdleTime = string2;
+					oracleProfileModel.IdleTime = limit;
 					return;
 				}
 
-				if (@string.Equals("SESSIONS_PER_USER"))
+				if (resourceName.Equals("SESSIONS_PER_USER"))
 				{
-					oracleProfileModel.SessionPerUser = string2;
+					oracleProfileModel.SessionPerUser = limit;
 					return;
 				}
 
-				if (@string.Equals("LOGICAL_READS_PER_SESSION"))
+				if (resourceName.Equals("LOGICAL_READS_PER_SESSION"))
 				{
-					oracleProfileModel.LocalReadsPerSession = string2;
+					oracleProfileModel.LocalReadsPerSession = limit;
 					return;
 				}
 
-				if (@string.Equals("LOGICAL_READS_PER_CALL"))
+				if (resourceName.Equals("LOGICAL_READS_PER_CALL"))
 				{
-					oracleProfileModel.LocalReadsPerCall = string2;
+					oracleProfileModel.LocalReadsPerCall = limit;
 					return;
 				}
 
-				if (@string.Equals("PRIVATE_SGA"))
+				if (resourceName.Equals("PRIVATE_SGA"))
 				{
-					oracleProfileModel.PrivateSga = string2;
+					oracleProfileModel.PrivateSga = limit;
 					return;
 				}
 
-				if (@string.Equals("COMPOSITE_LIMIT"))
+				if (resourceName.Equals("COMPOSITE_LIMIT"))
 				{
-					oracleProfileModel.CompositeLimit = string2;
+					oracleProfileModel.CompositeLimit = limit;
 					return;
 				}
 
@@ -94,47 +94,47 @@ namespace Devart.SytaTor.Documenter.Oracle
 				// support; otherwise these rows are ignored.
 				if (Context.ServerInfo.IsPropertySupported("SupportsUserAuthentication"))
 				{
-					if (@string.Equals("PASSWORD_LIFE_TIME"))
+					if (resourceName.Equals("PASSWORD_LIFE_TIME"))
 					{
 						// Time-based password limits pass through GetCorrectPasswordValue with the
 						// server info, while counts and the verify function are stored as read.
-						oracleProfileModel.PasswordLifeTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, string2);
+						oracleProfileModel.PasswordLifeTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, limit);
 						return;
 					}
 
-					if (@string.Equals("PASSWORD_GRACE_TIME"))
+					if (resourceName.Equals("PASSWORD_GRACE_TIME"))
 					{
-						oracleProfileModel.PasswordGraceTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, string2);
+						oracleProfileModel.PasswordGraceTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, limit);
 						return;
 					}
 
-					if (@string.Equals("PASSWORD_REUSE_MAX"))
+					if (resourceName.Equals("PASSWORD_REUSE_MAX"))
 					{
-						oracleProfileModel.PasswordReuseMax = string2;
+						oracleProfileModel.PasswordReuseMax = limit;
 						return;
 					}
 
-					if (@string.Equals("PASSWORD_REUSE_TIME"))
+					if (resourceName.Equals("PASSWORD_REUSE_TIME"))
 					{
-						oracleProfileModel.PasswordReuseTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, string2);
+						oracleProfileModel.PasswordReuseTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, limit);
 						return;
 					}
 
-					if (@string.Equals("PASSWORD_VERIFY_FUNCTION"))
+					if (resourceName.Equals("PASSWORD_VERIFY_FUNCTION"))
 					{
-						oracleProfileModel.PasswordVerifyFunction = string2;
+						oracleProfileModel.PasswordVerifyFunction = limit;
 						return;
 					}
 
-					if (@string.Equals("FAILED_LOGIN_ATTEMPTS"))
+					if (resourceName.Equals("FAILED_LOGIN_ATTEMPTS"))
 					{
-						oracleProfileModel.FailedLoginAttempts = string2;
+						oracleProfileModel.FailedLoginAttempts = limit;
 						return;
 					}
 
-					if (@string.Equals("PASSWORD_LOCK_TIME"))
+					if (resourceName.Equals("PASSWORD_LOCK_TIME"))
 					{
-						oracleProfileModel.PasswordLockTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, string2);
+						oracleProfileModel.PasswordLockTime = OracleProfile.GetCorrectPasswordValue(Context.ServerInfo, limit);
 					}
 				}
 			}
