@@ -179,7 +179,7 @@ namespace ServerReaders
             {
                 return defVal;
             }
-            object obj = reader.GetValue(ordinal);
+            object value = reader.GetValue(ordinal);
             Type type = typeof(T);
             // For a Nullable<T> target, the conversion goes to the underlying type, because
             // ChangeType cannot target Nullable directly.
@@ -188,7 +188,7 @@ namespace ServerReaders
             {
                 type = underlyingType;
             }
-            return (T)Convert.ChangeType(obj, type, CultureInfo.InvariantCulture);
+            return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
