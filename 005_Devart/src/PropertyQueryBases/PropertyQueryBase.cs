@@ -57,12 +57,12 @@ namespace PropertyQueryBases
         /// </summary>
         protected static SqlExtendedPropertyModel ReadExtendedProperty(IDataReader reader)
         {
-            object text = GetValue(reader, "string_value");
+            object stringValue = GetValue(reader, "string_value");
             string baseType = Convert.ToString(GetValue(reader, "basetype"), CultureInfo.InvariantCulture);
             return new SqlExtendedPropertyModel
             {
                 Name = Convert.ToString(GetValue(reader, "name"), CultureInfo.InvariantCulture),
-                Value = text ?? GetValue(reader, "property_value"),
+                Value = stringValue ?? GetValue(reader, "property_value"),
                 TypeName = GetTypeName(baseType, GetValue(reader, "precision"), GetValue(reader, "scale"), GetValue(reader, "maxlength")),
             };
         }
