@@ -37,9 +37,9 @@ namespace App.Oracle.Metadata
 			string columnName = objectNameConverter.Validate(reader.GetString(reader.GetOrdinal("column_name")));
 			// The cast assumes the index exists; a missing one causes a failure on the next line.
 			OracleIndexModel oracleIndexModel = (OracleIndexModel)FindModelByName(indexName, tableName);
-			string @string = reader.GetString(reader.GetOrdinal("descend"));
+			string descend = reader.GetString(reader.GetOrdinal("descend"));
 			// Anything other than "ASC" counts as descending.
-			oracleIndexModel.SortOrders.Add(columnName, (@string.ToUpperInvariant() == "ASC") ?
+			oracleIndexModel.SortOrders.Add(columnName, (descend.ToUpperInvariant() == "ASC") ?
 				SortDirection.Ascending : SortDirection.Descending);
 			AddTargetReference(oracleIndexModel, columnName, DbObjectType.Column, "TargetColumns");
 		}
