@@ -30,20 +30,20 @@ namespace App.Oracle.Metadata
 			OracleIndexModel oracleIndexModel = new OracleIndexModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), GetExecutionState());
 			string tableName = reader.GetString(reader.GetOrdinal("TABLE_NAME"));
 			oracleIndexModel.Name = reader.GetString(reader.GetOrdinal("INDEX_NAME"));
-			string @string = reader.GetString(reader.GetOrdinal("INDEX_TYPE"));
+			string stringValue = reader.GetString(reader.GetOrdinal("INDEX_TYPE"));
 			// The type is worked out from the full string before "/REV" is stripped;
 			// ApplyIndexType strips it itself.
-			oracleIndexModel.IndexType = ApplyIndexType(@string);
+			oracleIndexModel.IndexType = ApplyIndexType(stringValue);
 
-			if (@string.EndsWith("/REV"))
+			if (stringValue.EndsWith("/REV"))
 			{
-				@string = @string.Substring(0, @string.IndexOf("/REV"));
+				stringValue = stringValue.Substring(0, stringValue.IndexOf("/REV"));
 				oracleIndexModel.IsReverse = true;
 			}
 
 			// After stripping, only a plain "BITMAP" sets IsBitmap; "FUNCTION-BASED BITMAP" does
 			// not.
-			if (@string.ToUpperInvariant() == "BITMAP")
+			if (stringValue.ToUpperInvariant() == "BITMAP")
 			{
 				oracleIndexModel.IsBitmap = true;
 			}
@@ -70,19 +70,19 @@ namespace App.Oracle.Metadata
 				oracleIndexModel.Logging = string.Empty;
 			}
 
-			@string = reader.GetString(reader.GetOrdinal("DEGREE"));
+			stringValue = reader.GetString(reader.GetOrdinal("DEGREE"));
 
 			// Degree and Instances are trimmed and kept only when not empty.
-			if (!string.IsNullOrEmpty(@string))
+			if (!string.IsNullOrEmpty(stringValue))
 			{
-				oracleIndexModel.Degree = @string.Trim();
+				oracleIndexModel.Degree = stringValue.Trim();
 			}
 
-			@string = reader.GetString(reader.GetOrdinal("INSTANCES"));
+			stringValue = reader.GetString(reader.GetOrdinal("INSTANCES"));
 
-			if (!string.IsNullOrEmpty(@string))
+			if (!string.IsNullOrEmpty(stringValue))
 			{
-				oracleIndexModel.Instances = @string.Trim();
+				oracleIndexModel.Instances = stringValue.Trim();
 			}
 
 			ordinalExisted = FindColumnOrdinal(reader, "PARTITIONED");
