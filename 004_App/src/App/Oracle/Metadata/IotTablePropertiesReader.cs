@@ -27,11 +27,11 @@ namespace App.Oracle.Metadata
 				// INCLUDE_COLUMN is 1-based while the model index is 0-based. A value of 0
 				// therefore becomes -1.
 				oracleBaseTableModel.IncludeColumnIndex = reader.GetInt32(reader.GetOrdinal("INCLUDE_COLUMN")) - 1;
-				string @string = reader.GetString(reader.GetOrdinal("IOT_TYPE"));
-				if (!string.IsNullOrEmpty(@string))
+				string iotType = reader.GetString(reader.GetOrdinal("IOT_TYPE"));
+				if (!string.IsNullOrEmpty(iotType))
 				{
 					// Any non-empty IOT_TYPE other than IOT_OVERFLOW sets Mapping.
-					if (@string == "IOT_OVERFLOW")
+					if (iotType == "IOT_OVERFLOW")
 					{
 						oracleBaseTableModel.UseOverflow = true;
 					}
