@@ -25,7 +25,7 @@ namespace App.Oracle.Metadata
 
 		public override void Read(IDataReader reader)
 		{
-			string @string = reader.GetString(reader.GetOrdinal("object_name"));
+			string objectName = reader.GetString(reader.GetOrdinal("object_name"));
 			ParameterModel parameterModel = new ParameterModel(GetExecutionState());
 			int argumentNameOrdinal = reader.GetOrdinal("argument_name");
 			parameterModel.Name = reader.IsDBNull(argumentNameOrdinal) ? null : reader.GetString(argumentNameOrdinal);
@@ -40,7 +40,7 @@ namespace App.Oracle.Metadata
 			}
 
 			parameterModel.DataType = ReadTypeReference(reader, "data_type");
-			AttachModel(parameterModel, @string);
+			AttachModel(parameterModel, objectName);
 		}
 
 		private ParameterDirection ToParameterDirection(string direction)
