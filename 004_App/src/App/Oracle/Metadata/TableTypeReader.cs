@@ -36,13 +36,13 @@ namespace App.Oracle.Metadata
 			oracleTableTypeModel.CreateDate = reader.GetDateTime(reader.GetOrdinal("created"));
 			oracleTableTypeModel.ModifyDate = reader.GetDateTime(reader.GetOrdinal("last_ddl_time"));
 			context.elementTypeName = reader.GetString(reader.GetOrdinal("elem_type_name"));
-			string @string = reader.GetString(reader.GetOrdinal("elem_type_owner"));
+			string elementTypeOwner = reader.GetString(reader.GetOrdinal("elem_type_owner"));
 			// Element owner and name are recorded only for user-defined element types, that is,
 			// when an owner is present.
-			if (!string.IsNullOrEmpty(@string))
+			if (!string.IsNullOrEmpty(elementTypeOwner))
 			{
 				oracleTableTypeModel.TypeName = context.elementTypeName;
-				oracleTableTypeModel.TypeOwner = @string;
+				oracleTableTypeModel.TypeOwner = elementTypeOwner;
 			}
 			oracleTableTypeModel.TypeModification = reader.GetString(reader.GetOrdinal("elem_type_mod"));
 			// upper_bound is read without a null check, so a null value throws.
