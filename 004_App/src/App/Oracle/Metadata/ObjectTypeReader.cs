@@ -57,10 +57,9 @@ namespace App.Oracle.Metadata
 			{
 				ObjectModelName bodyModelName = new ObjectModelName(Context.NameConverter);
 				bodyModelName.Parts.Add("Name", bodyName);
-				ObjectModelName bodyNameRef = bodyModelName;
 				// The body's name is rooted at the type's UID, so body names resolve under their
 				// type.
-				bodyNameRef.RootUID = bodyNameRef.ParentUID = objectType.UID;
+				bodyModelName.RootUID = bodyModelName.ParentUID = objectType.UID;
 				OracleTypeBodyModel body = new OracleTypeBodyModel(bodyModelName, this.GetLocation());
 				body.Status = reader.GetString(reader.GetOrdinal("body_status"));
 				body.CreateDate = reader.GetDateTime(reader.GetOrdinal("body_created"));

@@ -55,9 +55,8 @@ namespace App.Oracle.Metadata
 			{
 				ObjectModelName bodyModelName = new ObjectModelName(Context.NameConverter);
 				bodyModelName.Parts.Add("Name", bodyName);
-				ObjectModelName bodyNameRef = bodyModelName;
 				// The body's name is rooted at the package UID.
-				bodyNameRef.RootUID = bodyNameRef.ParentUID = package.UID;
+				bodyModelName.RootUID = bodyModelName.ParentUID = package.UID;
 				OraclePackageBodyModel body = new OraclePackageBodyModel(bodyModelName, this.GetLocation());
 				body.Status = reader.GetString(reader.GetOrdinal("body_status"));
 				body.CreateDate = reader.GetDateTime(reader.GetOrdinal("body_created"));
