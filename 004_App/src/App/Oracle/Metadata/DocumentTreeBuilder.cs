@@ -1,5 +1,6 @@
 using System.Linq;
 using Devart.SytaTor.Documenter;
+using Devart.SytaTor.Documenter.Oracle;
 using Devart.SytaTor.Documenter.ViewModel;
 using Devart.Shell;
 
@@ -43,7 +44,7 @@ internal class DocumentTreeBuilder : IDocumentTreeBuilder {
 					{
 						DocModel = database,
 						Checked = selectedDatabases == null ? database.Included : selectedDatabases.Contains(database.DisplayName),
-						ImageIndex = ServiceManager.Images.GetImageIndex(1006)
+						ImageIndex = ServiceManager.Images.GetImageIndex(OracleDocBuilder.ImageSchema)
 					});
 				}
 				treeNodeViewModel2.Nodes.Add(treeNodeViewModel3);
@@ -59,7 +60,7 @@ internal class DocumentTreeBuilder : IDocumentTreeBuilder {
 					treeNodeViewModel4.Nodes.Add(new TreeNodeViewModel(user.DisplayName, false)
 					{
 						DocModel = user,
-						ImageIndex = ServiceManager.Images.GetImageIndex(1400)
+						ImageIndex = ServiceManager.Images.GetImageIndex(OracleDocBuilder.ImageUser)
 					});
 				}
 				treeNodeViewModel2.Nodes.Add(treeNodeViewModel4);
@@ -73,7 +74,7 @@ internal class DocumentTreeBuilder : IDocumentTreeBuilder {
 					treeNodeViewModel5.Nodes.Add(new TreeNodeViewModel(role.DisplayName, false)
 					{
 						DocModel = role,
-						ImageIndex = ServiceManager.Images.GetImageIndex(1403)
+						ImageIndex = ServiceManager.Images.GetImageIndex(OracleDocBuilder.ImageRole)
 					});
 				}
 				treeNodeViewModel2.Nodes.Add(treeNodeViewModel5);
@@ -87,7 +88,7 @@ internal class DocumentTreeBuilder : IDocumentTreeBuilder {
 					treeNodeViewModel6.Nodes.Add(new TreeNodeViewModel(profile.DisplayName, false)
 					{
 						DocModel = profile,
-						ImageIndex = ServiceManager.Images.GetImageIndex(1408)
+						ImageIndex = ServiceManager.Images.GetImageIndex(OracleDocBuilder.ImageProfile)
 					});
 				}
 				treeNodeViewModel2.Nodes.Add(treeNodeViewModel6);
