@@ -14,14 +14,14 @@ internal class DocumentTreeBuilder : IDocumentTreeBuilder {
 
 	public TreeViewModel Build(DocModel rootModel, string[] selectedDatabases) {
 		TreeViewModel treeViewModel = new TreeViewModel();
-		DocModel coverPage = ((IDocModel)(object)rootModel).GetPropertyValue<DocModel>("CoverPage");
+		DocModel coverPage = rootModel.GetPropertyValue<DocModel>("CoverPage");
 		treeViewModel.CoverPage = new TreeNodeViewModel(coverPage.DisplayName, false);
 		treeViewModel.CoverPage.DocModel = coverPage;
 		treeViewModel.CoverPage.AllowFilter = false;
 		// The cover page is shown but cannot be filtered.
 		treeViewModel.CoverPage.ImageIndex = ServiceManager.Images.GetImageIndex(coverPage.ImageId);
 		treeViewModel.CoverPage.Checked = coverPage.Included;
-		DocModelCollection docModelCollection = ((IDocModel)(object)rootModel).GetMemberValue<DocModelCollection>("Servers");
+		DocModelCollection docModelCollection = rootModel.GetMemberValue<DocModelCollection>("Servers");
 		// The servers node is given children only when the collection holds at least one object.
 		TreeNodeViewModel treeNodeViewModel = new TreeNodeViewModel(docModelCollection.Name, docModelCollection.ObjectsCount > 0);
 		treeNodeViewModel.ImageIndex = ServiceManager.Images.GetImageIndex(docModelCollection.ImageId);
