@@ -59,7 +59,7 @@ internal class OracleViewBuilder : MetadataReaderBase {
 		input = OracleSourceObjectUtils.NormalizeSources(input);
 		oracleViewModel.Restrictions = ParseRestrictions(ref input);
 		ICodeFormatter codeFormatter = ServiceManager.GetContainer(Context.ServerInfo.Provider).Resolve<ICodeFormatter>();
-		oracleViewModel.SetCachedString(2, codeFormatter.FormatText(input), Cache);
+		oracleViewModel.SetCachedString(DbObjectModelPropertyID.DefinitionText, codeFormatter.FormatText(input), Cache);
 		int ordinal = FindColumnOrdinal(reader, "constraint_name");
 		// Some queries return no constraint columns; then the view gets no check constraint model.
 		if (ordinal > -1) {
