@@ -40,7 +40,7 @@ internal class OracleXmlSchemaBuilder : MetadataReaderBase {
 		oracleXmlSchemaModel.IsLocal = string.Equals(reader.GetString(reader.GetOrdinal("LOCAL")), "YES", StringComparison.OrdinalIgnoreCase);
 		string value = reader.GetString(reader.GetOrdinal("schema_clob"));
 		// The schema document goes into the shared text cache instead of a model field.
-		oracleXmlSchemaModel.SetCachedString(OracleXmlSchemaModel.SchemaTextKey, value, Cache);
+		oracleXmlSchemaModel.SetCachedString(134, value, Cache);
 		oracleXmlSchemaModel.Parent = GetParentReference(databaseModel.Name, DbObjectType.Database);
 		oracleXmlSchemaModel.Parent.Object = databaseModel;
 		AddModel(oracleXmlSchemaModel);

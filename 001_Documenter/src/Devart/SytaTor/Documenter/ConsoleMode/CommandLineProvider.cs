@@ -134,7 +134,7 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 						}
 						else
 						{
-							throw new CommandLineException(CommandLineUsageException.UsageExitCode, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
+							throw new CommandLineException(15, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
 						}
 					}
 				}
@@ -150,7 +150,7 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 				bool? value = BaseCommandLineProvider.ConvertToBool(option.Value);
 				if (value == null)
 				{
-					throw new CommandLineException(CommandLineUsageException.UsageExitCode, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
+					throw new CommandLineException(15, string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineUnknownSwitch, option.Name));
 				}
 				breadcrumbs = value.Value;
 				break;
@@ -221,7 +221,7 @@ namespace Devart.SytaTor.Documenter.ConsoleMode
 			base.BeforeDoWork(commandLine);
 			if (string.IsNullOrEmpty(projectFile) && string.IsNullOrEmpty(base.ConnectionString))
 			{
-				throw new CommandLineException(BaseCommandLineProvider.MissingOptionExitCode, string.Format(DocumenterSR.CommandLineCheckOptionsErrorMessageTemplate, "connection", "projfile"));
+				throw new CommandLineException(12, string.Format(DocumenterSR.CommandLineCheckOptionsErrorMessageTemplate, "connection", "projfile"));
 			}
 		}
 
