@@ -9,7 +9,7 @@ using Xunit;
 namespace Documenter.Tests
 {
 	/// <summary>
-	/// The options of Oracle scripts (006) as the shell shows and keeps them.
+	/// The options of Oracle scripts as the shell shows and keeps them.
 	/// </summary>
 	[Collection("Shell")]
 	public class OracleOptionTests

@@ -1,6 +1,6 @@
 // Stand-in for EvoPdf (third-party HTML-to-PDF renderer that no registry serves): the document, its page
 // settings, footer template and bookmarks, with the members that PdfDocumentationGenerator
-// (001_Documenter/src/Documenter/Html/Devart.SytaTor.Documenter.cs) calls. Save writes a real PDF through
+// (src/Documenter/Html/Devart.SytaTor.Documenter.cs) calls. Save writes a real PDF through
 // PDFsharp 6.2.4 (see PdfWriter.cs); the HTML is rendered as wrapped text (see HtmlToPdfElement.cs).
 namespace EvoPdf
 {

@@ -1,5 +1,5 @@
 // Stand-in for EvoPdf (third-party HTML-to-PDF renderer that no registry serves): the HTML element and its
-// options as PdfDocumentationGenerator (001_Documenter/src/Documenter/Html/Devart.SytaTor.Documenter.cs)
+// options as PdfDocumentationGenerator (src/Documenter/Html/Devart.SytaTor.Documenter.cs)
 // uses them. There is no browser engine: the HTML is rendered as text (tags stripped, entities decoded,
 // line and paragraph breaks kept, simple tables laid out in columns, lines wrapped to the page width),
 // scaled from the HTML viewer width to the drawable width as EvoPdf scales a rendered page, and flowed

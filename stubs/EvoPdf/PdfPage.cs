@@ -1,6 +1,6 @@
 // Stand-in for EvoPdf (third-party HTML-to-PDF renderer that no registry serves): pages, page elements,
 // explicit destinations and internal links, as PdfDocumentationGenerator
-// (001_Documenter/src/Documenter/Html/Devart.SytaTor.Documenter.cs) uses them. Element coordinates are in
+// (src/Documenter/Html/Devart.SytaTor.Documenter.cs) uses them. Element coordinates are in
 // points, with the origin at the top left corner of the page's drawable area (inside the margins).
 namespace EvoPdf
 {

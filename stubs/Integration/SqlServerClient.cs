@@ -1,5 +1,5 @@
 // Stand-in for the maker's SQL Server ADO.NET provider (Devart.Data.SqlServer): the command parameter
-// and its type list, which the documenter's WCF service (007 WcfService) builds parameters with. No
+// and its type list, which the documenter's WCF service (WcfService) builds parameters with. No
 // SQL Server connection exists here.
 using System.Data;
 

@@ -1,6 +1,6 @@
 // Stand-in for the maker's SQL Server object models (Devart.SytaTor.DbObjectModels.SqlServer) and
 // the column contract they share (Devart.SytaTor.DbObjectModels.IColumnModel): plain property bags
-// that the SQL Server documenter's view builder (005 SqlViewModelBuilder) and its grid builders read.
+// that the SQL Server documenter's view builder (SqlViewModelBuilder) and its grid builders read.
 // No SQL Server reader fills them here.
 using System.Collections.Generic;
 

@@ -626,7 +626,7 @@ namespace Devart.Shell
 			var moduleNamespaces = new Dictionary<string, Guid>();
 			var skippedNamespaces = new HashSet<string>();
 			var moduleTypes = new List<Type>();
-			// A shell class's [Module] (an add-in's shell, 002 DocumenterShell) names the shell to its
+			// A shell class's [Module] (an add-in's shell, DocumenterShell) names the shell to its
 			// own host program: it is no module of this program and its id is not registered.
 			foreach (Type type in types.Where(t => t.IsDefined(typeof(ModuleAttribute), false) && !typeof(ShellBase).IsAssignableFrom(t)))
 			{

@@ -88,7 +88,7 @@ namespace Devart.SytaTor.Utils
 
 		/// <summary>
 		/// What GetString gives for NULL: an empty string for MySQL and Oracle (their readers call
-		/// string methods on such values: 004's Oracle readers trim DATA_DEFAULT, upper-case
+		/// string methods on such values: the Oracle readers trim DATA_DEFAULT, upper-case
 		/// OBJECT_ID_TYPE ...), null for other providers (their readers test for null).
 		/// </summary>
 		internal static string NullStringFor(IDataConnectionSupport connectionSupport)

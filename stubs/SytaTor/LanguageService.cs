@@ -12,7 +12,7 @@ namespace Devart.SytaTor.LanguageService
 {
 	/// <summary>
 	/// Token numbers. Values below 100 are token classes (also indexes into the colour list);
-	/// keywords have numbers from 100 up. The seven keywords that 003's column reader compares
+	/// keywords have numbers from 100 up. The seven keywords that the MySQL column reader (ColumnsLoader) compares
 	/// tokens with keep fixed numbers: AUTO_INCREMENT 126, CURRENT_TIMESTAMP 293, ON 948, PERSISTENT 998,
 	/// STORED 1329, UPDATE 1435, VIRTUAL 1471.
 	/// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for the maker's MySQL object models (Devart.SytaTor.DbObjectModels.MySql): what 003's
+// Stand-in for the maker's MySQL object models (Devart.SytaTor.DbObjectModels.MySql): what the MySQL readers'
 // readers fill and its model builders read, for MySQL and MariaDB servers.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the maker's Oracle model-to-script-object transformer and DDL generator
-// (Devart.SytaTor.DbObjects.Oracle): turns an Oracle object model read by 004's readers into a
+// (Devart.SytaTor.DbObjects.Oracle): turns an Oracle object model read by the Oracle readers into a
 // script object that writes the object's CREATE statement (and its comments or grants) from the
 // model, as the documenter's "SQL Script" sections show it. No server is asked.
 using System;

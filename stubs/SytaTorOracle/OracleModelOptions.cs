@@ -1,6 +1,6 @@
 // Stand-in for the maker's Oracle model option classes (Devart.SytaTor.DbObjectModels.Oracle):
 // the storage clause of a segment (PhysicalOptions), the options of an identity column and the
-// storage of an XMLType column, read from the dictionary rows 004's readers hand them.
+// storage of an XMLType column, read from the dictionary rows the Oracle readers hand them.
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,5 +1,5 @@
 // Stand-in for the maker's Oracle object models (Devart.SytaTor.DbObjectModels.Oracle): the models
-// 004's Oracle readers fill (server, schema, users, roles, profiles, permissions, tables, views,
+// the Oracle readers fill (server, schema, users, roles, profiles, permissions, tables, views,
 // columns, keys, indexes, routines, packages, types, triggers, sequences, materialized views and
 // logs, synonyms, clusters, database links, XML schemas) with the members the readers set and the
 // documenter's Oracle builders read. Child lists (columns, keys, indexes) are the model's members.

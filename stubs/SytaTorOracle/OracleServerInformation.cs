@@ -1,6 +1,6 @@
 // Stand-in for the maker's Oracle server information (Devart.SytaTor.Common.Oracle): the version of
 // an Oracle server (as the connection reports it, for the stand-in the catalog's "serverVersion"),
-// the features 004's readers ask about by name, and the session facts read when the connection
+// the features the Oracle readers ask about by name, and the session facts read when the connection
 // opens (current user, DBA role, container id).
 using System;
 using System.Collections.Generic;
@@ -89,7 +89,7 @@ namespace Devart.SytaTor.Common.Oracle
 		public int Minor { get; private set; }
 
 		/// <summary>
-		/// The number 004's queries compare with: 12.1.0.2 is 121020, 11.2.0.4 is 112040.
+		/// The number the Oracle readers' queries compare with: 12.1.0.2 is 121020, 11.2.0.4 is 112040.
 		/// </summary>
 		public int ServerVersionNumber { get; private set; }
 

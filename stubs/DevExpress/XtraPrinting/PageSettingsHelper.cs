@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.XtraPrinting.PageSettingsHelper (third-party DevExpress WinForms suite, not served
 // by any registry): the default printer's page settings, which the documenter's PDF page setup command
-// (001 Documenter/Html/PdfOptionsViewModel.cs) clones and adjusts before showing its page setup form.
+// (Documenter/Html/PdfOptionsViewModel.cs) clones and adjusts before showing its page setup form.
 using System.Drawing.Printing;
 using System.Globalization;
 

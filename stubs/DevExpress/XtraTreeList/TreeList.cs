@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.XtraTreeList.TreeList (third-party DevExpress WinForms suite, not served by any
 // registry): a custom-drawn Windows Forms tree with check boxes, images, a focused node, a find filter and
-// the events the documenter's tree view (001 Views/TreeView.cs) subscribes to. Only the members that
+// the events the documenter's tree view (Views/TreeView.cs) subscribes to. Only the members that
 // view and its node view model (ViewModel/TreeNodeViewModel.cs) use, plus what drawing them needs.
 using System;
 using System.Collections;

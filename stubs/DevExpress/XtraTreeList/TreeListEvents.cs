@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress.XtraTreeList event arguments, delegates and enums (third-party DevExpress
-// WinForms suite, not served by any registry) that the documenter's tree view (001 Views/TreeView.cs)
+// WinForms suite, not served by any registry) that the documenter's tree view (Views/TreeView.cs)
 // subscribes to or sets. Raised by the TreeList replacement in TreeList.cs.
 using System;
 using System.Drawing;

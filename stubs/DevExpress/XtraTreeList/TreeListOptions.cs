@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress.XtraTreeList option groups (third-party DevExpress WinForms suite) that the
-// documenter's tree view (001 Views/TreeView.cs) sets. Options the TreeList replacement acts on say so;
+// documenter's tree view (Views/TreeView.cs) sets. Options the TreeList replacement acts on say so;
 // the others only keep their value (the replacement has no find panel, context menu or cell editor).
 using System;
 using DevExpress.Data;

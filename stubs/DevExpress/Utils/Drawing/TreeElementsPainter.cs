@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.Utils.Drawing (third-party DevExpress WinForms suite; the documenter's tree view,
-// 001 Views/TreeView.cs, imports the namespace): the small painters and image-list look-ups the TreeList
+// Views/TreeView.cs, imports the namespace): the small painters and image-list look-ups the TreeList
 // replacement draws its rows with.
 using System;
 using System.Collections;

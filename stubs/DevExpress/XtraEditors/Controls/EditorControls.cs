@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.XtraEditors.Controls (third-party DevExpress WinForms suite): editor buttons,
 // their kinds and click arguments, and editor border styles, as used by the documenter's tree view
-// (001 Views/TreeView.cs) through Devart.Shell.Controls.FilterControl and the TreeList replacement.
+// (Views/TreeView.cs) through Devart.Shell.Controls.FilterControl and the TreeList replacement.
 using System;
 using System.Drawing;
 

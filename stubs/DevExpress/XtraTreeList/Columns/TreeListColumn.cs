@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.XtraTreeList.Columns (third-party DevExpress WinForms suite): the column of the
 // TreeList replacement whose cell text each row shows and the find filter searches, with the members the
-// documenter's tree view (001 Views/TreeView.cs) sets.
+// documenter's tree view (Views/TreeView.cs) sets.
 using System;
 using System.Collections;
 using System.Collections.Generic;

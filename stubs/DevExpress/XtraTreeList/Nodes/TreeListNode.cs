@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.XtraTreeList.Nodes.TreeListNode and TreeListNodes (third-party DevExpress
 // WinForms suite, not served by any registry): a node of the TreeList replacement, with the members the
-// documenter's tree view and its node view model (001 Views/TreeView.cs, ViewModel/TreeNodeViewModel.cs) use.
+// documenter's tree view and its node view model (Views/TreeView.cs, ViewModel/TreeNodeViewModel.cs) use.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.XtraTreeList.ViewInfo (third-party DevExpress WinForms suite): the layout of the
-// TreeList replacement's rows. The documenter's tree view (001 Views/TreeView.cs) derives from
+// TreeList replacement's rows. The documenter's tree view (Views/TreeView.cs) derives from
 // TreeListViewInfo and overrides CalcSelectImageBounds / CalcStateImageBounds to drop empty image slots;
 // the rest of the row (state image, text) is placed after whatever those calls leave.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.XtraTreeList.Nodes.Operations (third-party DevExpress WinForms suite): an
 // operation run on every node of a TreeList through TreeList.NodesIterator.DoOperation, as the
-// documenter's tree view (001 Views/TreeView.cs) does to expand all or collapse to a level.
+// documenter's tree view (Views/TreeView.cs) does to expand all or collapse to a level.
 using System.Collections.Generic;
 
 namespace DevExpress.XtraTreeList.Nodes.Operations
