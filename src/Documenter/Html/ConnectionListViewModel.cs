@@ -138,16 +138,11 @@ namespace Documenter.Html
 				{
 					GetDocumentController().ValidateInputsAsync();
 				}
+			}
 
-				// Select is enabled only while some included connection is actually open.
-				SelectButtonEnabled = Connections.Any(e1 => e1.Included && e1.Connection.IsOpen);
-			}
-			else
-			{
-				// Other list changes re-check every row; after Clear the list is empty and Any()
-				// yields false.
-				SelectButtonEnabled = Connections.Any(e1 => e1.Included && e1.Connection.IsOpen);
-			}
+			// Select is enabled only while some included connection is actually open; every list
+			// change re-checks every row, and after Clear the list is empty and Any() yields false.
+			SelectButtonEnabled = Connections.Any(e1 => e1.Included && e1.Connection.IsOpen);
 
 			EditButtonEnabled = Connections.Any();
 
