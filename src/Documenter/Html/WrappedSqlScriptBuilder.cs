@@ -122,22 +122,21 @@ namespace Documenter.Html {
 							success = true;
 						}
 
+						if (!success && lineWidth <= leadSpaceCount) {
+							// The line holds only lead spaces, so the token is split at the line end.
+							endIndex = Math.Max(endIndex, 1);
+							success = true;
+						}
+
 						if (success) {
 							outWriter.AddAttribute("color", style);
 							outWriter.RenderBeginTag("font");
 							outWriter.WriteEncodedText(tokenText.Substring(startIndex, endIndex));
 							outWriter.RenderEndTag();
-						} else if (lineWidth > leadSpaceCount) {
+						} else {
 							// No whitespace break point was found, so nothing is written on this
 							// line and the whole token moves to the next line.
 							endIndex = 0;
-						} else {
-							// The line holds only lead spaces, so the token is split at the line end.
-							endIndex = Math.Max(endIndex, 1);
-							outWriter.AddAttribute("color", style);
-							outWriter.RenderBeginTag("font");
-							outWriter.WriteEncodedText(tokenText.Substring(startIndex, endIndex));
-							outWriter.RenderEndTag();
 						}
 
 						outWriter.Write("<br>");
