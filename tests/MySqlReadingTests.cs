@@ -19,6 +19,7 @@ namespace Documenter.Tests
 			TestShell.Start();
 			using (var shop = new ShopDatabase())
 			{
+				shop.Execute("CREATE TABLE parts (id INT) PAGE_COMPRESSED=1 PAGE_COMPRESSION_LEVEL=5 PARTITION BY HASH(id) PARTITIONS 2");
 				IDataConnection connection = SytaTorUtils.CreateConnection(Constants.MySqlProviderId, string.Empty, ShopDatabase.Server, "shop", ConnectionCreationOptions.Temporary);
 				connection.Open();
 				using (var controller = new ObjectRepositoryController(ServiceManager.GetContainer(Constants.MySqlProviderId), connection.ConnectionSupport))
@@ -30,6 +31,8 @@ namespace Documenter.Tests
 					var database = (MySqlDatabaseModel)controller.DescribeObjectAsync(shop.Name, DbObjectType.Database, progress).GetAwaiter().GetResult();
 					var orders = (MySqlTableModel)database.Members.GetMembersOfType(DbObjectType.Table).Single(t => t.Name == "orders");
 					Assert.Equal("Orders placed by customers", orders.Comment);
+					// MariaDB lists "partitioned" before the page compression options.
+					Assert.True(((MySqlTableModel)database.Members.GetMembersOfType(DbObjectType.Table).Single(t => t.Name == "parts")).IsPartitioned);
 					var columns = orders.Members.GetMembersOfType(DbObjectType.Column).Cast<MySqlColumnModel>().ToList();
 					Assert.Equal(new[] { "id", "customer_id", "total" }, columns.Select(c => c.Name));
 					Assert.Equal("Who placed the order", columns[1].Description);

@@ -66,7 +66,7 @@ ORDER BY t.TABLE_NAME;", QuoteSchemaName(schemaName));
             var tableModel = new MySqlTableModel(new ObjectModelName(Context.NameConverter), GetServer());
             tableModel.Name = reader.GetString(reader.GetOrdinal("name"));
             tableModel.Engine = reader.GetString(reader.GetOrdinal("engine"));
-            tableModel.AutoIncrement = reader.GetDecimal(reader.GetOrdinal("auto_increment"));
+            tableModel.AutoIncrement = reader.GetNullable<decimal>("auto_increment", 0);
             tableModel.AverageRowLength = reader.GetDecimal(reader.GetOrdinal("avg_row_length"));
             tableModel.Collation = reader.GetString(reader.GetOrdinal("collation"));
             // An empty ROW_FORMAT leaves the model's default. Any other text must match a
@@ -117,9 +117,9 @@ ORDER BY t.TABLE_NAME;", QuoteSchemaName(schemaName));
                 switch (token.Type)
                 {
                     case (int)SqlTokenType.Identifier:
-                        // Every plain identifier sets this flag again, so it ends up reflecting
-                        // the last identifier seen, not whether "partitioned" appeared anywhere.
-                        table.IsPartitioned = string.Equals(token.Text, "partitioned", StringComparison.OrdinalIgnoreCase);
+                        // Set once "partitioned" appears anywhere; other plain identifiers leave
+                        // it as it is.
+                        table.IsPartitioned |= string.Equals(token.Text, "partitioned", StringComparison.OrdinalIgnoreCase);
                         break;
                     case (int)SqlTokenType.MinRows:
                         if (NextTokenValue(ss, out token))
