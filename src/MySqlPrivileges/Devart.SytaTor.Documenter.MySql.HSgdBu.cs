@@ -31,11 +31,8 @@ namespace MySqlPrivileges
 		public override void Read(IDataReader c)
 		{
 			MySqlPrincipalModel mySqlPrincipalModel = this.FindPrincipal(c);
-			// A privilege is added only when the grant row carries WITH GRANT OPTION set to Y.
-			if (c.GetChar(c.GetOrdinal("WITH_GRANT_OPTION")) == 'Y')
-			{
-				mySqlPrincipalModel.AddSystemPrivilege(c.GetString(c.GetOrdinal("PRIV")));
-			}
+			// Every grant row is a privilege the account holds, with or without WITH GRANT OPTION.
+			mySqlPrincipalModel.AddSystemPrivilege(c.GetString(c.GetOrdinal("PRIV")));
 		}
 	}
 }
