@@ -506,15 +506,15 @@ ORDER BY USER, HOST;";
                 // so lifetime is not read.
                 if (reader.GetChar(reader.GetOrdinal("password_expired")) == 'N')
                 {
-                    // A NULL or non-Int32 lifetime becomes -1, which means Never. For example,
-                    // NULL gives Never, 0 gives Default (the server-wide policy) and 90 gives a
+                    // A NULL or non-Int32 lifetime becomes -1, which means Default. For example,
+                    // NULL gives Default (the server-wide policy), 0 gives Never and 90 gives a
                     // 90-day Interval.
                     var lifetime = reader[reader.GetOrdinal("password_lifetime")] as Int32?;
                     userModel.ExpireInterval = lifetime.HasValue ? lifetime.Value : -1;
                     if (userModel.ExpireInterval < 0)
-                        userModel.ExpireMode = ExpireMode.Never;
-                    else if (userModel.ExpireInterval == 0)
                         userModel.ExpireMode = ExpireMode.Default;
+                    else if (userModel.ExpireInterval == 0)
+                        userModel.ExpireMode = ExpireMode.Never;
                     else
                         userModel.ExpireMode = ExpireMode.Interval;
                 }
