@@ -45,12 +45,12 @@ namespace App.Oracle.Metadata
 				string columnName = reader.GetString(reader.GetOrdinal("column_name"));
 				string refColumnName = reader.GetString(reader.GetOrdinal("ref_column"));
 				IDbObjectReference reference = GetParent(columnName, DbObjectType.Column, "FK_OwnColumn");
-				// Both column references share the key's parent, so they resolve against the
-				// owning table.
+				// The own column resolves against the owning table, the referenced column
+				// against the referenced table.
 				reference.Parent = oracleFkModel.Parent;
 				oracleFkModel.AddReference(reference);
 				reference = GetParent(refColumnName, DbObjectType.Column, "FK_ReferencesColumn");
-				reference.Parent = oracleFkModel.Parent;
+				reference.Parent = oracleFkModel.TargetTable;
 				oracleFkModel.AddReference(reference);
 			}
 		}

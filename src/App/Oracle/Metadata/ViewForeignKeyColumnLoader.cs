@@ -40,12 +40,12 @@ namespace App.Oracle.Metadata
 				string columnName = reader.GetString(reader.GetOrdinal("column_name"));
 				string refColumn = reader.GetString(reader.GetOrdinal("ref_column"));
 				IDbObjectReference reference = RegisterReferenceHelper(columnName, DbObjectType.Column, "FK_OwnColumn");
-				// Both column references take the key's parent, so they resolve against the owning
-				// view and not against the referenced object.
+				// The own column resolves against the owning view, the referenced column against
+				// the referenced object.
 				reference.Parent = key.Parent;
 				key.AddReference(reference);
 				reference = RegisterReferenceHelper(refColumn, DbObjectType.Column, "FK_ReferencesColumn");
-				reference.Parent = key.Parent;
+				reference.Parent = key.TargetTable;
 				key.AddReference(reference);
 			}
 		}
