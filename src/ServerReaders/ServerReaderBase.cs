@@ -135,12 +135,16 @@ namespace ServerReaders
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected IDbObjectReference ReadReference(DbObjectType type, string nameColumn, IDataReader reader, string owNerColumn)
         {
-            // The owner column supplies the name, and the name column value is passed on as the
-            // description; a null or empty owner yields no reference.
-            string name = ReadValue(reader, owNerColumn, (string)null);
+            // The name column supplies the name and the owner column, when it holds a value, the
+            // schema the reference resolves in; a null or empty name yields no reference.
+            string name = ReadValue(reader, nameColumn, (string)null);
             if (string.IsNullOrEmpty(name))
                 return null;
-            return CreateLocalReference(name, type, nameColumn);
+            IDbObjectReference reference = CreateLocalReference(name, type);
+            string owner = ReadValue(reader, owNerColumn, (string)null);
+            if (!string.IsNullOrEmpty(owner))
+                reference.Parent = CreateLocalReference(owner, DbObjectType.Database);
+            return reference;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
